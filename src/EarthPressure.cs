@@ -584,8 +584,8 @@ namespace CydaZo
             facangle = 90.0 * Util.Pi() / 180.0 + FFaceAngle;
             slopeangle = FSlopeAngle;
             // ws.ExternalSoil.SlopedWall has not been calculated yet.
-            kh = ws.Seismic.FKh_d;
-            dep2 = Math.Atan(kh / (1.0 - ws.Seismic.FKvext));
+            kh = ws.Seismic.fKh_d;
+            dep2 = Math.Atan(kh / (1.0 - ws.Seismic.fKvext));
             theta = Util.Square(1.0 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - dep2 - slopeangle) / (Math.Cos(delta + slopeangle + dep2) * Math.Cos(slopeangle - FFaceAngle))));
             psi = Util.Square(Math.Cos(phi - dep2 - FFaceAngle));
             eq = Math.Cos(dep2) * Util.Square(Math.Cos(FFaceAngle)) * Math.Cos(delta + FFaceAngle + dep2);
@@ -1243,9 +1243,9 @@ namespace CydaZo
             delta = FDelta;
             facangle = FFaceAngle;
             slopeangle = FSlopeAngle;
-            vert = WallStructure.Seismic.FKvext;
+            vert = WallStructure.Seismic.fKvext;
             if (FZoneInternal)
-                vert = WallStructure.Seismic.FKvint;
+                vert = WallStructure.Seismic.fKvint;
 
             kv = Math.Atan(kh / (1 - vert));
             facangle = -facangle;
@@ -2203,7 +2203,7 @@ namespace CydaZo
                 double blockOffsetBot;
                 PointF reinOrigin;
 
-                reinOrigin = wallStructure.Reinforcing[idx].ReinOrigin;
+                reinOrigin = wallStructure.Reinforcing[idx].Origin;
 
 
                 Tuple<double, double> footingIntercept = FindFootingIntercept(wallStructure, idx, fp_angle, @global, dlIndex);
@@ -2264,7 +2264,7 @@ namespace CydaZo
             double fp_off;
             double fp_Y;
 
-            PointF reinOrigin = wallStructure.Reinforcing[idx].ReinOrigin;
+            PointF reinOrigin = wallStructure.Reinforcing[idx].Origin;
 
             double yBack = wallStructure.Geometry.Ht - wallStructure.Geometry.DesignHt;
             double yReinOrigin = wallStructure.Geometry.Ht - reinOrigin.Y;
@@ -2972,13 +2972,13 @@ namespace CydaZo
                                                                WallStructure
                                                                    .Reinforcing[
                                                                        WallStructure.Reinforcing.Count - 1
-                                                                   ].ReinOrigin.Y).ToString(CultureInfo.InvariantCulture));
+                                                                   ].Origin.Y).ToString(CultureInfo.InvariantCulture));
                         }
                         else
                         {
                             for (i = WallStructure.Reinforcing.Count - 1; i >= 0; i += -1)
                             {
-                                if (Math.Abs(Math.Abs(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].ReinOrigin.Y) -
+                                if (Math.Abs(Math.Abs(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y) -
                                     WallStructure.Geometry.DesignHt) < 0.001)
                                 {
                                     foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
@@ -2987,7 +2987,7 @@ namespace CydaZo
                                                                                WallStructure
                                                                                    .Reinforcing[
                                                                                        i
-                                                                                   ].ReinOrigin.Y).ToString("F2");
+                                                                                   ].Origin.Y).ToString("F2");
 
                                         if (tempstr == ts)
                                         {
@@ -3004,7 +3004,7 @@ namespace CydaZo
                                                                        WallStructure
                                                                            .Reinforcing[
                                                                                i
-                                                                           ].ReinOrigin.Y).ToString("F2"));
+                                                                           ].Origin.Y).ToString("F2"));
                                 }
                             }
                         }
@@ -3056,7 +3056,7 @@ namespace CydaZo
                                 // Seismic: if phi - slope - atan(kh/(1 - kv)) is negative, the
                                 // closed-form root has no real value. Example: phi 34, slope 26.6,
                                 // kh 0.2, kv 0 give 34 - 26.6 - 11.3 < 0.
-                                deltax = Math.Atan(WallStructure.Seismic.FKhint / (1.0 - WallStructure.Seismic.FKvint));
+                                deltax = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
                                 if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0 && !GlobalVar.TrialWedge)
                                 {
                                     GlobalVar.TrialWedge = true;
@@ -3130,7 +3130,7 @@ namespace CydaZo
 
                         if (WallStructure.Seismic.SeismicOn)
                         {
-                            deltax = Math.Atan(WallStructure.Seismic.FKhext / (1 - WallStructure.Seismic.FKvext));
+                            deltax = Math.Atan(WallStructure.Seismic.fKhext / (1 - WallStructure.Seismic.fKvext));
                             if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0)
                             {
                                 GlobalVar.TrialWedge = true;
@@ -3253,13 +3253,13 @@ namespace CydaZo
                                 {
                                     for (i = WallStructure.Reinforcing.Count - 1; i >= 0; i += -1)
                                     {
-                                        if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].ReinOrigin.Y,
+                                        if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
                                             blockdist = i;
                                             foreach (string ts in GlobalVar.trialWedge.TWRow)
                                             {
-                                                tempstr = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].ReinOrigin.Y).ToString("F2");
+                                                tempstr = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
 
                                                 if (tempstr == ts)
                                                 {
@@ -3275,7 +3275,7 @@ namespace CydaZo
                                 {
                                     for (i = WallStructure.Reinforcing.Count - 1; i >= 0; i += -1)
                                     {
-                                        if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].ReinOrigin.Y,
+                                        if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
                                             blockdist = i;
@@ -3291,7 +3291,7 @@ namespace CydaZo
                                                                            WallStructure
                                                                                .Reinforcing[
                                                                                    blockdist
-                                                                               ].ReinOrigin.Y).ToString("F2");
+                                                                               ].Origin.Y).ToString("F2");
 
                                     GlobalVar.trialWedge.TWRow.Add(tempstr);
                                 }
@@ -3323,7 +3323,7 @@ namespace CydaZo
                                     for (i = WallStructure.Reinforcing.Count - 1; i >= 0; i += -1)
                                     {
                                         if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.DesignHt,
-                                            WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].ReinOrigin.Y))
+                                            WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y))
                                         {
                                             continue;
                                         }
@@ -3333,7 +3333,7 @@ namespace CydaZo
                                         {
                                             tempstr =
                                                 (WallStructure.Geometry.Ht -
-                                                              WallStructure.Reinforcing[i].ReinOrigin.Y).ToString("F2");
+                                                              WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
                                             if (tempstr == ts)
                                             {
                                                 found = true;
@@ -3351,7 +3351,7 @@ namespace CydaZo
                                                           WallStructure
                                                               .Reinforcing[
                                                                   blockdist
-                                                              ].ReinOrigin.Y).ToString("F2"));
+                                                              ].Origin.Y).ToString("F2"));
                                     }
                                 }
                                 else
@@ -3540,11 +3540,11 @@ namespace CydaZo
             // FKhint.
             if ((CydaZo.Routines.Routines.EQ(WallStructure.Geometry.DesignHt, WallStructure.Geometry.Ht)))
             {
-                FPif = GetSeismicMass(1) * WallStructure.Seismic.FKhint;
-                FPir = GetSeismicMass(2) * WallStructure.Seismic.FKhint;
-                FPis = GetSeismicMass(3) * WallStructure.Seismic.FKhint;
-                FPidl = GetSeismicMass(4) * WallStructure.Seismic.FKhint;
-                FPidl2 = GetSeismicMass(5) * WallStructure.Seismic.FKhint;
+                FPif = GetSeismicMass(1) * WallStructure.Seismic.fKhint;
+                FPir = GetSeismicMass(2) * WallStructure.Seismic.fKhint;
+                FPis = GetSeismicMass(3) * WallStructure.Seismic.fKhint;
+                FPidl = GetSeismicMass(4) * WallStructure.Seismic.fKhint;
+                FPidl2 = GetSeismicMass(5) * WallStructure.Seismic.fKhint;
                 FP_ir = FPif + FPir + FPis + FPidl + FPidl2;
             }
 
@@ -3553,7 +3553,7 @@ namespace CydaZo
             {
                 FKa = ka1 = CalcKa();
                 FKa_seis = ka1;
-                FKae = KaeCalc(WallStructure.Seismic.FKhint, WallStructure.GeoPts.BottomBack.X, true);
+                FKae = KaeCalc(WallStructure.Seismic.fKhint, WallStructure.GeoPts.BottomBack.X, true);
                 if (FKae >= FKa_seis)
                 {
                     FD_Kae = FKae - FKa_seis;
@@ -3572,7 +3572,7 @@ namespace CydaZo
                 {
                     FKa = ka1 = CalcKa();
                     FKa_seis = ka1;
-                    FKae = KaeCalc(WallStructure.Seismic.FKhext, GlobalVar.Gravity
+                    FKae = KaeCalc(WallStructure.Seismic.fKhext, GlobalVar.Gravity
                         ? WallStructure.GeoPts.BottomBack.X
                         : WallStructure.GeoPts.CalcReinEndBottom.X, true);
                 }
@@ -3602,11 +3602,11 @@ namespace CydaZo
                     if (GlobalVar.Preferences.PifGravity)
                     {
                         FPif = (WallStructure.ResultData.Weight[0] + WallStructure.ResultData.Weight[1] + WallStructure.ResultData.Weight[2]) *
-                               WallStructure.Seismic.FKhext;
+                               WallStructure.Seismic.fKhext;
                     }
                     else
                     {
-                        FPif = (WallStructure.ResultData.Weight[0] + WallStructure.ResultData.Weight[1]) * WallStructure.Seismic.FKhext;
+                        FPif = (WallStructure.ResultData.Weight[0] + WallStructure.ResultData.Weight[1]) * WallStructure.Seismic.fKhext;
                     }
 
                     FPir = 0;
@@ -3813,11 +3813,11 @@ namespace CydaZo
 
             if (FZoneInternal)
             {
-                kv = Math.Atan(WallStructure.Seismic.FKhint / (1.0 - WallStructure.Seismic.FKvint));
+                kv = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
             }
             else
             {
-                kv = Math.Atan(WallStructure.Seismic.FKhext / (1.0 - WallStructure.Seismic.FKvext));
+                kv = Math.Atan(WallStructure.Seismic.fKhext / (1.0 - WallStructure.Seismic.fKvext));
             }
             double slopeAngle = WallStructure.Geometry.SlopeAngle;
             if (FZoneInternal)

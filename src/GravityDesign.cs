@@ -8,7 +8,7 @@ namespace CydaZo
     /// <summary>
     /// GravityDesign represents a wall structure that uses physical weight to resist toppling.
     /// </summary>
-    public class GravityDesign : WallDesign
+    public partial class GravityDesign : WallDesign
     {
         public GravityDesign()
         {
@@ -88,8 +88,21 @@ namespace CydaZo
             WallStructureRef.InternalEP.FRho_S = 0.0;
         }
 
+        /// <summary>
+        /// Seismic coefficients from the peak acceleration A: Am = (1.45 - A) A; kmax is Am for
+        /// NCMA and AASHTO 2002 and A for the LRFD methods; the external kh is kmax reduced for
+        /// the allowed displacement (CalcKhd), the internal kh is kmax.
+        /// </summary>
         public virtual void SetupSeismic()
         {
+            Seismic seismic = WallStructureRef.Seismic;
+            double a = seismic.Acceleration;
+            seismic.SeismicAm = (1.45 - a) * a;
+            bool lrfd = Section.DesignMethod != TDesignMethod.NCMA_09_3rd_Ed && Section.DesignMethod != TDesignMethod.AASHTO_2002;
+            seismic.kmax = lrfd ? a : seismic.SeismicAm;
+            seismic.fKh_d = seismic.Displacement > 0 ? CalcKhd(WallStructureRef) : seismic.kmax;
+            seismic.fKhext = seismic.fKh_d;
+            seismic.fKhint = seismic.kmax;
         }
 
         /// <summary>

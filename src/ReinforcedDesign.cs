@@ -4,7 +4,7 @@ using R = CydaZo.Routines.Routines;
 
 namespace CydaZo
 {
-    public class ReinforcedDesign : GravityDesign
+    public partial class ReinforcedDesign : GravityDesign
     {
         #region instance fields
 
@@ -57,18 +57,18 @@ namespace CydaZo
                 //analyse for water if required
                 if (Section.WallStructure.Geometry.Water)
                 {
-                    if (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y < Section.WallStructure.GeoPts.W_ElevBack.Y)
+                    if (Section.WallStructure.Reinforcing[Idx].Origin.Y < Section.WallStructure.GeoPts.W_ElevBack.Y)
                     {
                         //reinforcing below pore pressure level
                         if (Section.WallStructure.GeoPts.W_ElevBack.Y > Section.WallStructure.GeoPts.W_ElevFront.Y)
                         {
-                            if (Section.WallStructure.GeoPts.W_ElevFront.Y < Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y)
+                            if (Section.WallStructure.GeoPts.W_ElevFront.Y < Section.WallStructure.Reinforcing[Idx].Origin.Y)
                             {
                                 // Worked example: back water 3.0, front water 1.0 and layer at 1.5
                                 // give (3.0 - 1.0 - 1.5) * GammaWater = 0.5 * GammaWater.
                                 waterPressure =
                                     (Section.WallStructure.GeoPts.W_ElevBack.Y - Section.WallStructure.GeoPts.W_ElevFront.Y -
-                                     Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y) * GlobalVar.GammaWater;
+                                     Section.WallStructure.Reinforcing[Idx].Origin.Y) * GlobalVar.GammaWater;
                             }
                             else
                             {
@@ -127,19 +127,19 @@ namespace CydaZo
                 Section.WallStructure.Reinforcing[Idx].Tmax_Paw3 *= Section.WallStructure.Reinforcing[Idx].VertSection /
                                                           Section.WallStructure.Reinforcing[Idx].Rc;
 
-                Section.WallStructure.Reinforcing[Idx].Tmax_Pqll *= Section.WallStructure.Reinforcing[Idx].VertSection /
+                Section.WallStructure.Reinforcing[Idx].Tmax_Pasll *= Section.WallStructure.Reinforcing[Idx].VertSection /
                                                            Section.WallStructure.Reinforcing[Idx].Rc;
 
                 Section.WallStructure.Reinforcing[Idx].TmaxCn_Pqll *= Section.WallStructure.Reinforcing[Idx].VertSectionInterm /
                                                              Section.WallStructure.Reinforcing[Idx].Rc;
 
-                Section.WallStructure.Reinforcing[Idx].Tmax_Pqll2 *= Section.WallStructure.Reinforcing[Idx].VertSection /
+                Section.WallStructure.Reinforcing[Idx].Tmax_Pasll2 *= Section.WallStructure.Reinforcing[Idx].VertSection /
                                                            Section.WallStructure.Reinforcing[Idx].Rc;
 
                 Section.WallStructure.Reinforcing[Idx].TmaxCn_Pqll2 *= Section.WallStructure.Reinforcing[Idx].VertSectionInterm /
                                                              Section.WallStructure.Reinforcing[Idx].Rc;
 
-                Section.WallStructure.Reinforcing[Idx].Tmax_Pqdl *= Section.WallStructure.Reinforcing[Idx].VertSection /
+                Section.WallStructure.Reinforcing[Idx].Tmax_Pasdl *= Section.WallStructure.Reinforcing[Idx].VertSection /
                                                            Section.WallStructure.Reinforcing[Idx].Rc;
 
                 Section.WallStructure.Reinforcing[Idx].TmaxCn_Pqdl *= Section.WallStructure.Reinforcing[Idx].VertSectionInterm /
@@ -151,7 +151,7 @@ namespace CydaZo
                 Section.WallStructure.Reinforcing[Idx].TmaxCn_Pqdl2 *= Section.WallStructure.Reinforcing[Idx].VertSectionInterm /
                                                              Section.WallStructure.Reinforcing[Idx].Rc;
 
-                Section.WallStructure.Reinforcing[Idx].Tmax_PqUnformdl *= Section.WallStructure.Reinforcing[Idx].VertSection /
+                Section.WallStructure.Reinforcing[Idx].Tmax_PasUnformdl *= Section.WallStructure.Reinforcing[Idx].VertSection /
                                                                   Section.WallStructure.Reinforcing[Idx].Rc;
 
                 Section.WallStructure.Reinforcing[Idx].TmaxCn_PqUnformdl *= Section.WallStructure.Reinforcing[Idx].VertSectionInterm /
@@ -196,7 +196,7 @@ namespace CydaZo
                         bot = Math.Round(Section.WallStructure.Geometry.Ht - tmpRow.Blocks[0].BlockOrigin.Y, 2) + tmpRow.Blocks[0].Height_M;
                     else
                         bot = Math.Round(Section.WallStructure.Geometry.Ht - tmpRow.Blocks[0].BlockOrigin.Y, 2);
-                    double top = Math.Round(Section.WallStructure.Geometry.Ht - Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y, 2);
+                    double top = Math.Round(Section.WallStructure.Geometry.Ht - Section.WallStructure.Reinforcing[Idx].Origin.Y, 2);
                     if (R.LTE(bot, top))
                     {
                         //this block is under the reinforcing
@@ -362,7 +362,7 @@ namespace CydaZo
 						Reinforcing tmpR = new Reinforcing(GetNextGrid(Section.WallStructure.Reinforcing[Idx]));
 						if (tmpR != null)
 						{
-							tmpR.ReinOrigin = Section.WallStructure.Reinforcing[Idx].ReinOrigin;
+							tmpR.Origin = Section.WallStructure.Reinforcing[Idx].Origin;
 							tmpR.Lngth = Section.WallStructure.Reinforcing[Idx].Lngth;
 							Section.WallStructure.Reinforcing[Idx] = tmpR;
 							tmpReinforcing = tmpR;
@@ -422,7 +422,7 @@ namespace CydaZo
 			double refTop = 0;
 			double refBot = 0;
 			// The wall counts as having a base layer when the lowest layer is under 0.1 ft.
-			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].ReinOrigin.Y < Util.ft_mt(0.1))
+			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].Origin.Y < Util.ft_mt(0.1))
 			{
 				Base = true;
 			}
@@ -435,16 +435,16 @@ namespace CydaZo
 			else
 			{
 				refTop = GetUpperReinforcingY(Idx, Section.WallStructure);
-				reinforcingTop = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refTop) / 2;
+				reinforcingTop = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refTop) / 2;
 			}
 
 			refBot = GetLowerReinforcingY(Idx, Section.WallStructure);
 
 			if (Idx < checked(Section.WallStructure.Reinforcing.Count - 1))
-				reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refBot) / 2;
-			else if (LayerSpacing > 0 && Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y >= LayerSpacing)
-				reinforcingBottom = Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y - LayerSpacing / 2;
-			if (R.LTE(Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y, LayerSpacing))
+				reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refBot) / 2;
+			else if (LayerSpacing > 0 && Section.WallStructure.Reinforcing[Idx].Origin.Y >= LayerSpacing)
+				reinforcingBottom = Section.WallStructure.Reinforcing[Idx].Origin.Y - LayerSpacing / 2;
+			if (R.LTE(Section.WallStructure.Reinforcing[Idx].Origin.Y, LayerSpacing))
 			{
 				reinforcingBottom = 0;
 			}
@@ -464,7 +464,7 @@ namespace CydaZo
 				}
 				else
 				{
-					reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refBot) / 2;
+					reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refBot) / 2;
 				}
 			}
 
@@ -481,7 +481,7 @@ namespace CydaZo
 				{
 					Section.WallStructure.Reinforcing[Idx].VertTop = Section.WallStructure.Geometry.Ht - reinforcingTop;
 					Section.WallStructure.Reinforcing[Idx].VertBottom = LayerDepth;
-					reinforcingBottom = Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y / 2f;
+					reinforcingBottom = Section.WallStructure.Reinforcing[Idx].Origin.Y / 2f;
 					Section.WallStructure.Reinforcing[Idx].VertSection = reinforcingTop - reinforcingBottom;
 					Section.WallStructure.Reinforcing[Idx].VertCenter = (reinforcingTop + reinforcingBottom) / 2;
 				}
@@ -514,7 +514,7 @@ namespace CydaZo
 			double refTop = 0.0;
 			double refBot = 0.0;
 
-			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].ReinOrigin.Y < Util.ft_mt(0.1))
+			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].Origin.Y < Util.ft_mt(0.1))
 			{
 				Base = true;
 			}
@@ -525,19 +525,19 @@ namespace CydaZo
 			}
 			else
 			{
-				refTop = Section.WallStructure.Reinforcing[checked(Idx - 1)].ReinOrigin.Y;
-				acc = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refTop) / 2;
+				refTop = Section.WallStructure.Reinforcing[checked(Idx - 1)].Origin.Y;
+				acc = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refTop) / 2;
 			}
 
 			if (Idx < checked(Section.WallStructure.Reinforcing.Count - 1))
-				refBot = Section.WallStructure.Reinforcing[checked(Idx + 1)].ReinOrigin.Y;
+				refBot = Section.WallStructure.Reinforcing[checked(Idx + 1)].Origin.Y;
 
 			if (Idx < checked(Section.WallStructure.Reinforcing.Count - 1))
-				reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refBot) / 2;
+				reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refBot) / 2;
 			else if (LayerSpacing > 0)
 			{
-				reinforcingBottom = Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y - LayerSpacing / 2;
-				if (R.LTE(Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y, LayerSpacing))
+				reinforcingBottom = Section.WallStructure.Reinforcing[Idx].Origin.Y - LayerSpacing / 2;
+				if (R.LTE(Section.WallStructure.Reinforcing[Idx].Origin.Y, LayerSpacing))
 					reinforcingBottom = 0;
 			}
 			else
@@ -558,7 +558,7 @@ namespace CydaZo
 				}
 				else
 				{
-					reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y + refBot) / 2;
+					reinforcingBottom = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refBot) / 2;
 				}
 			}
 
@@ -573,7 +573,7 @@ namespace CydaZo
 				{
 					Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - acc;
 					Section.WallStructure.Reinforcing[Idx].VertBottomInterm = LayerDepth;
-					reinforcingBottom = Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y / 2f;
+					reinforcingBottom = Section.WallStructure.Reinforcing[Idx].Origin.Y / 2f;
 					Section.WallStructure.Reinforcing[Idx].VertSectionInterm = acc - reinforcingBottom;
 					Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (acc + reinforcingBottom) / 2;
 				}
@@ -607,9 +607,9 @@ namespace CydaZo
 			// When the next layer is intermediate, the layer after it is used.
 			if (idx < checked(wallStructure.Reinforcing.Count - 1))
 				if (!wallStructure.Reinforcing[checked(idx + 1)].Intermediate)
-					return wallStructure.Reinforcing[checked(idx + 1)].ReinOrigin.Y;
+					return wallStructure.Reinforcing[checked(idx + 1)].Origin.Y;
 				else
-					return wallStructure.Reinforcing[checked(idx + 2)].ReinOrigin.Y;
+					return wallStructure.Reinforcing[checked(idx + 2)].Origin.Y;
 			else
 				return 0;
 		}
@@ -624,9 +624,9 @@ namespace CydaZo
 		{
 			// For idx 1 below an intermediate, this falls through to the wall height.
 			if (idx > 0 && !wallStructure.Reinforcing[checked(idx - 1)].Intermediate)
-				return wallStructure.Reinforcing[checked(idx - 1)].ReinOrigin.Y;  //not an intermediate layer
+				return wallStructure.Reinforcing[checked(idx - 1)].Origin.Y;  //not an intermediate layer
 			else if (idx > 1)
-				return wallStructure.Reinforcing[checked(idx - 2)].ReinOrigin.Y;  //prior was an intermediate layer OR the 2nd layer, which could either be interm or regular
+				return wallStructure.Reinforcing[checked(idx - 2)].Origin.Y;  //prior was an intermediate layer OR the 2nd layer, which could either be interm or regular
 			else
 			{
 				return wallStructure.Geometry.Ht;

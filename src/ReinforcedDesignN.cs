@@ -125,7 +125,7 @@ namespace CydaZo
 				this.Section.WallStructure.Reinforcing[Idx].Index = Idx;
 				// X follows the face batter: tan(Alpha - pi/2) gives the horizontal offset per
 				// unit of height.
-				this.Section.WallStructure.Reinforcing[0].ReinOrigin = new PointF((float)(initialDepth * Math.Tan(this.Section.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)(initialDepth));
+				this.Section.WallStructure.Reinforcing[0].Origin = new PointF((float)(initialDepth * Math.Tan(this.Section.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)(initialDepth));
 
                 if (Routines.Routines.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, (int)TVendorID.VDR_PMC, "PC"))
                 this.Section.WallStructure.Reinforcing[0].Rc = this.Section.WallStructure.Geometry.Rc/2;
@@ -134,8 +134,8 @@ namespace CydaZo
                 // The first call runs at height zero, the second at the layer height. The second
                 // runs last, so it leaves the reactions for the layer.
                 CalcReactions(0, this.Section.WallStructure.Reinforcing[0].Lngth);
-				CalcReactions(this.Section.WallStructure.Reinforcing[0].ReinOrigin.Y, this.Section.WallStructure.Reinforcing[0].Lngth);
-				LayerDepth = this.GetDepth(this.Section.WallStructure.Reinforcing[0].ReinOrigin.Y);
+				CalcReactions(this.Section.WallStructure.Reinforcing[0].Origin.Y, this.Section.WallStructure.Reinforcing[0].Lngth);
+				LayerDepth = this.GetDepth(this.Section.WallStructure.Reinforcing[0].Origin.Y);
 				this.Section.WallStructure.Reinforcing[0].IsOnBlockLayer = true;
 
                 if (!TestLayer())
@@ -155,7 +155,7 @@ namespace CydaZo
 					this.Section.WallStructure.Reinforcing[Idx].Rc = this.Section.WallStructure.Geometry.Rc;
 					this.Section.WallStructure.Reinforcing[Idx].Index = Idx;
             		this.Section.WallStructure.Reinforcing[Idx].Lngth = WallStructureRef.ResultData.FreinLength;
-                    this.Section.WallStructure.Reinforcing[Idx].ReinOrigin = new PointF((float)((this.Section.WallStructure.Geometry.Ht - LayerDepth) * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2))), (float)(this.Section.WallStructure.Geometry.Ht - LayerDepth));
+                    this.Section.WallStructure.Reinforcing[Idx].Origin = new PointF((float)((this.Section.WallStructure.Geometry.Ht - LayerDepth) * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2))), (float)(this.Section.WallStructure.Geometry.Ht - LayerDepth));
 					this.Section.WallStructure.Reinforcing[Idx].Intermediate = false;
 					this.Section.WallStructure.Reinforcing[Idx].IsOnBlockLayer = true;
 
@@ -184,22 +184,22 @@ namespace CydaZo
                 // Substring(Length - 2) throws if the block vendor name is shorter than two
                 // characters.
                 if ((((GlobalVar.BlockVendor.CompanyName.Substring(GlobalVar.BlockVendor.CompanyName.Length - 2) == "PC") || Routines.Routines.ReturnValueBaskets()) && Routines.Routines.GT(this.Section.WallStructure.Geometry.Ht, Math.Round(LayerDepth,2))) ||
-                    Routines.Routines.GT(this.Section.WallStructure.Geometry.Ht - this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].ReinOrigin.Y, maxBottomSpacing))
+                    Routines.Routines.GT(this.Section.WallStructure.Geometry.Ht - this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].Origin.Y, maxBottomSpacing))
                 {
-                    if (Routines.Routines.GT(this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].ReinOrigin.Y, maxBottomSpacing))
+                    if (Routines.Routines.GT(this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].Origin.Y, maxBottomSpacing))
                     {
                         int closestRow = 0;
                         if (!(Routines.Routines.ReturnValueBaskets()) && GlobalVar.BlockVendor.CompanyName.Substring(GlobalVar.BlockVendor.CompanyName.Length - 2) != "PC")
-                            closestRow = (int)Math.Round(((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].ReinOrigin.Y) / BlockHt), 0);
+                            closestRow = (int)Math.Round(((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].Origin.Y) / BlockHt), 0);
 
                         // When the lowest layer is three courses above the base, the extra layer
                         // goes two courses lower rather than one.
                         if (closestRow == 3)
                             LayerDepth =
-                                    GetDepth((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].ReinOrigin.Y) - 2.0 * BlockHt);
+                                    GetDepth((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].Origin.Y) - 2.0 * BlockHt);
                         else
                             LayerDepth =
-                                GetDepth((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].ReinOrigin.Y) - BlockHt);
+                                GetDepth((this.Section.WallStructure.Reinforcing[this.Section.WallStructure.Reinforcing.Count - 1].Origin.Y) - BlockHt);
                     }
 
 					if (Routines.Routines.LTE(LayerDepth, this.Section.WallStructure.Geometry.Ht) &&
@@ -210,7 +210,7 @@ namespace CydaZo
                             this.Section.WallStructure.Reinforcing.Add(new Reinforcing(this.Section.WallStructure.Reinforcing[Idx - 1]));
                             this.Section.WallStructure.Reinforcing[Idx].Intermediate = false;
                             this.Section.WallStructure.Reinforcing[Idx].IsOnBlockLayer = true;
-                            this.Section.WallStructure.Reinforcing[Idx].ReinOrigin = new PointF((float)((this.Section.WallStructure.Geometry.Ht - LayerDepth) * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2))), (float)(this.Section.WallStructure.Geometry.Ht - LayerDepth));
+                            this.Section.WallStructure.Reinforcing[Idx].Origin = new PointF((float)((this.Section.WallStructure.Geometry.Ht - LayerDepth) * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2))), (float)(this.Section.WallStructure.Geometry.Ht - LayerDepth));
                             this.Section.WallStructure.Reinforcing[Idx].Rc = 
                                 Routines.Routines.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, (int)TVendorID.VDR_PMC, "PC") ? 
                                 this.Section.WallStructure.Geometry.Rc / 2 : this.Section.WallStructure.Geometry.Rc;
@@ -235,13 +235,13 @@ namespace CydaZo
 						// The top-layer adjustment below runs only when the wall height from the
 						// elevations, minus the first layer's height, is about one block (within
 						// 0.1).
-						if (!(Math.Abs(wallHeight - this.Section.WallStructure.Reinforcing[0].ReinOrigin.Y - BlockHt) < 0.1))
+						if (!(Math.Abs(wallHeight - this.Section.WallStructure.Reinforcing[0].Origin.Y - BlockHt) < 0.1))
 						    return;
 					}
 
 					if (!(GlobalVar.BlockVendor.CompanyName.Substring(GlobalVar.BlockVendor.CompanyName.Length - 2) == "PC"))
-					    if ((this.Section.WallStructure.Reinforcing.Count > 1) && this.Section.WallStructure.Reinforcing[1].ReinOrigin.Y < Convert.ToSingle(this.Section.WallStructure.Reinforcing[0].ReinOrigin.Y - BlockHt))
-                            this.Section.WallStructure.Reinforcing[0].ReinOrigin = new PointF(this.Section.WallStructure.Reinforcing[0].ReinOrigin.X, Convert.ToSingle(this.Section.WallStructure.Reinforcing[0].ReinOrigin.Y - BlockHt));
+					    if ((this.Section.WallStructure.Reinforcing.Count > 1) && this.Section.WallStructure.Reinforcing[1].Origin.Y < Convert.ToSingle(this.Section.WallStructure.Reinforcing[0].Origin.Y - BlockHt))
+                            this.Section.WallStructure.Reinforcing[0].Origin = new PointF(this.Section.WallStructure.Reinforcing[0].Origin.X, Convert.ToSingle(this.Section.WallStructure.Reinforcing[0].Origin.Y - BlockHt));
 				}
 			}
 			else
@@ -250,7 +250,7 @@ namespace CydaZo
 				// layer re-tested.
 				for (Idx = 0; Idx < this.Section.WallStructure.Reinforcing.Count; Idx++)
 				{
-					LayerDepth = this.GetDepth(this.Section.WallStructure.Reinforcing[Idx].ReinOrigin.Y);
+					LayerDepth = this.GetDepth(this.Section.WallStructure.Reinforcing[Idx].Origin.Y);
 					TestLayer();
 				}
 			}
@@ -332,9 +332,9 @@ namespace CydaZo
 		public virtual double GetPastFp(int idx)
 		{
 			double result = 0.0;
-            double oH = WallStructureRef.Reinforcing[idx].ReinOrigin.Y;
+            double oH = WallStructureRef.Reinforcing[idx].Origin.Y;
             double oL = WallStructureRef.Reinforcing[idx].Lngth + oH * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2));
-            double fpbot = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X);
+            double fpbot = (WallStructureRef.Reinforcing[idx].Origin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X);
 			result = oL - fpbot;
 			if (WallStructureRef.Reinforcing[idx].Intermediate)
 				WallStructureRef.Reinforcing[idx].LeLocal = GetIntermediatePastFp(idx);
@@ -345,18 +345,18 @@ namespace CydaZo
 		{
 			double result = 0.0;
             double fpbot = 0.0;
-            double oH = WallStructureRef.Reinforcing[idx].ReinOrigin.Y;
+            double oH = WallStructureRef.Reinforcing[idx].Origin.Y;
             double oL = WallStructureRef.Reinforcing[idx].Lngth + oH * Math.Tan(WallStructureRef.Geometry.Alpha - (Math.PI / 2));
 			if (idx < (WallStructureRef.Reinforcing.Count - 1))
 			{
 				// Intermediate layers measure the plane up from the next lower layer rather than
 				// from the base.
-				fpbot = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y - WallStructureRef.Reinforcing[idx + 1].ReinOrigin.Y)
+				fpbot = (WallStructureRef.Reinforcing[idx].Origin.Y - WallStructureRef.Reinforcing[idx + 1].Origin.Y)
 					/ Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
 			}
 			else
 			{
-				fpbot = WallStructureRef.Reinforcing[idx].ReinOrigin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
+				fpbot = WallStructureRef.Reinforcing[idx].Origin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
 			}
 			result = oL - fpbot;
 			return result;
@@ -366,7 +366,7 @@ namespace CydaZo
 		{
 			double result = 0.0;
 			double p = 0.0;
-			double oH = WallStructureRef.Reinforcing[idx].ReinOrigin.Y;
+			double oH = WallStructureRef.Reinforcing[idx].Origin.Y;
             double oL = 0.0;
 			double fplow = 0.0;
 			// The second-to-last layer measures down to the base. Other layers measure to the
@@ -374,35 +374,35 @@ namespace CydaZo
 			// below.
 			if (idx == (WallStructureRef.Reinforcing.Count - 2))
 			{
-				oL = WallStructureRef.Reinforcing[idx].ReinOrigin.Y * Math.Tan(WallStructureRef.Geometry.Batter);
-				p = WallStructureRef.Reinforcing[idx].ReinOrigin.Y / Math.Tan(WallStructureRef.InternalEP.FRho);
+				oL = WallStructureRef.Reinforcing[idx].Origin.Y * Math.Tan(WallStructureRef.Geometry.Batter);
+				p = WallStructureRef.Reinforcing[idx].Origin.Y / Math.Tan(WallStructureRef.InternalEP.FRho);
 			}
 			else if (idx < (WallStructureRef.Reinforcing.Count - 2))
 			{
 				if (WallStructureRef.Reinforcing[idx + 2].IsOnBlockLayer)
 				{
-					oL = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y - WallStructureRef.Reinforcing[idx + 2].ReinOrigin.Y)
+					oL = (WallStructureRef.Reinforcing[idx].Origin.Y - WallStructureRef.Reinforcing[idx + 2].Origin.Y)
 						* Math.Tan(WallStructureRef.Geometry.Batter);
-					p = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y - WallStructureRef.Reinforcing[idx + 2].ReinOrigin.Y)
+					p = (WallStructureRef.Reinforcing[idx].Origin.Y - WallStructureRef.Reinforcing[idx + 2].Origin.Y)
 						/ Math.Tan(WallStructureRef.InternalEP.FRho);
 				}
 				else
 				    if (idx < (WallStructureRef.Reinforcing.Count - 3))
 					{
-						oL = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y - WallStructureRef.Reinforcing[idx + 3].ReinOrigin.Y)
+						oL = (WallStructureRef.Reinforcing[idx].Origin.Y - WallStructureRef.Reinforcing[idx + 3].Origin.Y)
 							* Math.Tan(WallStructureRef.Geometry.Batter);
-						p = (WallStructureRef.Reinforcing[idx].ReinOrigin.Y - WallStructureRef.Reinforcing[idx + 3].ReinOrigin.Y)
+						p = (WallStructureRef.Reinforcing[idx].Origin.Y - WallStructureRef.Reinforcing[idx + 3].Origin.Y)
 							/ Math.Tan(WallStructureRef.InternalEP.FRho);
                     }
                     else
                     {
-                        oL = WallStructureRef.Reinforcing[idx].ReinOrigin.Y * Math.Tan(WallStructureRef.Geometry.Batter);
-                        p = WallStructureRef.Reinforcing[idx].ReinOrigin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
+                        oL = WallStructureRef.Reinforcing[idx].Origin.Y * Math.Tan(WallStructureRef.Geometry.Batter);
+                        p = WallStructureRef.Reinforcing[idx].Origin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
                     }
 			}
 			else
 			{
-				p = WallStructureRef.Reinforcing[idx].ReinOrigin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
+				p = WallStructureRef.Reinforcing[idx].Origin.Y / Math.Tan(WallStructureRef.InternalEP.FRho) + WallStructureRef.GeoPts.BottomBack.X;
 			}
 			// Horizontal distance from the failure plane back to the face at this layer's local
 			// height.
@@ -422,28 +422,28 @@ namespace CydaZo
 			double rho = WallStructureRef.InternalEP.FRho;
 			double fptop;
             if ((Routines.Routines.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, (int)TVendorID.VDR_PMC, "PC")) && (idx == 0))        
-                fptop = Math.Max(Util.ft_mt(1.0), GetDepth((WallStructureRef.Reinforcing[idx].ReinOrigin.Y)));
+                fptop = Math.Max(Util.ft_mt(1.0), GetDepth((WallStructureRef.Reinforcing[idx].Origin.Y)));
             else
-                fptop = GetDepth(WallStructureRef.Reinforcing[idx].ReinOrigin.Y);
+                fptop = GetDepth(WallStructureRef.Reinforcing[idx].Origin.Y);
             result = fptop * WallStructureRef.InternalSoil.Gamma * WallStructureRef.Reinforcing[idx].Le;
 			if (WallStructureRef.Geometry.Water)
 			{
 				double wetS = WallStructureRef.GeoPts.W_ElevMSEBack.Y;
-				if (WallStructureRef.Reinforcing[idx].ReinOrigin.Y < wetS)
+				if (WallStructureRef.Reinforcing[idx].Origin.Y < wetS)
 				{
 					// Below the water line, moist unit weight is replaced by buoyant weight over
 					// the submerged height. The result is clamped at zero before the buoyant part
 					// is added back.
-					result -= (wetS - WallStructureRef.Reinforcing[idx].ReinOrigin.Y) * WallStructureRef.InternalSoil.Gamma * WallStructureRef.Reinforcing[idx].Le;
+					result -= (wetS - WallStructureRef.Reinforcing[idx].Origin.Y) * WallStructureRef.InternalSoil.Gamma * WallStructureRef.Reinforcing[idx].Le;
 					if (result < 0)
 						result = 0;
-					result += (wetS - WallStructureRef.Reinforcing[idx].ReinOrigin.Y) * (WallStructureRef.InternalSoil.GammaSat - GlobalVar.GammaWater)
+					result += (wetS - WallStructureRef.Reinforcing[idx].Origin.Y) * (WallStructureRef.InternalSoil.GammaSat - GlobalVar.GammaWater)
 						* WallStructureRef.Reinforcing[idx].Le;
 				}
 			}
-			double oH = WallStructureRef.Reinforcing[idx].ReinOrigin.Y;
+			double oH = WallStructureRef.Reinforcing[idx].Origin.Y;
 			double fpbot = (oH / Math.Tan(rho) + WallStructureRef.GeoPts.BottomBack.X);
-			double oL = WallStructureRef.Reinforcing[idx].ReinOrigin.X + WallStructureRef.Reinforcing[idx].Lngth;
+			double oL = WallStructureRef.Reinforcing[idx].Origin.X + WallStructureRef.Reinforcing[idx].Lngth;
 			if (WallStructureRef.GeoPts.SlopeToe.X < WallStructureRef.GeoPts.CalcReinEndTop.X)
 			{
 				if (WallStructureRef.Geometry.SlopeAngle != 0)
@@ -483,20 +483,20 @@ namespace CydaZo
 			// Layers not on a block layer take the smaller of the back and front embedment
 			// confinements.
 			if (wallStructure.Reinforcing[idx].IsOnBlockLayer)
-				result = GetDepth(wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
+				result = GetDepth(wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
 			else
-			    result = Math.Min(GetDepth(wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal,
-						GetDepth(wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront);
+			    result = Math.Min(GetDepth(wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal,
+						GetDepth(wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront);
 
 			if (wallStructure.Geometry.Water)
 			{
 				double wetS = wallStructure.GeoPts.W_ElevMSEBack.Y;
-				if (wallStructure.Reinforcing[idx].ReinOrigin.Y < wetS)
+				if (wallStructure.Reinforcing[idx].Origin.Y < wetS)
 				{
-					result -= (wetS - wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
+					result -= (wetS - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
 					if (result < 0)
 						result = 0;
-					result += (wetS - wallStructure.Reinforcing[idx].ReinOrigin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater)
+					result += (wetS - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater)
 						* wallStructure.Reinforcing[idx].LeLocal;
 				}
 			}
@@ -506,15 +506,15 @@ namespace CydaZo
 			{
 				// The plane height is measured from the next lower layer, matching
 				// GetIntermediatePastFp.
-				oH = wallStructure.Reinforcing[idx].ReinOrigin.Y - wallStructure.Reinforcing[idx + 1].ReinOrigin.Y;
+				oH = wallStructure.Reinforcing[idx].Origin.Y - wallStructure.Reinforcing[idx + 1].Origin.Y;
 				fpbot = (oH / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
 			}
 			else
 			{
-				oH = wallStructure.Reinforcing[idx].ReinOrigin.Y;
+				oH = wallStructure.Reinforcing[idx].Origin.Y;
 				fpbot = (oH / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
 			}
-			double oL = wallStructure.Reinforcing[idx].ReinOrigin.X + wallStructure.Reinforcing[idx].Lngth;
+			double oL = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
 			if (wallStructure.GeoPts.SlopeToe.X < wallStructure.GeoPts.CalcReinEndTop.X)
 			{
 				if (wallStructure.Geometry.SlopeAngle != 0)
@@ -552,17 +552,17 @@ namespace CydaZo
             double result;
             double rho = wallStructure.InternalEP.FRho;
 
-            result = GetDepth(wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
+            result = GetDepth(wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
 
             if (wallStructure.Geometry.Water)
             {
                 double wetS = wallStructure.GeoPts.W_ElevMSEBack.Y;
-                if (wallStructure.Reinforcing[idx].ReinOrigin.Y < wetS)
+                if (wallStructure.Reinforcing[idx].Origin.Y < wetS)
                 {
-                    result -= (wetS - wallStructure.Reinforcing[idx].ReinOrigin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
+                    result -= (wetS - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
                     if (result < 0)
                         result = 0;
-                    result += (wetS - wallStructure.Reinforcing[idx].ReinOrigin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater)
+                    result += (wetS - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater)
                         * wallStructure.Reinforcing[idx].LeLocalInFront;
                 }
             }
@@ -570,15 +570,15 @@ namespace CydaZo
             double fpbot;
             if (idx < (wallStructure.Reinforcing.Count - 1))
             {
-                oH = wallStructure.Reinforcing[idx].ReinOrigin.Y - wallStructure.Reinforcing[idx + 1].ReinOrigin.Y;
+                oH = wallStructure.Reinforcing[idx].Origin.Y - wallStructure.Reinforcing[idx + 1].Origin.Y;
                 fpbot = (oH / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
             }
             else
             {
-                oH = wallStructure.Reinforcing[idx].ReinOrigin.Y;
+                oH = wallStructure.Reinforcing[idx].Origin.Y;
                 fpbot = (oH / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
             }
-            double oL = wallStructure.Reinforcing[idx].ReinOrigin.X + wallStructure.Reinforcing[idx].Lngth;
+            double oL = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
             if (wallStructure.GeoPts.SlopeToe.X < wallStructure.GeoPts.CalcReinEndTop.X)
             {
                 if (wallStructure.Geometry.SlopeAngle != 0)

@@ -1,3 +1,5 @@
+using System;
+
 namespace CydaZo
 {
     public class cBlockType
@@ -5,6 +7,7 @@ namespace CydaZo
         public string _BlockType { set; get; }
         public string _Version { set; get; }
         public string _vendor { set; get; }
+        public TStackMethod StackMethod { set; get; }
      
 
         public cBlockType()
@@ -24,6 +27,7 @@ namespace CydaZo
             _BlockType = source._BlockType;
             _Version = source._Version;
             _vendor = source._vendor;            
+            StackMethod = source.StackMethod;
         }
 
         public cBlockType(cSaveItems items)
@@ -38,6 +42,7 @@ namespace CydaZo
                 _BlockType = items.GetValue("_BlockType", "");
                 _Version = items.GetValue("_Version", "0.0.0.0");
                 _vendor = items.GetValue("_vendor", "");
+                StackMethod = (TStackMethod)Enum.Parse(typeof(TStackMethod), items.GetEnumValue("StackMethod", TStackMethod.SRW.ToString()));
 
             }
         }
@@ -48,6 +53,7 @@ namespace CydaZo
                 items.AddValue("_BlockType", _BlockType);
                 items.AddValue("_Version", _Version);
                 items.AddValue("_vendor", _vendor);
+                items.AddEnumValue("StackMethod", StackMethod.ToString());
 
             }
         }

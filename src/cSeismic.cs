@@ -1,6 +1,6 @@
 namespace CydaZo
 {    
-    public class cSeismic
+    public class Seismic
      {
         public double Acceleration { set; get; }
         public double fKvint { set; get; }
@@ -12,13 +12,17 @@ namespace CydaZo
         public double SeismicAm { set; get; }
         public double fKh_d { set; get; }
         public double Displacement { set; get; }
+        /// <summary>
+        /// Peak seismic coefficient, derived from Acceleration by SetupSeismic; not saved.
+        /// </summary>
+        public double kmax { set; get; }
 
-        public cSeismic()
+        public Seismic()
         {
 
         }
 
-        public cSeismic(cSeismic vseismic)
+        public Seismic(Seismic vseismic)
         {
             if (vseismic == null) return;
             Acceleration    = vseismic.Acceleration;
@@ -27,7 +31,7 @@ namespace CydaZo
             SeismicOn    = vseismic.SeismicOn;
         }
 
-        public cSeismic(cSaveItems items)
+        public Seismic(cSaveItems items)
         {
             LoadObjectData(items);
         }
@@ -50,7 +54,7 @@ namespace CydaZo
                 items.AddValue("Displacement", Displacement);
             }
         }
-        public void Copy(cSeismic source)
+        public void Copy(Seismic source)
         {
             Acceleration = source.Acceleration;
             fKhint = source.fKhint;

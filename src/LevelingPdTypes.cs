@@ -1,0 +1,8 @@
+namespace CydaZo
+{
+    public enum LevelingPdTypes
+    {
+        lpGravel = 0,
+        lpConcrete = 1,
+    }
+}

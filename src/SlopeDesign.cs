@@ -1,0 +1,9 @@
+namespace CydaZo
+{
+    /// <summary>
+    /// The global stability design of a section (GlobalVar.SlopeDesign).
+    /// </summary>
+    public class SlopeDesign
+    {
+    }
+}
