@@ -1,0 +1,126 @@
+using System;
+using CydaZo;
+using Xunit;
+
+namespace CydaZo.Tests
+{
+    public class GravityDesignTests
+    {
+        private const double Phi = Math.PI / 6, Delta = Math.PI / 9, Gamma = 18;
+
+        /// <summary>
+        /// Coulomb Ka for a vertical back and level backfill.
+        /// </summary>
+        private static double CoulombKa(double phi, double delta)
+        {
+            double root = Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi) / Math.Cos(delta));
+            return Math.Pow(Math.Cos(phi), 2) / (Math.Cos(delta) * Math.Pow(1 + root, 2));
+        }
+
+        private static WallStructure Design(Section section)
+        {
+            GravityNCMA97 design = new GravityNCMA97(section);
+            Assert.Equal(TDesignMethod.NCMA_09_3rd_Ed, section.DesignMethod);
+            design.Calculate(TCalcMode.cmNewCalc);
+            return design.WallStructureRef;
+        }
+
+        [Fact]
+        public void DeepUnitsPassWithHandCalculatedFactors()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            Assert.True(new GravityNCMA97(section).Calculate(TCalcMode.cmNewCalc));
+            WallStructure ws = section.WallStructure;
+
+            // 1.0 m of 0.6 m units at 22 kN/m3; thrust at H/3 inclined at delta = 2/3 phi.
+            double w = 22 * 0.6 * 1.0, pa = 0.5 * Gamma * CoulombKa(Phi, Delta);
+            double pah = pa * Math.Cos(Delta), pav = pa * Math.Sin(Delta);
+            Assert.Equal(CoulombKa(Phi, Delta), ws.ExternalEP.FKa, 4);
+            Assert.Equal((w + pav) * 0.7 * Math.Tan(Phi) / pah, ws.OFoS.Sliding, 3);
+            Assert.Equal((w * 0.3 + pav * 0.6) / (pah / 3), ws.OFoS.Overturning, 3);
+            Assert.Equal((pah / 3 - pav * 0.3) / (w + pav) / 0.6, ws.OFoS.Eccentricity, 3);
+            Assert.True(ws.OFoS.Bearing >= ws.IFoS.Bearing);
+        }
+
+        [Fact]
+        public void ShallowUnitsFailOverturningAndSliding()
+        {
+            Section section = TestWalls.GravityWall(5, 0.3);
+            Assert.False(new GravityNCMA97(section).Calculate(TCalcMode.cmNewCalc));
+            WallStructure ws = section.WallStructure;
+            Assert.True(ws.OFoS.Overturning < ws.IFoS.Gr_Overturning);
+            Assert.True(ws.OFoS.Sliding < ws.IFoS.Sliding);
+        }
+
+        [Fact]
+        public void TrialWedgeSearchAgreesWithCoulomb()
+        {
+            double closedForm = Design(TestWalls.GravityWall(5, 0.6)).ExternalEP.FKa;
+            Section section = TestWalls.GravityWall(5, 0.6);
+            section.TrialWedge = true;
+            double wedge = Design(section).ExternalEP.FKa;
+            // The search steps through wedge angles, so it lands near, not on, the closed form.
+            Assert.NotEqual(closedForm, wedge);
+            Assert.Equal(CoulombKa(Phi, Delta), wedge, 3);
+        }
+
+        [Fact]
+        public void PartialWallAboveTheBaseUsesCourseFrictionAndInternalOverturning()
+        {
+            Section section = TestWalls.GravityWall(5, 0.3);
+            WallStructure part = new WallStructure(section.WallStructure, section.DesignMethod);
+            part.WallRows.RemoveRange(3, 2);
+            part.WallRows[2].Slope = Math.Atan(2.0);
+            part.IFoS.Gr_Overturning = 1.0;
+            part.IFoS.Gr_Overturning_Internal = 4.0;
+            section.WallStructure = part;
+            // Rows 0..2 stand on the course at 0.4 m: design height 0.6 m, overturning about 3.8.
+            part.Geometry.DesignHt = part.Geometry.Ht - part.WallRows[2].BlockOrigin.Y;
+            GravityNCMA97 design = new GravityNCMA97(section);
+            Assert.False(design.Calculate(TCalcMode.cmNewCalc));
+            Results rd = part.ResultData;
+            Assert.Equal((rd.Vert[0] + rd.Vert[1] + rd.Vert[9]) * 2.0 / rd.Horiz[9], part.OFoS.Sliding, 3);
+            part.IFoS.Gr_Overturning_Internal = 3.0;
+            Assert.True(design.Calculate(TCalcMode.cmNewCalc));
+        }
+
+        [Fact]
+        public void SeismicLoadingLowersTheFactorsAgainstTheSeismicMinimums()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            WallStructure ws = section.WallStructure;
+            ws.Seismic.SeismicOn = true;
+            ws.Seismic.Acceleration = 0.2;
+            ws.Seismic.Displacement = 3.0;
+            Design(section);
+            double kmax = (1.45 - 0.2) * 0.2;
+            Assert.Equal(0.74 * kmax * Math.Pow(kmax / 3.0, 0.25), ws.Seismic.fKh_d, 6);
+            Assert.True(ws.seisOFoS.Sliding < ws.OFoS.Sliding);
+            Assert.True(ws.seisOFoS.Overturning < ws.OFoS.Overturning);
+        }
+
+        [Fact]
+        public void AashtoGravityWallIsCheckedWithTheAashtoEarthPressure()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            section.DesignMethod = TDesignMethod.AASHTO_2002;
+            section.WallStructure = new WallStructure(section.WallStructure, section.DesignMethod);
+            GravityAASHTO96 design = new GravityAASHTO96(section);
+            Assert.True(design.Calculate(TCalcMode.cmNewCalc));
+            WallStructure ws = section.WallStructure;
+            Assert.IsType<EarthPressureAASHTO>(ws.ExternalEP);
+        }
+
+        [Fact]
+        public void EveryMethodKeepsItsOwnDesignMethod()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            Assert.Equal(TDesignMethod.AASHTO_2002, new GravityAASHTO96(section).Section.DesignMethod);
+            Assert.Equal(TDesignMethod.AASHTO_LRFD, new GravityAASHTOLRFDDesign(section).Section.DesignMethod);
+            Assert.Equal(TDesignMethod.AASHTO_LRFD_2012, new GravityLRFD2012Design(section).Section.DesignMethod);
+            Assert.Equal(TDesignMethod.AASHTO_LRFD_2014, new GravityLrfd2014Design(section).Section.DesignMethod);
+            Assert.Equal(TDesignMethod.AASHTO_LRFD_2020, new GravityLrfd2020Design(section).Section.DesignMethod);
+            Assert.Equal(TDesignMethod.CAN_CSA_S6, new GravityCsa2012Design(section).Section.DesignMethod);
+        }
+    }
+}
