@@ -347,11 +347,7 @@ namespace CydaZo
         public virtual void CalcMoments()
         {
             Results rd = R.GetResultsData(WallStructureRef);
-            for (int i = 0; i < SlotCount(rd.Vert, rd.Horiz, rd.LenX, rd.LenY, rd.MomX, rd.MomY); i++)
-            {
-                rd.MomY[i] = rd.Vert[i] * rd.LenX[i];
-                rd.MomX[i] = rd.Horiz[i] * rd.LenY[i];
-            }
+            Moments(rd, rd.LenX, rd.LenY, rd.MomX, rd.MomY);
             rd.SumMr = Sum(rd.MomY, DeadVert) + Sum(rd.MomY, LiveVert);
             rd.SumMo = Sum(rd.MomX, StaticHoriz);
             rd.SumMrS = SeismicResisting(rd.MomY);
@@ -361,15 +357,20 @@ namespace CydaZo
         public virtual void CalcMomentsCenter()
         {
             Results rd = R.GetResultsData(WallStructureRef);
-            for (int i = 0; i < SlotCount(rd.Vert, rd.Horiz, rd.LenXC, rd.LenYC, rd.MomXC, rd.MomYC); i++)
-            {
-                rd.MomYC[i] = rd.Vert[i] * rd.LenXC[i];
-                rd.MomXC[i] = rd.Horiz[i] * rd.LenYC[i];
-            }
+            Moments(rd, rd.LenXC, rd.LenYC, rd.MomXC, rd.MomYC);
             rd.SumMrC = Sum(rd.MomYC, DeadVert) + Sum(rd.MomYC, LiveVert);
             rd.SumMoC = Sum(rd.MomXC, StaticHoriz);
             rd.SumMrSC = SeismicResisting(rd.MomYC);
             rd.SumMoSC = SeismicDriving(rd.MomXC);
+        }
+
+        private static void Moments(Results rd, double[] lenX, double[] lenY, double[] momX, double[] momY)
+        {
+            for (int i = 0; i < SlotCount(rd.Vert, rd.Horiz, lenX, lenY, momX, momY); i++)
+            {
+                momY[i] = rd.Vert[i] * lenX[i];
+                momX[i] = rd.Horiz[i] * lenY[i];
+            }
         }
 
         /// <summary>
