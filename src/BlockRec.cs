@@ -12,6 +12,10 @@ namespace CydaZo
         /// Kind letter and two digits, e.g. C00 cap, F00 face unit, B00 base unit.
         /// </summary>
         public string Blktype;
+        /// <summary>
+        /// Catalogue name of the unit.
+        /// </summary>
+        public string LongName = "";
         public Vendor Vendor;
         public double Height_M;
         /// <summary>
@@ -48,6 +52,24 @@ namespace CydaZo
         }//End Create
 
         /// <summary>
+        /// Takes every value of source; the vendor is shared.
+        /// </summary>
+        public void Copy(BlockRec source)
+        {
+            Blktype = source.Blktype;
+            LongName = source.LongName;
+            Vendor = source.Vendor;
+            Height_M = source.Height_M;
+            Depth_M = source.Depth_M;
+            TopExpose = source.TopExpose;
+            MultiDepth = source.MultiDepth;
+            DesignedByUnitMass = source.DesignedByUnitMass;
+            Concrete_Vol = source.Concrete_Vol;
+            Concrete_Density = source.Concrete_Density;
+            BlockOrigin = source.BlockOrigin;
+        }//End Copy
+
+        /// <summary>
         /// The vendor is stored by company name and found again in GlobalVar.AllVendors, or made
         /// from the name when the catalogue does not hold it.
         /// </summary>
@@ -55,6 +77,7 @@ namespace CydaZo
         {
             if (items == null) return;
             Blktype = items.GetValue("Blktype", "");
+            LongName = items.GetValue("LongName", "");
             string vendor = items.GetValue("Vendor", "");
             Vendor = GlobalVar.AllVendors?.Find(v => v.CompanyName == vendor) ?? new Vendor { CompanyName = vendor };
             Height_M = items.GetValue("Height_M", 0.0);
@@ -71,6 +94,7 @@ namespace CydaZo
         {
             if (items == null) return;
             items.AddValue("Blktype", Blktype);
+            items.AddValue("LongName", LongName);
             items.AddValue("Vendor", Vendor == null ? "" : Vendor.CompanyName);
             items.AddValue("Height_M", Height_M);
             items.AddValue("Depth_M", Depth_M);

@@ -36,9 +36,13 @@ namespace CydaZo
         /// </summary>
         public abstract bool Calculate(TCalcMode calcMode);
 
+        /// <summary>
+        /// Checks the wall with its reinforcing layers; a design without reinforcing (gravity)
+        /// checks the wall as it stands. The reinforced designs lay out and check the layers.
+        /// </summary>
         public virtual bool Calculate(TCalcMode calcMode, List<Reinforcing> reinforcing)
         {
-            throw new NotImplementedException("Reinforced design in the build");
+            return Calculate(calcMode);
         }
 
         /// <summary>

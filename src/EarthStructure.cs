@@ -61,5 +61,15 @@ namespace CydaZo
         public bool TopDesignCheck;
         public string BlkVendor = "";
         public string GrdVendor = "";
+        /// <summary>
+        /// Reinforced design: pullout of all the grids together, static and seismic (kN/m).
+        /// </summary>
+        public double TotalPullout, TotalPulloutS;
+        /// <summary>
+        /// LRFD bearing: factored capacity (Qn*) and applied pressure (*BearingLRFD_*) of the limit
+        /// states, static and seismic (s), in kPa.
+        /// </summary>
+        public double QnS1b, QnService, QnsS1b;
+        public double BearingLRFD_S1b, BearingLRFD_Service, sBearingLRFD_S1b, sBearingLRFD_Service;
     }
 }

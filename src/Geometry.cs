@@ -99,11 +99,41 @@ namespace CydaZo
         /// </summary>
         public double TopElevation;
         public double BaseElevation;
+        /// <summary>
+        /// Reinforced design: the grid spacing is MaxGridSpacing (whole courses) instead of the
+        /// spacing worked out from the unit depth.
+        /// </summary>
+        public bool OverrideSpacing;
+        /// <summary>
+        /// Reinforcement lengths: the minimum as a share of the wall height (MinLh) and in m
+        /// (MinLen), the step they grow by (Increment), a fixed length for every layer (FixedLen,
+        /// 0 for none) and the least embedment past the failure plane (MinEmbedmentLength).
+        /// </summary>
+        public double MinLh;
+        public double MinLen;
+        public double Increment;
+        public double FixedLen;
+        public double MinEmbedmentLength;
+        /// <summary>
+        /// Height of the top of the wall that may stand above whole courses (m).
+        /// </summary>
+        public double CapOffset;
+        /// <summary>
+        /// Depth below grade at which the dead load bears (m).
+        /// </summary>
+        public double DeadLoadEmbedment;
+        /// <summary>
+        /// The water behind the wall stands above the base of the reinforced zone.
+        /// </summary>
+        public bool waterAboveFooting;
 
         public Geometry()
         {
             Rc = 1.0;
             MaxGridSpacing = 0.8128;
+            MinLh = 0.7;
+            Increment = 0.1524;
+            MinEmbedmentLength = 0.9144;
         }//End Create
 
         public Geometry(Geometry source) : this()
@@ -167,6 +197,15 @@ namespace CydaZo
             MaxGridSpacing = source.MaxGridSpacing;
             TopElevation = source.TopElevation;
             BaseElevation = source.BaseElevation;
+            OverrideSpacing = source.OverrideSpacing;
+            MinLh = source.MinLh;
+            MinLen = source.MinLen;
+            Increment = source.Increment;
+            FixedLen = source.FixedLen;
+            MinEmbedmentLength = source.MinEmbedmentLength;
+            CapOffset = source.CapOffset;
+            DeadLoadEmbedment = source.DeadLoadEmbedment;
+            waterAboveFooting = source.waterAboveFooting;
         }//End Copy
 
         /// <summary>
@@ -212,6 +251,15 @@ namespace CydaZo
             MaxGridSpacing = items.GetValue("MaxGridSpacing", MaxGridSpacing);
             TopElevation = items.GetValue("TopElevation", TopElevation);
             BaseElevation = items.GetValue("BaseElevation", BaseElevation);
+            OverrideSpacing = items.GetValue("OverrideSpacing", OverrideSpacing);
+            MinLh = items.GetValue("MinLh", MinLh);
+            MinLen = items.GetValue("MinLen", MinLen);
+            Increment = items.GetValue("Increment", Increment);
+            FixedLen = items.GetValue("FixedLen", FixedLen);
+            MinEmbedmentLength = items.GetValue("MinEmbedmentLength", MinEmbedmentLength);
+            CapOffset = items.GetValue("CapOffset", CapOffset);
+            DeadLoadEmbedment = items.GetValue("DeadLoadEmbedment", DeadLoadEmbedment);
+            waterAboveFooting = items.GetValue("waterAboveFooting", waterAboveFooting);
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -253,6 +301,15 @@ namespace CydaZo
             items.AddValue("MaxGridSpacing", MaxGridSpacing);
             items.AddValue("TopElevation", TopElevation);
             items.AddValue("BaseElevation", BaseElevation);
+            items.AddValue("OverrideSpacing", OverrideSpacing);
+            items.AddValue("MinLh", MinLh);
+            items.AddValue("MinLen", MinLen);
+            items.AddValue("Increment", Increment);
+            items.AddValue("FixedLen", FixedLen);
+            items.AddValue("MinEmbedmentLength", MinEmbedmentLength);
+            items.AddValue("CapOffset", CapOffset);
+            items.AddValue("DeadLoadEmbedment", DeadLoadEmbedment);
+            items.AddValue("waterAboveFooting", waterAboveFooting);
         }//End save object data
     }
 }

@@ -43,6 +43,31 @@ namespace CydaZo
         public PointF W_ElevFront;
         public PointF W_ElevBack;
         public PointF W_ElevMSEBack;
+        /// <summary>
+        /// Water level at the drain behind the units.
+        /// </summary>
+        public PointF W_ElevDrain;
+        /// <summary>
+        /// Grade at the back of the top units before the reinforced design moves GradeTop back.
+        /// </summary>
+        public PointF GradeTopFront;
+        /// <summary>
+        /// The uniform surcharge on the ground: where it starts and ends.
+        /// </summary>
+        public PointF UniformOffset;
+        public PointF UniformWidth;
+        /// <summary>
+        /// Where the back of the units meets the ground (gravity) and where the back plane of the
+        /// reinforced zone does (reinforced design).
+        /// </summary>
+        public PointF SlopeInt;
+        public PointF CalcSlopeInt;
+        /// <summary>
+        /// Reinforced design: front of the base of the calculation block and the top of its
+        /// vertical back.
+        /// </summary>
+        public PointF CalcBottomFront;
+        public PointF CalcVertBack;
 
         public void Copy(GeometryPoints source)
         {
@@ -71,6 +96,14 @@ namespace CydaZo
             W_ElevFront = source.W_ElevFront;
             W_ElevBack = source.W_ElevBack;
             W_ElevMSEBack = source.W_ElevMSEBack;
+            W_ElevDrain = source.W_ElevDrain;
+            GradeTopFront = source.GradeTopFront;
+            UniformOffset = source.UniformOffset;
+            UniformWidth = source.UniformWidth;
+            SlopeInt = source.SlopeInt;
+            CalcSlopeInt = source.CalcSlopeInt;
+            CalcBottomFront = source.CalcBottomFront;
+            CalcVertBack = source.CalcVertBack;
         }//End Copy
     }
 }

@@ -60,6 +60,25 @@ namespace CydaZo
         /// Largest spacing from the base to the lowest grid (m); 0 takes the grid spacing.
         /// </summary>
         public double MaxBottomSpacing = 0.0;
+        /// <summary>
+        /// Least base length of a gravity wall as a share of its height.
+        /// </summary>
+        public double MinLh = 0.0;
+        /// <summary>
+        /// Reinforced design: friction on the base takes load off a grid at the base (BaseFriction);
+        /// the shear of the facing is left out of internal sliding (ExcludeFaceShear); every grid
+        /// is as long as the longest (MakeGridsEqualLength); the minimum grid length also reaches
+        /// through the base unit (O7HDepth); the base shear of the units counts in the total pullout
+        /// (BlockShearInTotalPullout); no embedment in the bearing capacity (ZeroEmbedment); live
+        /// surcharges are factored as vertical earth, not live load (NhiDesign).
+        /// </summary>
+        public bool BaseFriction = false;
+        public bool ExcludeFaceShear = false;
+        public bool MakeGridsEqualLength = false;
+        public bool O7HDepth = false;
+        public bool BlockShearInTotalPullout = false;
+        public bool ZeroEmbedment = false;
+        public bool NhiDesign = false;
 
         public Preferences()
         {
@@ -83,6 +102,14 @@ namespace CydaZo
             RankineDesign = items.GetValue("RankineDesign", RankineDesign);
             FixedReinforcingSpacing = items.GetValue("FixedReinforcingSpacing", FixedReinforcingSpacing);
             MaxBottomSpacing = items.GetValue("MaxBottomSpacing", MaxBottomSpacing);
+            MinLh = items.GetValue("MinLh", MinLh);
+            BaseFriction = items.GetValue("BaseFriction", BaseFriction);
+            ExcludeFaceShear = items.GetValue("ExcludeFaceShear", ExcludeFaceShear);
+            MakeGridsEqualLength = items.GetValue("MakeGridsEqualLength", MakeGridsEqualLength);
+            O7HDepth = items.GetValue("O7HDepth", O7HDepth);
+            BlockShearInTotalPullout = items.GetValue("BlockShearInTotalPullout", BlockShearInTotalPullout);
+            ZeroEmbedment = items.GetValue("ZeroEmbedment", ZeroEmbedment);
+            NhiDesign = items.GetValue("NhiDesign", NhiDesign);
         }//End Create
     }
 }

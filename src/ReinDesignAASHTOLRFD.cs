@@ -1032,7 +1032,7 @@ namespace CydaZo
 
                 double prb;
                 if (GlobalVar.Preferences.O7HDepth)
-                    prb = 0.7 * WallStructure.Geometry.Ht + WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1].Length;
+                    prb = 0.7 * WallStructure.Geometry.Ht + WallStructure.WallRows[WallStructure.WallRows.Count - 1].Length;
                 prb = 0.7 * WallStructure.Geometry.Ht;
 
                 // For sloping backfill, the slope weight is averaged over a reference width prb.
@@ -1402,7 +1402,7 @@ namespace CydaZo
         /// TAllow. For example, phi 34° gives 0.452; with vs 1000, alpha 0.8 and factor 0.9 that is
         /// 651.
         /// </summary>
-        public override void CalcPullout(Routines.WallStructure wallStructure)
+        public override void CalcPullout(WallStructure wallStructure)
         {
             double eptan;
             double maxLen = 0;
@@ -1613,9 +1613,9 @@ namespace CydaZo
                 }
                 double pah = WallStructure.ExternalEP.FPae * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdEh[2];
-                double pals = WallStructure.ExternalEP.FPaS * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
+                double pals = WallStructure.ExternalEP.FPqLL * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdLl[2];
-                double palsd = WallStructure.ExternalEP.FPaSD * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
+                double palsd = WallStructure.ExternalEP.FPqDL * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdEs[2];
                 double pavs = WallStructure.ExternalEP.FPaSUniform * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdEv[2];
@@ -1654,8 +1654,8 @@ namespace CydaZo
                     WallStructure.Factors.GdEv[1];
 
                 double pah = WallStructure.ExternalEP.FPa * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEh[0];
-                double pals = WallStructure.ExternalEP.FPaS * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdLl[0];
-                double palsd = WallStructure.ExternalEP.FPaSD * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEs[0];
+                double pals = WallStructure.ExternalEP.FPqLL * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdLl[0];
+                double palsd = WallStructure.ExternalEP.FPqDL * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEs[0];
                 double pavs = WallStructure.ExternalEP.FPaSUniform * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEv[0];
 
                 getNormal += (pah + pals + palsd + pavs);
@@ -1733,8 +1733,8 @@ namespace CydaZo
                         double fpae = WallStructure.ExternalEP.FPae * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEh[2];
                         double fpir = WallStructure.ExternalEP.FPir;
                         double fpif = WallStructure.ExternalEP.FPif;
-                        double fps = WallStructure.ExternalEP.FPaS * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdLl[2];
-                        double fpsd = WallStructure.ExternalEP.FPaSD * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEs[2];
+                        double fps = WallStructure.ExternalEP.FPqLL * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdLl[2];
+                        double fpsd = WallStructure.ExternalEP.FPqDL * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEs[2];
                         double fpc = WallStructure.ExternalEP.FPaC * Math.Cos(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdLl[2];
 
                         hfrp = fp + fpae / 2 + fpir + fpif + fps + fpsd - fpc;
@@ -1766,8 +1766,8 @@ namespace CydaZo
                                 fpir = this.WallStructure.ExternalEP.FPir;
                                 fpif = this.WallStructure.ExternalEP.FPif;
 
-                                fps = this.WallStructure.ExternalEP.FPaS * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[2];
-                                fpsd = this.WallStructure.ExternalEP.FPaSD * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[2];
+                                fps = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[2];
+                                fpsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[2];
                                 fpc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[2];
                                 hfrp = fp + fpae / 2 + fpir + fpif + fps + fpsd - fpc;
                             }
@@ -1786,8 +1786,8 @@ namespace CydaZo
                         hfrp += GetShear(i);
                     }
                     getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
-                    pals = this.WallStructure.ExternalEP.FPaS * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
-                    palsd = this.WallStructure.ExternalEP.FPaSD * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
+                    pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
+                    palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                     pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
                     // Driving force is the sum of the horizontal components (cos ResultAngle).
@@ -1813,8 +1813,8 @@ namespace CydaZo
                                 hfrp += GetShear(i);
                             }
                             getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
-                            pals = this.WallStructure.ExternalEP.FPaS * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
-                            palsd = this.WallStructure.ExternalEP.FPaSD * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
+                            pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
+                            palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                             pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                             pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
                             sum = getPaeWYm + pals + palsd - pavc + pavs;
@@ -1825,8 +1825,8 @@ namespace CydaZo
                     hfrp = this.WallStructure.Reinforcing[i].Rc * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi) * this.WallStructure.Reinforcing[i].Cd;
                     hfrp = hfrp + (1 - this.WallStructure.Reinforcing[i].Rc) * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi);
                     getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
-                    pals = this.WallStructure.ExternalEP.FPaS * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
-                    palsd = this.WallStructure.ExternalEP.FPaSD * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
+                    pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
+                    palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                     pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
                     sum = getPaeWYm + pals + palsd - pavc + pavs;
@@ -2026,22 +2026,22 @@ namespace CydaZo
                     }
                 }
 
-                this.WallStructure.WallBlocks.Add(rowStart);
+                this.WallStructure.WallRows.Add(rowStart);
                 this.Section.WallStructures.Add(this.WallStructure);
                 this.Section.WallStructures.Add(this.WallStructure);
                 if (GlobalVar.CapBlocks.Count > 0)
                 {
                     // x follows the batter: tan(Alpha − π/2) times the elevation.
-                    this.WallStructure.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
+                    this.WallStructure.WallRows[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
                         (float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)jhold);
                 }
                 else
                 {
-                    this.WallStructure.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
+                    this.WallStructure.WallRows[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
                        (float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)jhold);
                 }
-                this.WallStructure.WallBlocks[0].Blocks[0].Vendor = rowStart.Blocks[0].Vendor;
-                this.WallStructure.WallBlocks[0].CopyBlock(rowStart.Blocks[0]);
+                this.WallStructure.WallRows[0].Blocks[0].Vendor = rowStart.Blocks[0].Vendor;
+                this.WallStructure.WallRows[0].CopyBlock(rowStart.Blocks[0]);
                 jhold = jhold - (float)blockHeight;
                 //add rows as calculated
                 for (int i = 1; i <= j; i++)
@@ -2057,15 +2057,15 @@ namespace CydaZo
                     }
                     rowPoster.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha -
                         (Math.PI / 2))), (float)jhold);
-                    this.WallStructure.WallBlocks.Add(rowPoster);
+                    this.WallStructure.WallRows.Add(rowPoster);
                     this.Section.WallStructures.Add(this.WallStructure);
-                    this.WallStructure.WallBlocks[i].Blocks[0].Vendor = rowPoster.Blocks[0].Vendor;
-                    this.WallStructure.WallBlocks[i].CopyBlock(rowPoster.Blocks[0]);
+                    this.WallStructure.WallRows[i].Blocks[0].Vendor = rowPoster.Blocks[0].Vendor;
+                    this.WallStructure.WallRows[i].CopyBlock(rowPoster.Blocks[0]);
                     jhold = jhold - (float)blockHeight;
                     this.Section.WallStructures.Add(this.WallStructure);
                 }
                 // DesignHt is measured from the origin of the bottom row.
-                this.WallStructure.Geometry.DesignHt = this.WallStructure.Geometry.Ht - this.WallStructure.WallBlocks[this.WallStructure.WallBlocks.Count - 1].Origin.Y;
+                this.WallStructure.Geometry.DesignHt = this.WallStructure.Geometry.Ht - this.WallStructure.WallRows[this.WallStructure.WallRows.Count - 1].BlockOrigin.Y;
 
                 bool calced = false;
 
@@ -2102,7 +2102,7 @@ namespace CydaZo
 
                 calced = design.Calculate(TCalcMode.cmNewCalc);
                 // ForceReinforcing, or a failed base-to-height check, forces the reinforced path.
-                if (GlobalVar.ForceReinforcing || !Routines.Routines.CheckBaseToHeight(this.WallStructure))
+                if (Section.ForceReinforcing || !Routines.Routines.CheckBaseToHeight(this.WallStructure))
                 {
                     calced = false;
                 }

@@ -1,6 +1,5 @@
 using System;
 
-using REAGlobals;
 
 namespace CydaZo
 {
@@ -24,7 +23,7 @@ namespace CydaZo
                // height. With tilt, the full height from the water level is used.
                if (WallStructure.Geometry.Tilt == 0)
                {
-                  Temp = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallBlocks[0].Height_M;
+                  Temp = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallRows[0].Height_M;
                }
                else
                {
@@ -36,8 +35,8 @@ namespace CydaZo
                // Dry triangle above the water level: 0.5 * h^2 * tan(batter + tilt) * Gamma.
                // Example: h = 3, tan = 0.1, Gamma = 19 gives 8.55.
                WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(Temp) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
-               D1 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallBlocks[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
-               D2 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallBlocks[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
+               D1 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
+               D2 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
                // Below the water table the soil is buoyant, so unit weight is GammaSat minus
                // GammaWater. The width is the mean of the face offsets D1 and D2 at the water
                // level and at the base, which makes a trapezoid. Example: D1 = 0.2, D2 = 0.5,
@@ -46,14 +45,14 @@ namespace CydaZo
             }
             else
             {
-               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X - WallStructure.WallBlocks[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
+               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
             }
          }
          else
          {
             if (WallStructure.Geometry.Tilt == 0) 
             {
-               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallBlocks[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
+               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
             }
             else 
             {
@@ -400,10 +399,10 @@ namespace CydaZo
          base.CalcVerticals();
 
          double p = WallStructure.ExternalEP.FPa;
-         double pS = WallStructure.ExternalEP.FPaS;
-         double pS2 = WallStructure.ExternalEP.FPaS2;
+         double pS = WallStructure.ExternalEP.FPqLL;
+         double pS2 = WallStructure.ExternalEP.FPqLL2;
          double pSUniform = WallStructure.ExternalEP.FPaSUniform;
-         double pSD = WallStructure.ExternalEP.FPaSD;
+         double pSD = WallStructure.ExternalEP.FPqDL;
          double pC = WallStructure.ExternalEP.FPaC;
          double cosA = Math.Cos(WallStructure.ExternalEP.ResultAngle);
          double sinA = Math.Sin(WallStructure.ExternalEP.ResultAngle);
@@ -442,10 +441,10 @@ namespace CydaZo
          base.CalcHorizontals();
 
          double p = WallStructure.ExternalEP.FPa;
-         double pS = WallStructure.ExternalEP.FPaS;
-         double pS2 = WallStructure.ExternalEP.FPaS2;
+         double pS = WallStructure.ExternalEP.FPqLL;
+         double pS2 = WallStructure.ExternalEP.FPqLL2;
          double pSUniform = WallStructure.ExternalEP.FPaSUniform;
-         double pSD = WallStructure.ExternalEP.FPaSD;
+         double pSD = WallStructure.ExternalEP.FPqDL;
          double pC = WallStructure.ExternalEP.FPaC;
          double cosA = Math.Cos(WallStructure.ExternalEP.ResultAngle);
          double cosA2 = Math.Cos(WallStructure.ExternalEP.ResultAngle);

@@ -8,7 +8,7 @@ namespace CydaZo
     /// LRFD variant of the reinforced-wall design. It overrides grid pressure, confinement, pullout
     /// and sliding, and fills per-layer tension, pullout and sliding results on each Reinforcing.
     /// </summary>
-    public class ReinforcedDesignLRFD : ReinforcedDesign
+    public partial class ReinforcedDesignLRFD : ReinforcedDesign
     {
         // LRFD grid pressure
         #region LRFD grid pressure
@@ -18,14 +18,14 @@ namespace CydaZo
             // call sees the layer's own design height.
             CalcReactions(height, WallStructure.ResultData.FreinLength);
 
-            if (WallStructure.InternalEP.DoTrialWedge())
+            if (WallStructure.InternalEP.DoTrialWedge(WallStructure.InternalEP.FZoneInternal))
             {
                 double z1 = 0;
                 // n1 to n4 divide by the DesignHt held before it is reset to this layer's depth a
                 // few lines down, so they use the previous value.
-                double n1 = WallStructure.InternalEP.FPaS / WallStructure.Geometry.DesignHt;
-                double n2 = WallStructure.InternalEP.FPaS / WallStructure.Geometry.DesignHt;
-                double n3 = WallStructure.InternalEP.FPaSD / WallStructure.Geometry.DesignHt;
+                double n1 = WallStructure.InternalEP.FPqLL / WallStructure.Geometry.DesignHt;
+                double n2 = WallStructure.InternalEP.FPqLL / WallStructure.Geometry.DesignHt;
+                double n3 = WallStructure.InternalEP.FPqDL / WallStructure.Geometry.DesignHt;
                 double n4 = WallStructure.InternalEP.FPaSUniform / WallStructure.Geometry.DesignHt;
 
                 double h1 = 0, h2 = 0;
@@ -126,12 +126,12 @@ namespace CydaZo
                     }
                     // In the static case the stored surcharge parts are the raw wedge resultants,
                     // not the n values scaled by DesignHt.
-                    reinforcing.Tmax_Pasll = WallStructure.InternalEP.FPaS;
-                    reinforcing.Tmax_Pasll2 = WallStructure.InternalEP.FPaS2;
-                    reinforcing.Tmax_Pasdl = WallStructure.InternalEP.FPaSD;
+                    reinforcing.Tmax_Pasll = WallStructure.InternalEP.FPqLL;
+                    reinforcing.Tmax_Pasll2 = WallStructure.InternalEP.FPqLL2;
+                    reinforcing.Tmax_Pasdl = WallStructure.InternalEP.FPqDL;
                     reinforcing.Tmax_PasUnformdl = WallStructure.InternalEP.FPaSUniform;
-                    reinforcing.Tult_Pasll = WallStructure.InternalEP.FPaS;
-                    reinforcing.Tult_Pasll2 = WallStructure.InternalEP.FPaS2;
+                    reinforcing.Tult_Pasll = WallStructure.InternalEP.FPqLL;
+                    reinforcing.Tult_Pasll2 = WallStructure.InternalEP.FPqLL2;
                 }
                 else //seismic
                 {
@@ -313,7 +313,7 @@ namespace CydaZo
                     // wallTerm is the horizontal reach of the failure zone, taken as 0.7 times the
                     // wall height plus the length of the last block. The sloping soil beyond it
                     // adds no surcharge.
-                    wallTerm = 0.7 * WallStructure.Geometry.Ht + WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1].Length;
+                    wallTerm = 0.7 * WallStructure.Geometry.Ht + WallStructure.WallRows[WallStructure.WallRows.Count - 1].Length;
                     if (WallStructure.GeoPts.SlopeToe.X >= wallTerm)
                         supay = 0;
                     else if ((WallStructure.Geometry.SlopeLength + WallStructure.GeoPts.SlopeToe.X) >= wallTerm) //surcharge soil is all in shear plane
@@ -625,8 +625,8 @@ namespace CydaZo
                         shearFc += GetShear(i);
                     double Pa1 = WallStructure.ExternalEP.FPa * Math.Cos(WallStructure.ExternalEP.ResultAngle);
                     double Pa2 = WallStructure.ExternalEP.FPae * Math.Cos(WallStructure.ExternalEP.ResultAngle);
-                    double Pa3 = WallStructure.ExternalEP.FPaS * Math.Cos(WallStructure.ExternalEP.ResultAngle);
-                    double Pa4 = WallStructure.ExternalEP.FPaSD * Math.Cos(WallStructure.ExternalEP.ResultAngle);
+                    double Pa3 = WallStructure.ExternalEP.FPqLL * Math.Cos(WallStructure.ExternalEP.ResultAngle);
+                    double Pa4 = WallStructure.ExternalEP.FPqDL * Math.Cos(WallStructure.ExternalEP.ResultAngle);
                     double Pac = WallStructure.ExternalEP.FPaC * Math.Cos(WallStructure.ExternalEP.ResultAngle); // Cohesion
                     // Only half of the seismic thrust FPae is added, and the cohesion term FPaC is
                     // subtracted. All are horizontal parts via ResultAngle.
@@ -655,8 +655,8 @@ namespace CydaZo
                                 shearFc += GetShear(i);
                             Pa1 = WallStructure.ExternalEP.FPa * Math.Cos(WallStructure.ExternalEP.ResultAngle);
                             Pa2 = WallStructure.ExternalEP.FPae * Math.Cos(WallStructure.ExternalEP.ResultAngle);
-                            Pa3 = WallStructure.ExternalEP.FPaS * Math.Cos(WallStructure.ExternalEP.ResultAngle);
-                            Pa4 = WallStructure.ExternalEP.FPaSD * Math.Cos(WallStructure.ExternalEP.ResultAngle);
+                            Pa3 = WallStructure.ExternalEP.FPqLL * Math.Cos(WallStructure.ExternalEP.ResultAngle);
+                            Pa4 = WallStructure.ExternalEP.FPqDL * Math.Cos(WallStructure.ExternalEP.ResultAngle);
                             Pac = WallStructure.ExternalEP.FPaC * Math.Cos(WallStructure.ExternalEP.ResultAngle);
                             Pa = Pa1 + (Pa2 / 2) + Pa3 + Pa4 - Pac;
                         }

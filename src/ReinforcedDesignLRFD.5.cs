@@ -110,7 +110,7 @@ namespace CydaZo
                 // Rows are read from the top down, and the loop stops at the first row whose top
                 // lies below this layer, so only the facing weight above the layer loads the
                 // connection. This relies on the row order.
-                foreach (Row row in this.WallStructure.WallBlocks)
+                foreach (Row row in this.WallStructure.WallRows)
                 {
                     double txtHt = Math.Round(this.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
                     if (txtHt > Math.Round(this.LayerDepth, 2))
@@ -159,7 +159,7 @@ namespace CydaZo
                     // Store v.panel weight as "apparent gravel weight"
                     // Apparent unit weight of V.Panel = 120 pcf based on product description
 
-                    gfillwgt = intDpth * Util.pcfxxkNm3(120.0) * Util.ft_mt(2.0);
+                    gfillwgt = intDpth * Util.pcf_kNm3(120.0) * Util.ft_mt(2.0);
                 }
                 else if (Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS"))
                 {
@@ -448,7 +448,7 @@ namespace CydaZo
         {
             #region SetGeogridLayout
             this.Abort = false;
-            if (this.WallStructure.WallBlocks.Count > 0)
+            if (this.WallStructure.WallRows.Count > 0)
             {
                 this.BlockHt = Routines.Routines.GetBlockHeight();
             }
@@ -513,7 +513,7 @@ namespace CydaZo
                 // set top/base of wall for termination of layers
                 // base of wall needs adjustment based on block movement
                 
-                double z = this.WallStructure.Geometry.TopElevation > 0 ? Util.ConvertUnits_inxxft(this.WallStructure.Geometry.TopElevation - this.WallStructure.Geometry.BaseElevation) : Math.Truncate(this.WallStructure.Geometry.Ht / this.BlockHt) * this.BlockHt;
+                double z = this.WallStructure.Geometry.TopElevation > 0 ? Util.ConvertUnits_in_ft(this.WallStructure.Geometry.TopElevation - this.WallStructure.Geometry.BaseElevation) : Math.Truncate(this.WallStructure.Geometry.Ht / this.BlockHt) * this.BlockHt;
                 double fX;
                 if (GlobalVar.BlockVendor.CompanyName == "LockLoad")
                 {
@@ -537,15 +537,15 @@ namespace CydaZo
                 {
                     if (GlobalVar.Project.WallData.Count > 0)
                     {
-                        double fxElevation = fX + Util.ConvertUnits_inxxft(this.WallStructure.Geometry.BaseElevation);
-                        double fx1 = fxElevation - Util.ConvertUnits_inxxft(GlobalVar.Project.WallData[0].ReferenceElevation);
+                        double fxElevation = fX + Util.ConvertUnits_in_ft(this.WallStructure.Geometry.BaseElevation);
+                        double fx1 = fxElevation - Util.ConvertUnits_in_ft(GlobalVar.Project.WallData[0].ReferenceElevation);
                         // The top layer is snapped to the first wall's reference elevation grid at
                         // steps of WMaxSpacing, so layers line up across walls. For example, with
                         // a reference and base of 0, fX of 7.8 and a spacing of 1.6, fX rounds to
                         // 8.0. It drops one spacing only if that would rise more than a block
                         // above fX.
                         short fintOddLayerSpacing = Convert.ToInt16(Math.Round(fx1 / this.WMaxSpacing, 0));
-                        double fxOddOffset = Util.ConvertUnits_inxxft(GlobalVar.Project.WallData[0].ReferenceElevation) + fintOddLayerSpacing * this.WMaxSpacing - Util.ConvertUnits_inxxft(this.WallStructure.Geometry.BaseElevation);
+                        double fxOddOffset = Util.ConvertUnits_in_ft(GlobalVar.Project.WallData[0].ReferenceElevation) + fintOddLayerSpacing * this.WMaxSpacing - Util.ConvertUnits_in_ft(this.WallStructure.Geometry.BaseElevation);
                         if (fxOddOffset - fX - this.BlockHt > 0.001)
                         {
                             fX = fxOddOffset - this.WMaxSpacing;
@@ -616,7 +616,7 @@ namespace CydaZo
                     else
                     {
                         //limit top grid spacing to 2 * blockHt but do not let it exceed 32 in
-                        dYa = Math.Min(2.0 * this.BlockHt, Util.ConvertUnits_inxxft(32.0));
+                        dYa = Math.Min(2.0 * this.BlockHt, Util.ConvertUnits_in_ft(32.0));
                     }
 
                     // A top layer is added when the highest layer sits more than dYa plus 0.1
@@ -663,7 +663,7 @@ namespace CydaZo
                             }
                             // Unless the highest layer sits one block below the capped height,
                             // within 0.1, no cap adjustment is made.
-                            if (!(Math.Abs(Util.ConvertUnits_inxxft(this.WallStructure.Geometry.TopElevation - this.WallStructure.Geometry.BaseElevation) - this.WallStructure.Reinforcing[0].Origin.Y - this.BlockHt) < 0.1))
+                            if (!(Math.Abs(Util.ConvertUnits_in_ft(this.WallStructure.Geometry.TopElevation - this.WallStructure.Geometry.BaseElevation) - this.WallStructure.Reinforcing[0].Origin.Y - this.BlockHt) < 0.1))
                             {
                                 return;
                             }

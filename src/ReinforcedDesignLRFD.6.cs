@@ -9,7 +9,7 @@ using CydaZo.Routines;
 
 namespace CydaZo
 {
-  public class ReinforcedDesignLRFD : ReinforcedDesign
+  public partial class ReinforcedDesignLRFD : ReinforcedDesign
   {
     public Reinforcing _tmpReinforcing = null;
     /// <summary>
@@ -20,7 +20,7 @@ namespace CydaZo
     {
 
       Abort = false;
-      BlockHt = WallStructure.WallBlocks.Count > 0 ? Routines.Routines.GetBlockHeight() : Util.ft_mt(0.0);
+      BlockHt = WallStructure.WallRows.Count > 0 ? Routines.Routines.GetBlockHeight() : Util.ft_mt(0.0);
 
       if (CydaZo.Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS"))
       {
@@ -675,9 +675,9 @@ namespace CydaZo
       {
         Pa = (WallStructure.ExternalEP.FPa) * Math.Sin(WallStructure.ExternalEP.ResultAngle);
       }
-      Ps = WallStructure.ExternalEP.FPaS * Math.Sin(WallStructure.ExternalEP.ResultAngle);
-      Pas2 = WallStructure.ExternalEP.FPaS2 * Math.Sin(WallStructure.ExternalEP.ResultAngle);
-      PaSD = WallStructure.ExternalEP.FPaSD * Math.Sin(WallStructure.ExternalEP.ResultAngle);
+      Ps = WallStructure.ExternalEP.FPqLL * Math.Sin(WallStructure.ExternalEP.ResultAngle);
+      Pas2 = WallStructure.ExternalEP.FPqLL2 * Math.Sin(WallStructure.ExternalEP.ResultAngle);
+      PaSD = WallStructure.ExternalEP.FPqDL * Math.Sin(WallStructure.ExternalEP.ResultAngle);
       PaSUniform = WallStructure.ExternalEP.FPaSUniform * Math.Sin(WallStructure.ExternalEP.ResultAngle);
 
       // Vertical earth pressure components are added unless the vertical force is set to zero.

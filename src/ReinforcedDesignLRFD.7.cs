@@ -24,7 +24,7 @@ namespace CydaZo
             /* temporarily adjust the design height to the location of the top of wall for this stability calc */
             this.WallStructure.Geometry.DesignHt = htTemp;
             CalcGeometry(htTemp);
-            CalcEarthForces();
+            CalcEarthForces(WallStructure);
             CalcWeights();
             CalcVerticals();
             CalcHorizontals();

@@ -7,9 +7,8 @@ using System.Windows.Forms;
 
 namespace CydaZo
 {
-    public class ReinforcedDesignLRFD : ReinforcedDesign
+    public partial class ReinforcedDesignLRFD : ReinforcedDesign
     {
-        public Reinforcing _tmpReinforcing;
 
         private GravityAASHTOLRFDDesign GravityAASHTOLRFDDesign { get; set; }
 
@@ -28,10 +27,10 @@ namespace CydaZo
             {
                 Section.WallStructures = new List<WallStructure>();
             }
-            foreach (Row row in source.WallBlocks)
+            foreach (Row row in source.WallRows)
             {
                 row.CopyRow(row);
-                row.Origin = row.Blocks[0].BlockOrigin;
+                row.BlockOrigin = row.Blocks[0].BlockOrigin;
                 Section.WallStructures.Add(source);
             }
         }
@@ -42,7 +41,7 @@ namespace CydaZo
             // A first-row height under 0.2 is treated as unit data that was never loaded, so every
             // available unit is refreshed from the vendor catalogue; a unit that cannot be found
             // is reported and skipped.
-            if (this.WallStructure.WallBlocks[0].Height_M < 0.2)
+            if (this.WallStructure.WallRows[0].Height_M < 0.2)
             {
                 foreach (WallBlocks block in GlobalVar.AllBlocksAvailable)
                 {
@@ -200,11 +199,11 @@ namespace CydaZo
                 SetSlidingLength();
                 // Any layer shorter than the minimum reinforcement length is raised to it; longer
                 // layers are left as the layout set them.
-                foreach (Reinforcing reinforcing in WallStructure.Reinforcing)
+                foreach (Reinforcing layer in WallStructure.Reinforcing)
                 {
-                    if (reinforcing.Lngth < WallStructure.ResultData.FreinLength)
+                    if (layer.Lngth < WallStructure.ResultData.FreinLength)
                     {
-                        reinforcing.Lngth = WallStructure.ResultData.FreinLength;
+                        layer.Lngth = WallStructure.ResultData.FreinLength;
                     }
                 }
             }
@@ -226,14 +225,14 @@ namespace CydaZo
                     MessageBox.Show(
                         "Reinforcing lengths zero, defaulting to minLength");
                     Double tot = 0.0;
-                    foreach (Reinforcing reinforcing in WallStructure.Reinforcing)
+                    foreach (Reinforcing layer in WallStructure.Reinforcing)
                     {
                         if (GlobalVar.Preferences.O7HDepth)
                         {
                             tot = Math.Round(
                                 WallStructure.Geometry.MinLh *
                                 WallStructure.Geometry.Ht +
-                                WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1]
+                                WallStructure.WallRows[WallStructure.WallRows.Count - 1]
                                                     .Length,
                                 1);
                         }
@@ -243,7 +242,7 @@ namespace CydaZo
                                       WallStructure.Geometry.Ht;
                         }
 
-                        reinforcing.Lngth = tot;
+                        layer.Lngth = tot;
                     }
                 }
 
@@ -351,9 +350,9 @@ namespace CydaZo
                 {
 
                     if (wallStructure.Geometry.MinLh * wallStructure.Geometry.Ht % wallStructure.Geometry.Increment > 0)
-                        tot = (mod1 + 1) * wallStructure.Geometry.Increment + wallStructure.WallBlocks[wallStructure.WallBlocks.Count - 1].Length;
+                        tot = (mod1 + 1) * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
                     else
-                        tot = mod1 * wallStructure.Geometry.Increment + wallStructure.WallBlocks[wallStructure.WallBlocks.Count - 1].Length;
+                        tot = mod1 * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
                 }
                 else
                 {
@@ -408,45 +407,45 @@ namespace CydaZo
             double Reinlength = length;
 
             double len1 = -1.0;
-            if (WallStructure.WallBlocks.Count > 1)
+            if (WallStructure.WallRows.Count > 1)
             {
                 // When the two lowest units have the same length, the grade top is moved back so
                 // it is no closer to the face than the back of the first or second unit, with the
                 // unit length projected through the tilt and, for positive tilt, shifted by the
                 // first unit's height times the tilt tangent.
-                if (WallStructure.WallBlocks[0].Length ==
-                    WallStructure.WallBlocks[1].Length)
+                if (WallStructure.WallRows[0].Length ==
+                    WallStructure.WallRows[1].Length)
                 {
-                    if (WallStructure.WallBlocks[0].Length +
-                        WallStructure.WallBlocks[0].Origin.X >
+                    if (WallStructure.WallRows[0].Length +
+                        WallStructure.WallRows[0].BlockOrigin.X >
                         WallStructure.GeoPts.GradeTop.X)
                     {
                         WallStructure.GeoPts.GradeTop.X =
                             (float)
-                            (WallStructure.WallBlocks[0].Length *
+                            (WallStructure.WallRows[0].Length *
                              Math.Cos(WallStructure.Geometry.Tilt) +
-                             WallStructure.WallBlocks[0].Origin.X);
+                             WallStructure.WallRows[0].BlockOrigin.X);
                         if (WallStructure.Geometry.Tilt > 0.0)
                         {
                             WallStructure.GeoPts.GradeTop.X +=
                                 (float)
-                                (WallStructure.WallBlocks[0].Height_M *
+                                (WallStructure.WallRows[0].Height_M *
                                  Math.Tan(WallStructure.Geometry.Tilt));
                         }
                     } 
-                    else if (WallStructure.WallBlocks[1].Length + WallStructure.WallBlocks[1].Origin.X >
+                    else if (WallStructure.WallRows[1].Length + WallStructure.WallRows[1].BlockOrigin.X >
                               WallStructure.GeoPts.GradeTop.X)
                     {
                         WallStructure.GeoPts.GradeTop.X =
                             (float)
-                            (WallStructure.WallBlocks[1].Length *
+                            (WallStructure.WallRows[1].Length *
                              Math.Cos(WallStructure.Geometry.Tilt) +
-                             WallStructure.WallBlocks[1].Origin.X);
+                             WallStructure.WallRows[1].BlockOrigin.X);
                         if (WallStructure.Geometry.Tilt > 0.0)
                         {
                             WallStructure.GeoPts.GradeTop.X +=
                                 (float)
-                                (WallStructure.WallBlocks[0].Height_M *
+                                (WallStructure.WallRows[0].Height_M *
                                  Math.Tan(WallStructure.Geometry.Tilt));
                         }
                     }
@@ -455,13 +454,13 @@ namespace CydaZo
 
             double blockHeight;
             blockHeight = Routines.Routines.GetBlockHeight();
-            if (WallStructure.WallBlocks.Count > 1)
+            if (WallStructure.WallRows.Count > 1)
             {
-                len1 = WallStructure.WallBlocks[1].Length;
+                len1 = WallStructure.WallRows[1].Length;
             } 
             else
             {
-                len1 = WallStructure.WallBlocks[0].Length;
+                len1 = WallStructure.WallRows[0].Length;
             }
 
             double slopeTangent = Math.Tan(WallStructure.Geometry.SlopeAngle);
@@ -494,7 +493,7 @@ namespace CydaZo
 
 
 
-            if (Section.Design == TDesign.AASHTO || Section.Design == TDesign.LRFD )
+            if (Section.DesignType == TDesign.AASHTO || Section.DesignType == TDesign.LRFD )
             {
                 // For AASHTO and LRFD designs with a batter under 10 degrees the slope intercept
                 // is taken on a vertical back face; steeper batters and all other designs tilt it
@@ -523,7 +522,7 @@ namespace CydaZo
                 // In gravity mode the external height comes from the slope intercept plus the rise
                 // of the lowest unit's length through the tilt; otherwise the internal height is
                 // what remains of the wall above localHt.
-                earthPressure.FLocalHeight = WallStructure.GeoPts.SlopeInt.Y + Math.Sin(WallStructure.Geometry.Tilt) * WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1].Length;
+                earthPressure.FLocalHeight = WallStructure.GeoPts.SlopeInt.Y + Math.Sin(WallStructure.Geometry.Tilt) * WallStructure.WallRows[WallStructure.WallRows.Count - 1].Length;
             }
             else
             {

@@ -75,9 +75,8 @@ namespace CydaZo
         }//End Create
 
         /// <summary>
-        /// The vendor, connection and shear records come from the catalogue grid of the same name
-        /// (GlobalVar.AllGridsAvailable, else GridsAvailable); without one the vendor is found by
-        /// its saved name in GlobalVar.AllVendors.
+        /// The vendor is found by its saved name in GlobalVar.AllVendors; the connection and shear
+        /// records come from the catalogue (Routines.UpdateReinforcing).
         /// </summary>
         public void LoadObjectData(cSaveItems items)
         {
@@ -97,18 +96,9 @@ namespace CydaZo
             OFoS.LoadObjectData(items.GetObjectItems("OFoS"));
             SeisOFoS.LoadObjectData(items.GetObjectItems("SeisOFoS"));
 
-            Reinforcing grid = (GlobalVar.AllGridsAvailable ?? GlobalVar.GridsAvailable)?.Find(g => g != this && g.Name == Name);
-            if (grid != null)
-            {
-                Vendor = grid.Vendor;
-                ConnRec = grid.ConnRec;
-                ShearRec = grid.ShearRec;
-            }
-            else
-            {
-                string vendor = items.GetValue("Vendor", "");
-                Vendor = GlobalVar.AllVendors?.Find(v => v.CompanyName == vendor);
-            }
+            string vendor = items.GetValue("Vendor", "");
+            Vendor = GlobalVar.AllVendors?.Find(v => v.CompanyName == vendor);
+            Routines.Routines.UpdateReinforcing(this);
         }//End LoadObjectData
 
         public void SaveObjectData(cSaveItems items)

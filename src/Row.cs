@@ -82,6 +82,45 @@ namespace CydaZo
             Intercept_M = source.Intercept_M;
         }//End Create
 
+        /// <summary>
+        /// Takes the values of source; the units stay the ones this course holds.
+        /// </summary>
+        public void CopyRow(Row source)
+        {
+            BlockOrigin = source.BlockOrigin;
+            Length = source.Length;
+            Height_M = source.Height_M;
+            Depth_M = source.Depth_M;
+            Density_M = source.Density_M;
+            CenterOfGravity_M = source.CenterOfGravity_M;
+            Concrete_CG = source.Concrete_CG;
+            DesignedByUnitMass = source.DesignedByUnitMass;
+            Concrete_Vol = source.Concrete_Vol;
+            Concrete_Density = source.Concrete_Density;
+            Granular_V = source.Granular_V;
+            Granular_M = source.Granular_M;
+            HollowUnit = source.HollowUnit;
+            StoneSlope = source.StoneSlope;
+            StoneIntercept_M = source.StoneIntercept_M;
+            Slope = source.Slope;
+            Intercept_M = source.Intercept_M;
+        }//End CopyRow
+
+        /// <summary>
+        /// Makes the course one of unit: its origin, height, depth (the course length) and weight
+        /// values.
+        /// </summary>
+        public void CopyBlock(BlockRec unit)
+        {
+            BlockOrigin = unit.BlockOrigin;
+            Height_M = unit.Height_M;
+            Depth_M = unit.Depth_M;
+            Length = unit.Depth_M;
+            DesignedByUnitMass = unit.DesignedByUnitMass;
+            Concrete_Vol = unit.Concrete_Vol;
+            Concrete_Density = unit.Concrete_Density;
+        }//End CopyBlock
+
         public Row(cSaveItems items) : this()
         {
             if (items == null) return;

@@ -49,9 +49,12 @@ namespace CydaZo
         /// The wall has multi-depth units; the design sets it.
         /// </summary>
         public bool MultiDepth;
-        public Reinforcing PrimaryGrid;
-        public Reinforcing SecondaryGrid;
-        public Reinforcing ThirdGrid;
+        /// <summary>
+        /// Names of the grids the reinforced design took as primary, secondary and third.
+        /// </summary>
+        public string PrimaryGrid = "";
+        public string SecondaryGrid = "";
+        public string ThirdGrid = "";
         public Design Design;
 
         public Section()
@@ -100,9 +103,9 @@ namespace CydaZo
             WallStructure = new WallStructure();
             WallStructure.LoadObjectData(items.GetObjectItems("WallStructure"));
             WallStructures = new List<WallStructure>();
-            PrimaryGrid = LoadGrid(items, "PrimaryGrid");
-            SecondaryGrid = LoadGrid(items, "SecondaryGrid");
-            ThirdGrid = LoadGrid(items, "ThirdGrid");
+            PrimaryGrid = items.GetValue("PrimaryGrid", "");
+            SecondaryGrid = items.GetValue("SecondaryGrid", "");
+            ThirdGrid = items.GetValue("ThirdGrid", "");
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -119,24 +122,9 @@ namespace CydaZo
             items.AddValue("ZeroDelta", ZeroDelta);
             items.AddValue("MultiDepth", MultiDepth);
             WallStructure.SaveObjectData(items.AddObject("WallStructure"));
-            SaveGrid(items, "PrimaryGrid", PrimaryGrid);
-            SaveGrid(items, "SecondaryGrid", SecondaryGrid);
-            SaveGrid(items, "ThirdGrid", ThirdGrid);
+            items.AddValue("PrimaryGrid", PrimaryGrid);
+            items.AddValue("SecondaryGrid", SecondaryGrid);
+            items.AddValue("ThirdGrid", ThirdGrid);
         }//End save object data
-
-        /// <summary>
-        /// A grid the file does not name stays null.
-        /// </summary>
-        private static Reinforcing LoadGrid(cSaveItems items, string key)
-        {
-            cSaveItems grid = items.GetObjectItems(key);
-            return grid == null ? null : new Reinforcing(grid);
-        }
-
-        private static void SaveGrid(cSaveItems items, string key, Reinforcing grid)
-        {
-            if (grid != null)
-                grid.SaveObjectData(items.AddObject(key));
-        }
     }
 }

@@ -21,6 +21,10 @@ namespace CydaZo
         /// Width of the crushed stone zone behind the units at the base (m).
         /// </summary>
         public double CrushedStoneOffset;
+        /// <summary>
+        /// Name of the kind of fill.
+        /// </summary>
+        public string FillTypes = "";
 
         public Soils()
         {
@@ -44,6 +48,7 @@ namespace CydaZo
             Coh = source.Coh;
             CrushedStoneAngle = source.CrushedStoneAngle;
             CrushedStoneOffset = source.CrushedStoneOffset;
+            FillTypes = source.FillTypes;
         }//End Copy
 
         public void LoadObjectData(cSaveItems items)
@@ -55,6 +60,7 @@ namespace CydaZo
             Coh = items.GetValue("Coh", 0.0);
             CrushedStoneAngle = items.GetValue("CrushedStoneAngle", 0.0);
             CrushedStoneOffset = items.GetValue("CrushedStoneOffset", 0.0);
+            FillTypes = items.GetValue("FillTypes", "");
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -66,6 +72,7 @@ namespace CydaZo
             items.AddValue("Coh", Coh);
             items.AddValue("CrushedStoneAngle", CrushedStoneAngle);
             items.AddValue("CrushedStoneOffset", CrushedStoneOffset);
+            items.AddValue("FillTypes", FillTypes);
         }//End save object data
     }
 }

@@ -66,6 +66,15 @@ namespace CydaZo
         }
 
         /// <summary>
+        /// Centroid of the triangle a, b, c: the mean of its corners. The angles at the corners
+        /// (alpha at a, beta at b, gamma at c) add up to pi and do not change it.
+        /// </summary>
+        public static PointF FindCentroid(PointF a, PointF b, PointF c, double alpha, double beta, double gamma)
+        {
+            return new PointF((a.X + b.X + c.X) / 3f, (a.Y + b.Y + c.Y) / 3f);
+        }
+
+        /// <summary>
         /// Where a line rising at angle from x0 at the base (height below the grade at the top of
         /// the wall) meets the ground: level to SlopeToe, along the slope to SlopeOff, level after.
         /// </summary>

@@ -444,5 +444,66 @@ namespace CydaZo.Routines
             return Tilted(wallStructure, baseIdx, row.BlockOrigin.X + row.Length + cx, row.BlockOrigin.Y + cy);
         }
         #endregion
+
+        #region Issue 4: reinforced design
+        /// <summary>
+        /// Index in GlobalVar.AllBlocksAvailable of the vendor's unit of that name, or -1.
+        /// </summary>
+        public static int FindBlock(string vendor, string longName)
+        {
+            return GlobalVar.AllBlocksAvailable.FindIndex(b => b.Vendor != null && b.Vendor.CompanyName == vendor && b.LongName == longName);
+        }
+
+        /// <summary>
+        /// Unit weight of the face unit the layout is built from.
+        /// </summary>
+        public static double GetBlockDensity()
+        {
+            return GlobalVar.FaceBlocks[0].Concrete_Density;
+        }
+
+        /// <summary>
+        /// The base course is at least Preferences.MinLh times the wall height long.
+        /// </summary>
+        public static bool CheckBaseToHeight(WallStructure wallStructure)
+        {
+            return GTE(wallStructure.WallRows[GetBaseIndex(wallStructure)].Length, GlobalVar.Preferences.MinLh * wallStructure.Geometry.Ht);
+        }
+
+        /// <summary>
+        /// Gives the grid its connection and shear records from the catalogue (GlobalVar.AllConnections
+        /// and AllShear), found by the grid's name.
+        /// </summary>
+        public static void UpdateReinforcing(Reinforcing reinforcing)
+        {
+            reinforcing.ConnRec = GlobalVar.AllConnections?.Find(c => c.Grid == reinforcing.Name);
+            reinforcing.ShearRec = GlobalVar.AllShear?.Find(c => c.Grid == reinforcing.Name);
+        }
+
+        /// <summary>
+        /// The courses above the top grid layer stand as a gravity wall. While the section's
+        /// reinforced design finds that part unstable, the top layer moves up a course, keeping at
+        /// least the top course above it.
+        /// </summary>
+        public static void CheckTopOfWall(Section section, WallStructure wallStructure)
+        {
+            ReinforcedDesign design = section.Design as ReinforcedDesign;
+            if (design == null || wallStructure.Reinforcing.Count == 0)
+                return;
+            GlobalVar.CheckTopOfWall = true;
+            wallStructure.TopDesignCheck = true;
+            Reinforcing top = wallStructure.Reinforcing[0];
+            while (!design.CalcStabilityOfTopOfWall())
+            {
+                int above = wallStructure.WallRows.FindLastIndex(r => GT(r.BlockOrigin.Y, top.Origin.Y));
+                if (above < 1)
+                    break;
+                float y = wallStructure.WallRows[above].BlockOrigin.Y;
+                top.Origin = new PointF((float)(y * Math.Tan(wallStructure.Geometry.Batter)), y);
+            }
+            wallStructure.TopDesignCheck = false;
+            GlobalVar.CheckTopOfWall = false;
+        }
+        #endregion
     }
 }

@@ -1,0 +1,16 @@
+namespace CydaZo
+{
+    /// <summary>
+    /// Reinforced wall design by AASHTO LRFD 2014: the rules of ReinDesignAASHTOLRFD, which branch on the
+    /// section's method.
+    /// </summary>
+    public class ReinDesignAASHTOLRFD2014 : ReinDesignAASHTOLRFD
+    {
+        public ReinDesignAASHTOLRFD2014(Section section)
+            : base(section)
+        {
+            // ReinDesignAASHTOLRFD stamps AASHTO LRFD first; the code branches on this method.
+            Section.DesignMethod = TDesignMethod.AASHTO_LRFD_2014;
+        }
+    }
+}
