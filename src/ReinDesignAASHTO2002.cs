@@ -1,8 +1,8 @@
 namespace CydaZo
 {
     /// <summary>
-    /// Reinforced wall design by AASHTO 2002: the rules of ReinDesignAASHTOLRFD, which branch on the
-    /// section's method.
+    /// Reinforced wall design by AASHTO 2002: the rules of ReinDesignAASHTOLRFD, which
+    /// branch on the section's method.
     /// </summary>
     public class ReinDesignAASHTO2002 : ReinDesignAASHTOLRFD
     {

@@ -1,8 +1,8 @@
 namespace CydaZo
 {
     /// <summary>
-    /// Reinforced wall design by AASHTO LRFD 2012: the rules of ReinDesignAASHTOLRFD, which branch on the
-    /// section's method.
+    /// Reinforced wall design by AASHTO LRFD 2012: the rules of ReinDesignAASHTOLRFD, which
+    /// branch on the section's method.
     /// </summary>
     public class ReinDesignAASHTOLRFD2012 : ReinDesignAASHTOLRFD
     {

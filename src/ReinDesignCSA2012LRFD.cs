@@ -1,8 +1,8 @@
 namespace CydaZo
 {
     /// <summary>
-    /// Reinforced wall design by CSA S6 (2012): the rules of ReinDesignAASHTOLRFD, which branch on the
-    /// section's method.
+    /// Reinforced wall design by CSA S6 (2012): the rules of ReinDesignAASHTOLRFD, which
+    /// branch on the section's method.
     /// </summary>
     public class ReinDesignCSA2012LRFD : ReinDesignAASHTOLRFD
     {
