@@ -7,9 +7,6 @@ using CydaZo;
 using Xunit;
 using R = CydaZo.Routines.Routines;
 
-// The designs work on GlobalVar, so tests must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace CydaZo.Tests
 {
     public class ReinforcedDesignTests
