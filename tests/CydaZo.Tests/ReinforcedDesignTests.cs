@@ -121,6 +121,7 @@ namespace CydaZo.Tests
                 Assert.True(layer.OFoS.ConnPeak >= min.ConnPeak, "connection of layer " + i);
                 Assert.True(layer.OFoS.SlidingRein >= min.SlidingRein, "sliding of layer " + i);
             }
+            Assert.True(ws.OFoS.Sliding >= min.Sliding, "external sliding " + ws.OFoS.Sliding);
             // A stronger grid takes over where the weakest one is overstressed.
             Assert.Equal("GG-20", ws.Reinforcing[0].Name);
             Assert.NotEqual("GG-20", ws.Reinforcing.Last().Name);
