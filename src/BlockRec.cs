@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace CydaZo
@@ -36,11 +37,68 @@ namespace CydaZo
         /// Front bottom corner of the unit in the wall (m from the front of the base).
         /// </summary>
         public PointF BlockOrigin;
+        /// <summary>
+        /// Catalogue data: names, panel order and selection keys (BlockKey, and BlkTypeFollow, the
+        /// key or type a follower box follows), drawing, top option and custom tag.
+        /// </summary>
+        public string BlockName, LongName, MetricName, SortOrder, BlockKey, BlkTypeFollow;
+        public string DrawingName, LayerName, TopOptions, Custom1;
+        public List<LabelOption> LabelOptions;
+        public double Width_M;
+        /// <summary>
+        /// Unit weight of the filled unit; distance of its centre of gravity back from the face.
+        /// </summary>
+        public double Density_M, CenterOfGravity_M;
+        public double Granular_V, Granular_M;
+        /// <summary>
+        /// Friction angle and intercept (kN/m) on the unit below, and on the leveling pad.
+        /// </summary>
+        public double Slope, Intercept_M, StoneSlope, StoneIntercept_M;
 
         public BlockRec()
         {
             Blktype = "";
+            BlockName = LongName = MetricName = SortOrder = BlockKey = BlkTypeFollow = "";
+            DrawingName = LayerName = TopOptions = Custom1 = "";
+            LabelOptions = new List<LabelOption>();
         }//End Create
+
+        /// <summary>
+        /// Takes every value of source; the label options are shared.
+        /// </summary>
+        public void Copy(BlockRec source)
+        {
+            Blktype = source.Blktype;
+            Vendor = source.Vendor;
+            Height_M = source.Height_M;
+            Depth_M = source.Depth_M;
+            TopExpose = source.TopExpose;
+            MultiDepth = source.MultiDepth;
+            DesignedByUnitMass = source.DesignedByUnitMass;
+            Concrete_Vol = source.Concrete_Vol;
+            Concrete_Density = source.Concrete_Density;
+            BlockOrigin = source.BlockOrigin;
+            BlockName = source.BlockName;
+            LongName = source.LongName;
+            MetricName = source.MetricName;
+            SortOrder = source.SortOrder;
+            BlockKey = source.BlockKey;
+            BlkTypeFollow = source.BlkTypeFollow;
+            DrawingName = source.DrawingName;
+            LayerName = source.LayerName;
+            TopOptions = source.TopOptions;
+            Custom1 = source.Custom1;
+            LabelOptions = source.LabelOptions;
+            Width_M = source.Width_M;
+            Density_M = source.Density_M;
+            CenterOfGravity_M = source.CenterOfGravity_M;
+            Granular_V = source.Granular_V;
+            Granular_M = source.Granular_M;
+            Slope = source.Slope;
+            Intercept_M = source.Intercept_M;
+            StoneSlope = source.StoneSlope;
+            StoneIntercept_M = source.StoneIntercept_M;
+        }//End Copy
 
         public BlockRec(cSaveItems items) : this()
         {
@@ -65,6 +123,27 @@ namespace CydaZo
             Concrete_Vol = items.GetValue("Concrete_Vol", 0.0);
             Concrete_Density = items.GetValue("Concrete_Density", 0.0);
             BlockOrigin = new PointF((float)items.GetValue("BlockOriginX", 0.0), (float)items.GetValue("BlockOriginY", 0.0));
+            BlockName = items.GetValue("BlockName", "");
+            LongName = items.GetValue("LongName", "");
+            MetricName = items.GetValue("MetricName", "");
+            SortOrder = items.GetValue("SortOrder", "");
+            BlockKey = items.GetValue("BlockKey", "");
+            BlkTypeFollow = items.GetValue("BlkTypeFollow", "");
+            DrawingName = items.GetValue("DrawingName", "");
+            LayerName = items.GetValue("LayerName", "");
+            TopOptions = items.GetValue("TopOptions", "");
+            Custom1 = items.GetValue("Custom1", "");
+            for (int i = 0; i < items.GetValue("LabelOptions", 0); i++)
+                LabelOptions.Add(new LabelOption(items.GetObjectItems("LabelOptions_" + i.ToString())));
+            Width_M = items.GetValue("Width_M", 0.0);
+            Density_M = items.GetValue("Density_M", 0.0);
+            CenterOfGravity_M = items.GetValue("CenterOfGravity_M", 0.0);
+            Granular_V = items.GetValue("Granular_V", 0.0);
+            Granular_M = items.GetValue("Granular_M", 0.0);
+            Slope = items.GetValue("Slope", 0.0);
+            Intercept_M = items.GetValue("Intercept_M", 0.0);
+            StoneSlope = items.GetValue("StoneSlope", 0.0);
+            StoneIntercept_M = items.GetValue("StoneIntercept_M", 0.0);
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -81,6 +160,18 @@ namespace CydaZo
             items.AddValue("Concrete_Density", Concrete_Density);
             items.AddValue("BlockOriginX", (double)BlockOrigin.X);
             items.AddValue("BlockOriginY", (double)BlockOrigin.Y);
+            items.AddValue("BlockName", BlockName);
+            items.AddValue("LongName", LongName);
+            items.AddValue("MetricName", MetricName);
+            items.AddValue("Width_M", Width_M);
+            items.AddValue("Density_M", Density_M);
+            items.AddValue("CenterOfGravity_M", CenterOfGravity_M);
+            items.AddValue("Granular_V", Granular_V);
+            items.AddValue("Granular_M", Granular_M);
+            items.AddValue("Slope", Slope);
+            items.AddValue("Intercept_M", Intercept_M);
+            items.AddValue("StoneSlope", StoneSlope);
+            items.AddValue("StoneIntercept_M", StoneIntercept_M);
         }//End save object data
     }
 }

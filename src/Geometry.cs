@@ -99,6 +99,12 @@ namespace CydaZo
         /// </summary>
         public double TopElevation;
         public double BaseElevation;
+        /// <summary>
+        /// Height of the top of the wall above the top of the stacked courses, left out of the
+        /// stack code (m); offset of the base course (m).
+        /// </summary>
+        public double CapOffset;
+        public double BaseBlockOffset;
 
         public Geometry()
         {
@@ -167,6 +173,8 @@ namespace CydaZo
             MaxGridSpacing = source.MaxGridSpacing;
             TopElevation = source.TopElevation;
             BaseElevation = source.BaseElevation;
+            CapOffset = source.CapOffset;
+            BaseBlockOffset = source.BaseBlockOffset;
         }//End Copy
 
         /// <summary>
@@ -212,6 +220,8 @@ namespace CydaZo
             MaxGridSpacing = items.GetValue("MaxGridSpacing", MaxGridSpacing);
             TopElevation = items.GetValue("TopElevation", TopElevation);
             BaseElevation = items.GetValue("BaseElevation", BaseElevation);
+            CapOffset = items.GetValue("CapOffset", CapOffset);
+            BaseBlockOffset = items.GetValue("BaseBlockOffset", BaseBlockOffset);
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -253,6 +263,8 @@ namespace CydaZo
             items.AddValue("MaxGridSpacing", MaxGridSpacing);
             items.AddValue("TopElevation", TopElevation);
             items.AddValue("BaseElevation", BaseElevation);
+            items.AddValue("CapOffset", CapOffset);
+            items.AddValue("BaseBlockOffset", BaseBlockOffset);
         }//End save object data
     }
 }

@@ -225,7 +225,7 @@ namespace CydaZo
             //count blocks that are TB or TL blocks
             foreach (WallBlocks block in blocks)
             {
-                if (block.Name == "") break;
+                if (block.BlockName == "") break;
                 if (block.Blktype.Substring(0, 1) == "C")                // TB or TL blocks
                 {
                     MakeRadioButton(block, "", count);
@@ -240,7 +240,7 @@ namespace CydaZo
             }
             foreach (WallBlocks block in blocks)                                        // loop through all blocks that are checkboxes
             {
-                if (block.Name == "") break;
+                if (block.BlockName == "") break;
                 if (block.Blktype.Substring(0, 1) != "C")                    // the C should have been taken care of in the previous, for loop
                 {
                     if ((block.Blktype.Substring(0, 1) == "L") ||

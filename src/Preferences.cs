@@ -60,6 +60,24 @@ namespace CydaZo
         /// Largest spacing from the base to the lowest grid (m); 0 takes the grid spacing.
         /// </summary>
         public double MaxBottomSpacing = 0.0;
+        /// <summary>
+        /// Least ratio of course length to the height above it that the layout aims for; a course
+        /// below it takes a deeper unit.
+        /// </summary>
+        public double MinLh = 0.0;
+        /// <summary>
+        /// Lay out with the units not tagged "NoAT" (GlobalVar.BlocksAvailableNoAT).
+        /// </summary>
+        public bool DesignWithFullAnchors = false;
+        /// <summary>
+        /// Friction coefficient of a course on the leveling pad.
+        /// </summary>
+        public double LevelingPadInteraction = 0.0;
+        /// <summary>
+        /// Drawing units: 0 is inches (US) and millimetres (SI).
+        /// </summary>
+        public int DrawingUnitsUS = 0;
+        public int DrawingUnitsSI = 0;
 
         public Preferences()
         {
@@ -83,6 +101,11 @@ namespace CydaZo
             RankineDesign = items.GetValue("RankineDesign", RankineDesign);
             FixedReinforcingSpacing = items.GetValue("FixedReinforcingSpacing", FixedReinforcingSpacing);
             MaxBottomSpacing = items.GetValue("MaxBottomSpacing", MaxBottomSpacing);
+            MinLh = items.GetValue("MinLh", MinLh);
+            DesignWithFullAnchors = items.GetValue("DesignWithFullAnchors", DesignWithFullAnchors);
+            LevelingPadInteraction = items.GetValue("LevelingPadInteraction", LevelingPadInteraction);
+            DrawingUnitsUS = items.GetValue("DrawingUnitsUS", DrawingUnitsUS);
+            DrawingUnitsSI = items.GetValue("DrawingUnitsSI", DrawingUnitsSI);
         }//End Create
     }
 }

@@ -51,6 +51,11 @@ namespace CydaZo
         /// </summary>
         public double Slope;
         public double Intercept_M;
+        /// <summary>
+        /// Names and vendor of the course's unit.
+        /// </summary>
+        public string BlockName, LongName, MetricName;
+        public Vendor Vendor;
 
         public Row()
         {
@@ -80,7 +85,44 @@ namespace CydaZo
             StoneIntercept_M = source.StoneIntercept_M;
             Slope = source.Slope;
             Intercept_M = source.Intercept_M;
+            BlockName = source.BlockName;
+            LongName = source.LongName;
+            MetricName = source.MetricName;
+            Vendor = source.Vendor;
         }//End Create
+
+        /// <summary>
+        /// A course of the one unit; the caller gives it its units and origin.
+        /// </summary>
+        public Row(BlockRec block) : this()
+        {
+            CopyBlock(block);
+            Granular_V = block.Granular_V;
+        }//End Create
+
+        /// <summary>
+        /// Takes the values of a course made of this one unit (all but Granular_V and the origin).
+        /// </summary>
+        public void CopyBlock(BlockRec block)
+        {
+            Height_M = block.Height_M;
+            Depth_M = block.Depth_M;
+            Length = block.Depth_M;
+            Density_M = block.Density_M;
+            CenterOfGravity_M = block.CenterOfGravity_M;
+            DesignedByUnitMass = block.DesignedByUnitMass;
+            Concrete_Vol = block.Concrete_Vol;
+            Concrete_Density = block.Concrete_Density;
+            Granular_M = block.Granular_M;
+            Slope = block.Slope;
+            Intercept_M = block.Intercept_M;
+            StoneSlope = block.StoneSlope;
+            StoneIntercept_M = block.StoneIntercept_M;
+            BlockName = block.BlockName;
+            LongName = block.LongName;
+            MetricName = block.MetricName;
+            Vendor = block.Vendor;
+        }//End CopyBlock
 
         public Row(cSaveItems items) : this()
         {
@@ -102,6 +144,9 @@ namespace CydaZo
             StoneIntercept_M = items.GetValue("StoneIntercept_M", 0.0);
             Slope = items.GetValue("Slope", 0.0);
             Intercept_M = items.GetValue("Intercept_M", 0.0);
+            BlockName = items.GetValue("BlockName", "");
+            LongName = items.GetValue("LongName", "");
+            MetricName = items.GetValue("MetricName", "");
             for (int iBlkIndex = 0; iBlkIndex < items.GetValue("Blocks", 0); iBlkIndex++)
                 Blocks.Add(new WallBlocks(items.GetObjectItems("Blocks_" + iBlkIndex.ToString())));
         }//End Create
@@ -128,6 +173,9 @@ namespace CydaZo
             items.AddValue("StoneIntercept_M", StoneIntercept_M);
             items.AddValue("Slope", Slope);
             items.AddValue("Intercept_M", Intercept_M);
+            items.AddValue("BlockName", BlockName);
+            items.AddValue("LongName", LongName);
+            items.AddValue("MetricName", MetricName);
             items.AddValue("Blocks", Blocks.Count);
             for (int iBlkIndex = 0; iBlkIndex < Blocks.Count; iBlkIndex++)
                 Blocks[iBlkIndex].SaveObjectData(items.AddObject("Blocks_" + iBlkIndex.ToString()));

@@ -53,6 +53,10 @@ namespace CydaZo
         public Reinforcing SecondaryGrid;
         public Reinforcing ThirdGrid;
         public Design Design;
+        /// <summary>
+        /// The block system laying the wall out (set by the main window before a layout).
+        /// </summary>
+        public Systems.BlockSystem BlockSystem;
 
         public Section()
         {

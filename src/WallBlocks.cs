@@ -13,5 +13,10 @@ namespace CydaZo
         public WallBlocks(cSaveItems items) : base(items)
         {
         }//End Create
+
+        public WallBlocks(BlockRec source)
+        {
+            Copy(source);
+        }//End Create
     }
 }

@@ -444,5 +444,32 @@ namespace CydaZo.Routines
             return Tilted(wallStructure, baseIdx, row.BlockOrigin.X + row.Length + cx, row.BlockOrigin.Y + cy);
         }
         #endregion
+
+        #region Issue 5: block systems
+        /// <summary>
+        /// Position of the named vendor in GlobalVar.AllVendors; -1 when it is not there.
+        /// </summary>
+        public static int FindVendor(string companyName)
+        {
+            return GlobalVar.AllVendors.FindIndex(v => v.CompanyName == companyName);
+        }
+
+        /// <summary>
+        /// New courses with the same values (their units are shared).
+        /// </summary>
+        public static List<Row> CopyRows(List<Row> rows)
+        {
+            return rows.ConvertAll(row => new Row(row));
+        }
+
+        /// <summary>
+        /// A no-fines unit is laid only in a no-fines design, and no deeper than the no-fines
+        /// length (stack units) when that is given.
+        /// </summary>
+        public static bool UseNoFinesBlock(WallBlocks block)
+        {
+            return GlobalVar.NoFines && (GlobalVar.NoFinesLength <= 0 || Util.ConvertUnits_ft_in(block.Depth_M) <= GlobalVar.NoFinesLength);
+        }
+        #endregion
     }
 }

@@ -206,7 +206,7 @@ namespace CydaZo.Systems
             //count blocks that are TB or TL blocks
             foreach (WallBlocks block in blocks)
             {
-                if (block.Name == "") break;
+                if (block.BlockName == "") break;
                 if (block.Blktype.Substring(0, 1) == "C")
                 {
                     MakeRadioButton(block, "", count);
@@ -221,7 +221,7 @@ namespace CydaZo.Systems
             }
             foreach (WallBlocks block in blocks)
             {
-                if (block.Name == "") break;
+                if (block.BlockName == "") break;
                 if (block.Blktype.Substring(0, 1) != "C")
                 {
                     if ((block.Blktype.Substring(0, 1) == "L") ||

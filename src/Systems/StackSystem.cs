@@ -202,7 +202,7 @@ namespace CydaZo.Systems
                 leftLessCaps = (topcode.LeftY2 < capsY);       // no dash
                 rightGreatFull = (topcode.RightY2 > capsY);     // no dash
                 bool leftGreatCaps = (topcode.LeftY2 > capsY);
-                bool rightLessCaps = (topcode.RightY2 < capsY);
+                rightLessCaps = (topcode.RightY2 < capsY);
 
                 if ((leftLessCaps && centerGreatCaps && rightGreatFull))
                 {
