@@ -113,6 +113,7 @@ namespace CydaZo
         {
             if (items == null) return;
             Blktype = items.GetValue("Blktype", "");
+            LongName = items.GetValue("LongName", "");
             string vendor = items.GetValue("Vendor", "");
             Vendor = GlobalVar.AllVendors?.Find(v => v.CompanyName == vendor) ?? new Vendor { CompanyName = vendor };
             Height_M = items.GetValue("Height_M", 0.0);
@@ -124,7 +125,6 @@ namespace CydaZo
             Concrete_Density = items.GetValue("Concrete_Density", 0.0);
             BlockOrigin = new PointF((float)items.GetValue("BlockOriginX", 0.0), (float)items.GetValue("BlockOriginY", 0.0));
             BlockName = items.GetValue("BlockName", "");
-            LongName = items.GetValue("LongName", "");
             MetricName = items.GetValue("MetricName", "");
             SortOrder = items.GetValue("SortOrder", "");
             BlockKey = items.GetValue("BlockKey", "");
@@ -150,6 +150,7 @@ namespace CydaZo
         {
             if (items == null) return;
             items.AddValue("Blktype", Blktype);
+            items.AddValue("LongName", LongName);
             items.AddValue("Vendor", Vendor == null ? "" : Vendor.CompanyName);
             items.AddValue("Height_M", Height_M);
             items.AddValue("Depth_M", Depth_M);
@@ -161,7 +162,6 @@ namespace CydaZo
             items.AddValue("BlockOriginX", (double)BlockOrigin.X);
             items.AddValue("BlockOriginY", (double)BlockOrigin.Y);
             items.AddValue("BlockName", BlockName);
-            items.AddValue("LongName", LongName);
             items.AddValue("MetricName", MetricName);
             items.AddValue("Width_M", Width_M);
             items.AddValue("Density_M", Density_M);

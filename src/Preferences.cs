@@ -61,10 +61,25 @@ namespace CydaZo
         /// </summary>
         public double MaxBottomSpacing = 0.0;
         /// <summary>
-        /// Least ratio of course length to the height above it that the layout aims for; a course
-        /// below it takes a deeper unit.
+        /// Least base length of a gravity wall as a share of its height; the layout gives a course
+        /// shorter than that share of the height above it a deeper unit.
         /// </summary>
         public double MinLh = 0.0;
+        /// <summary>
+        /// Reinforced design: friction on the base takes load off a grid at the base (BaseFriction);
+        /// the shear of the facing is left out of internal sliding (ExcludeFaceShear); every grid
+        /// is as long as the longest (MakeGridsEqualLength); the minimum grid length also reaches
+        /// through the base unit (O7HDepth); the base shear of the units counts in the total pullout
+        /// (BlockShearInTotalPullout); no embedment in the bearing capacity (ZeroEmbedment); live
+        /// surcharges are factored as vertical earth, not live load (NhiDesign).
+        /// </summary>
+        public bool BaseFriction = false;
+        public bool ExcludeFaceShear = false;
+        public bool MakeGridsEqualLength = false;
+        public bool O7HDepth = false;
+        public bool BlockShearInTotalPullout = false;
+        public bool ZeroEmbedment = false;
+        public bool NhiDesign = false;
         /// <summary>
         /// Lay out with the units not tagged "NoAT" (GlobalVar.BlocksAvailableNoAT).
         /// </summary>
@@ -106,6 +121,13 @@ namespace CydaZo
             LevelingPadInteraction = items.GetValue("LevelingPadInteraction", LevelingPadInteraction);
             DrawingUnitsUS = items.GetValue("DrawingUnitsUS", DrawingUnitsUS);
             DrawingUnitsSI = items.GetValue("DrawingUnitsSI", DrawingUnitsSI);
+            BaseFriction = items.GetValue("BaseFriction", BaseFriction);
+            ExcludeFaceShear = items.GetValue("ExcludeFaceShear", ExcludeFaceShear);
+            MakeGridsEqualLength = items.GetValue("MakeGridsEqualLength", MakeGridsEqualLength);
+            O7HDepth = items.GetValue("O7HDepth", O7HDepth);
+            BlockShearInTotalPullout = items.GetValue("BlockShearInTotalPullout", BlockShearInTotalPullout);
+            ZeroEmbedment = items.GetValue("ZeroEmbedment", ZeroEmbedment);
+            NhiDesign = items.GetValue("NhiDesign", NhiDesign);
         }//End Create
     }
 }

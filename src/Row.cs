@@ -92,6 +92,30 @@ namespace CydaZo
         }//End Create
 
         /// <summary>
+        /// Takes the values of source; the units stay the ones this course holds.
+        /// </summary>
+        public void CopyRow(Row source)
+        {
+            BlockOrigin = source.BlockOrigin;
+            Length = source.Length;
+            Height_M = source.Height_M;
+            Depth_M = source.Depth_M;
+            Density_M = source.Density_M;
+            CenterOfGravity_M = source.CenterOfGravity_M;
+            Concrete_CG = source.Concrete_CG;
+            DesignedByUnitMass = source.DesignedByUnitMass;
+            Concrete_Vol = source.Concrete_Vol;
+            Concrete_Density = source.Concrete_Density;
+            Granular_V = source.Granular_V;
+            Granular_M = source.Granular_M;
+            HollowUnit = source.HollowUnit;
+            StoneSlope = source.StoneSlope;
+            StoneIntercept_M = source.StoneIntercept_M;
+            Slope = source.Slope;
+            Intercept_M = source.Intercept_M;
+        }//End CopyRow
+
+        /// <summary>
         /// A course of the one unit; the caller gives it its units and origin.
         /// </summary>
         public Row(BlockRec block) : this()
@@ -101,27 +125,29 @@ namespace CydaZo
         }//End Create
 
         /// <summary>
-        /// Takes the values of a course made of this one unit (all but Granular_V and the origin).
+        /// Makes the course one of unit: its origin, height, depth (the course length), weight,
+        /// friction and name values (not Granular_V).
         /// </summary>
-        public void CopyBlock(BlockRec block)
+        public void CopyBlock(BlockRec unit)
         {
-            Height_M = block.Height_M;
-            Depth_M = block.Depth_M;
-            Length = block.Depth_M;
-            Density_M = block.Density_M;
-            CenterOfGravity_M = block.CenterOfGravity_M;
-            DesignedByUnitMass = block.DesignedByUnitMass;
-            Concrete_Vol = block.Concrete_Vol;
-            Concrete_Density = block.Concrete_Density;
-            Granular_M = block.Granular_M;
-            Slope = block.Slope;
-            Intercept_M = block.Intercept_M;
-            StoneSlope = block.StoneSlope;
-            StoneIntercept_M = block.StoneIntercept_M;
-            BlockName = block.BlockName;
-            LongName = block.LongName;
-            MetricName = block.MetricName;
-            Vendor = block.Vendor;
+            BlockOrigin = unit.BlockOrigin;
+            Height_M = unit.Height_M;
+            Depth_M = unit.Depth_M;
+            Length = unit.Depth_M;
+            Density_M = unit.Density_M;
+            CenterOfGravity_M = unit.CenterOfGravity_M;
+            DesignedByUnitMass = unit.DesignedByUnitMass;
+            Concrete_Vol = unit.Concrete_Vol;
+            Concrete_Density = unit.Concrete_Density;
+            Granular_M = unit.Granular_M;
+            Slope = unit.Slope;
+            Intercept_M = unit.Intercept_M;
+            StoneSlope = unit.StoneSlope;
+            StoneIntercept_M = unit.StoneIntercept_M;
+            BlockName = unit.BlockName;
+            LongName = unit.LongName;
+            MetricName = unit.MetricName;
+            Vendor = unit.Vendor;
         }//End CopyBlock
 
         public Row(cSaveItems items) : this()
