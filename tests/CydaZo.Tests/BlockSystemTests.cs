@@ -8,9 +8,6 @@ using CydaZo;
 using CydaZo.Systems;
 using Xunit;
 
-// The program keeps its state in statics (GlobalVar, the panel routines): one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace CydaZo.Tests
 {
     public class BlockSystemTests
