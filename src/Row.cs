@@ -126,11 +126,13 @@ namespace CydaZo
 
         /// <summary>
         /// Makes the course one of unit: its origin, height, depth (the course length), weight,
-        /// friction and name values (not Granular_V).
+        /// friction and name values (not Granular_V); the concrete centre is unset again, for the
+        /// design to find for this unit.
         /// </summary>
         public void CopyBlock(BlockRec unit)
         {
             BlockOrigin = unit.BlockOrigin;
+            Concrete_CG = PointF.Empty;
             Height_M = unit.Height_M;
             Depth_M = unit.Depth_M;
             Length = unit.Depth_M;

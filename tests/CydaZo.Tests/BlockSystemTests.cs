@@ -320,6 +320,47 @@ namespace CydaZo.Tests
             }
         }
 
+        [Fact]
+        public void AWallFailingAsGravityIsDesignedReinforced()
+        {
+            string file;
+            using (MainForm form = Open("velnonor-reinforced.json", "Cap 150", "Face unit 500", "Base unit 1000"))
+            {
+                form.DesignWall();
+                WallStructure ws = form.Section.WallStructure;
+                Assert.False(GlobalVar.Gravity);
+                Assert.Equal(12, ws.WallRows.Count);
+                Assert.InRange(ws.Reinforcing.Count, 3, 10);
+                Assert.Contains("Grid layers", form.txtResults.Text);
+                Assert.Contains("grid pullout", form.txtResults.Text);
+                Assert.False(new GravityDesign(form.Section).Calculate(TCalcMode.cmNewCalc));
+                file = Path.Combine(GlobalVar.DefaultPath, "designed.json");
+                form.SaveFile(file);
+            }
+            using (MainForm form = new MainForm(file))
+            {
+                int layers = form.Section.WallStructure.Reinforcing.Count;
+                Assert.Contains("Grid layers", form.txtResults.Text);
+                form.Recalculate();
+                Assert.False(GlobalVar.Gravity);
+                Assert.Equal(layers, form.Section.WallStructure.Reinforcing.Count);
+                Assert.Contains("Reinforced design", form.txtResults.Text);
+            }
+        }
+
+        [Fact]
+        public void AReinforcedWallThatStandsAsGravityStaysGravity()
+        {
+            using (MainForm form = Open("velnonor-reinforced.json", "Cap 150", "Face unit 500", "Base unit 1000"))
+            {
+                form.Section.WallStructure.Geometry.Ht = 1.0;
+                form.DesignWall();
+                Assert.True(GlobalVar.Gravity);
+                Assert.Empty(form.Section.WallStructure.Reinforcing);
+                AssertPasses(form.Section.WallStructure);
+            }
+        }
+
         #endregion
     }
 }
