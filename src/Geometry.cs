@@ -115,9 +115,14 @@ namespace CydaZo
         public double FixedLen;
         public double MinEmbedmentLength;
         /// <summary>
-        /// Height of the top of the wall that may stand above whole courses (m).
+        /// Height of the top of the wall that may stand above whole courses (m), left out of the
+        /// stack code.
         /// </summary>
         public double CapOffset;
+        /// <summary>
+        /// Offset of the base course (m).
+        /// </summary>
+        public double BaseBlockOffset;
         /// <summary>
         /// Depth below grade at which the dead load bears (m).
         /// </summary>
@@ -206,6 +211,7 @@ namespace CydaZo
             CapOffset = source.CapOffset;
             DeadLoadEmbedment = source.DeadLoadEmbedment;
             waterAboveFooting = source.waterAboveFooting;
+            BaseBlockOffset = source.BaseBlockOffset;
         }//End Copy
 
         /// <summary>
@@ -260,6 +266,7 @@ namespace CydaZo
             CapOffset = items.GetValue("CapOffset", CapOffset);
             DeadLoadEmbedment = items.GetValue("DeadLoadEmbedment", DeadLoadEmbedment);
             waterAboveFooting = items.GetValue("waterAboveFooting", waterAboveFooting);
+            BaseBlockOffset = items.GetValue("BaseBlockOffset", BaseBlockOffset);
         }//End load object data
 
         public void SaveObjectData(cSaveItems items)
@@ -310,6 +317,7 @@ namespace CydaZo
             items.AddValue("CapOffset", CapOffset);
             items.AddValue("DeadLoadEmbedment", DeadLoadEmbedment);
             items.AddValue("waterAboveFooting", waterAboveFooting);
+            items.AddValue("BaseBlockOffset", BaseBlockOffset);
         }//End save object data
     }
 }

@@ -61,7 +61,8 @@ namespace CydaZo
         /// </summary>
         public double MaxBottomSpacing = 0.0;
         /// <summary>
-        /// Least base length of a gravity wall as a share of its height.
+        /// Least base length of a gravity wall as a share of its height; the layout gives a course
+        /// shorter than that share of the height above it a deeper unit.
         /// </summary>
         public double MinLh = 0.0;
         /// <summary>
@@ -79,6 +80,19 @@ namespace CydaZo
         public bool BlockShearInTotalPullout = false;
         public bool ZeroEmbedment = false;
         public bool NhiDesign = false;
+        /// <summary>
+        /// Lay out with the units not tagged "NoAT" (GlobalVar.BlocksAvailableNoAT).
+        /// </summary>
+        public bool DesignWithFullAnchors = false;
+        /// <summary>
+        /// Friction coefficient of a course on the leveling pad.
+        /// </summary>
+        public double LevelingPadInteraction = 0.0;
+        /// <summary>
+        /// Drawing units: 0 is inches (US) and millimetres (SI).
+        /// </summary>
+        public int DrawingUnitsUS = 0;
+        public int DrawingUnitsSI = 0;
 
         public Preferences()
         {
@@ -103,6 +117,10 @@ namespace CydaZo
             FixedReinforcingSpacing = items.GetValue("FixedReinforcingSpacing", FixedReinforcingSpacing);
             MaxBottomSpacing = items.GetValue("MaxBottomSpacing", MaxBottomSpacing);
             MinLh = items.GetValue("MinLh", MinLh);
+            DesignWithFullAnchors = items.GetValue("DesignWithFullAnchors", DesignWithFullAnchors);
+            LevelingPadInteraction = items.GetValue("LevelingPadInteraction", LevelingPadInteraction);
+            DrawingUnitsUS = items.GetValue("DrawingUnitsUS", DrawingUnitsUS);
+            DrawingUnitsSI = items.GetValue("DrawingUnitsSI", DrawingUnitsSI);
             BaseFriction = items.GetValue("BaseFriction", BaseFriction);
             ExcludeFaceShear = items.GetValue("ExcludeFaceShear", ExcludeFaceShear);
             MakeGridsEqualLength = items.GetValue("MakeGridsEqualLength", MakeGridsEqualLength);

@@ -51,6 +51,11 @@ namespace CydaZo
         /// </summary>
         public double Slope;
         public double Intercept_M;
+        /// <summary>
+        /// Names and vendor of the course's unit.
+        /// </summary>
+        public string BlockName, LongName, MetricName;
+        public Vendor Vendor;
 
         public Row()
         {
@@ -80,6 +85,10 @@ namespace CydaZo
             StoneIntercept_M = source.StoneIntercept_M;
             Slope = source.Slope;
             Intercept_M = source.Intercept_M;
+            BlockName = source.BlockName;
+            LongName = source.LongName;
+            MetricName = source.MetricName;
+            Vendor = source.Vendor;
         }//End Create
 
         /// <summary>
@@ -107,18 +116,40 @@ namespace CydaZo
         }//End CopyRow
 
         /// <summary>
-        /// Makes the course one of unit: its origin, height, depth (the course length) and weight
-        /// values.
+        /// A course of the one unit; the caller gives it its units and origin.
+        /// </summary>
+        public Row(BlockRec block) : this()
+        {
+            CopyBlock(block);
+            Granular_V = block.Granular_V;
+        }//End Create
+
+        /// <summary>
+        /// Makes the course one of unit: its origin, height, depth (the course length), weight,
+        /// friction and name values (not Granular_V); the concrete centre is unset again, for the
+        /// design to find for this unit.
         /// </summary>
         public void CopyBlock(BlockRec unit)
         {
             BlockOrigin = unit.BlockOrigin;
+            Concrete_CG = PointF.Empty;
             Height_M = unit.Height_M;
             Depth_M = unit.Depth_M;
             Length = unit.Depth_M;
+            Density_M = unit.Density_M;
+            CenterOfGravity_M = unit.CenterOfGravity_M;
             DesignedByUnitMass = unit.DesignedByUnitMass;
             Concrete_Vol = unit.Concrete_Vol;
             Concrete_Density = unit.Concrete_Density;
+            Granular_M = unit.Granular_M;
+            Slope = unit.Slope;
+            Intercept_M = unit.Intercept_M;
+            StoneSlope = unit.StoneSlope;
+            StoneIntercept_M = unit.StoneIntercept_M;
+            BlockName = unit.BlockName;
+            LongName = unit.LongName;
+            MetricName = unit.MetricName;
+            Vendor = unit.Vendor;
         }//End CopyBlock
 
         public Row(cSaveItems items) : this()
@@ -141,6 +172,9 @@ namespace CydaZo
             StoneIntercept_M = items.GetValue("StoneIntercept_M", 0.0);
             Slope = items.GetValue("Slope", 0.0);
             Intercept_M = items.GetValue("Intercept_M", 0.0);
+            BlockName = items.GetValue("BlockName", "");
+            LongName = items.GetValue("LongName", "");
+            MetricName = items.GetValue("MetricName", "");
             for (int iBlkIndex = 0; iBlkIndex < items.GetValue("Blocks", 0); iBlkIndex++)
                 Blocks.Add(new WallBlocks(items.GetObjectItems("Blocks_" + iBlkIndex.ToString())));
         }//End Create
@@ -167,6 +201,9 @@ namespace CydaZo
             items.AddValue("StoneIntercept_M", StoneIntercept_M);
             items.AddValue("Slope", Slope);
             items.AddValue("Intercept_M", Intercept_M);
+            items.AddValue("BlockName", BlockName);
+            items.AddValue("LongName", LongName);
+            items.AddValue("MetricName", MetricName);
             items.AddValue("Blocks", Blocks.Count);
             for (int iBlkIndex = 0; iBlkIndex < Blocks.Count; iBlkIndex++)
                 Blocks[iBlkIndex].SaveObjectData(items.AddObject("Blocks_" + iBlkIndex.ToString()));

@@ -56,6 +56,10 @@ namespace CydaZo
         public string SecondaryGrid = "";
         public string ThirdGrid = "";
         public Design Design;
+        /// <summary>
+        /// The block system laying the wall out (set by the main window before a layout).
+        /// </summary>
+        public Systems.BlockSystem BlockSystem;
 
         public Section()
         {
