@@ -68,23 +68,7 @@ namespace CydaZo
         public Row(Row source)
         {
             Blocks = new List<BlockRec>(source.Blocks);
-            BlockOrigin = source.BlockOrigin;
-            Length = source.Length;
-            Height_M = source.Height_M;
-            Depth_M = source.Depth_M;
-            Density_M = source.Density_M;
-            CenterOfGravity_M = source.CenterOfGravity_M;
-            Concrete_CG = source.Concrete_CG;
-            DesignedByUnitMass = source.DesignedByUnitMass;
-            Concrete_Vol = source.Concrete_Vol;
-            Concrete_Density = source.Concrete_Density;
-            Granular_V = source.Granular_V;
-            Granular_M = source.Granular_M;
-            HollowUnit = source.HollowUnit;
-            StoneSlope = source.StoneSlope;
-            StoneIntercept_M = source.StoneIntercept_M;
-            Slope = source.Slope;
-            Intercept_M = source.Intercept_M;
+            CopyRow(source);
             BlockName = source.BlockName;
             LongName = source.LongName;
             MetricName = source.MetricName;
