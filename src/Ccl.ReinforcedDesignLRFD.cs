@@ -17,6 +17,12 @@ namespace CydaZo
             Double dx = WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X;
             Double dY = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y;
 
+            // Infill and units at their centres of mass, as in the gravity design.
+            WallStructure.ResultData.LenX[0] = WallStructure.CenterOfMassSoil.X;
+            WallStructure.ResultData.LenY[0] = WallStructure.CenterOfMassSoil.Y;
+            WallStructure.ResultData.LenX[1] = WallStructure.CenterOfMassBlocks.X;
+            WallStructure.ResultData.LenY[1] = WallStructure.CenterOfMassBlocks.Y;
+
             //Forces and Moments from the weight of the soil wedge
             WallStructure.ResultData.LenX[2] = ((WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X) * (Single)2 / (Single)3) + WallStructure.GeoPts.BottomBack.X;
             // The height arm is one third of the rise from BottomBack to GradeTop.

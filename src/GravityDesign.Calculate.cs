@@ -58,7 +58,7 @@ namespace CydaZo
         {
             WallStructure ws = WallStructureRef;
             ws.Geometry.DesignHt = designHt;
-            CalcGeometry(0, ws.WallRows[R.GetBaseIndex(ws)].Length);
+            CalcGeometry(0, BaseRow(ws).Length);
             EarthPressure ep = R.GetEarthPressureExternal(ws);
             ep.FFaceAngle = SetFaceAngle("External", R.GetCalcLevelingPad(ws));
             ws.ExternalEP.FFaceAngle = ep.FFaceAngle;

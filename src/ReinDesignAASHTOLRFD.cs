@@ -14,9 +14,9 @@ namespace CydaZo
         public ReinDesignAASHTOLRFD(Section section)
             : base(section)
         {
-            // The constructor stamps the design method on the section, so later tests of
-            // Section.DesignMethod == AASHTO_LRFD (seismic eccentricity, seismic sliding) see this
-            // class as LRFD.
+            // The constructor stamps the design method on the section; each edition stamps its
+            // own after it. The seismic checks (eccentricity, sliding) run for every method of
+            // the LRFD family (Section.DesignType).
             section.DesignMethod = TDesignMethod.AASHTO_LRFD;
         }
 
@@ -570,7 +570,7 @@ namespace CydaZo
             WallStructure.OFoS.Eccentricity_S1b = WallStructure.OFoS.EccLRFD_S1b / WallStructure.ResultData.FreinLength;
             WallStructure.OFoS.Eccentricity_Service = WallStructure.OFoS.EccLRFD_Service / WallStructure.ResultData.FreinLength;
             //B.6
-            if (WallStructure.Seismic.SeismicOn && Section.DesignMethod == TDesignMethod.AASHTO_LRFD)
+            if (WallStructure.Seismic.SeismicOn && Section.DesignType == TDesign.LRFD)
             {
                 // If the seismic block fails, Eccentricity is set to 0.
                 try
@@ -1515,7 +1515,8 @@ namespace CydaZo
                             }
                         }
                         // The static loop lengthens while pullout / Tmax_po is under 1 (or the
-                        // seismic condition holds), but only while Tmax_po ≤ Pullout.
+                        // seismic condition holds), but only while the pullout is under its
+                        // TAllow cap.
                         while (
                             ((wallStructure.Seismic.SeismicOn &&
                               (wallStructure.Reinforcing[i].Srt_po <=
@@ -1523,8 +1524,8 @@ namespace CydaZo
                              (wallStructure.Reinforcing[i].Pullout /
                               wallStructure.Reinforcing[i].Tmax_po < 1))
                             &&
-                            wallStructure.Reinforcing[i].Tmax_po <=
-                            wallStructure.Reinforcing[i].Pullout)
+                            wallStructure.Reinforcing[i].Pullout <
+                            wallStructure.Reinforcing[i].TAllow)
                         {
                             wallStructure.Reinforcing[i].Lngth = wallStructure.Reinforcing[i].Lngth +
                                 wallStructure.Geometry.Increment;
@@ -1721,7 +1722,7 @@ namespace CydaZo
 
                     double normalSliding = GetNormal(i);
 
-                    if (this.Section.DesignMethod == TDesignMethod.AASHTO_LRFD && this.WallStructure.Seismic.SeismicOn)
+                    if (this.Section.DesignType == TDesign.LRFD && this.WallStructure.Seismic.SeismicOn)
                     {
                         double fr = normalSliding * Math.Tan(WallStructure.InternalSoil.Phi) * WallStructure.Reinforcing[i].Cd;
                         if (!GlobalVar.Preferences.ExcludeFaceShear)

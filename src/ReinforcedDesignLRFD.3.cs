@@ -192,7 +192,7 @@ namespace CydaZo
 			WallStructure.OFoS.SlidingBase = WallStructure.OFoS.Sliding;
 			WallStructure.OFoS.SlidingFndn = WallStructure.ResultData.SumForcesReFndnLRFD_S1a / WallStructure.ResultData.SumForcesDrLRFD_S1a;
 
-			if (WallStructure.Seismic.SeismicOn == true & Section.DesignMethod == TDesignMethod.AASHTO_LRFD)
+			if (WallStructure.Seismic.SeismicOn == true & Section.DesignType == TDesign.LRFD)
 			{
 				
 				WallStructure.ResultData.SumForcesReSLRFD_S1a = WallStructure.ResultData.SumVsLRFD_S1a * System.Math.Tan(WallStructure.InternalSoil.Phi) + WallStructure.ResultData.FreinLength * WallStructure.InternalSoil.Coh;
@@ -223,7 +223,7 @@ namespace CydaZo
 				{
 					return false;
 				}
-				else if (WallStructure.Seismic.SeismicOn == true & Section.DesignMethod == TDesignMethod.AASHTO_LRFD)
+				else if (WallStructure.Seismic.SeismicOn == true & Section.DesignType == TDesign.LRFD)
 				{
 					if (System.Math.Round(WallStructure.seisOFoS.Sliding, 2) < 1.0)
 					{

@@ -848,11 +848,11 @@ namespace CydaZo
 
       if (WallStructure.FoundationSoil.Phi < WallStructure.InternalSoil.Phi)
       {
-        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumForcesReS * Math.Tan(WallStructure.FoundationSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
+        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumVs * Math.Tan(WallStructure.FoundationSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
       }
       else
       {
-        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumForcesReS * Math.Tan(WallStructure.FoundationSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
+        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumVs * Math.Tan(WallStructure.FoundationSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
       }
 
       WallStructure.seisOFoS.Overturning = Math.Abs(WallStructure.ResultData.SumMomReS / WallStructure.ResultData.SumMomDrS);

@@ -163,19 +163,23 @@ namespace CydaZo
             WallStructure ws = WallStructureRef;
             GeometryPoints p = ws.GeoPts;
             Geometry g = ws.Geometry;
-            Row bottom = ws.WallRows[R.GetBaseIndex(ws)];
+            Row bottom = BaseRow(ws);
             Row top = ws.WallRows[0];
             // A cap is left out of the back line, as in SetFaceAngle.
             Row back = ws.WallRows.Count > 1 && top.Blocks[0].Blktype.StartsWith("C") ? ws.WallRows[1] : top;
             double cosT = Math.Cos(g.Tilt);
+            // The check of the top of the wall takes the course at the top layer as the base, at
+            // the origin, with the grade at the design height.
+            PointF o = ws.TopDesignCheck ? bottom.BlockOrigin : PointF.Empty;
+            double ht = g.Ht - o.Y;
 
-            p.BottomFront = bottom.BlockOrigin;
-            p.BottomBack = Pt(bottom.BlockOrigin.X + bottom.Length * cosT,
-                bottom.BlockOrigin.Y - bottom.Length * Math.Sin(g.Tilt));
-            p.P_Origin = Pt(top.BlockOrigin.X, g.Ht);
-            p.GradeTop = Pt(back.BlockOrigin.X + back.Length * cosT, g.Ht);
-            p.SlopeToe = Pt(p.GradeTop.X + g.SlopeToeOffset, g.Ht);
-            p.SlopeOff = Pt(p.SlopeToe.X + g.SlopeLength, g.Ht + g.SlopeLength * Math.Tan(g.SlopeAngle));
+            p.BottomFront = Pt(bottom.BlockOrigin.X - o.X, bottom.BlockOrigin.Y - o.Y);
+            p.BottomBack = Pt(p.BottomFront.X + bottom.Length * cosT,
+                p.BottomFront.Y - bottom.Length * Math.Sin(g.Tilt));
+            p.P_Origin = Pt(top.BlockOrigin.X - o.X, ht);
+            p.GradeTop = Pt(back.BlockOrigin.X - o.X + back.Length * cosT, ht);
+            p.SlopeToe = Pt(p.GradeTop.X + g.SlopeToeOffset, ht);
+            p.SlopeOff = Pt(p.SlopeToe.X + g.SlopeLength, ht + g.SlopeLength * Math.Tan(g.SlopeAngle));
 
             double face = p.P_Origin.X;
             p.LLOffset = Surface(p, g, face + g.LiveOffset);
@@ -187,13 +191,22 @@ namespace CydaZo
             p.DL2Offset = Surface(p, g, face + g.Dead2Offset);
             p.DL2Width = Surface(p, g, face + g.Dead2Offset + g.Dead2Width);
 
-            double water = g.Water ? g.ElevFront : -1;
+            double water = g.Water ? g.ElevFront - o.Y : -1;
             p.W_ElevFront = Pt(p.BottomFront.X, water);
             p.W_ElevBack = Pt(p.BottomBack.X, water);
             p.W_ElevMSEBack = p.W_ElevBack;
 
             p.BottomFrontLvlPd = Pt(p.BottomFront.X - g.LpWidthFront, p.BottomFront.Y - g.LpThickness);
             p.BottomBackLvlPd = Pt(p.BottomBack.X + g.LpWidthRear, p.BottomBack.Y - g.LpThickness);
+        }
+
+        /// <summary>
+        /// The course the wall stands on: the base course, or under TopDesignCheck the course at
+        /// the top layer.
+        /// </summary>
+        protected static Row BaseRow(WallStructure ws)
+        {
+            return ws.WallRows[ws.TopDesignCheck ? R.GetWallBlockCount(ws) : R.GetBaseIndex(ws)];
         }
 
         protected static PointF Pt(double x, double y)
@@ -307,7 +320,7 @@ namespace CydaZo
         /// </summary>
         protected bool AtWallBase
         {
-            get { return WallStructureRef.GeoPts.BottomFront.Y < 0.1; }
+            get { return !WallStructureRef.TopDesignCheck && WallStructureRef.GeoPts.BottomFront.Y < 0.1; }
         }
 
         protected static double Sum(double[] values, int[] slots)

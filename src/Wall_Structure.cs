@@ -209,7 +209,8 @@ namespace CydaZo
       this.SelectFill = items.GetValue("SelectFill", false);
       this.CrushStoneOverBlock = items.GetValue("CrushStoneOverBlock", false);
       this.IFoS = new FactorsOfSafety(items.GetObjectItems("FactorsOfSafety"));
-      this.seisIFoS = new FactorsOfSafety(items.GetObjectItems("SeisFactorsOfSafety"));
+      this.seisIFoS = new FactorsOfSafety(true);
+      this.seisIFoS.LoadObjectData(items.GetObjectItems("SeisFactorsOfSafety"));
       this.OFoS = new FactorsOfSafety(items.GetObjectItems("OFoS"));
       this.seisOFoS = new FactorsOfSafety(items.GetObjectItems("seisOFoS"));
       this.Factors = new Factors(items.GetObjectItems("Factors"));

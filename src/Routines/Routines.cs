@@ -482,8 +482,9 @@ namespace CydaZo.Routines
 
         /// <summary>
         /// The courses above the top grid layer stand as a gravity wall. While the section's
-        /// reinforced design finds that part unstable, the top layer moves up a course, keeping at
-        /// least the top course above it.
+        /// reinforced design finds that part unstable, a copy of the top layer goes in a course
+        /// above it, keeping at least the top course above. The layers below keep their places, so
+        /// no gap widens past the spacing limit and no layer takes a larger share of the load.
         /// </summary>
         public static void CheckTopOfWall(Section section, WallStructure wallStructure)
         {
@@ -499,7 +500,8 @@ namespace CydaZo.Routines
                 if (above < 1)
                     break;
                 float y = wallStructure.WallRows[above].BlockOrigin.Y;
-                top.Origin = new PointF((float)(y * Math.Tan(wallStructure.Geometry.Batter)), y);
+                top = new Reinforcing(top) { Origin = new PointF((float)(y * Math.Tan(wallStructure.Geometry.Batter)), y) };
+                wallStructure.Reinforcing.Insert(0, top);
             }
             wallStructure.TopDesignCheck = false;
             GlobalVar.CheckTopOfWall = false;

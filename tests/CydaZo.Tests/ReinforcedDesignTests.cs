@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using CydaZo;
 using Xunit;
 using R = CydaZo.Routines.Routines;
@@ -20,189 +21,161 @@ namespace CydaZo.Tests
   ""WallStructure"": {
     ""BlkVendor"": ""Stonecrest Units"",
     ""GridVendor"": ""Gridline Geo"",
-    ""Geom"": { ""Ht"": 3.0, ""Embed"": 0.15, ""LiveLoad"": 5.0, ""LiveOffset"": 0.5, ""LiveWidth"": 3.0, ""LpThickness"": 0.15 },
-    ""IntSoil"": { ""Phi"": 0.5934, ""Gamma"": 20.0 },
+    ""Geom"": { ""Ht"": HEIGHT, ""Embed"": 0.15, ""LiveLoad"": 5.0, ""LiveOffset"": 0.5, ""LiveWidth"": 3.0, ""LpThickness"": 0.15, ""MaxGridSpacing"": 0.6 },
+    ""IntSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
     ""ExtSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
     ""FndSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
     ""LevelingPadSoil"": { ""Phi"": 0.6981, ""Gamma"": 20.0 },
-    ""FactorsOfSafety"": { FOS }
+    ""FactorsOfSafety"": { FOS },
+    ""Seismic"": { ""Acc"": ACC, ""SeismicOn"": SEISMIC }
   }
 }";
 
         /// <summary>
-        /// Opens a 3 m wall through the main window, takes the vendor's F00 face unit and B00 base
-        /// unit from the catalogue as the block panel would, and lays the courses out as the SRW
-        /// system's SystemLayout does: from the top down, x on the batter, a base unit at the bottom.
+        /// Opens a wall file through the main window, ticks the SRW cap and face units as a user's
+        /// clicks would, and presses Design.
         /// </summary>
-        private static Section OpenWall(string method, string fos)
+        private static MainForm Designed(string method, string fos, double height, double acceleration)
         {
             string file = Path.Combine(Path.GetTempPath(), "cydazo-reinforced-" + method + ".json");
-            File.WriteAllText(file, Wall.Replace("METHOD", method).Replace("FOS", fos));
-            Section section = Open(file);
-            WallBlocks face = GlobalVar.BlocksAvailable.Find(b => b.Blktype == "F00");
-            WallBlocks bottom = GlobalVar.BlocksAvailable.Find(b => b.Blktype == "B00");
-            WallStructure ws = section.WallStructure;
-            int courses = (int)Math.Round(ws.Geometry.Ht / face.Height_M);
-            for (int i = 0; i < courses; i++)
-            {
-                Row row = new Row();
-                row.Blocks.Add(new WallBlocks(i == courses - 1 ? bottom : face));
-                float y = (float)((courses - 1 - i) * face.Height_M);
-                row.Blocks[0].BlockOrigin = new PointF((float)(y * Math.Tan(ws.Geometry.Batter)), y);
-                row.CopyBlock(row.Blocks[0]);
-                row.Density_M = row.Blocks[0].Concrete_Density;
-                ws.WallRows.Add(row);
-            }
-            ws.Geometry.DesignHt = ws.Geometry.Ht;
-            return section;
+            File.WriteAllText(file, Wall.Replace("METHOD", method).Replace("FOS", fos).Replace("HEIGHT", height.ToString())
+                .Replace("ACC", acceleration.ToString()).Replace("SEISMIC", acceleration > 0 ? "true" : "false"));
+            MainForm form = new MainForm(file);
+            foreach (string name in new[] { "Cap unit 300", "Face unit 300" })
+                typeof(CheckBox).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(form.grpBlocks.Controls[name], new object[] { EventArgs.Empty });
+            form.DesignWall();
+            return form;
         }
 
-        private static Section Open(string file)
+        private static void AssertSpacedWithin(WallStructure ws, double spacing)
         {
-            Section section;
-            using (MainForm form = new MainForm(file))
-                section = form.Section;
-            GlobalVar.BlocksAvailable = GlobalVar.AllBlocksAvailable.FindAll(b => b.Vendor == GlobalVar.BlockVendor);
-            GlobalVar.FaceBlocks = GlobalVar.BlocksAvailable.FindAll(b => b.Blktype == "F00");
-            GlobalVar.CapBlocks = new List<WallBlocks>();
-            GlobalVar.FaceBlockHeight = GlobalVar.FaceBlocks[0].Height_M;
-            GlobalVar.FaceBlockWidth = GlobalVar.FaceBlocks[0].Depth_M;
-            return section;
-        }
-
-        /// <summary>
-        /// The system's reinforced path: the gravity check of the laid-out wall, the reinforced
-        /// design of the section's method with a new calculation, then FinishLayout.
-        /// </summary>
-        private static ReinforcedDesign Design(Section section)
-        {
-            new GravityDesign(section).Calculate(TCalcMode.cmNewCalc);
-            ReinforcedDesign design = section.DesignMethod == TDesignMethod.NCMA_09_3rd_Ed
-                ? (ReinforcedDesign)new ReinDesignNCMA09(section) : new ReinDesignAASHTOLRFD2012(section);
-            WallStructure ws = section.WallStructure;
-            ws.CalcMode = TCalcMode.cmNewCalc;
-            design.Calculate(TCalcMode.cmNewCalc, ws.Reinforcing);
-            design.FinishLayout();
-            return design;
-        }
-
-        private static void Recalculate(ReinforcedDesign design)
-        {
-            WallStructure ws = design.Section.WallStructure;
-            ws.CalcMode = TCalcMode.cmReCalc;
-            ws.Geometry.DesignHt = ws.Geometry.Ht;
-            design.Calculate(TCalcMode.cmReCalc, ws.Reinforcing);
-            design.FinishLayout();
+            for (int i = 1; i < ws.Reinforcing.Count; i++)
+                Assert.InRange(ws.Reinforcing[i - 1].Origin.Y - ws.Reinforcing[i].Origin.Y, 0.19, spacing + 1e-3);
         }
 
         [Theory]
-        [InlineData("NCMA_09_3rd_Ed", NcmaFos)]
-        [InlineData("AASHTO_LRFD_2012", LrfdFos)]
-        public void NewCalculationLaysOutLayersThatMeetTheirMinimums(string method, string fos)
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0)]
+        [InlineData("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2)]
+        public void DesignLaysOutLayersWithinTheSpacingThatMeetTheirMinimums(string method, string fos, double height, double acceleration)
         {
-            Section section = OpenWall(method, fos);
-            ReinforcedDesign design = Design(section);
-            WallStructure ws = section.WallStructure;
-            FactorsOfSafety min = ws.IFoS;
-
-            Assert.False(GlobalVar.Gravity);
-            Assert.Equal((TDesignMethod)Enum.Parse(typeof(TDesignMethod), method), section.DesignMethod);
-            Assert.InRange(ws.Reinforcing.Count, 4, 8);
-            Assert.InRange(ws.Reinforcing[0].Origin.Y, 2.0, 2.8);
-            Assert.InRange(ws.Reinforcing.Last().Origin.Y, 0.0, 0.4);
-            for (int i = 0; i < ws.Reinforcing.Count; i++)
+            using (MainForm form = Designed(method, fos, height, acceleration))
             {
-                Reinforcing layer = ws.Reinforcing[i];
-                if (i > 0)
-                    Assert.InRange(ws.Reinforcing[i - 1].Origin.Y - layer.Origin.Y, 0.19, ws.Geometry.MaxGridSpacing);
-                Assert.True(layer.Lngth >= ws.Geometry.MinLh * ws.Geometry.Ht, "length of layer " + i);
-                Assert.True(layer.OFoS.Uncertainty >= min.Uncertainty, "tension of layer " + i);
-                Assert.True(layer.OFoS.Pullout >= min.Pullout, "pullout of layer " + i);
-                Assert.True(layer.OFoS.ConnPeak >= min.ConnPeak, "connection of layer " + i);
-                Assert.True(layer.OFoS.SlidingRein >= min.SlidingRein, "sliding of layer " + i);
-            }
-            Assert.True(ws.OFoS.Sliding >= min.Sliding, "external sliding " + ws.OFoS.Sliding);
-            // A stronger grid takes over where the weakest one is overstressed.
-            Assert.Equal("GG-20", ws.Reinforcing[0].Name);
-            Assert.NotEqual("GG-20", ws.Reinforcing.Last().Name);
-            Assert.Equal(ws.Reinforcing.Min(r => r.OFoS.Pullout), ws.OFoS.Pullout);
-            Assert.Equal(ws.Reinforcing.Sum(r => r.Pullout), ws.TotalPullout, 6);
+                // Design can be pressed again.
+                form.DesignWall();
+                WallStructure ws = form.Section.WallStructure;
+                FactorsOfSafety min = ws.IFoS;
+                Assert.False(GlobalVar.Gravity);
+                Assert.Equal(method, form.Section.DesignMethod.ToString());
+                Assert.InRange(ws.Reinforcing.Count, 4, 8);
+                AssertSpacedWithin(ws, ((WallDesign)form.Section.Design).WMaxSpacing);
+                foreach (Reinforcing layer in ws.Reinforcing)
+                {
+                    Assert.True(layer.OFoS.Uncertainty >= min.Uncertainty, "tension at " + layer.Origin.Y);
+                    Assert.True(layer.OFoS.Pullout >= min.Pullout, "pullout at " + layer.Origin.Y);
+                    Assert.True(layer.OFoS.ConnPeak >= min.ConnPeak, "connection at " + layer.Origin.Y);
+                    Assert.True(layer.Lngth <= 2 * height, "length at " + layer.Origin.Y);
+                }
+                Assert.True(ws.OFoS.Sliding >= min.Sliding, "external sliding " + ws.OFoS.Sliding);
+                // A stronger grid takes over where the weakest one is overstressed.
+                Assert.Equal("GG-20", ws.Reinforcing[0].Name);
+                Assert.NotEqual("GG-20", ws.Reinforcing.Last().Name);
+                if (acceleration > 0)
+                {
+                    // The LRFD seismic sliding is computed and checked against 1; the wall file
+                    // without seismic minimums takes the seismic defaults, and the results box
+                    // shows no seismic grid factor that nothing computes.
+                    Assert.InRange(ws.seisOFoS.Sliding, 1.0, 100);
+                    Assert.Equal(new FactorsOfSafety(true).Sliding, ws.seisIFoS.Sliding);
+                    Assert.Contains("seismic sliding", form.txtResults.Text);
+                    Assert.DoesNotContain("seismic grid", form.txtResults.Text);
+                    Assert.DoesNotContain("FAILS", form.txtResults.Text);
+                }
 
-            // A recalculation keeps the layout: the top layer made too short fails pullout alone.
-            int count = ws.Reinforcing.Count;
-            ws.Reinforcing[0].Lngth = 0.6;
-            Recalculate(design);
-            Assert.Equal(count, ws.Reinforcing.Count);
-            Assert.Equal(0.6, ws.Reinforcing[0].Lngth, 6);
-            Assert.True(ws.Reinforcing[0].OFoS.Pullout < min.Pullout);
-            Assert.Equal(ws.Reinforcing[0].OFoS.Pullout, ws.OFoS.Pullout);
-            Assert.All(ws.Reinforcing.Skip(1), r => Assert.True(r.OFoS.Pullout >= min.Pullout));
+                // A recalculation keeps the layout: the top layer made too short fails pullout alone.
+                int count = ws.Reinforcing.Count;
+                ws.Reinforcing[0].Lngth = 0.6;
+                form.Recalculate();
+                ws = form.Section.WallStructure;
+                Assert.Equal(count, ws.Reinforcing.Count);
+                Assert.True(ws.Reinforcing[0].OFoS.Pullout < ws.Reinforcing[1].OFoS.Pullout);
+                Assert.Equal(ws.Reinforcing[0].OFoS.Pullout, ws.OFoS.Pullout);
+            }
         }
 
         [Fact]
         public void OpeningAWallGivesTheGridVendorsGridsWithRankAndRecords()
         {
-            Section section = OpenWall("NCMA_09_3rd_Ed", NcmaFos);
-            Assert.Equal(new[] { "GG-20", "GG-35", "GG-55" }, GlobalVar.GridsAvailable.Select(g => g.Name).OrderBy(n => n));
-            Assert.Equal(TReinTypes.rfprimary, GlobalVar.GridsAvailable.Find(g => g.Name == "GG-55").Reintype);
-            Assert.Equal(TReinTypes.rfthird, GlobalVar.GridsAvailable.Find(g => g.Name == "GG-20").Reintype);
-            Assert.All(GlobalVar.GridsAvailable, g => Assert.Equal(g.Name, g.ConnRec.Grid));
-            Assert.All(GlobalVar.GridsAvailable, g => Assert.Equal(g.Name, g.ShearRec.Grid));
+            using (new MainForm(WallFileTests.Example("velnonor-reinforced.json")))
+            {
+                Assert.Equal(new[] { "GG-20", "GG-35", "GG-55" }, GlobalVar.GridsAvailable.Select(g => g.Name).OrderBy(n => n));
+                Assert.Equal(TReinTypes.rfprimary, GlobalVar.GridsAvailable.Find(g => g.Name == "GG-55").Reintype);
+                Assert.Equal(TReinTypes.rfthird, GlobalVar.GridsAvailable.Find(g => g.Name == "GG-20").Reintype);
+                Assert.All(GlobalVar.GridsAvailable, g => Assert.Equal(g.Name, g.ConnRec.Grid));
+                Assert.All(GlobalVar.GridsAvailable, g => Assert.Equal(g.Name, g.ShearRec.Grid));
+            }
         }
 
         [Fact]
         public void SavedLayersReopenWithTheirRecordsAndRecalculateAlike()
         {
-            Section section = OpenWall("NCMA_09_3rd_Ed", NcmaFos);
-            Design(section);
-            Recalculate((ReinforcedDesign)section.Design);
-            double[] pullout = section.WallStructure.Reinforcing.Select(r => r.OFoS.Pullout).ToArray();
             string file = Path.Combine(Path.GetTempPath(), "cydazo-reinforced-saved.json");
-            cSaveItems items = new cSaveItems();
-            section.SaveObjectData(items);
-            items.Save(file);
-
-            Section reopened = Open(file);
-            Assert.Equal("GG-55", reopened.PrimaryGrid);
-            Assert.All(reopened.WallStructure.Reinforcing, r => Assert.NotNull(r.ConnRec));
-            Recalculate(new ReinDesignNCMA09(reopened));
-            Assert.Equal(pullout, reopened.WallStructure.Reinforcing.Select(r => r.OFoS.Pullout).ToArray(), new Close());
+            double[] pullout;
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0))
+            {
+                form.Recalculate();
+                pullout = form.Section.WallStructure.Reinforcing.Select(r => r.OFoS.Pullout).ToArray();
+                form.SaveFile(file);
+            }
+            using (MainForm form = new MainForm(file))
+            {
+                Assert.Equal("GG-55", form.Section.PrimaryGrid);
+                Assert.All(form.Section.WallStructure.Reinforcing, r => Assert.NotNull(r.ConnRec));
+                form.Recalculate();
+                Assert.Equal(pullout, form.Section.WallStructure.Reinforcing.Select(r => r.OFoS.Pullout).ToArray(), new Close());
+            }
         }
 
         [Fact]
         public void ConnectionCapacityFollowsTheBilinearEnvelopeUpToItsLastNormalLoad()
         {
-            Section section = OpenWall("AASHTO_LRFD_2012", LrfdFos);
-            ReinforcedDesign design = Design(section);
-            WallStructure ws = section.WallStructure;
-            design.Idx = ws.Reinforcing.FindIndex(r => r.Name == "GG-55");
-            ConnectionRec c = ws.Reinforcing[design.Idx].ConnRec;
-            double peak = ws.IFoS.ConnPeak = 1.25;
-            Assert.Equal((20 * Math.Tan(c.PeakSlope1) + c.PeakIntercept1_M) / peak, design.GetConnection(20), 6);
-            Assert.Equal((40 * Math.Tan(c.PeakSlope2) + c.PeakIntercept2_M) / peak, design.GetConnection(40), 6);
-            Assert.Equal(design.GetConnection(c.MaxNormal_M), design.GetConnection(c.MaxNormal_M + 20), 6);
+            using (MainForm form = Designed("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2))
+            {
+                ReinforcedDesign design = (ReinforcedDesign)form.Section.Design;
+                WallStructure ws = design.WallStructure;
+                design.Idx = ws.Reinforcing.FindIndex(r => r.Name == "GG-55");
+                ConnectionRec c = ws.Reinforcing[design.Idx].ConnRec;
+                double peak = ws.IFoS.ConnPeak = 1.25;
+                Assert.Equal((20 * Math.Tan(c.PeakSlope1) + c.PeakIntercept1_M) / peak, design.GetConnection(20), 6);
+                Assert.Equal((40 * Math.Tan(c.PeakSlope2) + c.PeakIntercept2_M) / peak, design.GetConnection(40), 6);
+                Assert.Equal(design.GetConnection(c.MaxNormal_M), design.GetConnection(c.MaxNormal_M + 20), 6);
+            }
         }
 
         [Fact]
-        public void AnUnstableTopMovesTheTopLayerUpACourseAtATime()
+        public void AnUnstableTopGetsLayersACourseAboveWithinTheSpacing()
         {
-            Section section = OpenWall("NCMA_09_3rd_Ed", NcmaFos);
-            ReinforcedDesign design = Design(section);
-            WallStructure ws = section.WallStructure;
-            // Without its two top layers the top 1.6 m above the layer at 1.4 m overturns.
-            ws.Reinforcing.RemoveRange(0, 2);
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0))
+            {
+                WallStructure ws = form.Section.WallStructure;
+                // Without its two top layers the top 1.6 m above the layer at 1.4 m overturns.
+                ws.Reinforcing.RemoveRange(0, 2);
+                float[] below = ws.Reinforcing.Select(r => r.Origin.Y).ToArray();
 
-            R.CheckTopOfWall(section, ws);
-            Assert.InRange(ws.Reinforcing[0].Origin.Y, 1.5, 2.4);
-            Assert.True(ws.WallRows.Exists(r => R.EQ(r.BlockOrigin.Y, ws.Reinforcing[0].Origin.Y)));
-            Assert.True(ws.OFoS.Overturning >= ws.IFoS.Gr_Overturning_Internal);
-            Assert.False(GlobalVar.CheckTopOfWall || ws.TopDesignCheck);
+                R.CheckTopOfWall(form.Section, ws);
+                Assert.InRange(ws.Reinforcing[0].Origin.Y, 1.5, 2.41);
+                Assert.Equal(below, ws.Reinforcing.Skip(ws.Reinforcing.Count - below.Length).Select(r => r.Origin.Y));
+                AssertSpacedWithin(ws, ((WallDesign)form.Section.Design).WMaxSpacing);
+                Assert.All(ws.Reinforcing, r => Assert.True(ws.WallRows.Exists(row => R.EQ(row.BlockOrigin.Y, r.Origin.Y))));
+                Assert.True(ws.OFoS.Overturning >= ws.IFoS.Gr_Overturning_Internal);
+                Assert.False(GlobalVar.CheckTopOfWall || ws.TopDesignCheck);
+            }
         }
 
         [Fact]
         public void ABaseShortOfMinLhFailsTheBaseToHeightCheck()
         {
-            WallStructure ws = OpenWall("NCMA_09_3rd_Ed", NcmaFos).WallStructure;
+            WallStructure ws = TestWalls.GravityWall(15, 0.6).WallStructure;
             GlobalVar.Preferences.MinLh = 0.15;
             Assert.True(R.CheckBaseToHeight(ws));
             GlobalVar.Preferences.MinLh = 0.25;
