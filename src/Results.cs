@@ -21,7 +21,7 @@ namespace CydaZo
         public double SumV, SumH, SumVs, SumHs;
         public double SumMr, SumMo, SumMrS, SumMoS, SumMrC, SumMoC, SumMrSC, SumMoSC;
         public double SumMomRe, SumMomDr, SumMomReS, SumMomDrS, SumMomReC, SumMomDrC, SumMomReSC, SumMomDrSC;
-        public double SumForcesDr, SumForcesDrS, SumForcesReS;
+        public double SumForcesDr, SumForcesDrS;
 
         public double SumVLRFD_S1aSldng, SumVLRFD_S1aEcc, SumVLRFD_S1b, SumVLRFD_Service;
         public double SumVsLRFD_S1a, SumVsLRFD_S1b, SumVsLRFD_Service;
