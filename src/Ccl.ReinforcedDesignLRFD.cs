@@ -138,6 +138,10 @@ namespace CydaZo
             WallStructure.ResultData.LenY[14] = 1.0f / 3.0f * (0.5d * WallStructure.GetMechanicalHt()) * Math.Tan(WallStructure.Geometry.SlopeAngle) + WallStructure.Geometry.DesignHt;
             WallStructure.ResultData.LenX[15] = 0.5d * WallStructure.GetMechanicalHt();                                                     // Distance across Compressible Material
             WallStructure.ResultData.LenY[15] = WallStructure.GetMechanicalHt();
+            // Seismic thrust FPae: on the back of the reinforced zone along the batter, as slot 9,
+            // at half the height it is computed over.
+            WallStructure.ResultData.LenY[16] = 0.5d * WallStructure.GetMechanicalHt();
+            WallStructure.ResultData.LenX[16] = WallStructure.GeoPts.CalcReinEndBottom.X + WallStructure.ResultData.LenY[16] * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
 
             // This is the midpoint of the uniform load strip in both X and Y.
             WallStructure.ResultData.LenX[18] = (this.WallStructure.GeoPts.UniformOffset.X + this.WallStructure.GeoPts.UniformWidth.X) / 2f;

@@ -1844,6 +1844,7 @@ namespace CydaZo
                                     wallStructure.Geometry.Ht - wallStructure.GeoPts.BottomBack.Y
                                 ));
                                 found = true;
+                                break;
                             }
                         }
                         if (!found)

@@ -23,8 +23,6 @@ namespace CydaZo
             CalcInitialize(Section, WallStructureRef);
             WallStructure ws = WallStructureRef;
             bool seismic = ws.Seismic.SeismicOn;
-            if (seismic)
-                SetupSeismic();
             CalcGeometry(ws.Geometry.DesignHt);
             R.AddSoilBlocks(Section, ws);
             CalcEarthForces(ws);

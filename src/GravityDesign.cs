@@ -86,6 +86,8 @@ namespace CydaZo
             // analysis are not carried over.
             WallStructureRef.InternalEP.FRho = 0.0;
             WallStructureRef.InternalEP.FRho_S = 0.0;
+            if (WallStructureRef.Seismic.SeismicOn)
+                SetupSeismic();
         }
 
         /// <summary>

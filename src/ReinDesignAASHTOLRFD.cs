@@ -835,7 +835,7 @@ namespace CydaZo
                 SumForces();
                 CalcSliding();
 
-                if (!(Section.WallStructure.Seismic.SeismicOn))
+                if (!(Section.WallStructure.Seismic.SeismicOn && Section.DesignType == TDesign.LRFD))
                 {
                     resultState = Math.Min(Math.Round(WallStructure.OFoS.Sliding, 2),
                         Math.Round(WallStructure.OFoS.SlidingFndn, 2));

@@ -443,6 +443,7 @@ namespace CydaZo
 				Fs = System.Math.Min(WallStructure.OFoS.Sliding, WallStructure.OFoS.SlidingFndn);
 				if (WallStructure.Seismic.SeismicOn == true)
 				{
+					CalcSeismicExt();
 					sslgthS = WallStructure.seisOFoS.Sliding;
 					if (Fs < WallStructure.IFoS.Sliding || sslgthS < WallStructure.seisIFoS.Sliding)
 					{

@@ -45,6 +45,14 @@ namespace CydaZo
                         this.WallStructure.Reinforcing[this.Idx].Tmax_Water = 0.0;
                     }
                 }
+                // seismic T reqts:
+                if (this.WallStructure.Seismic.SeismicOn)
+                {
+                    // The seismic pass runs before the static one, so Srs_po keeps the seismic
+                    // Tmax_po, and the static pass below leaves Tmax and Tmax_po static and scaled.
+                    this.CalcGridPressure(this.WallStructure.Reinforcing[this.Idx].VertCenter, true, this.WallStructure.Reinforcing[this.Idx]);
+                    this.WallStructure.Reinforcing[this.Idx].Srs_po = this.WallStructure.Reinforcing[this.Idx].Tmax_po;
+                }
                 //stat pressures
                 this.CalcGridPressure(this.WallStructure.Reinforcing[this.Idx].VertCenter, false, this.WallStructure.Reinforcing[this.Idx]);
                 // Water pressure is added before the band scaling below, so it is multiplied by
@@ -86,14 +94,6 @@ namespace CydaZo
                 this.WallStructure.Reinforcing[this.Idx].Tmax_PasUnformdl *= (this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc);
                 this.WallStructure.Reinforcing[this.Idx].Tmax_PaC *= (this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc);
 
-                // seismic T reqts:
-                if (this.WallStructure.Seismic.SeismicOn)
-                {
-                    // The seismic pass runs after the static results are scaled, and Srs_po takes
-                    // the Tmax_po value left by that call.
-                    this.CalcGridPressure(this.WallStructure.Reinforcing[this.Idx].VertCenter, true, this.WallStructure.Reinforcing[this.Idx]);
-                    this.WallStructure.Reinforcing[this.Idx].Srs_po = this.WallStructure.Reinforcing[this.Idx].Tmax_po;
-                }
                 
                 // grayfill
                 double intRho = this.WallStructure.InternalEP.FRho;

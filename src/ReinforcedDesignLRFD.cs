@@ -256,6 +256,7 @@ namespace CydaZo
                 WallStructure.ResultData.FreinLength =
                     WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1]
                                              .Lngth;
+                CalcReactions(0.0, WallStructure.ResultData.FreinLength);
                 CalcSlidingRein();
                 SetGeogridLayout();
                 underGeoGrids = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 4f;

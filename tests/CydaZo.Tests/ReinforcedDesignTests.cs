@@ -48,6 +48,9 @@ namespace CydaZo.Tests
             return form;
         }
 
+        private static double[] SeismicFactors(WallStructure ws) =>
+            new[] { ws.seisOFoS.Sliding, ws.seisOFoS.Overturning, ws.seisOFoS.SlidingRein, ws.seisOFoS.Bearing };
+
         private static void AssertSpacedWithin(WallStructure ws, double spacing)
         {
             for (int i = 1; i < ws.Reinforcing.Count; i++)
@@ -57,6 +60,7 @@ namespace CydaZo.Tests
         [Theory]
         [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0)]
         [InlineData("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2)]
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.2)]
         public void DesignLaysOutLayersWithinTheSpacingThatMeetTheirMinimums(string method, string fos, double height, double acceleration)
         {
             using (MainForm form = Designed(method, fos, height, acceleration))
@@ -82,7 +86,7 @@ namespace CydaZo.Tests
                 Assert.NotEqual("GG-20", ws.Reinforcing.Last().Name);
                 if (acceleration > 0)
                 {
-                    // The LRFD seismic sliding is computed and checked against 1; the wall file
+                    // The seismic sliding is computed and checked; the wall file
                     // without seismic minimums takes the seismic defaults, and the results box
                     // shows no seismic grid factor that nothing computes.
                     Assert.InRange(ws.seisOFoS.Sliding, 1.0, 100);
@@ -90,6 +94,12 @@ namespace CydaZo.Tests
                     Assert.Contains("seismic sliding", form.txtResults.Text);
                     Assert.DoesNotContain("seismic grid", form.txtResults.Text);
                     Assert.DoesNotContain("FAILS", form.txtResults.Text);
+
+                    // Recalculate rechecks the designed wall to the same seismic factors.
+                    double[] designed = SeismicFactors(ws);
+                    form.Recalculate();
+                    ws = form.Section.WallStructure;
+                    Assert.Equal(designed, SeismicFactors(ws), new Close());
                 }
 
                 // A recalculation keeps the layout: the top layer made too short fails pullout alone.
