@@ -154,7 +154,8 @@ namespace CydaZo
                WallStructure.ResultData.Weight[5] = 0.5 * (WallStructure.GeoPts.SlopeOff.X - WallStructure.GeoPts.SlopeToe.X) * (WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.SlopeToe.Y) * WallStructure.InternalSoil.Gamma;
             }
          }
-         // Weight of backslope above backslope breakpoint
+         // Weight of backslope above backslope breakpoint; none where the zone ends before it
+         WallStructure.ResultData.Weight[6] = 0;
          if (WallStructure.GeoPts.SlopeOff.X < WallStructure.GeoPts.CalcReinEndTop.X)
          {
             WallStructure.ResultData.Weight[6] = (WallStructure.GeoPts.CalcReinEndTop.X - WallStructure.GeoPts.SlopeOff.X) * (WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y) * WallStructure.InternalSoil.Gamma;

@@ -12,11 +12,15 @@ namespace CydaZo
         {
             #region TestLayer
             bool result = false;
+            // CalcGridPressure resets DesignHt to the layer's depth; every pass starts from the
+            // DesignHt held on entry, so a retest takes the surcharge terms of the first try.
+            double designHt = this.WallStructure.Geometry.DesignHt;
             // The loop repeats only after the primary spacing is tightened or a stronger grid is
             // swapped in; every other path returns, so each pass re-tests the same layer with new
             // settings.
             while (!this.Abort)
             {
+                this.WallStructure.Geometry.DesignHt = designHt;
                 // The tributary band must be set first, because the water term, the pressure call
                 // and the force scaling below all read VertSection and VertCenter.
                 this.SetVerticalSection();

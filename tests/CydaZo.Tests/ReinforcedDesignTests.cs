@@ -21,7 +21,7 @@ namespace CydaZo.Tests
   ""WallStructure"": {
     ""BlkVendor"": ""Stonecrest Units"",
     ""GridVendor"": ""Gridline Geo"",
-    ""Geom"": { ""Ht"": HEIGHT, ""Embed"": 0.15, ""LiveLoad"": 5.0, ""LiveOffset"": 0.5, ""LiveWidth"": 3.0, ""LpThickness"": 0.15, ""MaxGridSpacing"": 0.6 },
+    ""Geom"": { ""Ht"": HEIGHT, ""Embed"": 0.15, ""LiveLoad"": 5.0, ""LiveOffset"": 0.5, ""LiveWidth"": 3.0, ""LpThickness"": 0.15, ""MaxGridSpacing"": 0.6, ""SlopeAngle"": SLOPE, ""SlopeLength"": 3.0 },
     ""IntSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
     ""ExtSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
     ""FndSoil"": { ""Phi"": 0.5236, ""Gamma"": 19.0 },
@@ -35,11 +35,11 @@ namespace CydaZo.Tests
         /// Opens a wall file through the main window, ticks the SRW cap and face units as a user's
         /// clicks would, and presses Design.
         /// </summary>
-        private static MainForm Designed(string method, string fos, double height, double acceleration)
+        private static MainForm Designed(string method, string fos, double height, double acceleration, double slope = 0)
         {
             string file = Path.Combine(Path.GetTempPath(), "cydazo-reinforced-" + method + ".json");
             File.WriteAllText(file, Wall.Replace("METHOD", method).Replace("FOS", fos).Replace("HEIGHT", height.ToString())
-                .Replace("ACC", acceleration.ToString()).Replace("SEISMIC", acceleration > 0 ? "true" : "false"));
+                .Replace("ACC", acceleration.ToString()).Replace("SLOPE", slope.ToString()).Replace("SEISMIC", acceleration > 0 ? "true" : "false"));
             MainForm form = new MainForm(file);
             foreach (string name in new[] { "Cap unit 300", "Face unit 300" })
                 typeof(CheckBox).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -48,8 +48,9 @@ namespace CydaZo.Tests
             return form;
         }
 
-        private static double[] SeismicFactors(WallStructure ws) =>
-            new[] { ws.seisOFoS.Sliding, ws.seisOFoS.Overturning, ws.seisOFoS.SlidingRein, ws.seisOFoS.Bearing };
+        private static double[] Factors(WallStructure ws) =>
+            new[] { ws.OFoS.Sliding, ws.OFoS.Overturning, ws.OFoS.SlidingRein, ws.seisOFoS.Sliding, ws.seisOFoS.Overturning, ws.seisOFoS.SlidingRein }
+                .Concat(ws.Reinforcing.SelectMany(r => new[] { r.OFoS.Uncertainty, r.OFoS.Pullout, r.OFoS.ConnPeak, r.OFoS.SlidingRein })).ToArray();
 
         private static void AssertSpacedWithin(WallStructure ws, double spacing)
         {
@@ -58,12 +59,13 @@ namespace CydaZo.Tests
         }
 
         [Theory]
-        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0)]
-        [InlineData("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2)]
-        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.2)]
-        public void DesignLaysOutLayersWithinTheSpacingThatMeetTheirMinimums(string method, string fos, double height, double acceleration)
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0, 0.0)]
+        [InlineData("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2, 0.0)]
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.2, 0.0)]
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0, 0.314)]
+        public void DesignLaysOutLayersWithinTheSpacingThatMeetTheirMinimums(string method, string fos, double height, double acceleration, double slope)
         {
-            using (MainForm form = Designed(method, fos, height, acceleration))
+            using (MainForm form = Designed(method, fos, height, acceleration, slope))
             {
                 // Design can be pressed again.
                 form.DesignWall();
@@ -94,13 +96,13 @@ namespace CydaZo.Tests
                     Assert.Contains("seismic sliding", form.txtResults.Text);
                     Assert.DoesNotContain("seismic grid", form.txtResults.Text);
                     Assert.DoesNotContain("FAILS", form.txtResults.Text);
-
-                    // Recalculate rechecks the designed wall to the same seismic factors.
-                    double[] designed = SeismicFactors(ws);
-                    form.Recalculate();
-                    ws = form.Section.WallStructure;
-                    Assert.Equal(designed, SeismicFactors(ws), new Close());
                 }
+
+                // Recalculate rechecks the designed wall to the same factors.
+                double[] designed = Factors(ws);
+                form.Recalculate();
+                ws = form.Section.WallStructure;
+                Assert.Equal(designed, Factors(ws), new Close());
 
                 // A recalculation keeps the layout: the top layer made too short fails pullout alone.
                 int count = ws.Reinforcing.Count;
