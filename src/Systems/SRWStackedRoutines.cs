@@ -415,9 +415,9 @@ namespace CydaZo.Systems
 
                         int bindex = StackedSystemRoutines.GetBlockIndex(wb.Blktype);
 
-                        // Only the block chosen here becomes FirstFace and later F00. Other face
-                        // blocks are still added to the set.
-                        if (GlobalVar.FirstFace == "" || bindex < face_block_index)
+                        // Only the block chosen here, the one with the lowest type number, becomes
+                        // FirstFace and later F00. Other face blocks are still added to the set.
+                        if (GlobalVar.FirstFace == "" || bindex < StackedSystemRoutines.GetBlockIndex(GlobalVar.FirstFace))
                         {
                             face_block_index = AssignBlock(wb);
                             GlobalVar.FirstFace = wb.Blktype;

@@ -116,10 +116,12 @@ namespace CydaZo.Systems
                     }
 
                     // The ratio uses the candidate's Depth_M against the design height; for
-                    // example, with a 0.6 m depth, a 2.0 m height gives 0.3.
-                    if (block.Depth_M / designHt < GlobalVar.Preferences.MinLh)
+                    // example, with a 0.6 m depth, a 2.0 m height gives 0.3. The first block that
+                    // meets it is taken, or the last of the family when none does.
+                    blocki = i;
+                    if (block.Depth_M / designHt >= GlobalVar.Preferences.MinLh)
                     {
-                        blocki = i;
+                        break;
                     }
                 }
             }
@@ -204,7 +206,7 @@ namespace CydaZo.Systems
             {
                 // use C0D for last row if the height is greater than base block plus 1/4 height of capping block
                 // otherwise there is 1/2 of a F capping and that can't be built.
-                if (height - total > bhd2)
+                if (height - total > bhd4)
                     code += code == "" ? "C0D" : ",C0D";
                 else
                     code += code == "" ? "C00" : ",C00";

@@ -1064,7 +1064,7 @@ namespace CydaZo.Systems
                string prefix = g.Substring( 0, 1 );
                Row newRow = null;
 
-               if ( prefix == "T" && VELNONORStackedRoutines.TopOption == VELNONORStackedTopOptionType.TopBlock2412 )
+               if ( prefix == "T" && ( VELNONORStackedRoutines.TopOption == VELNONORStackedTopOptionType.Full || VELNONORStackedRoutines.TopOption == VELNONORStackedTopOptionType.Half ) )
                {
                   newRow = FindBlock( g, minDepth ); // search for a stack code label in the blocks list
                }

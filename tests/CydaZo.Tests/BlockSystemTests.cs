@@ -79,6 +79,13 @@ namespace CydaZo.Tests
                 Assert.Equal(0.2, GlobalVar.FaceBlockHeight);
                 Assert.Equal(new[] { "Cap unit 300" }, GlobalVar.CapBlocks.Select(b => b.LongName));
             }
+            // The face unit of the lowest type number is the face unit, whatever sits before it.
+            using (MainForm form = Open("srw-gravity.json", "Cap unit 300", "Stepped cap unit", "Face unit 300"))
+            {
+                Assert.True(form.SetBlocksAvailable());
+                Assert.Equal(2, SRWStackedRoutines.Tags.F00);
+                Assert.Equal("Face unit 300", GlobalVar.FaceBlocks[0].LongName);
+            }
         }
 
         [Fact]
@@ -230,6 +237,7 @@ namespace CydaZo.Tests
         [Theory]
         [InlineData(0.85, new[] { "Cap unit 300", "Stepped cap unit" }, "F,F,F,F,C00")]
         [InlineData(0.95, new[] { "Cap unit 300", "Stepped cap unit" }, "F,F,F,F,C0D")]
+        [InlineData(0.88, new[] { "Cap unit 300", "Stepped cap unit" }, "F,F,F,F,C0D")]
         [InlineData(0.95, new[] { "Cap unit 300" }, "F,F,F,F,F,C00")]
         [InlineData(0.85, new[] { "Cap unit 300" }, "F,F,F,F,C00")]
         [InlineData(0.8, new[] { "Stepped cap unit" }, "F,F,F,C0D")]
@@ -266,6 +274,13 @@ namespace CydaZo.Tests
                 Assert.Contains("Face unit 900", form.txtResults.Text);
                 Assert.DoesNotContain("FAILS", form.txtResults.Text);
             }
+            // A course shorter than MinLh of the height above it takes the first deeper unit long enough.
+            using (MainForm form = Open("srw-gravity.json", "Cap unit 300", "Face unit 300"))
+            {
+                GlobalVar.Preferences.MinLh = 1.0;
+                form.DesignWall();
+                Assert.Equal(new[] { "C00", "F00", "F01", "F02", "F03", "F03", "F03" }, Courses(form.Section));
+            }
         }
 
         [Fact]
@@ -278,6 +293,14 @@ namespace CydaZo.Tests
                 form.DesignWall();
                 Assert.Equal(new[] { "C00", "F00", "F00", "B00" }, Courses(form.Section));
                 AssertPasses(form.Section.WallStructure);
+            }
+            // A half step top ends the stack with its own code.
+            using (MainForm form = Open("velnonor-reinforced.json", "Half step top unit", "Face unit 500", "Base unit 1000"))
+            {
+                form.Section.Gravity = true;
+                form.Section.WallStructure.Geometry.Ht = 1.0;
+                form.DesignWall();
+                Assert.Equal(new[] { "T0H", "F00", "F00", "B00" }, Courses(form.Section));
             }
         }
 
