@@ -31,7 +31,7 @@ namespace CydaZo
                 if ((!topselected) && (!Lselected))                                     // if no radio button was checked, check the first one
                 {
                     RadioButton r = ButtonBox.Controls[0] as RadioButton;
-                    r.Checked = true;
+                    if (r != null) r.Checked = true;                                    // a list with no radio buttons starts with a check box
                     topselected = true;
                 }
             }
@@ -262,7 +262,7 @@ namespace CydaZo
             if (count > 0)
             {
                 int height = ButtonBox.Controls[0].Height;
-                ButtonBox.Height = Convert.ToInt32((Math.Max(cols2, cols3) * height));
+                ButtonBox.Height = Convert.ToInt32(((Math.Max(cols1, Math.Max(cols2, cols3)) + 1) * 1.3 * height));   // rows are 1.3 heights apart, one row down
                 ButtonBox.Width = 160;
             }
             SetTopRadio();

@@ -512,10 +512,10 @@ namespace CydaZo.Systems
                                 Y4 = pt.Y;
                                 break;
                             }
-                            // Inside this reverse search, X1/Y3 are never advanced, so the
-                            // interpolation always starts from the column's left base point.
-                            X2 = bscr.RightX;
-                            Y4 = bscr.RightYBase;
+                            // As in the top search above, the point passed becomes the other
+                            // bracket of the interpolation.
+                            X1 = pt.X;
+                            Y3 = pt.Y;
                         }
 
                         BW = Y4 - Y3;

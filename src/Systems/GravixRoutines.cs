@@ -28,7 +28,7 @@ namespace CydaZo.Systems
                 if ((!topselected) && (!Lselected))
                 {
                     RadioButton r = ButtonBox.Controls[0] as RadioButton;
-                    r.Checked = true;
+                    if (r != null) r.Checked = true;
                     topselected = true;
                 }
             }
@@ -243,7 +243,7 @@ namespace CydaZo.Systems
             if (count > 0)
             {
                 int height = ButtonBox.Controls[0].Height;
-                ButtonBox.Height = Convert.ToInt32((Math.Max(cols2, cols3) * height));
+                ButtonBox.Height = Convert.ToInt32(((Math.Max(cols1, Math.Max(cols2, cols3)) + 1) * 1.3 * height));
                 ButtonBox.Width = 200;
             }
             SetTopRadio();

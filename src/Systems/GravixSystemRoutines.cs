@@ -34,9 +34,9 @@ namespace CydaZo.Systems
             int n = code.Length;
             foreach (BlockRec b in GlobalVar.BlocksAvailable)
             {
-                // This is a prefix match against the first n characters. It throws if any Blktype
-                // is shorter than the code. The first match in list order wins.
-                if (b.Blktype.Substring(0, n) == code) return b.Height_M;
+                // This is a prefix match against the first n characters; a Blktype shorter than
+                // the code does not match. The first match in list order wins.
+                if (b.Blktype.Length >= n && b.Blktype.Substring(0, n) == code) return b.Height_M;
             }
             return 1.0;
         }
@@ -54,7 +54,7 @@ namespace CydaZo.Systems
             {
                 // Same prefix rule as GetBlockHeight: the first block whose type starts with the
                 // code wins, and 1.0 is returned when none matches.
-                if (b.Blktype.Substring(0, n) == code) return b.Width_M;
+                if (b.Blktype.Length >= n && b.Blktype.Substring(0, n) == code) return b.Width_M;
             }
             return 1.0;
         }
@@ -77,15 +77,16 @@ namespace CydaZo.Systems
                 if (c is CheckBox)
                 {
                     CheckBox checkb = c as CheckBox;
-                    // Leveling boxes are shown only when Top is not the chosen radio, and top
-                    // boxes only when it is. The E90 combo follows the E90 radio.
+                    // Leveling boxes are shown and enabled only when Top is not the chosen radio,
+                    // and top boxes only when it is, so hidden boxes add no blocks. The E90 combo
+                    // follows the E90 radio.
                     if (checkb.Text[0] == 'L')
                     {
-                        checkb.Visible = (rb.Text != "Top");
+                        checkb.Visible = checkb.Enabled = (rb.Text != "Top");
                     }
                     if (checkb.Text[0] == 'T')
                     {
-                        checkb.Visible = (rb.Text == "Top");
+                        checkb.Visible = checkb.Enabled = (rb.Text == "Top");
                     }
                 }
                 else
@@ -375,9 +376,9 @@ namespace CydaZo.Systems
                 int index = cb.Items.Add(prefix + ": "+ e);
                 if (e == s1) cb.SelectedIndex = index;
             }
-            // With no stored selection, the second item is picked, so this needs at least two
-            // comma-separated values.
-            if (s1 == "" && strs.Length > 0)  cb.SelectedIndex = 1;
+            // With no stored selection, the second item is picked, or the only one when there
+            // is a single value.
+            if (s1 == "" && strs.Length > 0)  cb.SelectedIndex = Math.Min(1, strs.Length - 1);
 
             cb.Location = new Point(offset, locationy);
             cb.Width = 130;
@@ -613,11 +614,11 @@ namespace CydaZo.Systems
                 {
                     // The combo entry after the ':' is read in inches, converted to feet and then
                     // to metres. The same text is stored back after the '|' so that the selection
-                    // is restored next time. A leading space is kept in that text, since the item
-                    // was built as "prefix: value".
+                    // is restored next time. The leading space of "prefix: value" is trimmed so
+                    // that it matches the listed value.
                     wb1.TopExpose = Util.ft_mt(Util.in_ft(Convert.ToDouble(toppart)));
                     string[] strs = wb1.TopExposed.Split(new char[] { '|' });
-                    wb1.TopExposed = strs[0] + "|" + toppart;
+                    wb1.TopExposed = strs[0] + "|" + toppart.Trim();
                 }
                 else
                 {

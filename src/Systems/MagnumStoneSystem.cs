@@ -226,7 +226,7 @@ namespace CydaZo.Systems
                         // from the wall top.
                         if (j == 0 && blockType == "C")
                         {
-                            y -= 4.0; //Cap Unit
+                            y -= Util.ft_mt(4); //Cap Unit
                             row.Origin = new PointF(0, (float)y);
                             row.Blocks[0].BlockOrigin = row.Origin;
                             row.Blocks[0].Height_M = Util.ft_mt(4);

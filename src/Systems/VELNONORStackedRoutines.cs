@@ -180,7 +180,6 @@ namespace CydaZo.Systems
 			{
 				// A name ending "NF}" starts disabled even when it has no leader.
 				cb.Enabled= name.EndsWith("NF}") ? false:true;
-				cb.Click += new EventHandler(StackedSystemRoutines.BlockCheck_Click);
 			}
 			else
 			{
