@@ -327,10 +327,19 @@ namespace CydaZo
                     {
                         double WallN_depth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
 
-                        // The tuple returned here is not read; the vertical parts below use the
-                        // unreduced water and surcharge values.
+                        // The water and surcharge thrusts are redistributed for cohesion, and the
+                        // returned values replace the locals; the cohesion is then taken up in them.
                         var distributedData = Routines.Routines.DistributeFPaCWater(
                             fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, WallN_depth, WallStructureRef.Geometry.DesignHt);
+
+                        fPaw1 = distributedData.Item1;
+                        fPaw2 = distributedData.Item2;
+                        fPaw3 = distributedData.Item3;
+                        fPqLL = distributedData.Item4;
+                        fPqLL2 = distributedData.Item5;
+                        fPqDL = distributedData.Item6;
+                        fPqDL2 = distributedData.Item7;
+                        fPaC = 0;
 
                         eprExt.FPaT = fPaw1 + fPaw2 + fPaw3 + fPqLL + fPqLL2 + fPqDL + fPqDL2 + fPaSUniform - fPaC;
 
@@ -338,9 +347,10 @@ namespace CydaZo
                         // sin(ResultAngle), e.g. 10 at 0.35 rad gives about 3.43.
                         rd.Vert[9] = (fPaw1 + fPaw2 + fPaw3) * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[11] = fPqDL * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[19] = fPaSUniform * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[30] = fPqDL2 * Math.Sin(eprExt.ResultAngle);
-                        rd.Vert[10] = fPqLL * Math.Sin(eprExt.ResultAngle);
-                        rd.Vert[25] = fPqLL2 * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[10] = WallStructureRef.Geometry.LiveLoadBoussinesq ? 0 : fPqLL * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[25] = WallStructureRef.Geometry.LiveLoad2Boussinesq ? 0 : fPqLL2 * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[31] = fPaC * Math.Sin(eprExt.ResultAngle);
                     }
                 }
@@ -378,9 +388,10 @@ namespace CydaZo
 
                         rd.Vert[9] = fPa * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[11] = fPqDL * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[19] = fPaSUniform * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[30] = fPqDL2 * Math.Sin(eprExt.ResultAngle);
-                        rd.Vert[10] = fPqLL * Math.Sin(eprExt.ResultAngle);
-                        rd.Vert[25] = fPqLL2 * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[10] = WallStructureRef.Geometry.LiveLoadBoussinesq ? 0 : fPqLL * Math.Sin(eprExt.ResultAngle);
+                        rd.Vert[25] = WallStructureRef.Geometry.LiveLoad2Boussinesq ? 0 : fPqLL2 * Math.Sin(eprExt.ResultAngle);
                         rd.Vert[31] = fPaC * Math.Sin(eprExt.ResultAngle);
                     }
                 }
@@ -690,11 +701,20 @@ namespace CydaZo
 
                         double WallN_depth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
 
-                        // The returned tuple is not used; the slots below take the unreduced
-                        // values.
+                        // The redistributed values replace the locals, so the slots below take
+                        // the cohesion-reduced thrusts.
                         var resultTuple = Routines.Routines.DistributeFPaCWater(
                             fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, WallN_depth,
                             WallStructureRef.Geometry.DesignHt);
+
+                        fPaw1 = resultTuple.Item1;
+                        fPaw2 = resultTuple.Item2;
+                        fPaw3 = resultTuple.Item3;
+                        fPqLL = resultTuple.Item4;
+                        fPqLL2 = resultTuple.Item5;
+                        fPqDL = resultTuple.Item6;
+                        fPqDL2 = resultTuple.Item7;
+                        fPaC = 0;
 
                         eprExt.FPaT = fPaw1 + fPaw2 + fPaw3 + fPqLL + fPqLL2 + fPqDL + fPqDL2 + fPaSUniform - fPaC;
 
@@ -709,12 +729,12 @@ namespace CydaZo
                         if (!WallStructureRef.Geometry.LiveLoadBoussinesq)
                             rd.Horiz[10] = fPqLL * Math.Cos(eprExt.ResultAngle);
                         else
-                            rd.Horiz[10] = fPqLL * Math.Cos(eprExt.ResultAngle);
+                            rd.Horiz[10] = fPqLL;
 
                         if (!WallStructureRef.Geometry.LiveLoad2Boussinesq)
                             rd.Horiz[25] = fPqLL2 * Math.Cos(eprExt.ResultAngle);
                         else
-                            rd.Horiz[25] = fPqLL2 * Math.Cos(eprExt.ResultAngle);
+                            rd.Horiz[25] = fPqLL2;
                     }
                     else
                     {

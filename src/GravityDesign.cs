@@ -132,6 +132,10 @@ namespace CydaZo
             double result;
             bool capBlock = false;
 
+            // An empty row list has no face to measure; the batter is returned.
+            if (WallStructureRef.WallRows.Count == 0)
+                return WallStructureRef.Geometry.Batter;
+
             // Substring(0, 1) throws on an empty Blktype, so every block type needs at least one
             // character.
             if (WallStructureRef.WallRows[0].Blocks[0].Blktype.Substring(0, 1) == "C") //Is there a capstone in the model above grade
@@ -145,11 +149,7 @@ namespace CydaZo
             else
                 btLength = WallStructureRef.WallRows[0].Length;
 
-            // The row-count checks come after the WallRows[0] reads above, so an empty row list
-            // fails before the Batter return here is reached.
-            if (WallStructureRef.WallRows.Count == 0)
-                return WallStructureRef.Geometry.Batter;
-            else if (WallStructureRef.WallRows.Count == 1)
+            if (WallStructureRef.WallRows.Count == 1)
                 if (WallStructureRef.Geometry.Tilt > 0) return WallStructureRef.Geometry.Tilt;
                 else return 0.0;
             else

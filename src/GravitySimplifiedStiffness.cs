@@ -618,7 +618,7 @@ namespace CydaZo
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;  // CalcWeight
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Remove(SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0]);
-                            SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Add(new WallBlocks(GlobalVar.FaceBlocks[foundIndex]));
+                            SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Insert(0, new WallBlocks(GlobalVar.FaceBlocks[foundIndex]));
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Name = GlobalVar.FaceBlocks[foundIndex].Name;
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;
@@ -628,7 +628,7 @@ namespace CydaZo
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;  // CalcWeight
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Remove(SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0]);
-                            SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Add(new WallBlocks(GlobalVar.FaceBlocks[foundIndex]));
+                            SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Insert(0, new WallBlocks(GlobalVar.FaceBlocks[foundIndex]));
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                             SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;
                         }
@@ -728,7 +728,7 @@ namespace CydaZo
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;  // CalcWeight
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Remove(SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0]);
-                        SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Add(new WallBlocks(GlobalVar.FaceBlocks[blocki]));
+                        SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Insert(0, new WallBlocks(GlobalVar.FaceBlocks[blocki]));
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Name = GlobalVar.FaceBlocks[blocki].Name;
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;
@@ -738,7 +738,7 @@ namespace CydaZo
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M - SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;  // CalcWeight
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Remove(SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0]);
-                        SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Add(new WallBlocks(GlobalVar.FaceBlocks[blocki]));
+                        SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks.Insert(0, new WallBlocks(GlobalVar.FaceBlocks[blocki]));
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Length + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Depth_M;
                         SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M = SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Density_M + SectionStiffness.WallStructuresStiffness[k].WallBlocks[k].Blocks[0].Density_M;
                     }
@@ -835,7 +835,7 @@ namespace CydaZo
         /// </summary>
         public override void Layout(TCalcMode calc)
         {
-            if (calc == TCalcMode.cmReCalc || SectionStiffness.WallStructureStiffness == null)
+            if (calc == TCalcMode.cmReCalc && SectionStiffness.WallStructureStiffness != null)
             {
                 ReBuildWall(SectionStiffness.WallStructureStiffness);
             }

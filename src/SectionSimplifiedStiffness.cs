@@ -138,7 +138,7 @@ namespace CydaZo
         #region Save-Load
 
         /// <summary>
-        /// The parameterless chain leaves WallStructuresStiffness null after loading.
+        /// Loads the stiffness wall structure and starts an empty list of wall structures for it.
         /// </summary>
         public SectionSimplifiedStiffness(cSaveItems items)
         {
@@ -147,17 +147,17 @@ namespace CydaZo
 
         public sealed override void LoadObjectData(cSaveItems items)
         {
-            // Null items leave WallStructureStiffness unset.
+            // Null items leave WallStructureStiffness and WallStructuresStiffness unset.
             if (items == null) return;
             // Loads from the "TheWall" key, the same key SaveObjectData writes.
             this.WallStructureStiffness = new WallStructureSStiffness(items.GetObjectItems("TheWall"));
+            this.WallStructuresStiffness = new List<WallStructureSStiffness>();
         }
 
         public override void SaveObjectData(cSaveItems items)
         {
-            // Saves the base WallStructure, not WallStructureStiffness, under the key that
-            // LoadObjectData reads back as a stiffness structure.
-            this.WallStructure.SaveObjectData(items.AddObject("TheWall"));
+            // Saves WallStructureStiffness under the key that LoadObjectData reads back.
+            this.WallStructureStiffness.SaveObjectData(items.AddObject("TheWall"));
         }
         #endregion
 

@@ -38,7 +38,7 @@ namespace CydaZo
 
         }
 
-        public WallStructureSStiffness(SectionSimplifiedStiffness sectionStiffness, WallStructureSStiffness wallStructureStiffness, Geometry geom)
+        public WallStructureSStiffness(SectionSimplifiedStiffness sectionStiffness, WallStructureSStiffness wallStructureStiffness, Geometry geom) : base(sectionStiffness, wallStructureStiffness)
         {
             InternalSStiffnessEp = new EarthPressureSStiffness(sectionStiffness, wallStructureStiffness, false);
             ExternalSStiffnessEp = new EarthPressureSStiffness(sectionStiffness, wallStructureStiffness, true);
@@ -66,7 +66,7 @@ namespace CydaZo
         public void Copy(WallStructureSStiffness wallStructureStiffness)
         {
             base.Copy(wallStructureStiffness);
-            FactorsStiffness.Copy(wallStructureStiffness.Factors);
+            FactorsStiffness.Copy(wallStructureStiffness.FactorsStiffness);
         }
         ~WallStructureSStiffness()
         {

@@ -159,11 +159,14 @@ namespace CydaZo
 
      
        {
-         // Rows are replaced by index and share the source's Row objects; this list must already
-         // hold at least as many rows as the source, and any extra rows beyond the source count
-         // are kept.
+         // Rows are replaced by index and share the source's Row objects; rows past this list's
+         // end are added, and any extra rows beyond the source count are kept (a partial wall
+         // copied from the one above keeps its own bottom row).
          for (int iBlkIndex = 0; iBlkIndex < source.WallRows.Count; iBlkIndex++)
-           this.WallRows[iBlkIndex] = source.WallRows[iBlkIndex];
+           if (iBlkIndex < this.WallRows.Count)
+             this.WallRows[iBlkIndex] = source.WallRows[iBlkIndex];
+           else
+             this.WallRows.Add(source.WallRows[iBlkIndex]);
        }
        // OFoS, seisOFoS, soil blocks, reinforcing and the earth pressures are left as they were.
        this.HingeHeight = source.HingeHeight;

@@ -122,5 +122,49 @@ namespace CydaZo.Tests
             Assert.Equal(TDesignMethod.AASHTO_LRFD_2020, new GravityLrfd2020Design(section).Section.DesignMethod);
             Assert.Equal(TDesignMethod.CAN_CSA_S6, new GravityCsa2012Design(section).Section.DesignMethod);
         }
+
+        [Theory]
+        [InlineData(false, 5.0, 0.0)]
+        [InlineData(true, 5.0, 0.0)]
+        [InlineData(false, 0.0, 5.0)]
+        public void CohesionWithWaterReducesTheThrustsOfTheDesignedWall(bool boussinesq, double live, double uniform)
+        {
+            using (MainForm form = new MainForm(WallFileTests.Example("srw-gravity.json")))
+            {
+                foreach (string name in new[] { "Cap unit 300", "Face unit 300" })
+                    typeof(System.Windows.Forms.CheckBox).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(form.grpBlocks.Controls[name], new object[] { EventArgs.Empty });
+                Geometry g = form.Section.WallStructure.Geometry;
+                g.Water = true;
+                g.ElevFront = 0.6;
+                g.LiveLoad = live;
+                g.LiveLoadBoussinesq = boussinesq;
+                g.UniformLoad = uniform;
+                form.Section.WallStructure.ExternalSoil.Coh = form.Section.WallStructure.InternalSoil.Coh = 2;
+                form.DesignWall();
+
+                // The cohesion takes the same share k off the water and live load thrusts.
+                EarthPressure ep = form.Section.WallStructure.ExternalEP;
+                Results rd = form.Section.WallStructure.ResultData;
+                double water = ep.FPaw1 + ep.FPaw2 + ep.FPaw3, cos = Math.Cos(ep.ResultAngle), sin = Math.Sin(ep.ResultAngle);
+                double k = (ep.FPaT - ep.FPaSUniform) / (water + ep.FPqLL);
+                Assert.True(ep.FPaC > 0 && k < 1);
+                Assert.Equal(k * water * cos, rd.Horiz[9], 6);
+                Assert.Equal(k * water * sin, rd.Vert[9], 6);
+                Assert.Equal(k * ep.FPqLL * (boussinesq ? 1 : cos), rd.Horiz[10], 6);
+                Assert.Equal(boussinesq ? 0 : k * ep.FPqLL * sin, rd.Vert[10], 6);
+                Assert.Equal(ep.FPaSUniform * sin, rd.Vert[19], 6);
+            }
+        }
+
+        [Fact]
+        public void CopyFromALongerWallTakesEveryRow()
+        {
+            WallStructure target = TestWalls.GravityWall(3, 0.3).WallStructure;
+            WallStructure source = TestWalls.GravityWall(5, 0.6).WallStructure;
+            target.Copy(source);
+            Assert.Equal(5, target.WallRows.Count);
+            Assert.Same(source.WallRows[4], target.WallRows[4]);
+        }
     }
 }
