@@ -100,9 +100,9 @@ namespace CydaZo
             }
             else
             {
-                // Reinforced walls use an internal Rankine plane at 45° + phi / 2 of the external
+                // Reinforced walls use an internal Rankine plane at 45° + phi / 2 of the infill
                 // soil. For example, phi 30° gives 60°.
-                WallStructure.GeoPts.FPLinesInt = WallStructure.InternalEP.FindSlopeIntercept(WallStructure, (Math.PI / 4 + WallStructure.ExternalSoil.Phi / 2), true);
+                WallStructure.GeoPts.FPLinesInt = WallStructure.InternalEP.FindSlopeIntercept(WallStructure, (Math.PI / 4 + WallStructure.InternalSoil.Phi / 2), true);
                 WallStructure.GeoPts.FPLinesExt = WallStructure.ExternalEP.FindSlopeIntercept(WallStructure, WallStructure.ExternalEP.FRho, false);
             }
         }
@@ -340,7 +340,7 @@ namespace CydaZo
                 ResistingMoment(WallStructure.ResultData.MomYC[5]) * WallStructure.Factors.GdEv[1] +
                 ResistingMoment(WallStructure.ResultData.MomYC[6]) * WallStructure.Factors.GdEv[1] +
                 ResistingMoment(WallStructure.ResultData.MomYC[7]) * WallStructure.Factors.GdLl[1] +
-                DrivingMoment(WallStructure.ResultData.MomXC[26]) * WallStructure.Factors.GdLl[1] +  //Heel Dynamic sirchage
+                ResistingMoment(WallStructure.ResultData.MomYC[26]) * WallStructure.Factors.GdLl[1] +  //Heel Dynamic sirchage
                 ResistingMoment(WallStructure.ResultData.MomYC[8]) * WallStructure.Factors.GdEs[1] +
                 ResistingMoment(WallStructure.ResultData.MomYC[9]) * WallStructure.Factors.GdEh[0] +
                 ResistingMoment(WallStructure.ResultData.MomYC[10]) * WallStructure.Factors.GdLl[0] + //Heel Static surcharge  
@@ -408,13 +408,13 @@ namespace CydaZo
 
             if (GlobalVar.Preferences.NhiDesign)
             {
-                WallStructure.ResultData.SumMomReCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[7]) * WallStructure.Factors.GdEv[0];
-                WallStructure.ResultData.SumMomReCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[26]) * WallStructure.Factors.GdEv[0];
+                WallStructure.ResultData.SumMomDrCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[7]) * WallStructure.Factors.GdEv[0];
+                WallStructure.ResultData.SumMomDrCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[26]) * WallStructure.Factors.GdEv[0];
             }
             else
             {
-                WallStructure.ResultData.SumMomReCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[7]) * WallStructure.Factors.GdLl[0];
-                WallStructure.ResultData.SumMomReCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[26]) * WallStructure.Factors.GdLl[0];
+                WallStructure.ResultData.SumMomDrCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[7]) * WallStructure.Factors.GdLl[0];
+                WallStructure.ResultData.SumMomDrCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomYC[26]) * WallStructure.Factors.GdLl[0];
             }
 
             WallStructure.ResultData.SumMomDrCLRFD_S1b += DrivingMoment(WallStructure.ResultData.MomXC[9]) * WallStructure.Factors.GdEh[0] +
@@ -954,7 +954,8 @@ namespace CydaZo
                     }
                     else
                     {
-                        kaLowLoad = DeadLoad * (x1 - hScale) / x1 * WallStructure.InternalEP.FKa;
+                        kaLowLoad = DeadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth -
+                                                hScale) / x1 * WallStructure.InternalEP.FKa;
                     }
                 }
 
@@ -1008,12 +1009,12 @@ namespace CydaZo
                     }
                     else
                     {
-                        kaLowLoad = DeadLoad * (WallStructure.GeoPts.LLOffset.X +
-                           WallStructure.Geometry.LiveWidth - hScale) / x1 * WallStructure.InternalEP.FKa;
+                        kaLowLoad = DeadLoad * (WallStructure.GeoPts.DLOffset.X +
+                           WallStructure.Geometry.DeadWidth - hScale) / x1 * WallStructure.InternalEP.FKa;
                     }
                 }
 
-                hScale = WallStructure.GeoPts.UniformOffset.X;
+                hScale = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
                 if (hScale <= 0)
                 {
                     hScale = 0;
@@ -1033,7 +1034,8 @@ namespace CydaZo
                 double prb;
                 if (GlobalVar.Preferences.O7HDepth)
                     prb = 0.7 * WallStructure.Geometry.Ht + WallStructure.WallRows[WallStructure.WallRows.Count - 1].Length;
-                prb = 0.7 * WallStructure.Geometry.Ht;
+                else
+                    prb = 0.7 * WallStructure.Geometry.Ht;
 
                 // For sloping backfill, the slope weight is averaged over a reference width prb.
                 // If the slope reaches past prb, a triangle up to prb is used.
@@ -1058,8 +1060,8 @@ namespace CydaZo
 
             kainUniform = 0;
 
-            // Static factors are index 0. NhiDesign factors live loads as EV. Without NhiDesign,
-            // the seismic case takes index 2, except that the uniform load keeps GdEv[0].
+            // Static factors are index 0 and seismic ones index 2. NhiDesign factors live loads
+            // as EV.
             if (!seismic)
             {
                 if (GlobalVar.Preferences.NhiDesign)
@@ -1083,17 +1085,17 @@ namespace CydaZo
             {
                 if (GlobalVar.Preferences.NhiDesign)
                 {
-                    kainUniform = prh * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdEv[0] +
-                       kaLoad2 * WallStructure.Factors.GdEv[0] +
-                       kaLowLoad * WallStructure.Factors.GdEs[0] + kaSlope * WallStructure.Factors.GdEv[0] +
-                       kaUniform * WallStructure.Factors.GdEv[0];
+                    kainUniform = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdEv[2] +
+                       kaLoad2 * WallStructure.Factors.GdEv[2] +
+                       kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] +
+                       kaUniform * WallStructure.Factors.GdEv[2];
                 }
                 else
                 {
                     kainUniform = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdLl[2] +
                         kaLoad2 * WallStructure.Factors.GdLl[2] +
                         kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] +
-                        kaUniform * WallStructure.Factors.GdEv[0];
+                        kaUniform * WallStructure.Factors.GdEv[2];
 
                 }
 
@@ -1493,11 +1495,13 @@ namespace CydaZo
                                 wallStructure.Reinforcing[i].Srt_po > 0)
                             {
                                 // The seismic loop lengthens the layer until SPullout covers the
-                                // static plus transient demand. The resistance is recomputed with
-                                // an extra 0.8 factor and capped at STAllow.
+                                // static plus transient demand or reaches its STAllow cap. The
+                                // resistance is recomputed with an extra 0.8 factor.
                                 while (wallStructure.Reinforcing[i].SPullout /
                                     (wallStructure.Reinforcing[i].Srs_po +
-                                    wallStructure.Reinforcing[i].Srt_po) < 1)
+                                    wallStructure.Reinforcing[i].Srt_po) < 1 &&
+                                    wallStructure.Reinforcing[i].SPullout <
+                                    wallStructure.Reinforcing[i].STAllow)
                                 {
                                     wallStructure.Reinforcing[i].Lngth =
                                         wallStructure.Reinforcing[i].Lngth + wallStructure.Geometry.Increment;
@@ -1740,7 +1744,7 @@ namespace CydaZo
 
                         hfrp = fp + fpae / 2 + fpir + fpif + fps + fpsd - fpc;
 
-                        if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc && sum > 0)
+                        if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc && hfrp > 0)
                         {
                             while (fr / hfrp < 1)
                             {
@@ -1754,12 +1758,12 @@ namespace CydaZo
 
                                 CalcReactions(this.WallStructure.Reinforcing[i].Origin.Y, this.WallStructure.ResultData.FreinLength);
                                 normalSliding = this.GetNormal(i);
-                                hfrp = this.WallStructure.Geometry.Rc * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi) *
+                                fr = this.WallStructure.Geometry.Rc * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi) *
                                     this.WallStructure.Reinforcing[i].Cd;
-                                hfrp = hfrp + (1 - this.WallStructure.Geometry.Rc) * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi);
+                                fr = fr + (1 - this.WallStructure.Geometry.Rc) * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi);
                                 if (!GlobalVar.Preferences.ExcludeFaceShear)
                                 {
-                                    hfrp += GetShear(i) * this.WallStructure.Factors.RfSlRein[1];
+                                    fr += GetShear(i) * this.WallStructure.Factors.RfSlRein[1];
                                 }
 
                                 fp = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[2];
@@ -2187,15 +2191,15 @@ namespace CydaZo
                     }
                 }
                 this.WallStructure.TotalPullout = this.WallStructure.TotalPullout + this.WallStructure.Reinforcing[i].Pullout;
-                // With BlockShearInTotalPullout, base shear is added once per layer.
-                if (GlobalVar.Preferences.BlockShearInTotalPullout)
+                // With BlockShearInTotalPullout, base shear is added once, with the first layer.
+                if (GlobalVar.Preferences.BlockShearInTotalPullout && i == 0)
                 {
                     this.WallStructure.TotalPullout = this.WallStructure.TotalPullout + this.WallStructure.GetBaseShear(
                         (WallStructure.ResultData.Vert[1]));
                 }
 
                 this.WallStructure.TotalPulloutS = this.WallStructure.TotalPulloutS + this.WallStructure.Reinforcing[i].SPullout;
-                if (GlobalVar.Preferences.BlockShearInTotalPullout)
+                if (GlobalVar.Preferences.BlockShearInTotalPullout && i == 0)
                 {
                     this.WallStructure.TotalPulloutS = this.WallStructure.TotalPulloutS + this.WallStructure.GetBaseShear(
                         (WallStructure.ResultData.Vert[1]));

@@ -252,9 +252,9 @@ namespace CydaZo
                     weight = bw + gw;
                 }
 
-                // A layer without a connection record is accepted here without any strength or
-                // connection check.
-                if (Section.WallStructure.Reinforcing[Idx].ConnRec == null)
+                // A basket layer without a connection record is accepted here without any strength
+                // or connection check.
+                if (R.ReturnValueBaskets() && Section.WallStructure.Reinforcing[Idx].ConnRec == null)
                     return true;
 
                 //basket designer has no grid records
@@ -320,11 +320,11 @@ namespace CydaZo
                 if (Ta * Section.WallStructure.IFoS.Uncertainty / Section.WallStructure.seisIFoS.Uncertainty < Section.WallStructure.Reinforcing[Idx].Conn *
                     Section.WallStructure.IFoS.ConnPeak / Section.WallStructure.seisIFoS.ConnPeak)
                 {
-                    TsDesign = Ta * Section.WallStructure.IFoS.Uncertainty * Section.WallStructure.IFoS.Uncertainty / Section.WallStructure.seisIFoS.Uncertainty;
+                    TsDesign = Ta * Section.WallStructure.IFoS.Uncertainty / Section.WallStructure.seisIFoS.Uncertainty;
                 }
                 else
                 {
-                    TsDesign = Section.WallStructure.Reinforcing[Idx].Conn / Section.WallStructure.seisIFoS.ConnPeak;
+                    TsDesign = Section.WallStructure.Reinforcing[Idx].Conn * Section.WallStructure.IFoS.ConnPeak / Section.WallStructure.seisIFoS.ConnPeak;
                 }
                 //after all calcs are performed and if mode is new calc, then test
                 if (Section.WallStructure.CalcMode == TCalcMode.cmNewCalc)

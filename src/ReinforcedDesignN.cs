@@ -170,14 +170,14 @@ namespace CydaZo
 
                 // Bottom spacing limit between the lowest layer and the base. It is zero for the
                 // "PC" vendor and for baskets, so an extra bottom layer is considered whenever
-                // depth remains.
+                // depth remains. A preference left at zero takes the spacing or 32 in, the less.
                 double maxBottomSpacing;
                 if ((Routines.Routines.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, (int)TVendorID.VDR_PMC, "PC")) || 
                     (Routines.Routines.ReturnValueBaskets()))
                     maxBottomSpacing = 0;
                 else
                     if (GlobalVar.Preferences.MaxBottomSpacing == 0)
-                    maxBottomSpacing = Math.Min(GlobalVar.Preferences.MaxBottomSpacing, Math.Min(WMaxSpacing, Util.ConvertUnits_in_ft(32.0)));
+                    maxBottomSpacing = Math.Min(WMaxSpacing, Util.ConvertUnits_in_ft(32.0));
                 else
                     maxBottomSpacing = Math.Min(GlobalVar.Preferences.MaxBottomSpacing, Math.Min(GlobalVar.Preferences.MaxBottomSpacing * BlockHt, Util.ConvertUnits_in_ft(32.0)));
 

@@ -195,7 +195,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 Design = ((!(Ta < (double)WallStructure.Reinforcing[Idx].Conn)) ? WallStructure.Reinforcing[Idx].Conn : Ta);
                 if (Ta * WallStructure.IFoS.Uncertainty / WallStructure.seisIFoS.Uncertainty < WallStructure.Reinforcing[Idx].Conn * WallStructure.IFoS.ConnPeak / (double)WallStructure.seisIFoS.ConnPeak)
                 {
-                    TsDesign = Ta * WallStructure.IFoS.Uncertainty * WallStructure.IFoS.Uncertainty / WallStructure.seisIFoS.Uncertainty;
+                    TsDesign = Ta * WallStructure.IFoS.Uncertainty / WallStructure.seisIFoS.Uncertainty;
                 }
                 else
                 {
@@ -312,7 +312,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 }
                 else
                 {
-                    WallStructureStiffness.GeoPts.FPLinesInt = WallStructureStiffness.InternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, 0.78539816339744828 + WallStructureStiffness.ExternalSoil.Phi / 2.0, internalGeo: true);
+                    WallStructureStiffness.GeoPts.FPLinesInt = WallStructureStiffness.InternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, 0.78539816339744828 + WallStructureStiffness.InternalSoil.Phi / 2.0, internalGeo: true);
                     WallStructureStiffness.GeoPts.FPLinesExt = WallStructureStiffness.ExternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, WallStructureStiffness.ExternalSStiffnessEp.FRho);
                 }
             }
@@ -372,7 +372,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 }
                 if (WallStructure.GeoPts.DLOffset.X < val)
                 {
-                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
                 }
                 num5 = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
                 if (num5 <= 0.0)
@@ -402,9 +402,9 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 }
                 if (WallStructure.GeoPts.DLOffset.X < val)
                 {
-                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.UniformOffset.X;
+                num5 = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
                 if (num5 <= 0.0)
                 {
                     num5 = 0.0;
@@ -431,7 +431,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
             }
             else
             {
-                num9 = ((!GlobalVar.Preferences.NhiDesign) ? (num8 * WallStructure.Factors.GdEv[2] + num * WallStructure.Factors.GdLl[2] + num2 * WallStructure.Factors.GdLl[2] + num3 * WallStructure.Factors.GdEs[2] + num4 * WallStructure.Factors.GdEv[2] + num7 * WallStructure.Factors.GdEv[0]) : (num8 * WallStructure.Factors.GdEv[0] + num * WallStructure.Factors.GdEv[0] + num2 * WallStructure.Factors.GdEv[0] + num3 * WallStructure.Factors.GdEs[0] + num4 * WallStructure.Factors.GdEv[0] + num7 * WallStructure.Factors.GdEv[0]));
+                num9 = ((!GlobalVar.Preferences.NhiDesign) ? (num8 * WallStructure.Factors.GdEv[2] + num * WallStructure.Factors.GdLl[2] + num2 * WallStructure.Factors.GdLl[2] + num3 * WallStructure.Factors.GdEs[2] + num4 * WallStructure.Factors.GdEv[2] + num7 * WallStructure.Factors.GdEv[2]) : (num8 * WallStructure.Factors.GdEv[2] + num * WallStructure.Factors.GdEv[2] + num2 * WallStructure.Factors.GdEv[2] + num3 * WallStructure.Factors.GdEs[2] + num4 * WallStructure.Factors.GdEv[2] + num7 * WallStructure.Factors.GdEv[2]));
                 result = num9;
             }
             return result;
@@ -843,9 +843,9 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
             double num = 0.0;
             // Tributary height: the top layer runs from Ht to midway to the next layer. Middle
             // layers span half the gap between their neighbours, and the bottom layer takes half
-            // the height of the layer above. Example: Ht 5 and layers at 4, 2, 0.5 give 2, 1.75
-            // and 1.
-            num = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y / 2.0) : (((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y - (double)WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
+            // the height of the layer above; a lone layer takes Ht. Example: Ht 5 and layers at
+            // 4, 2, 0.5 give 2, 1.75 and 1.
+            num = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y / 2.0)) : (((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y - (double)WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
             return num;
         }
 
@@ -863,8 +863,8 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         private double GetPHIc()
         {
             double result;
-            // The exponent is lamda × Coh ÷ Gamma × Ht, as written. Zero cohesion gives 1.
-            result = Math.Pow(2.718281828459045, SectionStiffness.lamda * ((double)WallStructureStiffness.InternalSoil.Coh / (double)WallStructureStiffness.InternalSoil.Gamma * (double)WallStructureStiffness.Geometry.Ht));
+            // The exponent is lamda × Coh ÷ (Gamma × Ht). Zero cohesion gives 1.
+            result = Math.Pow(2.718281828459045, SectionStiffness.lamda * ((double)WallStructureStiffness.InternalSoil.Coh / ((double)WallStructureStiffness.InternalSoil.Gamma * (double)WallStructureStiffness.Geometry.Ht)));
             return result;
         }
 
@@ -875,7 +875,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
             for (int i = 0; i < WallStructureStiffness.Reinforcing.Count; i++)
             {
                 double num2 = 0.0;
-                num2 = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y + WallStructureStiffness.Reinforcing[i].Origin.Y) / 2.0) : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
+                num2 = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y + WallStructureStiffness.Reinforcing[i].Origin.Y) / 2.0)) : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y - WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
                 // Local stiffness is the 2% strain stiffness of the layer over its spacing.
                 num = WallStructureStiffness.Reinforcing[i].TStrain_2prcnt / num2;
                 list.Add(num);
@@ -1165,12 +1165,12 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     }
                 }
                 SectionStiffness.WallStructureStiffness.TotalPullout += SectionStiffness.WallStructureStiffness.Reinforcing[i].Pullout;
-                if (GlobalVar.Preferences.BlockShearInTotalPullout)
+                if (GlobalVar.Preferences.BlockShearInTotalPullout && i == 0)
                 {
                     SectionStiffness.WallStructureStiffness.TotalPullout += SectionStiffness.WallStructureStiffness.GetBaseShear(WallStructureStiffness.ResultData.Vert[1]);
                 }
                 SectionStiffness.WallStructureStiffness.TotalPulloutS += SectionStiffness.WallStructureStiffness.Reinforcing[i].SPullout;
-                if (GlobalVar.Preferences.BlockShearInTotalPullout)
+                if (GlobalVar.Preferences.BlockShearInTotalPullout && i == 0)
                 {
                     SectionStiffness.WallStructureStiffness.TotalPulloutS += SectionStiffness.WallStructureStiffness.GetBaseShear(WallStructureStiffness.ResultData.Vert[1]);
                 }
