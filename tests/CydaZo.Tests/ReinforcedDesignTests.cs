@@ -195,6 +195,19 @@ namespace CydaZo.Tests
             GlobalVar.Preferences.MinLh = 0;
         }
 
+        [Fact]
+        public void AnAashtoWallTakesItsInternalPlaneFromTheInfill()
+        {
+            using (MainForm form = Designed("AASHTO_LRFD_2020", LrfdFos, 3.0, 0.0))
+            {
+                // Retained soil weaker than the infill: the internal plane stays at 45° + phi / 2 of the infill.
+                form.Section.WallStructure.ExternalSoil.Phi = 0.45;
+                form.Recalculate();
+                WallStructure ws = form.Section.WallStructure;
+                Assert.Equal(ws.InternalEP.FindSlopeIntercept(ws, Math.PI / 4 + ws.InternalSoil.Phi / 2, true), ws.GeoPts.FPLinesInt);
+            }
+        }
+
         private class Close : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6 * Math.Max(1, Math.Abs(a));
