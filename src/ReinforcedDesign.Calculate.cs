@@ -180,8 +180,8 @@ namespace CydaZo
             WallStructure ws = Section.WallStructure;
             ws.OFoS.Uncertainty = ws.OFoS.Pullout = ws.OFoS.ConnPeak = ws.OFoS.SlidingRein = 1000;
             ws.seisOFoS.SlidingRein = ws.seisOFoS.SlidingReinPae = ws.seisOFoS.SlidingReinPir = 1000;
-            ws.TotalPullout = ws.TotalPulloutS = 0;
-            double baseShear = GlobalVar.Preferences.BlockShearInTotalPullout ? ws.GetBaseShear(ws.ResultData.Vert[1]) : 0;
+            // The base shear counts once in the total pullout, not once a layer.
+            ws.TotalPullout = ws.TotalPulloutS = GlobalVar.Preferences.BlockShearInTotalPullout ? ws.GetBaseShear(ws.ResultData.Vert[1]) : 0;
             foreach (Reinforcing layer in ws.Reinforcing)
             {
                 layer.OFoS.Uncertainty = layer.Ltds / layer.Tmax;
@@ -198,8 +198,8 @@ namespace CydaZo
                     ws.seisOFoS.SlidingReinPae = Math.Min(ws.seisOFoS.SlidingReinPae, layer.SeisOFoS.SlidingReinPae);
                     ws.seisOFoS.SlidingReinPir = Math.Min(ws.seisOFoS.SlidingReinPir, layer.SeisOFoS.SlidingReinPir);
                 }
-                ws.TotalPullout += layer.Pullout + baseShear;
-                ws.TotalPulloutS += layer.SPullout + baseShear;
+                ws.TotalPullout += layer.Pullout;
+                ws.TotalPulloutS += layer.SPullout;
             }
         }//End FinishLayout
     }
