@@ -24,7 +24,7 @@ namespace CydaZo
                 // n1 to n4 divide by the DesignHt held before it is reset to this layer's depth a
                 // few lines down, so they use the previous value.
                 double n1 = WallStructure.InternalEP.FPqLL / WallStructure.Geometry.DesignHt;
-                double n2 = WallStructure.InternalEP.FPqLL / WallStructure.Geometry.DesignHt;
+                double n2 = WallStructure.InternalEP.FPqLL2 / WallStructure.Geometry.DesignHt;
                 double n3 = WallStructure.InternalEP.FPqDL / WallStructure.Geometry.DesignHt;
                 double n4 = WallStructure.InternalEP.FPaSUniform / WallStructure.Geometry.DesignHt;
 
@@ -123,6 +123,10 @@ namespace CydaZo
                             reinforcing.Tmax_Paw1 = h1;
                             reinforcing.Tmax_Paw3 = h2;
                         }
+                        // With water present z1 is zero, so the water parts are added to Tmax and
+                        // Tmax_po in its place.
+                        reinforcing.Tmax += reinforcing.Tmax_Paw1 + reinforcing.Tmax_Paw3;
+                        reinforcing.Tmax_po += reinforcing.Tmax_Paw1 + reinforcing.Tmax_Paw3;
                     }
                     // In the static case the stored surcharge parts are the raw wedge resultants,
                     // not the n values scaled by DesignHt.
@@ -137,7 +141,7 @@ namespace CydaZo
                 {
                     reinforcing.Tmax = z1 + n1 + n2 + n3 + n6 + n4;
                     reinforcing.Tmax_po = z1 + n3 + n4;
-                    if (CheckForWaterAboveBase(WallStructure))
+                    if (!CheckForWaterAboveBase(WallStructure))
                     {
                         reinforcing.Tmax_Pa = z1;
                         reinforcing.Tmax_Paw1 = 0;
@@ -299,7 +303,7 @@ namespace CydaZo
                         if (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > actualH)
                             sdead = n7 * (actualH - tmp) / actualH;
                         else
-                            sdead = n7 * (actualH - tmp) / actualH;
+                            sdead = n7 * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - tmp) / actualH;
 
                     tmp = WallStructure.GeoPts.UniformWidth.X - WallStructure.GeoPts.UniformOffset.X;
                     if (tmp <= 0)
@@ -308,7 +312,7 @@ namespace CydaZo
                         if (WallStructure.GeoPts.UniformWidth.X > actualH)
                             slab = n11 * (actualH - WallStructure.GeoPts.UniformOffset.X) / actualH;
                         else
-                            slab = n11 * (actualH - tmp) / actualH;
+                            slab = n11 * tmp / actualH;
 
                     // wallTerm is the horizontal reach of the failure zone, taken as 0.7 times the
                     // wall height plus the length of the last block. The sloping soil beyond it
@@ -537,10 +541,11 @@ namespace CydaZo
                     // Iterate grid length to attain IFos
                     if (wallStructure.CalcMode == TCalcMode.cmNewCalc && wallStructure.Geometry.FixedLen == 0)
                     {
-                        // Grows the layer by Increment until the pullout ratio reaches
-                        // IFoS.Pullout or the pullout reaches the long-term strength Ltds,
-                        // whichever comes first.
-                        while ((wallStructure.Reinforcing[i].Pullout / wallStructure.Reinforcing[i].Tmax_Pa) < wallStructure.IFoS.Pullout && wallStructure.Reinforcing[i].Pullout < wallStructure.Reinforcing[i].Ltds)
+                        // Grows the layer by Increment until the pullout ratio over the earth
+                        // pressure (Tmax_Pa dry, Tmax_Paw1 and Tmax_Paw3 with water above the
+                        // footing) reaches IFoS.Pullout or the pullout reaches the long-term
+                        // strength Ltds, whichever comes first.
+                        while ((wallStructure.Reinforcing[i].Pullout / (wallStructure.Reinforcing[i].Tmax_Pa + wallStructure.Reinforcing[i].Tmax_Paw1 + wallStructure.Reinforcing[i].Tmax_Paw3)) < wallStructure.IFoS.Pullout && wallStructure.Reinforcing[i].Pullout < wallStructure.Reinforcing[i].Ltds)
                         {
                             wallStructure.Reinforcing[i].Lngth += wallStructure.Geometry.Increment;
                             wallStructure.Reinforcing[i].Le = GetPastFp(i);

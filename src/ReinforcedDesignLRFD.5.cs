@@ -33,7 +33,7 @@ namespace CydaZo
                         {
                             if (this.WallStructure.GeoPts.W_ElevFront.Y < this.WallStructure.Reinforcing[this.Idx].Origin.Y)
                             {
-                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.GeoPts.W_ElevFront.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
+                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
                             }
                             else
                             {
@@ -235,7 +235,7 @@ namespace CydaZo
                 // max{Fbc,Ptd and Ftc}
                 if ((this.Ta * this.WallStructure.IFoS.Uncertainty) / this.WallStructure.seisIFoS.Uncertainty < (this.WallStructure.Reinforcing[this.Idx].Conn * this.WallStructure.IFoS.ConnPeak) / this.WallStructure.seisIFoS.ConnPeak)
                 {
-                    this.TsDesign = (this.Ta * this.WallStructure.IFoS.Uncertainty * this.WallStructure.IFoS.Uncertainty) / this.WallStructure.seisIFoS.Uncertainty;
+                    this.TsDesign = (this.Ta * this.WallStructure.IFoS.Uncertainty) / this.WallStructure.seisIFoS.Uncertainty;
                 }
                 else
                 {
@@ -268,9 +268,10 @@ namespace CydaZo
                     // Non-primary grids step up in strength, third to secondary to primary. The
                     // new grid keeps this layer's position and length, and it becomes the template
                     // for the layers added after it.
-                    Reinforcing tmpReininforcing = new Reinforcing(this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]));
+                    Reinforcing tmpReininforcing = this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]);
                     if (tmpReininforcing != null)
                     {
+                        tmpReininforcing = new Reinforcing(tmpReininforcing);
                         tmpReininforcing.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
                         tmpReininforcing.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
                         this.WallStructure.Reinforcing[this.Idx] = tmpReininforcing;
@@ -297,15 +298,15 @@ namespace CydaZo
         }
 
         /// <summary>
-        /// Gives the next stronger grid in the order third, secondary, primary. Primary has no
-        /// successor.
+        /// Gives the next stronger grid in the order third, secondary, primary; a third steps to
+        /// the primary when no secondary is set. Primary has no successor.
         /// </summary>
         public override Reinforcing GetNextGrid(Reinforcing renRecord)
         {
             #region GetNextGrid
             if (renRecord.Reintype == TReinTypes.rfthird)
             {
-                return SecGrid;
+                return SecGrid ?? PrimGrid;
             }
             else if (renRecord.Reintype == TReinTypes.rfsecondary)
             {
@@ -403,7 +404,7 @@ namespace CydaZo
                     // With base friction, the bottom half of the lowest layer's height is left out
                     // of its band.
                     this.WallStructure.Reinforcing[this.Idx].VertSection = this.Upper - GetHeight(this.LayerDepth) / 2.0;
-                    this.WallStructure.Reinforcing[this.Idx].VertCenter = GetHeight(this.LayerDepth) / 2.0 + this.Upper / 2.0;
+                    this.WallStructure.Reinforcing[this.Idx].VertCenter = GetHeight(this.LayerDepth) / 4.0 + this.Upper / 2.0;
                 }
                 else
                 {
@@ -717,7 +718,7 @@ namespace CydaZo
             }
             else if (SecGrid != null)
             {
-                this.PrimGrid.Rc = wallStructure.Geometry.Rc;
+                this.SecGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
                 intReinforcingtoUse = SecGrid;

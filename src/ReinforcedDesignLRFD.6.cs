@@ -92,9 +92,7 @@ namespace CydaZo
         }
         else if (SecGrid != null)
         {
-          // Rc is set on PrimGrid here even though SecGrid is the grid that gets copied into the
-          // list.
-          PrimGrid.Rc = WallStructure.Geometry.Rc; //assign the wall's reduction coefficient to the reinforcing
+          SecGrid.Rc = WallStructure.Geometry.Rc; //assign the wall's reduction coefficient to the reinforcing
           WallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
           WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
           _tmpReinforcing = SecGrid;
@@ -786,6 +784,7 @@ namespace CydaZo
       {
         double tmpResistForce;
         double Mresist = 0;//'resist Moment
+        disturbingForceHt = 0;
 
         if (jdx == 0)
         {//'first layer
@@ -825,11 +824,12 @@ namespace CydaZo
 
         if (disturbingForceHt > 0)
         {
-          // Bending is overwritten on each pass, so only the last layer's ratio remains; -1 marks
-          // no disturbing moment.
-          WallStructure.OFoS.Bending = Mresist / disturbingForceHt;
+          // The least ratio over the layers is kept; the bottom layer, left out above, adds none,
+          // and -1 marks no disturbing moment.
+          if (jdx == 0 || WallStructure.OFoS.Bending < 0 || Mresist / disturbingForceHt < WallStructure.OFoS.Bending)
+            WallStructure.OFoS.Bending = Mresist / disturbingForceHt;
         }
-        else
+        else if (jdx == 0)
         {
           WallStructure.OFoS.Bending = -1;
         }
@@ -852,7 +852,7 @@ namespace CydaZo
       }
       else
       {
-        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumVs * Math.Tan(WallStructure.FoundationSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
+        WallStructure.seisOFoS.Sliding = ((WallStructure.ResultData.SumVs * Math.Tan(WallStructure.InternalSoil.Phi)) / WallStructure.ResultData.SumForcesDrS);
       }
 
       WallStructure.seisOFoS.Overturning = Math.Abs(WallStructure.ResultData.SumMomReS / WallStructure.ResultData.SumMomDrS);

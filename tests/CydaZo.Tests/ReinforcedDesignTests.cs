@@ -195,6 +195,84 @@ namespace CydaZo.Tests
             GlobalVar.Preferences.MinLh = 0;
         }
 
+        [Theory]
+        [InlineData("NCMA_09_3rd_Ed", NcmaFos, 3.0)]
+        [InlineData("AASHTO_LRFD_2012", LrfdFos, 2.4)]
+        public void ATrialWedgeLayerTakesTheWedgesPulloutDemandInBothPasses(string method, string fos, double height)
+        {
+            using (MainForm form = Designed(method, fos, height, 0.2))
+            {
+                form.Section.TrialWedge = true;
+                form.Recalculate();
+                WallStructure ws = form.Section.WallStructure;
+                // With one live load and no dead load, the pullout demand is the wedge's earth
+                // pressure alone, the seismic pass's the same before the band scaling.
+                foreach (Reinforcing r in ws.Reinforcing)
+                {
+                    Assert.Equal(r.Tmax_Pa, r.Tmax_po, 6);
+                    Assert.Equal(r.Tmax_po, r.Srs_po * r.VertSection / r.Rc, 6);
+                }
+            }
+        }
+
+        [Fact]
+        public void BendingAndSeismicSlidingTakeTheWeakestLayerAndSoil()
+        {
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.2))
+            {
+                ReinforcedDesignLRFD design = (ReinforcedDesignLRFD)form.Section.Design;
+                WallStructure ws = design.WallStructure;
+                List<Reinforcing> layers = ws.Reinforcing;
+                double[] upTo = Enumerable.Range(1, layers.Count).Select(k =>
+                {
+                    ws.Reinforcing = layers.Take(k).ToList();
+                    design.CalcBending();
+                    return ws.OFoS.Bending;
+                }).ToArray();
+                Assert.Equal(upTo.Min(), upTo.Last());
+                // A layer at the base adds no bending ratio.
+                ws.Reinforcing.Add(new Reinforcing(layers.Last()) { Origin = new System.Drawing.PointF(layers.Last().Origin.X, 0) });
+                design.CalcBending();
+                Assert.Equal(upTo.Last(), ws.OFoS.Bending);
+
+                ws.FoundationSoil.Phi = ws.InternalSoil.Phi + 0.1;
+                design.CalcSeismicExt();
+                Assert.Equal(ws.ResultData.SumVs * Math.Tan(ws.InternalSoil.Phi) / ws.ResultData.SumForcesDrS, ws.seisOFoS.Sliding, 6);
+            }
+        }
+
+        [Fact]
+        public void AThirdGridStepsUpToThePrimaryWhenNoSecondaryIsSet()
+        {
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0))
+            {
+                GlobalVar.GridsAvailable.RemoveAll(g => g.Reintype == TReinTypes.rfsecondary);
+                form.DesignWall();
+                WallStructure ws = form.Section.WallStructure;
+                Assert.All(ws.Reinforcing, r => Assert.Contains(r.Name, new[] { "GG-20", "GG-55" }));
+                Assert.Equal("GG-55", ws.Reinforcing.Last().Name);
+                Assert.All(ws.Reinforcing, r => Assert.True(r.OFoS.Uncertainty >= ws.IFoS.Uncertainty, "tension at " + r.Origin.Y));
+            }
+        }
+
+        [Fact]
+        public void WaterAboveTheFootingLoadsTheGridsAndLengthensThemForPullout()
+        {
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos + @", ""Pullout"": 8.0", 3.0, 0.0))
+            {
+                Geometry g = form.Section.WallStructure.Geometry;
+                g.Water = g.waterAboveFooting = true;
+                g.ElevFront = 1.0;
+                form.DesignWall();
+                WallStructure ws = form.Section.WallStructure;
+                foreach (Reinforcing r in ws.Reinforcing)
+                {
+                    Assert.True(r.Tmax_po >= r.Tmax_Paw1 + r.Tmax_Paw3 && r.Tmax_Paw1 > 0, "water at " + r.Origin.Y);
+                    Assert.True(r.Pullout / r.Alpha >= Math.Min(ws.IFoS.Pullout * r.Tmax_po, r.Ltds) - 1e-6, "pullout at " + r.Origin.Y);
+                }
+            }
+        }
+
         private class Close : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6 * Math.Max(1, Math.Abs(a));
