@@ -273,6 +273,25 @@ namespace CydaZo.Tests
             }
         }
 
+        [Fact]
+        public void ADeadLoadStripOnABackslopeLoadsTheBottomGridByItsWidth()
+        {
+            using (MainForm form = Designed("NCMA_09_3rd_Ed", NcmaFos, 3.0, 0.0, 0.314))
+            {
+                Geometry g = form.Section.WallStructure.Geometry;
+                g.DeadLoad = 5.0;
+                g.DeadOffset = g.DeadWidth = 0.5;
+                // The equivalent slope takes the grid pressures without the trial wedge.
+                GlobalVar.Preferences.UseEquivalentSlope = true;
+                form.Recalculate();
+                double wide = form.Section.WallStructure.Reinforcing.Last().Tmax_Pasdl;
+                form.Section.WallStructure.Geometry.DeadWidth = 0.25;
+                form.Recalculate();
+                GlobalVar.Preferences.UseEquivalentSlope = false;
+                Assert.InRange(form.Section.WallStructure.Reinforcing.Last().Tmax_Pasdl, 0.1 * wide, 0.99 * wide);
+            }
+        }
+
         private class Close : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6 * Math.Max(1, Math.Abs(a));
