@@ -359,9 +359,10 @@ namespace CydaZo
 					{
 						// Other layer types move one step stronger. The replacement keeps the old
 						// origin and length, and is marked as a non-intermediate block-layer grid.
-						Reinforcing tmpR = new Reinforcing(GetNextGrid(Section.WallStructure.Reinforcing[Idx]));
+						Reinforcing tmpR = GetNextGrid(Section.WallStructure.Reinforcing[Idx]);
 						if (tmpR != null)
 						{
+							tmpR = new Reinforcing(tmpR);
 							tmpR.Origin = Section.WallStructure.Reinforcing[Idx].Origin;
 							tmpR.Lngth = Section.WallStructure.Reinforcing[Idx].Lngth;
 							Section.WallStructure.Reinforcing[Idx] = tmpR;
