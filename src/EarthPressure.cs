@@ -592,7 +592,7 @@ namespace CydaZo
 
             try
             {
-                kae = psi / eq * theta;
+                kae = psi / (eq * theta);
             }
             catch
             {
@@ -855,12 +855,12 @@ namespace CydaZo
                 // changes the back height.
                 wallStructure.Geometry.DesignHtExt = GetBackHeight(wallStructure);
                 DepthExternal = wallStructure.Geometry.DesignHtExt;
-                // With water above the base, the thrust is split at the water level. The external
-                // shared object then receives FPa scaled by ru, while this object's FPa stays
-                // unscaled.
+                // With water above the base, the thrust is split at the water level. FPa scaled by
+                // ru is then published to this and the external shared object.
                 if (CydaZo.Routines.Routines.CheckForWaterAboveBase(wallStructure))
                 {
                     double dz = wallStructure.Geometry.DesignHtExt - wallStructure.GeoPts.W_ElevMSEBack.Y;
+                    FPa = 0.5 * FGamma * Math.Pow(wallStructure.Geometry.DesignHtExt, 2) * FKa;
                     GetWaterValues(wallStructure, FKa, FPa);
                     FPaC = FCoh * Math.Sqrt(FKa) * FLocalHeight;
                     if (wallStructure.Geometry.Water && wallStructure.GeoPts.W_ElevMSEBack.Y >= 0)
@@ -1035,25 +1035,24 @@ namespace CydaZo
                             }
                         }
                     }
+                    // The uniform surcharge covers the whole surface, so it is not prorated, and it
+                    // counts only when both live loads are zero, as above.
                     if (Section.VertInterface)
                     {
-                        if (wallStructure.Geometry.UniformLoad < wallStructure.GeoPts.BottomBack.X && tmpRho > wallStructure.Geometry.UniformLoad)
+                        if (wallStructure.Geometry.LiveLoad == 0.0 && wallStructure.Geometry.LiveLoad2 == 0.0)
                         {
                             FPaSUniform = wallStructure.Geometry.UniformLoad * FKa * wallStructure.Geometry.DesignHtExt;
                         }
                     }
                     else
                     {
-                        if (wallStructure.Geometry.UniformLoad == 0 && tmpRho > wallStructure.Geometry.UniformLoad)
+                        if (wallStructure.Geometry.LiveLoad == 0.0 && wallStructure.Geometry.LiveLoad2 == 0.0)
                         {
                             FPaSUniform = wallStructure.Geometry.UniformLoad * FKa * wallStructure.Geometry.DesignHtExt;
                         }
                         else
                         {
-                            if (tmpRho > xDlOffset)
-                            {
-                                FPaSUniform = wallStructure.Geometry.UniformLoad * (tmpRho - xDlOffset) / (tmpRho) * FKa * wallStructure.Geometry.DesignHtExt;
-                            }
+                            FPaSUniform = 0.0;
                         }
                     }
                 }
@@ -1557,25 +1556,24 @@ namespace CydaZo
                             }
                         }
                     }
+                    // The uniform surcharge covers the whole surface, so it is not prorated, and it
+                    // counts only when both live loads are zero, as above.
                     if (Section.VertInterface)
                     {
-                        if (wallStructure.Geometry.UniformLoad < wallStructure.GeoPts.BottomBack.X && tmpRho > wallStructure.Geometry.UniformLoad)
+                        if (wallStructure.Geometry.LiveLoad == 0.0 && wallStructure.Geometry.LiveLoad2 == 0.0)
                         {
                             FPaSUniform = wallStructure.Geometry.UniformLoad * FKa * wallStructure.Geometry.DesignHtExt;
                         }
                     }
                     else
                     {
-                        if (wallStructure.Geometry.UniformLoad == 0 && tmpRho > wallStructure.Geometry.UniformLoad)
+                        if (wallStructure.Geometry.LiveLoad == 0.0 && wallStructure.Geometry.LiveLoad2 == 0.0)
                         {
                             FPaSUniform = wallStructure.Geometry.UniformLoad * FKa * wallStructure.Geometry.DesignHtExt;
                         }
                         else
                         {
-                            if (tmpRho > xDlOffset)
-                            {
-                                FPaSUniform = wallStructure.Geometry.UniformLoad * (tmpRho - xDlOffset) / (tmpRho) * FKa * wallStructure.Geometry.DesignHtExt;
-                            }
+                            FPaSUniform = 0.0;
                         }
                     }
                 }
@@ -2031,9 +2029,9 @@ namespace CydaZo
             maxNum = num - 1;
             psiEhorz = 0;
             // FRho first holds the angle the sweep stopped at, the first one at or below FPhi. It
-            // is replaced only if an entry from index 1 upward is selected.
+            // is replaced only if an entry is selected.
             FRho = alpha;
-            i = 1;
+            i = 0;
 
             // Keeps the wedge with the largest static total. Because the test is >=, a tie goes to
             // the later, flatter angle. The choice uses the static total even when seismic is on;
@@ -3752,7 +3750,7 @@ namespace CydaZo
                         {
                             zi = 0;
                         }
-                        else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadOffset > WallStructure.GetMechanicalHt() / 2)
+                        else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadWidth > WallStructure.GetMechanicalHt() / 2)
                         {
                             zi = WallStructure.Geometry.DeadLoad * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.DeadOffset);
                         }
@@ -3778,7 +3776,7 @@ namespace CydaZo
                         {
                             zi = 0;
                         }
-                        else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Offset > WallStructure.GetMechanicalHt() / 2)
+                        else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Width > WallStructure.GetMechanicalHt() / 2)
                         {
                             zi = WallStructure.Geometry.DeadLoad2 * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.Dead2Offset);
                         }

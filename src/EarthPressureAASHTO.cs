@@ -751,7 +751,7 @@ namespace CydaZo
          fpa = 0.0;
          FRho = theta;
 
-         i = 1;
+         i = 0;
 
          // Uses >=, so on equal totals the later, flatter plane wins. If nothing is selected, FRho
          // stays at the angle where the sweep stopped.
@@ -784,6 +784,7 @@ namespace CydaZo
 
                 FPaSUniform = px[i].pasUniform;
                 FPqDL = px[i].pasd;
+                FPqDL2 = px[i].pasd2;
                 FPaC = px[i].pac;
 
                 FRho = px[i].angle;
@@ -812,7 +813,7 @@ namespace CydaZo
             {
             GetWaterValues(wallStructure, FKa, FPa);
 
-            FPaT = FPaw1 + FPaw2 + FPaw3 + FPqLL + FPqLL2 + FPqDL + FPqDL2 + FPaSUniform - FPaC + FPwd + FPwr - FPaC;
+            FPaT = FPaw1 + FPaw2 + FPaw3 + FPqLL + FPqLL2 + FPqDL + FPqDL2 + FPaSUniform - FPaC + FPwd + FPwr;
             }
          else
             {

@@ -71,6 +71,7 @@ namespace CydaZo
                 this.SectionStiffness.Copy(section);
 
             }
+            WallStructureStiffness = this.SectionStiffness.WallStructureStiffness;
         }
 
         /// <summary>
@@ -94,9 +95,10 @@ namespace CydaZo
         /// <param name="earthPressureStiffness"></param>		
         public void Copy (EarthPressureSStiffness earthPressureStiffness)
         {
-            // The section reference is shared with the source, not cloned, so later edits to it
-            // show through both objects.
+            // The section and wall references are shared with the source, not cloned, so later
+            // edits to them show through both objects.
             SectionStiffness = earthPressureStiffness.SectionStiffness;
+            WallStructureStiffness = earthPressureStiffness.WallStructureStiffness;
 
             FZoneInternal = earthPressureStiffness.FZoneInternal;
             FCase = earthPressureStiffness.FCase;

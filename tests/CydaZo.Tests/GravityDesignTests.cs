@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using CydaZo;
 using Xunit;
 
@@ -97,6 +100,8 @@ namespace CydaZo.Tests
             Assert.Equal(0.74 * kmax * Math.Pow(kmax / 3.0, 0.25), ws.Seismic.fKh_d, 6);
             Assert.True(ws.seisOFoS.Sliding < ws.OFoS.Sliding);
             Assert.True(ws.seisOFoS.Overturning < ws.OFoS.Overturning);
+            // The closed-form seismic coefficient agrees with the one taking kh.
+            Assert.Equal(ws.ExternalEP.CalcKae(ws.Seismic.fKh_d), ws.ExternalEP.CalcKae(), 6);
         }
 
         [Fact]
@@ -121,6 +126,46 @@ namespace CydaZo.Tests
             Assert.Equal(TDesignMethod.AASHTO_LRFD_2014, new GravityLrfd2014Design(section).Section.DesignMethod);
             Assert.Equal(TDesignMethod.AASHTO_LRFD_2020, new GravityLrfd2020Design(section).Section.DesignMethod);
             Assert.Equal(TDesignMethod.CAN_CSA_S6, new GravityCsa2012Design(section).Section.DesignMethod);
+        }
+
+        [Fact]
+        public void UniformSurchargeCountsWholeOnlyWithoutLiveLoads()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "cydazo-uniform.json");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../examples/srw-gravity.json"), file, true);
+            using (MainForm form = new MainForm(file))
+            {
+                foreach (string name in new[] { "Cap unit 300", "Face unit 300" })
+                    typeof(CheckBox).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(form.grpBlocks.Controls[name], new object[] { EventArgs.Empty });
+                form.DesignWall();
+                // The surcharge is not prorated by the dead load's offset.
+                form.Section.WallStructure.Geometry.UniformLoad = 10;
+                form.Section.WallStructure.Geometry.DeadOffset = 0.5;
+                form.Recalculate();
+                Assert.Equal(0, form.Section.WallStructure.ExternalEP.FPaSUniform);
+                form.Section.WallStructure.Geometry.LiveLoad = 0;
+                form.Recalculate();
+                WallStructure ws = form.Section.WallStructure;
+                Assert.Equal(10 * ws.ExternalEP.FKa * ws.Geometry.DesignHtExt, ws.ExternalEP.FPaSUniform, 6);
+            }
+        }
+
+        [Fact]
+        public void AashtoTrialWedgeKeepsTheSelectedWedgesLoads()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            section.DesignMethod = TDesignMethod.AASHTO_2002;
+            section.WallStructure = new WallStructure(section.WallStructure, section.DesignMethod);
+            section.TrialWedge = true;
+            WallStructure ws = section.WallStructure;
+            ws.Geometry.DeadLoad = ws.Geometry.DeadLoad2 = 10;
+            ws.Geometry.DeadWidth = ws.Geometry.Dead2Width = 20;
+            new GravityAASHTO96(section).Calculate(TCalcMode.cmNewCalc);
+            // Two like dead loads give the selected wedge like thrusts.
+            EarthPressure ep = section.WallStructure.ExternalEP;
+            Assert.True(ep.FPqDL > 0);
+            Assert.Equal(ep.FPqDL, ep.FPqDL2, 6);
         }
     }
 }

@@ -195,6 +195,21 @@ namespace CydaZo.Tests
             GlobalVar.Preferences.MinLh = 0;
         }
 
+        [Fact]
+        public void SeismicDeadLoadPastHalfTheHeightAddsItsInertia()
+        {
+            using (MainForm form = Designed("AASHTO_LRFD_2012", LrfdFos, 2.4, 0.2))
+            {
+                WallStructure ws = form.Section.WallStructure;
+                ws.Geometry.DeadLoad = 10;
+                ws.Geometry.DeadOffset = 0.3;
+                ws.Geometry.DeadWidth = 3.0;
+                form.Recalculate();
+                ws = form.Section.WallStructure;
+                Assert.Equal(10 * (ws.GetMechanicalHt() / 2 - 0.3) * ws.Seismic.fKhint, ws.ExternalEP.FPidl, 6);
+            }
+        }
+
         private class Close : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6 * Math.Max(1, Math.Abs(a));
