@@ -798,6 +798,7 @@ namespace CydaZo
                 if (wallStructure.Seismic.SeismicOn)
                   {
                   FKae = px[i].kae;
+                  FPae = px[i].pae;
                   FPaTSeismic = px[i].totalSeismic;
                   }
                }
