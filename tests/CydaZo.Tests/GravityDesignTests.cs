@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using CydaZo;
 using Xunit;
 
@@ -97,6 +100,8 @@ namespace CydaZo.Tests
             Assert.Equal(0.74 * kmax * Math.Pow(kmax / 3.0, 0.25), ws.Seismic.fKh_d, 6);
             Assert.True(ws.seisOFoS.Sliding < ws.OFoS.Sliding);
             Assert.True(ws.seisOFoS.Overturning < ws.OFoS.Overturning);
+            // The closed-form seismic coefficient agrees with the one taking kh.
+            Assert.Equal(ws.ExternalEP.CalcKae(ws.Seismic.fKh_d), ws.ExternalEP.CalcKae(), 6);
         }
 
         [Fact]
@@ -158,6 +163,27 @@ namespace CydaZo.Tests
         }
 
         [Fact]
+        public void UniformSurchargeCountsWholeOnlyWithoutLiveLoads()
+        {
+            using (MainForm form = new MainForm(WallFileTests.Example("srw-gravity.json")))
+            {
+                foreach (string name in new[] { "Cap unit 300", "Face unit 300" })
+                    typeof(CheckBox).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(form.grpBlocks.Controls[name], new object[] { EventArgs.Empty });
+                form.DesignWall();
+                // The surcharge is not prorated by the dead load's offset.
+                form.Section.WallStructure.Geometry.UniformLoad = 10;
+                form.Section.WallStructure.Geometry.DeadOffset = 0.5;
+                form.Recalculate();
+                Assert.Equal(0, form.Section.WallStructure.ExternalEP.FPaSUniform);
+                form.Section.WallStructure.Geometry.LiveLoad = 0;
+                form.Recalculate();
+                WallStructure ws = form.Section.WallStructure;
+                Assert.Equal(10 * ws.ExternalEP.FKa * ws.Geometry.DesignHtExt, ws.ExternalEP.FPaSUniform, 6);
+            }
+        }
+
+        [Fact]
         public void CopyFromALongerWallTakesEveryRow()
         {
             WallStructure target = TestWalls.GravityWall(3, 0.3).WallStructure;
@@ -165,6 +191,23 @@ namespace CydaZo.Tests
             target.Copy(source);
             Assert.Equal(5, target.WallRows.Count);
             Assert.Same(source.WallRows[4], target.WallRows[4]);
+        }
+
+        [Fact]
+        public void AashtoTrialWedgeKeepsTheSelectedWedgesLoads()
+        {
+            Section section = TestWalls.GravityWall(5, 0.6);
+            section.DesignMethod = TDesignMethod.AASHTO_2002;
+            section.WallStructure = new WallStructure(section.WallStructure, section.DesignMethod);
+            section.TrialWedge = true;
+            WallStructure ws = section.WallStructure;
+            ws.Geometry.DeadLoad = ws.Geometry.DeadLoad2 = 10;
+            ws.Geometry.DeadWidth = ws.Geometry.Dead2Width = 20;
+            new GravityAASHTO96(section).Calculate(TCalcMode.cmNewCalc);
+            // Two like dead loads give the selected wedge like thrusts.
+            EarthPressure ep = section.WallStructure.ExternalEP;
+            Assert.True(ep.FPqDL > 0);
+            Assert.Equal(ep.FPqDL, ep.FPqDL2, 6);
         }
     }
 }
