@@ -293,9 +293,9 @@ namespace CydaZo
             WallStructure.ResultData.LenXC[18] = (WallStructure.GeoPts.UniformOffset.X + WallStructure.GeoPts.UniformWidth.X) / 2.0f > dx / 2.0d ? dx / 2.0d - (WallStructure.GeoPts.UniformOffset.X + WallStructure.GeoPts.UniformWidth.X) / 2.0f : (WallStructure.GeoPts.UniformOffset.X + WallStructure.GeoPts.UniformWidth.X) / 2.0f - dx / 2.0d;
             WallStructure.ResultData.LenYC[18] = (WallStructure.GeoPts.UniformOffset.Y + WallStructure.GeoPts.UniformWidth.Y) / 2.0f;
 
-            // This reads LenXC[9], which was already measured from the base centre above, so slot
+            // This reuses LenXC[9], which was already measured from the base centre above, so slot
             // 9 must be assigned first.
-            WallStructure.ResultData.LenXC[19] = WallStructure.ResultData.LenXC[9] > dx / 2.0d ? dx / 2.0d - WallStructure.ResultData.LenXC[9] : WallStructure.ResultData.LenXC[9] - dx / 2.0d;
+            WallStructure.ResultData.LenXC[19] = WallStructure.ResultData.LenXC[9];
             // This reuses LenYC[10], so it must follow the assignment of slot 10.
             WallStructure.ResultData.LenYC[19] = WallStructure.ResultData.LenYC[10];
 

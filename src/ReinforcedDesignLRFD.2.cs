@@ -45,7 +45,7 @@ namespace CydaZo
             }
             else
             {
-               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
+               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
             }
          }
          else
@@ -266,7 +266,7 @@ namespace CydaZo
                         }
                         else 
                         {
-                           WallStructure.ResultData.Weight[7] = (WallStructure.GeoPts.CalcReinEndTop.X - WallStructure.GeoPts.LLOffset.X) - WallStructure.GeoPts.GradeTop.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.Geometry.LiveLoad;
+                           WallStructure.ResultData.Weight[7] = ((WallStructure.GeoPts.CalcReinEndTop.X - WallStructure.GeoPts.LLOffset.X) - WallStructure.GeoPts.GradeTop.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt)) * WallStructure.Geometry.LiveLoad;
                         }
                      }
                      else
@@ -303,7 +303,7 @@ namespace CydaZo
                      }
                      else 
                      {
-                        WallStructure.ResultData.Weight[11] = (WallStructure.GeoPts.CalcReinEndTop.X - WallStructure.GeoPts.LL2Offset.X) - WallStructure.GeoPts.GradeTop.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.Geometry.LiveLoad2;
+                        WallStructure.ResultData.Weight[11] = ((WallStructure.GeoPts.CalcReinEndTop.X - WallStructure.GeoPts.LL2Offset.X) - WallStructure.GeoPts.GradeTop.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt)) * WallStructure.Geometry.LiveLoad2;
                      }
                   }
                   else 

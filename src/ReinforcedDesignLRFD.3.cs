@@ -291,12 +291,8 @@ namespace CydaZo
 				WallStructure.OFoS.Eccentricity = 0.0;
 			}
 
-			// Returns true for any positive eccentricity; a zero value falls through to the
-			// comparison with the required eccentricity.
-			if (WallStructure.OFoS.Eccentricity > 0)
-				return true;
-			else
-				return (-WallStructure.OFoS.Eccentricity > WallStructure.IFoS.Eccentricity);
+			// Passes when e / L of the bottom layer is within the allowed share IFoS.Eccentricity.
+			return (WallStructure.OFoS.Eccentricity / WallStructure.Reinforcing[lastSelectedRebar].Lngth <= WallStructure.IFoS.Eccentricity);
 		}
 		
 		/// <summary>
@@ -529,11 +525,11 @@ namespace CydaZo
 					WallStructure.ResultData.FreinLength = FreinLength;
 				}
                 repeats++;
-                // The search gives up after 11 passes and reports success to the caller.
+                // The search gives up after 11 passes and reports failure to the caller.
                 if (repeats > 10)
                 {
 					System.Windows.Forms.MessageBox.Show("Error setting lengths for Overturning");
-                    return true;
+                    return false;
                 }
 
             }

@@ -31,8 +31,8 @@ namespace CydaZo
             {
                 row.CopyRow(row);
                 row.BlockOrigin = row.Blocks[0].BlockOrigin;
-                Section.WallStructures.Add(source);
             }
+            Section.WallStructures.Add(source);
         }
         public override Boolean Calculate(TCalcMode calcMode, List<Reinforcing> reinforcing)
         {
@@ -159,43 +159,49 @@ namespace CydaZo
                 }
                 // Seismic loading is switched off for the layout, reaction and first pullout pass,
                 // restored only for the sliding-length check, then switched off again; every path
-                // below puts the saved value back before the method returns.
+                // below, a thrown exception included, puts the saved value back.
                 bool bsave = WallStructure.Seismic.SeismicOn;
                 WallStructure.Seismic.SeismicOn = false;
-                GetBaseShear();
-                SetSlidingLength();
-                SetGeogridLayout();
-
-                if (WallStructure.Reinforcing.Count == 0)
+                try
                 {
-                    throw new Exception("No Reinforcing has been calculated");
+                    GetBaseShear();
+                    SetSlidingLength();
+                    SetGeogridLayout();
+
+                    if (WallStructure.Reinforcing.Count == 0)
+                    {
+                        throw new Exception("No Reinforcing has been calculated");
+                    }
+
+                    // The base-grid reduction takes the soil pressure at a quarter of the lowest
+                    // layer's height and spreads it over half that height, so a layer at Y = 0.8 is
+                    // evaluated at 0.2 and multiplied by 0.4.
+                    double underGeoGrids = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 4f;
+                    WallStructure.ResultData.BaseGridReduction = CalcGridPressure(underGeoGrids, bsave) * (WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 2f);
+
+                    CalcReactions(0, WallStructure.ResultData.FreinLength);
+                    CalcPullout(WallStructure);
+                    // Only the reinforcement sliding check runs with the caller's seismic setting; the
+                    // pullout calls around it always run static.
+                    WallStructure.Seismic.SeismicOn = bsave;
+                    CalcSlidingRein();
+                    WallStructure.Seismic.SeismicOn = false;
+                    // Reactions are recomputed with the bottom layer's length, which the layout may
+                    // have made longer than the minimum length, so the external checks that follow use
+                    // the actual base length.
+                    CalcReactions(0, WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth);
+                    CalcPullout(WallStructure);
+                    CalcSliding();
+                    CalcOverturning();
+                    CalcEccentricity();
+                    CalcBearing(WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth);
+                    CalcShear();
+                    CalcBending();
                 }
-
-                // The base-grid reduction takes the soil pressure at a quarter of the lowest
-                // layer's height and spreads it over half that height, so a layer at Y = 0.8 is
-                // evaluated at 0.2 and multiplied by 0.4.
-                double underGeoGrids = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 4f;
-                WallStructure.ResultData.BaseGridReduction = CalcGridPressure(underGeoGrids, bsave) * (WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 2f);
-
-                CalcReactions(0, WallStructure.ResultData.FreinLength);
-                CalcPullout(WallStructure);
-                // Only the reinforcement sliding check runs with the caller's seismic setting; the
-                // pullout calls around it always run static.
-                WallStructure.Seismic.SeismicOn = bsave;
-                CalcSlidingRein();
-                WallStructure.Seismic.SeismicOn = false;
-                // Reactions are recomputed with the bottom layer's length, which the layout may
-                // have made longer than the minimum length, so the external checks that follow use
-                // the actual base length.
-                CalcReactions(0, WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth);
-                CalcPullout(WallStructure);
-                CalcSliding();
-                CalcOverturning();
-                CalcEccentricity();
-                CalcBearing(WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth);
-                CalcShear();
-                CalcBending();
-                WallStructure.Seismic.SeismicOn = bsave;
+                finally
+                {
+                    WallStructure.Seismic.SeismicOn = bsave;
+                }
                 SetSlidingLength();
                 // Any layer shorter than the minimum reinforcement length is raised to it; longer
                 // layers are left as the layout set them.

@@ -138,6 +138,11 @@ namespace CydaZo.Tests
                 form.Recalculate();
                 pullout = form.Section.WallStructure.Reinforcing.Select(r => r.OFoS.Pullout).ToArray();
                 form.SaveFile(file);
+                // The eccentricity check holds e / L to the wall's limit.
+                ReinforcedDesign design = (ReinforcedDesign)form.Section.Design;
+                Assert.True(design.CalcEccentricity());
+                design.WallStructure.IFoS.Eccentricity = 0.01;
+                Assert.False(design.CalcEccentricity());
             }
             using (MainForm form = new MainForm(file))
             {
@@ -181,6 +186,34 @@ namespace CydaZo.Tests
                 Assert.All(ws.Reinforcing, r => Assert.True(ws.WallRows.Exists(row => R.EQ(row.BlockOrigin.Y, r.Origin.Y))));
                 Assert.True(ws.OFoS.Overturning >= ws.IFoS.Gr_Overturning_Internal);
                 Assert.False(GlobalVar.CheckTopOfWall || ws.TopDesignCheck);
+            }
+        }
+
+        [Fact]
+        public void ASlopedLrfdWallWeighsItsSurchargesAndSoilInTheReinforcedZone()
+        {
+            using (MainForm form = Designed("AASHTO_LRFD_2020", LrfdFos, 3.0, 0.0, 0.314))
+            {
+                WallStructure ws = form.Section.WallStructure;
+                // The wall is listed once, and the uniform thrust acts where the earth thrust does.
+                Assert.Single(form.Section.WallStructures);
+                Assert.Equal(ws.ResultData.LenXC[9], ws.ResultData.LenXC[19], 6);
+                // On a vertical face each live load weighs its load over its width in the zone.
+                Assert.Equal(5 * (ws.ResultData.FreinLength - 0.5), ws.ResultData.Weight[7], 5);
+                ws.Geometry.LiveLoad2 = 4;
+                ws.Geometry.LiveLoad2Offset = 1;
+                ws.Geometry.LiveLoad2Width = 3;
+                form.Recalculate();
+                ws = form.Section.WallStructure;
+                Assert.Equal(4 * (ws.ResultData.FreinLength - 1), ws.ResultData.Weight[11], 5);
+                // Water below the base leaves the reinforced soil as heavy as in the dry wall.
+                ws.Geometry.Batter = 0.2;
+                form.Recalculate();
+                double dry = form.Section.WallStructure.ResultData.Weight[2];
+                form.Section.WallStructure.Geometry.Water = true;
+                form.Section.WallStructure.Geometry.ElevFront = -0.5;
+                form.Recalculate();
+                Assert.Equal(dry, form.Section.WallStructure.ResultData.Weight[2], 6);
             }
         }
 
