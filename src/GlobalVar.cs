@@ -13,27 +13,27 @@ namespace CydaZo
         public static bool LayoutMode { get; set; }
 
         /// <summary>
-        /// Start of the lowercase Greek letters as a Unicode code point, not an ASCII code.
+        /// Start of the lowercase Greek letters as a Unicode code point.
         /// GreekLetters is in the same alphabet order, so an index into that array can be added to
         /// this value.
         /// </summary>
-        public static int AsciiStart = 0x3B1;
+        public static int GreekStart = 0x3B1;
         /// <summary>
         /// Gap between a lowercase and an uppercase Greek code point in the same alphabet position.
         /// </summary>
-        public static int AsciiOffset = 32;
+        public static int GreekCaseOffset = 32;
         /// <summary>
         /// Code point of lowercase tau. The offset of 19 skips the final-sigma slot, so it is one
         /// more than Tau's index of 18 in GreekLetters.
         /// </summary>
-        public static int Tau = (0x3B1 + 19);
+        public static int Tau = GreekStart + 19;
         /// <summary>
         /// Names in alphabet order. For letters after Rho, the array index and the code point
-        /// offset from AsciiStart differ by one because of final sigma.
+        /// offset from GreekStart differ by one because of final sigma.
         /// </summary>
         public static string[] GreekLetters = new string[] { "Alpha", "Beta", "Gamma", "Delta", "Epsilon", "Zeta", "Eta", "Theta", "Iota", "Kappa", "Lambda", "Mu", "Nu", "Xi", "Omicron", "Pi", "Rho", "Sigma", "Tau", "Upsilon", "Phi", "Chi", "Psi", "Omega" };
 
-        public static int Err = new int();
+        public static int Err = 0;
         public static string LicenseData { get; set; }
         public static string DefaultPath { get; set; }
         public static string DefaultDataPath { get; set; }

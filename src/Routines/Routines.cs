@@ -445,7 +445,7 @@ namespace CydaZo.Routines
         }
         #endregion
 
-        #region Issue 4: reinforced design
+        #region Reinforced design
         /// <summary>
         /// Index in GlobalVar.AllBlocksAvailable of the vendor's unit of that name, or -1.
         /// </summary>
@@ -508,7 +508,7 @@ namespace CydaZo.Routines
         }
         #endregion
 
-        #region Issue 5: block systems
+        #region Block systems
         /// <summary>
         /// Position of the named vendor in GlobalVar.AllVendors; -1 when it is not there.
         /// </summary>
