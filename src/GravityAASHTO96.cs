@@ -50,16 +50,16 @@ namespace CydaZo
         /// </summary>
         public override bool CalcOverturning()
         {
-            double overturn;
+            double required;
             // A base front below 0.1 uses the external required factor. Otherwise the internal one
             // applies.
             if (WallStructureRef.GeoPts.BottomFront.Y < 0.1d)
             {
-                overturn = WallStructureRef.IFoS.Gr_Overturning;
+                required = WallStructureRef.IFoS.Gr_Overturning;
             }
             else
             {
-                overturn = WallStructureRef.IFoS.Gr_Overturning_Internal;
+                required = WallStructureRef.IFoS.Gr_Overturning_Internal;
             }
 
             // Hollow Unit: Block No Filled, AASHTO 2020 Manual Page:14-84, Table:8 Yes, Unfilled and Corners filled
@@ -81,8 +81,8 @@ namespace CydaZo
                     WallStructureRef.ResultData.MomX[10] + WallStructureRef.ResultData.MomX[11] + WallStructureRef.ResultData.MomX[22];
                 // MomY[7] is removed from the resisting sum before the ratio is taken. Abs makes
                 // the result independent of sign, and a zero driving moment gives infinity.
-                double tmpoverturnV = System.Math.Abs((WallStructureRef.ResultData.SumMomRe - WallStructureRef.ResultData.MomY[7]) / WallStructureRef.ResultData.SumMomDr);
-                WallStructureRef.OFoS.Gr_Overturning = tmpoverturnV;
+                double overturningStatic = Math.Abs((WallStructureRef.ResultData.SumMomRe - WallStructureRef.ResultData.MomY[7]) / WallStructureRef.ResultData.SumMomDr);
+                WallStructureRef.OFoS.Gr_Overturning = overturningStatic;
 
                 if (WallStructureRef.Seismic.SeismicOn == true)
                 {
@@ -99,13 +99,13 @@ namespace CydaZo
                         WallStructureRef.ResultData.MomX[11] + WallStructureRef.ResultData.MomX[12] + WallStructureRef.ResultData.MomX[13] +
                         WallStructureRef.ResultData.MomX[16] + WallStructureRef.ResultData.MomX[17];
 
-                    double tmpoverturnS = System.Math.Abs(WallStructureRef.ResultData.SumMomReS / WallStructureRef.ResultData.SumMomDrS);
+                    double overturningSeismic = Math.Abs(WallStructureRef.ResultData.SumMomReS / WallStructureRef.ResultData.SumMomDrS);
 
-                    WallStructureRef.seisOFoS.Gr_Overturning = tmpoverturnS;
+                    WallStructureRef.seisOFoS.Gr_Overturning = overturningSeismic;
                     // Seismic needs at least 75% of the required factor, and the static factor
                     // must strictly exceed it. For example, a required 2.0 needs seismic >= 1.5
                     // and static > 2.0.
-                    if (tmpoverturnS >= 0.75d * overturn && tmpoverturnV > overturn)
+                    if (overturningSeismic >= 0.75d * required && overturningStatic > required)
                     {
                         return true;
                     }
@@ -120,7 +120,7 @@ namespace CydaZo
                     // though OFoS is still set.
                     if (WallStructureRef.WallRows.Count > 2)
                     {
-                        return tmpoverturnV >= overturn;
+                        return overturningStatic >= required;
                     }
                     else
                     {
