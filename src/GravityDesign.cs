@@ -143,11 +143,11 @@ namespace CydaZo
                 capBlock = true;
             }
 
-            double btLength = 0.0;
+            double topLength = 0.0;
             if (capBlock)
-                btLength = WallStructureRef.WallRows.Count > 1 ? WallStructureRef.WallRows[1].Length : WallStructureRef.WallRows[0].Length;
+                topLength = WallStructureRef.WallRows.Count > 1 ? WallStructureRef.WallRows[1].Length : WallStructureRef.WallRows[0].Length;
             else
-                btLength = WallStructureRef.WallRows[0].Length;
+                topLength = WallStructureRef.WallRows[0].Length;
 
             if (WallStructureRef.WallRows.Count == 1)
                 if (WallStructureRef.Geometry.Tilt > 0) return WallStructureRef.Geometry.Tilt;
@@ -155,9 +155,9 @@ namespace CydaZo
             else
             {
                 int baseIndex = Routines.Routines.GetBaseIndex(WallStructureRef);
-                double y1 = WallStructureRef.GeoPts.GradeTop.X;
+                double gradeTopX = WallStructureRef.GeoPts.GradeTop.X;
                 double topOffset = Routines.Routines.TopOffset(WallStructureRef);
-                double y2 = WallStructureRef.GeoPts.GradeTop.Y - topOffset;
+                double gradeTopY = WallStructureRef.GeoPts.GradeTop.Y - topOffset;
                 // The three branches below only run once the design height reaches the wall
                 // height. In that case the back-face angle is measured from the top of grade down
                 // to the bottom back point, or down to the leveling pad if there is one.
@@ -167,7 +167,7 @@ namespace CydaZo
                     // back face is straight, so batter plus tilt is used instead of a computed
                     // angle.
                     if (WallStructureRef.WallRows.Count > 1 && !Routines.Routines.GetCalcLevelingPad(WallStructureRef)
-                        && Routines.Routines.EQ(WallStructureRef.WallRows[WallStructureRef.WallRows.Count - 1].Length, btLength))
+                        && Routines.Routines.EQ(WallStructureRef.WallRows[WallStructureRef.WallRows.Count - 1].Length, topLength))
                     {
                         result = WallStructureRef.Geometry.Batter + WallStructureRef.Geometry.Tilt;
                     }
@@ -177,20 +177,20 @@ namespace CydaZo
                         // of the leveling pad, so the preference has no effect on the result.
                         if (GlobalVar.Preferences.ForcesToBaseOfConcretePad && WallStructureRef.Geometry.DesignHt > WallStructureRef.Geometry.Ht)
                         {
-                            result = Math.Atan((WallStructureRef.GeoPts.GradeTop.X - WallStructureRef.GeoPts.BottomBackLvlPd.X) / (y2 - WallStructureRef.GeoPts.BottomBackLvlPd.Y));
+                            result = Math.Atan((WallStructureRef.GeoPts.GradeTop.X - WallStructureRef.GeoPts.BottomBackLvlPd.X) / (gradeTopY - WallStructureRef.GeoPts.BottomBackLvlPd.Y));
                         }
                         else
                         {
                             result =
                                 Math.Atan((WallStructureRef.GeoPts.GradeTop.X - WallStructureRef.GeoPts.BottomBackLvlPd.X) /
-                                          (y2 - WallStructureRef.GeoPts.BottomBackLvlPd.Y));
+                                          (gradeTopY - WallStructureRef.GeoPts.BottomBackLvlPd.Y));
                         }
                     }
                     else
                     {
                         result =
                             Math.Atan((WallStructureRef.GeoPts.GradeTop.X - WallStructureRef.GeoPts.BottomBack.X) /
-                                      (y2 - (y1 * Math.Sin(WallStructureRef.Geometry.Tilt)) - WallStructureRef.GeoPts.BottomBack.Y));
+                                      (gradeTopY - (gradeTopX * Math.Sin(WallStructureRef.Geometry.Tilt)) - WallStructureRef.GeoPts.BottomBack.Y));
                     }
 
                 }
@@ -210,21 +210,21 @@ namespace CydaZo
                     }
                     else
                     {
-                        // x2 is the back edge of the base row, block origin plus row length. The
-                        // angle runs from that edge up to the top of grade across y3.
-                        double x2 = WallStructureRef.WallRows[baseIndex].Blocks[0].BlockOrigin.X + WallStructureRef.WallRows[baseIndex].Length;
-                        double y3 = WallStructureRef.Geometry.DesignHt;
+                        // baseBackX is the back edge of the base row, block origin plus row length.
+                        // The angle runs from that edge up to the top of grade over height.
+                        double baseBackX = WallStructureRef.WallRows[baseIndex].Blocks[0].BlockOrigin.X + WallStructureRef.WallRows[baseIndex].Length;
+                        double height = WallStructureRef.Geometry.DesignHt;
                         if (Routines.Routines.GravixUnit(WallStructureRef))
                         {
-                            y3 -= topOffset;
+                            height -= topOffset;
                         }
 
                         // Exact floating equality; a near match still goes to Atan, which gives an
                         // angle close to zero.
-                        if (y1 == x2)
+                        if (gradeTopX == baseBackX)
                             result = WallStructureRef.Geometry.Batter + WallStructureRef.Geometry.Tilt;
                         else
-                            result = Math.Atan((WallStructureRef.GeoPts.GradeTop.X - x2) / (y3));
+                            result = Math.Atan((WallStructureRef.GeoPts.GradeTop.X - baseBackX) / (height));
                     }
                 }
 
