@@ -165,8 +165,6 @@ namespace CydaZo
         public virtual void CalcCenterOfMassSoil0()
         {
             double sigma_patch_cg_x = 0;
-            double cos0_cgx = 0;
-            double sigma_region_x = 0;
             double sigma_region_y = 0;
             double sigma_wt = 0;
 
@@ -192,9 +190,6 @@ namespace CydaZo
                     sigma_region_y += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M * sigma_y;
                 }
             }
-
-            cos0_cgx = sigma_patch_cg_x;
-            sigma_region_x = sigma_region_y;
 
             // With zero granular weight the centre falls back to the origin instead of dividing by
             // zero.
@@ -506,7 +501,6 @@ namespace CydaZo
 
                     // The computed pad length is written back to the geometry as LpWidth.
                     WallStructureRef.Geometry.LpWidth = lpLength;
-                    rd.Vert[18] = rd.Vert[18];
                 }
                 else
                 {
@@ -754,20 +748,12 @@ namespace CydaZo
                 var resultTupleNo = Routines.Routines.DistributeFPaC(localFPa, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC,
                     WallStructureRef.Geometry.DesignHt);
 
-                // Access the items
-                double fPaStarKGF = resultTupleNo.Item1;
-                double fPqLLStarKGF = resultTupleNo.Item2;
-                double fPqLL2StarKGF = resultTupleNo.Item3;
-                double fPqDLStarKGF = resultTupleNo.Item4;
-                double fPqDL2StarKGF = resultTupleNo.Item5;
-                double fPacStarKGF = resultTupleNo.Item6;
-
-                localFPa = fPaStarKGF;
-                fPqLL = fPqLLStarKGF;
-                fPqLL2 = fPqLL2StarKGF;
-                fPqDL = fPqDLStarKGF;
-                fPqDL2 = fPqDL2StarKGF;
-                fPaC = fPacStarKGF;
+                localFPa = resultTupleNo.Item1;
+                fPqLL = resultTupleNo.Item2;
+                fPqLL2 = resultTupleNo.Item3;
+                fPqDL = resultTupleNo.Item4;
+                fPqDL2 = resultTupleNo.Item5;
+                fPaC = resultTupleNo.Item6;
 
                 double sumPressures = localFPa + fPqLL + fPqLL2 + fPqDL + fPqDL2 + fPaSUniform - fPaC;
 
@@ -798,8 +784,6 @@ namespace CydaZo
                         rd.Horiz[25] = fPqLL2 * Math.Cos(eprExt.ResultAngle);
                     else
                         rd.Horiz[25] = fPqLL2;
-
-                    rd.Horiz[31] = rd.Horiz[31];
                 }
                 else
                 {
@@ -857,14 +841,10 @@ namespace CydaZo
             // ends up zero.
             if (WallStructureRef.Seismic.SeismicOn)
             {
-                var fPir = WallStructureRef.ExternalEP.FPir;
-                var fPifExt = WallStructureRef.ExternalEP.FPif;
-                var fPis = WallStructureRef.ExternalEP.FPis;
-                var fPib = WallStructureRef.ExternalEP.FPib;
-                WallStructureRef.ResultData.Horiz[12] = fPifExt;
-                WallStructureRef.ResultData.Horiz[13] = fPir;
-                WallStructureRef.ResultData.Horiz[14] = fPis;
-                WallStructureRef.ResultData.Horiz[15] = fPib;
+                WallStructureRef.ResultData.Horiz[12] = WallStructureRef.ExternalEP.FPif;
+                WallStructureRef.ResultData.Horiz[13] = WallStructureRef.ExternalEP.FPir;
+                WallStructureRef.ResultData.Horiz[14] = WallStructureRef.ExternalEP.FPis;
+                WallStructureRef.ResultData.Horiz[15] = WallStructureRef.ExternalEP.FPib;
                 WallStructureRef.ResultData.Horiz[17] = 0;
             }
         }
@@ -902,7 +882,7 @@ namespace CydaZo
             if ((local_depth + local_desHt + designHtWater) > 0)
             {
                 if ((fPaw1 + fPaw2 + fPaw3) <= 0)
-                    equiv_ht = (double)local_depth / 3;
+                    equiv_ht = local_depth / 3;
                 else
                     equiv_ht =
                         (fPaw1 * (local_desHt + local_depth / 3) + fPaw2 * local_desHt / 2 + fPaw3 * designHtWater / 3)
@@ -974,8 +954,7 @@ namespace CydaZo
 
         private int GetZeroPoint(double designHt)
         {
-            int baseIndex = Routines.Routines.GetBaseIndex(WallStructureRef); // Set base index
-            return baseIndex;
+            return Routines.Routines.GetBaseIndex(WallStructureRef);
         }
     }
 }

@@ -117,8 +117,7 @@ namespace CydaZo
             // Scales the peak coefficient by (kmax / Displacement)^0.25, so a larger allowed
             // displacement gives a smaller coefficient. Example: kmax 0.2 and Displacement 0.2
             // give 0.74 * 0.2 * 1 = 0.148. A zero Displacement makes the ratio infinite.
-            double khd = 0.74 * wallStructure.Seismic.kmax * Math.Pow(wallStructure.Seismic.kmax / wallStructure.Seismic.Displacement, 0.25);
-            return khd;
+            return 0.74 * wallStructure.Seismic.kmax * Math.Pow(wallStructure.Seismic.kmax / wallStructure.Seismic.Displacement, 0.25);
         }
 
         /// <summary>
