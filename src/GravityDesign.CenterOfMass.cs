@@ -10,17 +10,17 @@ namespace CydaZo
         public virtual void CalcCenterOfMassBlock()
         {
             double concrete_sum = 0;
-            double proj_sum = 0;
+            double total_wt = 0;
 
             int base_idx = Routines.Routines.GetBaseIndex(WallStructureRef);
 
-            int row_count = WallStructureRef.TopDesignCheck
+            int last_row = WallStructureRef.TopDesignCheck
                 ? Routines.Routines.GetWallBlockCount(WallStructureRef)
                 : base_idx;
 
-            // Inclusive bound: rows 0..row_count are all summed, so WallRows must hold row_count +
+            // Inclusive bound: rows 0..last_row are all summed, so WallRows must hold last_row +
             // 1 entries or indexing throws.
-            for (int x = 0; x <= row_count; x++)
+            for (int x = 0; x <= last_row; x++)
             {
                 // Set concrete center of gravity if not already set
                 if (WallStructureRef.WallRows[x].Concrete_CG.X == 0)
@@ -39,13 +39,13 @@ namespace CydaZo
                     WallStructureRef.WallRows[x].CenterOfGravity_M = WallStructureRef.WallRows[x].Length / 2d;
                 }
 
-                double concrete_cg_sum;
+                double cg_x;
                 double unit_wt;
 
                 // Only the X part of the tilt-adjusted centre is used; the block centre Y is not
                 // weighted.
-                var cg_data = Routines.Routines.GetBlockCGDueToTilt(x, row_count, WallStructureRef);
-                concrete_cg_sum = cg_data.Item1; // CG at X due to tilt
+                var cg_data = Routines.Routines.GetBlockCGDueToTilt(x, last_row, WallStructureRef);
+                cg_x = cg_data.Item1; // CG at X due to tilt
 
                 // Weight per row comes from the first block only: volume times density when
                 // designed by unit mass, otherwise height times length times buoyant unit weight.
@@ -63,15 +63,15 @@ namespace CydaZo
 
                 // Running weighted sum; the result is sum(x_i * w_i) / sum(w_i). Example: x 0.3
                 // with w 2 and x 0.5 with w 1 gives 1.1 / 3 = 0.367.
-                concrete_sum += concrete_cg_sum * unit_wt;
-                proj_sum += unit_wt;
+                concrete_sum += cg_x * unit_wt;
+                total_wt += unit_wt;
             }
 
             // Guards the division; with no weight (no rows or all zero weights) the centre is
             // reported as the origin.
-            if (proj_sum > 0)
+            if (total_wt > 0)
             {
-                WallStructureRef.CenterOfMassBlocks.X = (float)(concrete_sum / proj_sum);
+                WallStructureRef.CenterOfMassBlocks.X = (float)(concrete_sum / total_wt);
                 // Y is not a weighted result; it is always half the design height.
                 WallStructureRef.CenterOfMassBlocks.Y = (float)(WallStructureRef.Geometry.DesignHt / 2d);
             }
@@ -94,7 +94,7 @@ namespace CydaZo
 
             int base_idx = Routines.Routines.GetBaseIndex(WallStructureRef);
 
-            int row_count = WallStructureRef.TopDesignCheck
+            int last_row = WallStructureRef.TopDesignCheck
                 ? Routines.Routines.GetWallBlockCount(WallStructureRef)
                 : base_idx;
 
@@ -106,11 +106,11 @@ namespace CydaZo
                 // An empty list skips the sum and leaves the centre at the origin below.
                 if (WallStructureRef.SoilBlocksLvlpad.Count > 0)
                 {
-                    // Exclusive bound here (x < row_count), unlike the block loop, so the soil
-                    // list needs at least row_count entries.
-                    for (x = 0; x < row_count; x++)
+                    // Exclusive bound here (x < last_row), unlike the block loop, so the soil
+                    // list needs at least last_row entries.
+                    for (x = 0; x < last_row; x++)
                     {
-                        var cg = Routines.Routines.GetSoilWedgeCGDueToTilt(x, row_count, WallStructureRef);
+                        var cg = Routines.Routines.GetSoilWedgeCGDueToTilt(x, last_row, WallStructureRef);
                         cgx = cg.Item1;
                         cgy = cg.Item2;
 
@@ -129,9 +129,9 @@ namespace CydaZo
             }
             else if (WallStructureRef.SoilBlocks.Count > 0)
             {
-                for (x = 0; x < row_count; x++)
+                for (x = 0; x < last_row; x++)
                 {
-                    var cg = Routines.Routines.GetSoilWedgeCGDueToTilt(x, row_count, WallStructureRef);
+                    var cg = Routines.Routines.GetSoilWedgeCGDueToTilt(x, last_row, WallStructureRef);
                     cgx = cg.Item1;
                     cgy = cg.Item2;
 
@@ -170,24 +170,24 @@ namespace CydaZo
 
             var base_block = Routines.Routines.GetBaseIndex(WallStructureRef);
 
-            int row_count = WallStructureRef.TopDesignCheck
+            int last_row = WallStructureRef.TopDesignCheck
                 ? Routines.Routines.GetWallBlockCount(WallStructureRef)
                 : base_block;
 
-            // Guard only checks that rows exist; WallRows must still hold row_count + 1 entries
-            // since the loop starts at row_count.
+            // Guard only checks that rows exist; WallRows must still hold last_row + 1 entries
+            // since the loop starts at last_row.
             if (WallStructureRef.WallRows.Count > 0)
             {
                 // Walks from the top row down to row 0 inclusive; order does not affect the sums.
-                for (int x = row_count; x >= 0; x--)
+                for (int x = last_row; x >= 0; x--)
                 {
-                    var L = Routines.Routines.GetSoilCGDueToTilt(x, row_count, WallStructureRef);
-                    double sigma_x = L.Item1;
-                    double sigma_y = L.Item2;
+                    var cg = Routines.Routines.GetSoilCGDueToTilt(x, last_row, WallStructureRef);
+                    double cg_x = cg.Item1;
+                    double cg_y = cg.Item2;
 
                     sigma_wt += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M;
-                    sigma_patch_cg_x += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M * sigma_x;
-                    sigma_region_y += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M * sigma_y;
+                    sigma_patch_cg_x += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M * cg_x;
+                    sigma_region_y += WallStructureRef.WallRows[x].Granular_V * WallStructureRef.WallRows[x].Granular_M * cg_y;
                 }
             }
 
@@ -320,12 +320,12 @@ namespace CydaZo
                     }
                     else
                     {
-                        double WallN_depth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
+                        double waterDepth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
 
                         // The water and surcharge thrusts are redistributed for cohesion, and the
                         // returned values replace the locals; the cohesion is then taken up in them.
                         var distributedData = Routines.Routines.DistributeFPaCWater(
-                            fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, WallN_depth, WallStructureRef.Geometry.DesignHt);
+                            fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, waterDepth, WallStructureRef.Geometry.DesignHt);
 
                         fPaw1 = distributedData.Item1;
                         fPaw2 = distributedData.Item2;
@@ -468,10 +468,10 @@ namespace CydaZo
                                WallStructureRef.Geometry.LpWidthFront + WallStructureRef.Geometry.LpWidthRear;
 
                     var lpData = Routines.Routines.GetLevelingPadBouyantWeight(WallStructureRef, WallStructureRef.WallRows);
-                    string LP_Mtl = lpData.Item1;
-                    double LP_Mat_Wt = lpData.Item2;
+                    string lpMtl = lpData.Item1;
+                    double lpMatWt = lpData.Item2;
 
-                    rd.Vert[18] = lpLength * WallStructureRef.Geometry.LpThickness * LP_Mat_Wt;
+                    rd.Vert[18] = lpLength * WallStructureRef.Geometry.LpThickness * lpMatWt;
                 }
                 else if (WallStructureRef.Geometry.DesignHt > WallStructureRef.Geometry.Ht - 0.1)
                 {
@@ -693,12 +693,12 @@ namespace CydaZo
                     {
                         // Water on embedded portion
 
-                        double WallN_depth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
+                        double waterDepth = WallStructureRef.Geometry.Ht - (double)WallStructureRef.GeoPts.W_ElevBack.Y;
 
                         // The redistributed values replace the locals, so the slots below take
                         // the cohesion-reduced thrusts.
                         var resultTuple = Routines.Routines.DistributeFPaCWater(
-                            fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, WallN_depth,
+                            fPaw1, fPaw2, fPaw3, fPqLL, fPqLL2, fPqDL, fPqDL2, fPaC, waterDepth,
                             WallStructureRef.Geometry.DesignHt);
 
                         fPaw1 = resultTuple.Item1;
@@ -824,12 +824,12 @@ namespace CydaZo
                 rd.Horiz[24] = 0;
             }
 
-            // The lever arm set at 710 is overwritten here with DepthForPassive / 3.
+            // The lever arm set above is overwritten here with DepthForPassive / 3.
             rd.LenX[24] = 0;
             rd.LenY[24] = GlobalVar.Preferences.DepthForPassive / 3d;
 
 
-            //' Water on backside of wall
+            // Water on backside of wall
             rd.Horiz[21] = 0d;
             if (Routines.Routines.CheckForWaterAboveBase(WallStructureRef))
             {
