@@ -362,5 +362,5 @@ namespace CydaZo
      }//End get base shear
      #endregion
 
-   }//End Class Wall_Structure
+   }//End Class WallStructure
 }//End namespace
