@@ -333,13 +333,13 @@ namespace CydaZo
        //CASE I 1
        //Top layer friction
         //Slope to internal soil
-       int iTopRowIndex = this.WallRows.Count - 1;
+       int iBaseRowIndex = this.WallRows.Count - 1;
        double dSlpFriction;
-       // The top row's stone slope and intercept take precedence; with no slope, the result
+       // The base row's stone slope and intercept take precedence; with no slope, the result
        // depends on the pad type: a friction factor on the pad soil for gravel, a flat 0.6 for
        // concrete.
        if (this.WallRows[this.WallRows.Count - 1].StoneSlope > 0)
-         dSlpFriction = normal * Math.Tan(this.WallRows[this.WallRows.Count - 1].StoneSlope) + this.WallRows[iTopRowIndex].StoneIntercept_M;
+         dSlpFriction = normal * Math.Tan(this.WallRows[this.WallRows.Count - 1].StoneSlope) + this.WallRows[iBaseRowIndex].StoneIntercept_M;
        else if (this.LevelingPad == LevelingPdTypes.lpGravel)
        {
          // SRW stacking uses 0.7 of tan phi, any other stack method 0.8.
