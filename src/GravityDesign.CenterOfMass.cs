@@ -86,7 +86,7 @@ namespace CydaZo
         /// Weighted X centre of the retained soil wedge; uses the leveling-pad soil list when a
         /// leveling pad is calculated, otherwise the plain soil list.
         /// </summary>
-        public virtual void CalcCenterOfMassSoil2()
+        public virtual void CalcCenterOfMassSoilWedge()
         {
             double sigma_total = 0;
             double sigma_gcx = 0;
@@ -162,7 +162,7 @@ namespace CydaZo
         /// Weighted centre of the granular fill; each row's weight is Granular_V times Granular_M,
         /// and both X and Y are weighted.
         /// </summary>
-        public virtual void CalcCenterOfMassSoil0()
+        public virtual void CalcCenterOfMassSoil()
         {
             double sigma_patch_cg_x = 0;
             double sigma_region_y = 0;

@@ -29,8 +29,8 @@ namespace CydaZo
             CalcVerticals();
             CalcHorizontals();
             CalcCenterOfMassBlock();
-            CalcCenterOfMassSoil2();
-            CalcCenterOfMassSoil0();
+            CalcCenterOfMassSoilWedge();
+            CalcCenterOfMassSoil();
             CalcLengths();
             CalcLengthsCenter();
             CalcMoments();
