@@ -248,7 +248,7 @@ namespace CydaZo
 		// LRFD.
 		public override bool CalcEccentricity()
 		{
-			int lastSelectedRebar = WallStructure.Reinforcing.Count - 1;
+			int bottomLayer = WallStructure.Reinforcing.Count - 1;
 
 			// No work if they put in no reinforcements
 			if (WallStructure.Reinforcing.Count == 0)
@@ -274,7 +274,7 @@ namespace CydaZo
 					WallStructure.seisOFoS.Eccentricity = (WallStructure.ResultData.SumMomReSC - WallStructure.ResultData.SumMomDrSC) / WallStructure.ResultData.SumVs;
 					WallStructure.seisOFoS.EccentricityNoSurcharge = WallStructure.seisOFoS.Eccentricity;
 					if (WallStructure.seisOFoS.Eccentricity >= 0.0)
-						WallStructure.seisOFoS.Eccentricity = WallStructure.Reinforcing[lastSelectedRebar].Lngth / System.Math.Abs(WallStructure.seisOFoS.Eccentricity);
+						WallStructure.seisOFoS.Eccentricity = WallStructure.Reinforcing[bottomLayer].Lngth / System.Math.Abs(WallStructure.seisOFoS.Eccentricity);
 					else
 						WallStructure.seisOFoS.Eccentricity = 0.0;
 				}
@@ -292,7 +292,7 @@ namespace CydaZo
 			}
 
 			// Passes when e / L of the bottom layer is within the allowed share IFoS.Eccentricity.
-			return (WallStructure.OFoS.Eccentricity / WallStructure.Reinforcing[lastSelectedRebar].Lngth <= WallStructure.IFoS.Eccentricity);
+			return (WallStructure.OFoS.Eccentricity / WallStructure.Reinforcing[bottomLayer].Lngth <= WallStructure.IFoS.Eccentricity);
 		}
 		
 		/// <summary>
@@ -347,13 +347,13 @@ namespace CydaZo
 				po = WallStructure.Reinforcing[Idx].ConnRec.PeakIntercept1_M;
 			}
 			
-			double P_Factored = WallStructure.IFoS.ConnPeak;
+			double peakFactor = WallStructure.IFoS.ConnPeak;
 			
 			//  Block Connection Force
 			double conn;
 			if (Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS") == true)
 			{
-				conn = WallStructure.Reinforcing[Idx].Ltds / P_Factored;
+				conn = WallStructure.Reinforcing[Idx].Ltds / peakFactor;
 			}
 			else
 			{
@@ -361,22 +361,22 @@ namespace CydaZo
 				// tested range.
 				if (normal <= WallStructure.Reinforcing[Idx].ConnRec.MaxNormal_M)
 				{
-					if (P_Factored > 0.0)
+					if (peakFactor > 0.0)
 					{
-						conn = ((normal * System.Math.Tan(fs) + po) / (P_Factored));
+						conn = ((normal * System.Math.Tan(fs) + po) / (peakFactor));
 					}
 					else
 					{
-						// With a zero or negative factored load, a large value of 10000 stands in
+						// With a zero or negative peak factor, a large value of 10000 stands in
 						// for an unlimited ratio.
 						conn = 10000;
 					}
 				}
 				else
 				{
-					if (P_Factored > 0.0)
+					if (peakFactor > 0.0)
 					{
-						conn = ((WallStructure.Reinforcing[Idx].ConnRec.MaxNormal_M * System.Math.Tan(fs) + po) / (P_Factored));
+						conn = ((WallStructure.Reinforcing[Idx].ConnRec.MaxNormal_M * System.Math.Tan(fs) + po) / (peakFactor));
 					}
 					else
 					{
@@ -415,7 +415,7 @@ namespace CydaZo
 		{
 			double lgth;
 			double Fs = - 1;
-			double sslgthS = 0;
+			double seismicSliding = 0;
 
 			lgth = WallStructure.ResultData.FreinLength;
 			Fs = - 1;
@@ -425,7 +425,7 @@ namespace CydaZo
 			// The length grows by Increment until both the static and, when seismic is on, the
 			// seismic sliding targets are met. A zero Increment would never end the loop while a
 			// target is unmet.
-			while (Fs < WallStructure.IFoS.Sliding | (WallStructure.Seismic.SeismicOn && sslgthS < WallStructure.seisIFoS.Sliding))
+			while (Fs < WallStructure.IFoS.Sliding | (WallStructure.Seismic.SeismicOn && seismicSliding < WallStructure.seisIFoS.Sliding))
 			{
 				// Just want sliding
 				CalcReactions(0, lgth);
@@ -440,8 +440,8 @@ namespace CydaZo
 				if (WallStructure.Seismic.SeismicOn == true)
 				{
 					CalcSeismicExt();
-					sslgthS = WallStructure.seisOFoS.Sliding;
-					if (Fs < WallStructure.IFoS.Sliding || sslgthS < WallStructure.seisIFoS.Sliding)
+					seismicSliding = WallStructure.seisOFoS.Sliding;
+					if (Fs < WallStructure.IFoS.Sliding || seismicSliding < WallStructure.seisIFoS.Sliding)
 					{
 						lgth += WallStructure.Geometry.Increment;
 					}
@@ -468,9 +468,9 @@ namespace CydaZo
 				{
 					if (!GlobalVar.NoteOnReinforcementLengths)
 					{
-						System.Windows.Forms.DialogResult x = System.Windows.Forms.MessageBox.Show("Reinforcement lengths are > 3x the wall height ", "Override?", System.Windows.Forms.MessageBoxButtons.YesNo);
+						System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Reinforcement lengths are > 3x the wall height ", "Override?", System.Windows.Forms.MessageBoxButtons.YesNo);
 
-						switch (x)
+						switch (answer)
 						{
 							case System.Windows.Forms.DialogResult.Yes:
 
@@ -548,41 +548,41 @@ namespace CydaZo
 		
 		private double CalcBaseWidthNoSurcharge()
 		{
-			double calcBaseWidthNoSurchargeRet = 0;
+			double width = 0;
 			if (!GlobalVar.Gravity && WallStructure.Reinforcing.Count > 0)
 			{
 				if (WallStructure.OFoS.EccentricityNoSurcharge >= 0.0)
 				{
 					// Effective width is L - 2e. For example, L 5 and e 0.4 give 4.2. A negative
 					// eccentricity uses the full length.
-					calcBaseWidthNoSurchargeRet = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth - 2 * System.Math.Abs(WallStructure.OFoS.EccentricityNoSurcharge);
+					width = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth - 2 * System.Math.Abs(WallStructure.OFoS.EccentricityNoSurcharge);
 				}
 				else
 				{
-					calcBaseWidthNoSurchargeRet = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth;
+					width = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth;
 				}
 			}
 			else
 			{
-				calcBaseWidthNoSurchargeRet = WallStructure.Geometry.LpWidth;
+				width = WallStructure.Geometry.LpWidth;
 			}
-			return calcBaseWidthNoSurchargeRet;
+			return width;
 		}
 		
 		// now just reinforcement length (Routed BaseWidth) because leveling pad is flat and does not "fix" eccentricity as does gravity base
 		private double GetFootingWidth()
 		{
-			double GetFootingWidthRet = 0;
+			double width = 0;
 			if (WallStructure.Reinforcing.Count > 0)
 			{
 				if (WallStructure.OFoS.Eccentricity >= 0.0)
-					GetFootingWidthRet = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth - 2 * System.Math.Abs(WallStructure.OFoS.Eccentricity);
+					width = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth - 2 * System.Math.Abs(WallStructure.OFoS.Eccentricity);
 				else
-					GetFootingWidthRet = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth;
+					width = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Lngth;
 			}
 			else
 			{
-				GetFootingWidthRet = WallStructure.Geometry.LpWidth;
+				width = WallStructure.Geometry.LpWidth;
 			}
 
 			if (GlobalVar.Gravity)
@@ -590,10 +590,10 @@ namespace CydaZo
 				if (WallStructure.LevelingPad == LevelingPdTypes.lpGravel)
 				{
 					// A gravel leveling pad on a gravity wall widens the base by its thickness.
-					GetFootingWidthRet += WallStructure.Geometry.LpThickness;
+					width += WallStructure.Geometry.LpThickness;
 				}
 			}
-			return GetFootingWidthRet;
+			return width;
 		}
 		
 		private void CreateBearingFactors()

@@ -18,23 +18,23 @@ namespace CydaZo
          {
             if (WallStructure.GeoPts.W_ElevBack.Y > WallStructure.GeoPts.BottomBack.Y)
             {
-               double Temp=0;
+               double dryHeight=0;
                // With no tilt, the height of the first block course is taken off the triangle
                // height. With tilt, the full height from the water level is used.
                if (WallStructure.Geometry.Tilt == 0)
                {
-                  Temp = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallRows[0].Height_M;
+                  dryHeight = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallRows[0].Height_M;
                }
                else
                {
-                  Temp = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y;
+                  dryHeight = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y;
                }
                // A negative height would still square to a positive area, so it is clamped before
                // squaring rather than after.
-               if (Temp < 0) Temp = 0; // Zero out in case we're below the retained backfill
+               if (dryHeight < 0) dryHeight = 0; // Zero out in case we're below the retained backfill
                // Dry triangle above the water level: 0.5 * h^2 * tan(batter + tilt) * Gamma.
                // Example: h = 3, tan = 0.1, Gamma = 19 gives 8.55.
-               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(Temp) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
+               WallStructure.ResultData.Weight[2] = 0.5 * Util.Square(dryHeight) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt) * WallStructure.InternalSoil.Gamma;
                D1 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.W_ElevBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
                D2 = (WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y - WallStructure.WallRows[0].Height_M) * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
                // Below the water table the soil is buoyant, so unit weight is GammaSat minus
@@ -71,12 +71,12 @@ namespace CydaZo
                {
                   // The water surface inside the reinforced zone is taken as level at the mean of
                   // the MSE-back and drain elevations. Above this level Gamma applies, and below
-                  // it the buoyant unit weight. Example: elevations 2 and 1 give Elev = 1.5.
-                  Double Elev = (WallStructure.GeoPts.W_ElevMSEBack.Y + WallStructure.GeoPts.W_ElevDrain.Y) / 2;
+                  // it the buoyant unit weight. Example: elevations 2 and 1 give waterLevel = 1.5.
+                  Double waterLevel = (WallStructure.GeoPts.W_ElevMSEBack.Y + WallStructure.GeoPts.W_ElevDrain.Y) / 2;
                   WallStructure.ResultData.Weight[3] = (WallStructure.GeoPts.CalcReinEndBottom.X - WallStructure.GeoPts.GradeTop.X) *
-                     (WallStructure.GeoPts.GradeTop.Y - Elev) * WallStructure.InternalSoil.Gamma;
+                     (WallStructure.GeoPts.GradeTop.Y - waterLevel) * WallStructure.InternalSoil.Gamma;
                   WallStructure.ResultData.Weight[3] += (WallStructure.GeoPts.CalcReinEndBottom.X - WallStructure.GeoPts.GradeTop.X) *
-                     (Elev - WallStructure.GeoPts.BottomBack.Y) * (WallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater);
+                     (waterLevel - WallStructure.GeoPts.BottomBack.Y) * (WallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater);
                }
                else
                {

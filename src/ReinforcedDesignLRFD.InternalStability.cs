@@ -218,7 +218,7 @@ namespace CydaZo
                 // DesignHt / tan(FRho), plus the block depth, plus the batter offset of the
                 // unreinforced height above this layer. For DesignHt = 10 and FRho = 60 degrees
                 // the first term is 5.77.
-                double actualH = Math.Tan(Math.PI / 2 - WallStructure.InternalEP.FRho) * WallStructure.Geometry.DesignHt + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
+                double wedgeWidth = Math.Tan(Math.PI / 2 - WallStructure.InternalEP.FRho) * WallStructure.Geometry.DesignHt + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
 
                 if (CheckForWaterAboveBase(WallStructure))
                 {
@@ -239,9 +239,9 @@ namespace CydaZo
                     actH1 = WallStructure.Geometry.DesignHt * WallStructure.InternalSoil.Gamma;
 
                 double tmp;
-                // Each surcharge is reduced to the share of its strip that falls inside actualH,
-                // divided by actualH. Example: live load 250, offset 2 from grade top, width 10,
-                // actualH 6 gives 250 × (6 − 2) / 6 = 166.7.
+                // Each surcharge is reduced to the share of its strip that falls inside wedgeWidth,
+                // divided by wedgeWidth. Example: live load 250, offset 2 from grade top, width 10,
+                // wedgeWidth 6 gives 250 × (6 − 2) / 6 = 166.7.
                 if (WallStructure.Geometry.SlopeAngle == 0)
                 {
                     tmp = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
@@ -249,70 +249,70 @@ namespace CydaZo
                     // top, so tmp is clamped to zero.
                     if (tmp <= 0)
                         tmp = 0;
-                    // A strip starting beyond actualH lies outside the failure wedge and adds
+                    // A strip starting beyond wedgeWidth lies outside the failure wedge and adds
                     // nothing, so sub stays zero.
-                    if (WallStructure.GeoPts.LLOffset.X <= actualH)
-                        if (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > actualH)
-                            sub = n9 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.LLOffset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > wedgeWidth)
+                            sub = n9 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            sub = n9 * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - tmp) / actualH;
+                            sub = n9 * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - tmp) / wedgeWidth;
 
                     tmp = WallStructure.GeoPts.LL2Offset.X - WallStructure.GeoPts.GradeTop.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.LL2Offset.X <= actualH)
-                        if (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width > actualH)
-                            sub2 = n10 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.LL2Offset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width > wedgeWidth)
+                            sub2 = n10 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            sub2 = n10 * (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width - tmp) / actualH;
+                            sub2 = n10 * (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width - tmp) / wedgeWidth;
 
                     tmp = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.DLOffset.X <= actualH)
-                        if (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > actualH)
-                            sdead = n7 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.DLOffset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > wedgeWidth)
+                            sdead = n7 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            sdead = n7 * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - tmp) / actualH;
+                            sdead = n7 * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - tmp) / wedgeWidth;
                     // The uniform load is measured from its own offset, not from the grade top.
                     // UniformWidth.X is used as the far edge.
                     tmp = WallStructure.GeoPts.UniformOffset.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.UniformOffset.X <= actualH)
-                        if (WallStructure.GeoPts.UniformWidth.X > actualH)
-                            slab = n11 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.UniformOffset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.UniformWidth.X > wedgeWidth)
+                            slab = n11 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            slab = n11 * (WallStructure.GeoPts.UniformWidth.X - tmp) / actualH;
+                            slab = n11 * (WallStructure.GeoPts.UniformWidth.X - tmp) / wedgeWidth;
                 }
                 else // sloping
                 {
                     tmp = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.LLOffset.X < actualH)
-                        if (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > actualH)
-                            sub = n9 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.LLOffset.X < wedgeWidth)
+                        if (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > wedgeWidth)
+                            sub = n9 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            sub = n9 * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - tmp) / actualH;
+                            sub = n9 * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - tmp) / wedgeWidth;
 
                     tmp = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.DLOffset.X <= actualH)
-                        if (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > actualH)
-                            sdead = n7 * (actualH - tmp) / actualH;
+                    if (WallStructure.GeoPts.DLOffset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > wedgeWidth)
+                            sdead = n7 * (wedgeWidth - tmp) / wedgeWidth;
                         else
-                            sdead = n7 * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - tmp) / actualH;
+                            sdead = n7 * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - tmp) / wedgeWidth;
 
                     tmp = WallStructure.GeoPts.UniformWidth.X - WallStructure.GeoPts.UniformOffset.X;
                     if (tmp <= 0)
                         tmp = 0;
-                    if (WallStructure.GeoPts.UniformOffset.X <= actualH)
-                        if (WallStructure.GeoPts.UniformWidth.X > actualH)
-                            slab = n11 * (actualH - WallStructure.GeoPts.UniformOffset.X) / actualH;
+                    if (WallStructure.GeoPts.UniformOffset.X <= wedgeWidth)
+                        if (WallStructure.GeoPts.UniformWidth.X > wedgeWidth)
+                            slab = n11 * (wedgeWidth - WallStructure.GeoPts.UniformOffset.X) / wedgeWidth;
                         else
-                            slab = n11 * tmp / actualH;
+                            slab = n11 * tmp / wedgeWidth;
 
                     // wallTerm is the horizontal reach of the failure zone, taken as 0.7 times the
                     // wall height plus the length of the last block. The sloping soil beyond it

@@ -351,7 +351,7 @@ namespace CydaZo
       //'local normal stress
       double tmpn;
 
-      double tmpPhi = wallStructure.InternalEP.FRho;
+      double rho = wallStructure.InternalEP.FRho;
 
       if (wallStructure.Reinforcing[idx].IsOnBlockLayer)
       {
@@ -391,12 +391,12 @@ namespace CydaZo
       if (idx < wallStructure.Reinforcing.Count - 1)
       {
         L_FailureToBot = wallStructure.Reinforcing[idx].Origin.Y - wallStructure.Reinforcing[idx + 1].Origin.Y;
-        L_FailurePlane = (L_FailureToBot / Math.Tan(tmpPhi) + wallStructure.GeoPts.BottomBack.X);
+        L_FailurePlane = (L_FailureToBot / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
       }
       else
       {
         L_FailureToBot = wallStructure.Reinforcing[idx].Origin.Y;
-        L_FailurePlane = (L_FailureToBot / Math.Tan(tmpPhi) + wallStructure.GeoPts.BottomBack.X);
+        L_FailurePlane = (L_FailureToBot / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
       }
 
 
@@ -459,7 +459,7 @@ namespace CydaZo
       //'local normal stress
       double tmpn;
 
-      double tmpPhi = wallStructure.InternalEP.FRho;
+      double rho = wallStructure.InternalEP.FRho;
 
 
       // This is the same as the confinement above but always uses the length in front.
@@ -490,12 +490,12 @@ namespace CydaZo
       if (idx < wallStructure.Reinforcing.Count - 1)
       {
         L_FailureToBot = wallStructure.Reinforcing[idx].Origin.Y - wallStructure.Reinforcing[idx + 1].Origin.Y;
-        L_FailurePlane = (L_FailureToBot / Math.Tan(tmpPhi) + wallStructure.GeoPts.BottomBack.X);
+        L_FailurePlane = (L_FailureToBot / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
       }
       else
       {
         L_FailureToBot = wallStructure.Reinforcing[idx].Origin.Y;
-        L_FailurePlane = (L_FailureToBot / Math.Tan(tmpPhi) + wallStructure.GeoPts.BottomBack.X);
+        L_FailurePlane = (L_FailureToBot / Math.Tan(rho) + wallStructure.GeoPts.BottomBack.X);
       }
 
 
@@ -569,9 +569,9 @@ namespace CydaZo
         tmpTanRho = Math.Tan(WallStructure.InternalEP.FRho);
       }
 
-      double tmpRet = WallStructure.Reinforcing[idx].Lngth + WallStructure.Reinforcing[idx].Origin.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
+      double gridEndX = WallStructure.Reinforcing[idx].Lngth + WallStructure.Reinforcing[idx].Origin.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
       // The distance to the failure plane uses the seismic angle when seismic is on.
-      double tmpMeh = WallStructure.Reinforcing[idx].Origin.Y / tmpTanRho + WallStructure.GeoPts.BottomBack.X;
+      double failurePlaneX = WallStructure.Reinforcing[idx].Origin.Y / tmpTanRho + WallStructure.GeoPts.BottomBack.X;
 
       // Auto-sizing runs only when no fixed length is set. It grows the layer by Increment until
       // the embedment past the plane reaches MinEmbedmentLength, and a nonpositive Increment would
@@ -579,14 +579,14 @@ namespace CydaZo
       if (Routines.Routines.LTE(Math.Abs(WallStructure.Geometry.FixedLen), 0.001))
       {
 
-        if ((tmpRet - tmpMeh) < WallStructure.Geometry.MinEmbedmentLength)
+        if ((gridEndX - failurePlaneX) < WallStructure.Geometry.MinEmbedmentLength)
         {
           do
           {
             // ' this is done so that initial geomety optimization works properly
-            tmpRet = tmpMeh + WallStructure.Geometry.MinEmbedmentLength;
+            gridEndX = failurePlaneX + WallStructure.Geometry.MinEmbedmentLength;
             WallStructure.Reinforcing[idx].Lngth = WallStructure.Reinforcing[idx].Lngth + WallStructure.Geometry.Increment;
-            tmpRet = WallStructure.Reinforcing[idx].Lngth + WallStructure.Reinforcing[idx].Origin.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
+            gridEndX = WallStructure.Reinforcing[idx].Lngth + WallStructure.Reinforcing[idx].Origin.Y * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
             // Lengthening the last layer also raises the design length that later layers start
             // from.
             if (idx == WallStructure.Reinforcing.Count - 1)
@@ -594,11 +594,11 @@ namespace CydaZo
               WallStructure.ResultData.FreinLength = WallStructure.Reinforcing[idx].Lngth;
             }
           }
-          while ((tmpRet - tmpMeh) < WallStructure.Geometry.MinEmbedmentLength);
+          while ((gridEndX - failurePlaneX) < WallStructure.Geometry.MinEmbedmentLength);
         }
       }
 
-      return tmpRet - tmpMeh;
+      return gridEndX - failurePlaneX;
     }
 
     /// <summary>
@@ -657,10 +657,10 @@ namespace CydaZo
     {
       double Pa = 0;
       double Ps = 0, Pas2 = 0, PaSD = 0, PaSUniform = 0;
-      double Weight;
+      double normal;
 
       // Weight[0] is left out, and Weight[1] is added only when face shear is excluded.
-      Weight = WallStructure.ResultData.Weight[2] + WallStructure.ResultData.Weight[3] + WallStructure.ResultData.Weight[4] + WallStructure.ResultData.Weight[5] + WallStructure.ResultData.Weight[6];
+      normal = WallStructure.ResultData.Weight[2] + WallStructure.ResultData.Weight[3] + WallStructure.ResultData.Weight[4] + WallStructure.ResultData.Weight[5] + WallStructure.ResultData.Weight[6];
 
       //Compute Pa horizontals
       if (WallStructure.Geometry.Water && (WallStructure.GeoPts.W_ElevBack.Y > 0))
@@ -681,12 +681,12 @@ namespace CydaZo
       // Vertical earth pressure components are added unless the vertical force is set to zero.
       if (!Section.NCMAVerticalForceZero)
       {
-        Weight += Pa + Ps + Pas2 + PaSD + PaSUniform;
+        normal += Pa + Ps + Pas2 + PaSD + PaSUniform;
       }
 
       if (GlobalVar.Preferences.ExcludeFaceShear)
       {
-        Weight += WallStructure.ResultData.Weight[1];
+        normal += WallStructure.ResultData.Weight[1];
 
       }
 
@@ -694,7 +694,7 @@ namespace CydaZo
       double tmpHt = WallStructure.Geometry.DesignHt - GetDepth(WallStructure.Geometry.Ht, (double)WallStructure.Reinforcing[index].Origin.Y);
       double tmpLength = WallStructure.Reinforcing[index].Lngth + tmpHt * Math.Tan(WallStructure.Geometry.Batter + WallStructure.Geometry.Tilt);
       // With no dead load, the weight is returned before the overlap is worked out.
-      if (WallStructure.Geometry.DeadLoad <= 0) return Weight;
+      if (WallStructure.Geometry.DeadLoad <= 0) return normal;
 
       double tmpmin = 0, tmpmax = 0;
       if (WallStructure.GeoPts.DLOffset.X < tmpLength)
@@ -717,9 +717,9 @@ namespace CydaZo
 
       if (tmpmax - tmpmin > 0)
       {
-        Weight += (tmpmax - tmpmin) * WallStructure.Geometry.DeadLoad;
+        normal += (tmpmax - tmpmin) * WallStructure.Geometry.DeadLoad;
       }
-      return Weight;
+      return normal;
     }
 
 
@@ -741,28 +741,28 @@ namespace CydaZo
     /// <returns></returns>
     public override double GetShear(int i)
     {
-      double tmpshear;
+      double shear;
 
       if (WallStructure.ResultData.Vert[1] > WallStructure.Reinforcing[i].ShearRec.MaxNormal_M)
       {
         // Above MaxNormal_M, the normal term is capped: Tan(0) makes the first product zero, and
         // the capacity stays at the capped value.
-        tmpshear = (WallStructure.ResultData.Vert[0] +
+        shear = (WallStructure.ResultData.Vert[0] +
           WallStructure.ResultData.Vert[1]) * Math.Tan(0) +
           (WallStructure.Reinforcing[i].ShearRec.MaxNormal_M * Math.Tan(WallStructure.Reinforcing[i].ShearRec.Slope)
           + WallStructure.Reinforcing[i].ShearRec.Intercept_M);
       }
       else
       {
-        tmpshear = (WallStructure.ResultData.Vert[0] +
+        shear = (WallStructure.ResultData.Vert[0] +
           WallStructure.ResultData.Vert[1]) * Math.Tan(WallStructure.Reinforcing[i].ShearRec.Slope)
           + WallStructure.Reinforcing[i].ShearRec.Intercept_M;
       }
 
       // Shear below 0.001 returns -1 as an error flag, except for basket vendors.
-      if (CydaZo.Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS") || Math.Abs(tmpshear) >= 0.001)
+      if (CydaZo.Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS") || Math.Abs(shear) >= 0.001)
       {
-        return tmpshear; ;
+        return shear;
       }
       else
       {
@@ -777,7 +777,7 @@ namespace CydaZo
     /// </summary>
     public void CalcBending()
     {
-      double tmpInvAvgVertSec;
+      double avgPressure;
       double disturbingForceHt = 0;
 
       for (int jdx = 0; jdx < WallStructure.Reinforcing.Count; jdx++)
@@ -806,12 +806,12 @@ namespace CydaZo
               throw new Exception("error in vertical section");
             }
 
-            tmpInvAvgVertSec = (WallStructure.Reinforcing[jdx - 1].Tmax / WallStructure.Reinforcing[jdx - 1].VertSection + WallStructure.Reinforcing[jdx].Tmax / WallStructure.Reinforcing[jdx].VertSection) / 2; //'average force of tmax/minsection
+            avgPressure = (WallStructure.Reinforcing[jdx - 1].Tmax / WallStructure.Reinforcing[jdx - 1].VertSection + WallStructure.Reinforcing[jdx].Tmax / WallStructure.Reinforcing[jdx].VertSection) / 2; //'average force of tmax/minsection
             double tmpMomentArm = (WallStructure.Reinforcing[jdx - 1].Origin.Y - WallStructure.Reinforcing[jdx].Origin.Y) / 2;
-            double soilTmax1To0 = WallStructure.Reinforcing[jdx].Tmax / WallStructure.Reinforcing[jdx].VertSection - tmpInvAvgVertSec;
+            double soilTmax1To0 = WallStructure.Reinforcing[jdx].Tmax / WallStructure.Reinforcing[jdx].VertSection - avgPressure;
             //'soil force on rectangle of forces concentric with max vertical at magnitude of the minimum vertical  separation of soil force
             //'triangle of forces with magnitude the difference between the average force and the actual maximum vertical soil force              
-            disturbingForceHt = tmpInvAvgVertSec * tmpMomentArm * tmpMomentArm / 2 + soilTmax1To0 / 2 * tmpMomentArm / 3;
+            disturbingForceHt = avgPressure * tmpMomentArm * tmpMomentArm / 2 + soilTmax1To0 / 2 * tmpMomentArm / 3;
 
             tmpResistForce = GetResistForce(jdx, Routines.Routines.GetBlockDepth() - tmpMomentArm);
 

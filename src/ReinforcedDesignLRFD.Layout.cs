@@ -24,7 +24,7 @@ namespace CydaZo
                 // The tributary band must be set first, because the water term, the pressure call
                 // and the force scaling below all read VertSection and VertCenter.
                 this.SetVerticalSection();
-                double intWaterConc = 0.0;
+                double waterPressure = 0.0;
                 if (this.WallStructure.Geometry.Water)
                 {
                     if (this.WallStructure.Reinforcing[this.Idx].Origin.Y < this.WallStructure.GeoPts.W_ElevBack.Y)
@@ -33,16 +33,16 @@ namespace CydaZo
                         {
                             if (this.WallStructure.GeoPts.W_ElevFront.Y < this.WallStructure.Reinforcing[this.Idx].Origin.Y)
                             {
-                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
+                                waterPressure = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
                             }
                             else
                             {
-                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
+                                waterPressure = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
                             }
                         }
                         // The water share is scaled to a force here, using this layer's band and
                         // coverage ratio, so it is not scaled again in the block further down.
-                        this.WallStructure.Reinforcing[this.Idx].Tmax_Water = intWaterConc * this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc;
+                        this.WallStructure.Reinforcing[this.Idx].Tmax_Water = waterPressure * this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc;
                     }
                     else
                     {
@@ -61,9 +61,9 @@ namespace CydaZo
                 this.CalcGridPressure(this.WallStructure.Reinforcing[this.Idx].VertCenter, false, this.WallStructure.Reinforcing[this.Idx]);
                 // Water pressure is added before the band scaling below, so it is multiplied by
                 // VertSection / Rc together with the earth pressure.
-                this.WallStructure.Reinforcing[this.Idx].Tmax += intWaterConc;
+                this.WallStructure.Reinforcing[this.Idx].Tmax += waterPressure;
 
-                this.WallStructure.Reinforcing[this.Idx].Srt_po += intWaterConc;
+                this.WallStructure.Reinforcing[this.Idx].Srt_po += waterPressure;
 
                 //Base friction
                 if (GlobalVar.Preferences.BaseFriction)
@@ -108,7 +108,7 @@ namespace CydaZo
                 double gfillwgt = 0.0;
                 double blkwgt = 0.0;
                 double gravwgt = 0.0;
-                double intHt;
+                double hingeHt;
                 double intDpth;
 
                 // Rows are read from the top down, and the loop stops at the first row whose top
@@ -116,8 +116,8 @@ namespace CydaZo
                 // connection. This relies on the row order.
                 foreach (Row row in this.WallStructure.WallRows)
                 {
-                    double txtHt = Math.Round(this.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
-                    if (txtHt > Math.Round(this.LayerDepth, 2))
+                    double rowDepth = Math.Round(this.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
+                    if (rowDepth > Math.Round(this.LayerDepth, 2))
                     {
                         break;
                     }
@@ -150,13 +150,13 @@ namespace CydaZo
                 }
 
                 // compute hinge height
-                intHt = GetHingeHeight(Routines.Routines.GetBlockHeight(), Routines.Routines.GetBlockDepth());
+                hingeHt = GetHingeHeight(Routines.Routines.GetBlockHeight(), Routines.Routines.GetBlockDepth());
                 intDpth = this.WallStructure.Geometry.DesignHt;
                 // For any method other than standard, the depth that counts toward facing weight
                 // is capped at the hinge height.
                 if (this.Section.DesignMethod != TDesignMethod.dmStandard)
                 {
-                    intDpth = Math.Min(intHt, intDpth);
+                    intDpth = Math.Min(hingeHt, intDpth);
                 }
                 if (new string(GlobalVar.BlockVendor.CompanyName.Take(7).ToArray()) == "BOULDER")
                 {
@@ -268,14 +268,14 @@ namespace CydaZo
                     // Non-primary grids step up in strength, third to secondary to primary. The
                     // new grid keeps this layer's position and length, and it becomes the template
                     // for the layers added after it.
-                    Reinforcing tmpReininforcing = this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]);
-                    if (tmpReininforcing != null)
+                    Reinforcing nextGrid = this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]);
+                    if (nextGrid != null)
                     {
-                        tmpReininforcing = new Reinforcing(tmpReininforcing);
-                        tmpReininforcing.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
-                        tmpReininforcing.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
-                        this.WallStructure.Reinforcing[this.Idx] = tmpReininforcing;
-                        this._tmpReinforcing = tmpReininforcing;
+                        nextGrid = new Reinforcing(nextGrid);
+                        nextGrid.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
+                        nextGrid.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
+                        this.WallStructure.Reinforcing[this.Idx] = nextGrid;
+                        this._tmpReinforcing = nextGrid;
                         //retain this reinforcing as the one used in the primary layout
                         _tmpReinforcing.Intermediate = false;
                         _tmpReinforcing.IsOnBlockLayer = true;
@@ -708,29 +708,29 @@ namespace CydaZo
         /// </summary>
         public override Reinforcing SetReinforcingGeogrids(WallStructure wallStructure)
         {
-            Reinforcing intReinforcingtoUse=null;
+            Reinforcing firstGrid=null;
             if (ThirdGrid != null)
             {
                 this.ThirdGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(ThirdGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = ThirdGrid;
+                firstGrid = ThirdGrid;
             }
             else if (SecGrid != null)
             {
                 this.SecGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = SecGrid;
+                firstGrid = SecGrid;
             }
             else if (PrimGrid != null)
             {
                 this.PrimGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(PrimGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = PrimGrid;
+                firstGrid = PrimGrid;
             }
-            return intReinforcingtoUse;
+            return firstGrid;
         }
     }
 }

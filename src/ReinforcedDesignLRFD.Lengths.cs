@@ -44,7 +44,7 @@ namespace CydaZo
             {
                 // The three angles passed here are SlopeAngle, Alpha and pi minus both of them, so
                 // together they always sum to pi, as the angles of a triangle must.
-                PointF PtC = Util.FindCentroid(WallStructure.GeoPts.SlopeToe, WallStructure.GeoPts.CalcSlopeInt, WallStructure.GeoPts.ReinEndTop, 
+                PointF centroid = Util.FindCentroid(WallStructure.GeoPts.SlopeToe, WallStructure.GeoPts.CalcSlopeInt, WallStructure.GeoPts.ReinEndTop, 
                     WallStructure.Geometry.SlopeAngle, Math.PI - WallStructure.Geometry.SlopeAngle - WallStructure.Geometry.Alpha, WallStructure.Geometry.Alpha);
                 // When the slope break lies before ReinEndTop, the arm is taken at two thirds of
                 // the way from the toe to SlopeOff. Otherwise the centroid of the full triangle is
@@ -55,10 +55,10 @@ namespace CydaZo
                 }
                 else
                 {
-                    WallStructure.ResultData.LenX[5] = PtC.X;
+                    WallStructure.ResultData.LenX[5] = centroid.X;
                 }
 
-                WallStructure.ResultData.LenY[5] = PtC.Y;
+                WallStructure.ResultData.LenY[5] = centroid.Y;
             }
             //Triangle
             if (WallStructure.Geometry.SlopeAngle != 0 && WallStructure.GeoPts.SlopeOff.X < WallStructure.GeoPts.CalcSlopeInt.X)
@@ -171,22 +171,22 @@ namespace CydaZo
             base.CalcLengthsCenter();
 
             Double dochx = WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X; //depth of control
-            Double dochy = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y; //depth of control
+            Double rise = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y;
 
             //soil wedge
             WallStructure.ResultData.LenXC[0] = WallStructure.CenterOfMassSoilWedge.X > dx / 2.0d ? WallStructure.CenterOfMassSoilWedge.X - dx / 2.0d : dx / 2.0d - WallStructure.CenterOfMassSoilWedge.X;
-            WallStructure.ResultData.LenYC[0] = Convert.ToSingle(1.0d / 2.0d * dochy);
+            WallStructure.ResultData.LenYC[0] = Convert.ToSingle(1.0d / 2.0d * rise);
 
             //uniform j block
             WallStructure.ResultData.LenXC[1] = WallStructure.CenterOfMassBlocks.X > dx / 2.0d ? WallStructure.CenterOfMassBlocks.X - dx / 2.0d : dx / 2.0d - WallStructure.CenterOfMassBlocks.X;
-            WallStructure.ResultData.LenYC[1] = Convert.ToSingle(1.0d / 2.0d * dochy);
+            WallStructure.ResultData.LenYC[1] = Convert.ToSingle(1.0d / 2.0d * rise);
 
             //restraining wall top
             WallStructure.ResultData.LenXC[2] = ((WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X) * 2.0d / 3.0d) + WallStructure.GeoPts.BottomBack.X > dx / 2.0d ? ((WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X) * 2.0d / 3.0d) + WallStructure.GeoPts.BottomBack.X - dx / 2.0d : dx / 2.0d - (((WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X) * 2.0d / 3.0d) + WallStructure.GeoPts.BottomBack.X);
-            WallStructure.ResultData.LenYC[2] = Convert.ToSingle(1.0d / 3.0d * dochy);
+            WallStructure.ResultData.LenYC[2] = Convert.ToSingle(1.0d / 3.0d * rise);
             //restraining wall bottom
             WallStructure.ResultData.LenXC[3] = ((WallStructure.GeoPts.CalcReinEndBottom.X - WallStructure.GeoPts.GradeTop.X) / 2.0f) + WallStructure.GeoPts.GradeTop.X > dx / 2.0d ? dx / 2.0d - (((WallStructure.GeoPts.CalcReinEndBottom.X - WallStructure.GeoPts.GradeTop.X) / 2.0f) + WallStructure.GeoPts.GradeTop.X) : ((WallStructure.GeoPts.CalcReinEndBottom.X - WallStructure.GeoPts.GradeTop.X) / 2.0d) + WallStructure.GeoPts.GradeTop.X - dx / 2.0d;
-            WallStructure.ResultData.LenYC[3] = Convert.ToSingle(dochy / 2.0d);
+            WallStructure.ResultData.LenYC[3] = Convert.ToSingle(rise / 2.0d);
 
             //dead load on top of uniform part of b
             if (WallStructure.GeoPts.CalcReinEndTop.X > WallStructure.GeoPts.CalcReinEndBottom.X)
@@ -199,7 +199,7 @@ namespace CydaZo
             //slope
             if (WallStructure.GeoPts.SlopeOff.Y != WallStructure.GeoPts.GradeTop.Y)
             {
-                PointF PtD = Util.FindCentroid(WallStructure.GeoPts.SlopeToe, WallStructure.GeoPts.CalcSlopeInt, WallStructure.GeoPts.ReinEndTop,
+                PointF centroid = Util.FindCentroid(WallStructure.GeoPts.SlopeToe, WallStructure.GeoPts.CalcSlopeInt, WallStructure.GeoPts.ReinEndTop,
                     WallStructure.Geometry.SlopeAngle, Math.PI - WallStructure.Geometry.SlopeAngle - WallStructure.Geometry.Alpha, WallStructure.Geometry.Alpha);
                 // This follows the same rule as the slope split in CalcLengths, but the chosen arm
                 // is then measured against dx / 2.
@@ -209,10 +209,10 @@ namespace CydaZo
                 }
                 else
                 {
-                    WallStructure.ResultData.LenXC[5] = PtD.X > dx / 2.0d ? dx / 2.0d - PtD.X : PtD.X - dx / 2.0d;
+                    WallStructure.ResultData.LenXC[5] = centroid.X > dx / 2.0d ? dx / 2.0d - centroid.X : centroid.X - dx / 2.0d;
                 }
 
-                WallStructure.ResultData.LenYC[5] = PtD.Y;
+                WallStructure.ResultData.LenYC[5] = centroid.Y;
             }
             //SlopeOff - SlopeInt Triangle
             if (WallStructure.Geometry.SlopeAngle != 0 && WallStructure.GeoPts.SlopeOff.X < WallStructure.GeoPts.CalcSlopeInt.X)

@@ -160,7 +160,7 @@ namespace CydaZo
                 // Seismic loading is switched off for the layout, reaction and first pullout pass,
                 // restored only for the sliding-length check, then switched off again; every path
                 // below, a thrown exception included, puts the saved value back.
-                bool bsave = WallStructure.Seismic.SeismicOn;
+                bool savedSeismic = WallStructure.Seismic.SeismicOn;
                 WallStructure.Seismic.SeismicOn = false;
                 try
                 {
@@ -177,13 +177,13 @@ namespace CydaZo
                     // layer's height and spreads it over half that height, so a layer at Y = 0.8 is
                     // evaluated at 0.2 and multiplied by 0.4.
                     double underGeoGrids = WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 4f;
-                    WallStructure.ResultData.BaseGridReduction = CalcGridPressure(underGeoGrids, bsave) * (WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 2f);
+                    WallStructure.ResultData.BaseGridReduction = CalcGridPressure(underGeoGrids, savedSeismic) * (WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].Origin.Y / 2f);
 
                     CalcReactions(0, WallStructure.ResultData.FreinLength);
                     CalcPullout(WallStructure);
                     // Only the reinforcement sliding check runs with the caller's seismic setting; the
                     // pullout calls around it always run static.
-                    WallStructure.Seismic.SeismicOn = bsave;
+                    WallStructure.Seismic.SeismicOn = savedSeismic;
                     CalcSlidingRein();
                     WallStructure.Seismic.SeismicOn = false;
                     // Reactions are recomputed with the bottom layer's length, which the layout may
@@ -200,7 +200,7 @@ namespace CydaZo
                 }
                 finally
                 {
-                    WallStructure.Seismic.SeismicOn = bsave;
+                    WallStructure.Seismic.SeismicOn = savedSeismic;
                 }
                 SetSlidingLength();
                 // Any layer shorter than the minimum reinforcement length is raised to it; longer
@@ -283,12 +283,12 @@ namespace CydaZo
                 // second time after seismic is restored.
                 if (WallStructure.Seismic.SeismicOn)
                 {
-                    bool bseismicsave = WallStructure.Seismic.SeismicOn;
+                    bool savedSeismic = WallStructure.Seismic.SeismicOn;
                     WallStructure.Seismic.SeismicOn = false;
                     CalcReactions(0.0,
                                         WallStructure.ResultData.FreinLength);
                     CalcPullout(WallStructure);
-                    WallStructure.Seismic.SeismicOn = bseismicsave;
+                    WallStructure.Seismic.SeismicOn = savedSeismic;
 
                 }
                 CalcPullout(WallStructure);
@@ -303,10 +303,10 @@ namespace CydaZo
             // setting.
             if (WallStructure.Seismic.SeismicOn)
             {
-                bool bseismicsave = WallStructure.Seismic.SeismicOn;
+                bool savedSeismic = WallStructure.Seismic.SeismicOn;
                 WallStructure.Seismic.SeismicOn = false;
                 CalcReactions(0.0, WallStructure.ResultData.FreinLength);
-                WallStructure.Seismic.SeismicOn = bseismicsave;
+                WallStructure.Seismic.SeismicOn = savedSeismic;
             }
             else
             {
@@ -328,7 +328,7 @@ namespace CydaZo
         public double SetMinimumReinforcementLength(WallStructure wallStructure)
         {
             double Frein = default(double), tot;
-            int mod1 = 0;
+            int increments = 0;
             
             if (Section.DesignMethod == TDesignMethod.NCMA_09_3rd_Ed)
             {
@@ -351,22 +351,22 @@ namespace CydaZo
                 // Math.Round can round down, so a leftover remainder from the modulus adds one
                 // more increment, and the loops below keep adding increments until both MinLh
                 // times the height and MinLen are covered.
-                mod1 = (int)Math.Round(wallStructure.Geometry.MinLh * wallStructure.Geometry.Ht / wallStructure.Geometry.Increment);
+                increments = (int)Math.Round(wallStructure.Geometry.MinLh * wallStructure.Geometry.Ht / wallStructure.Geometry.Increment);
                 tot = 0;
                 if (GlobalVar.Preferences.O7HDepth)
                 {
 
                     if (wallStructure.Geometry.MinLh * wallStructure.Geometry.Ht % wallStructure.Geometry.Increment > 0)
-                        tot = (mod1 + 1) * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
+                        tot = (increments + 1) * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
                     else
-                        tot = mod1 * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
+                        tot = increments * wallStructure.Geometry.Increment + wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length;
                 }
                 else
                 {
                     if ((wallStructure.Geometry.MinLh * wallStructure.Geometry.Ht) % wallStructure.Geometry.Increment > 0)
-                        tot = (mod1 + 1) * wallStructure.Geometry.Increment;
+                        tot = (increments + 1) * wallStructure.Geometry.Increment;
                     else
-                        tot = mod1 * wallStructure.Geometry.Increment;
+                        tot = increments * wallStructure.Geometry.Increment;
 
                 }
                 if (Section.DesignMethod == TDesignMethod.NCMA_09_3rd_Ed)
@@ -495,7 +495,7 @@ namespace CydaZo
                                                            FFaceAngle) *
                  WallStructure.Geometry.Ht);
             WallStructure.GeoPts.CalcReinEndTop.Y = WallStructure.GeoPts.ReinEndTop.Y;
-            double phiransfilli = earthPressure.FFaceAngle;
+            double faceAngle = earthPressure.FFaceAngle;
 
 
 
@@ -514,14 +514,14 @@ namespace CydaZo
                 else
                 {
                     WallStructure.GeoPts.CalcSlopeInt = earthPressure.FindSlopeIntercept(WallStructure,
-                                                  Math.PI / 2 - phiransfilli,
+                                                  Math.PI / 2 - faceAngle,
                                                   true);
                 }
             }
             else
             {
                 WallStructure.GeoPts.CalcSlopeInt = earthPressure.FindSlopeIntercept(WallStructure,
-                                                 Math.PI/2 - phiransfilli,
+                                                 Math.PI/2 - faceAngle,
                                                  true);
             }
             if (GlobalVar.Gravity)
