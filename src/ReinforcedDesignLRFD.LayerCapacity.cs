@@ -11,7 +11,7 @@ namespace CydaZo
 {
   public partial class ReinforcedDesignLRFD : ReinforcedDesign
   {
-    public Reinforcing _tmpReinforcing = null;
+    public Reinforcing _layerTemplate = null;
     /// <summary>
     /// Initialisation routine
     /// </summary>
@@ -88,21 +88,21 @@ namespace CydaZo
           ThirdGrid.Rc = WallStructure.Geometry.Rc; //assign the wall's reduction coefficient to the reinforcing
           WallStructure.Reinforcing.Add(new Reinforcing(ThirdGrid));
           WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-          _tmpReinforcing = ThirdGrid;
+          _layerTemplate = ThirdGrid;
         }
         else if (SecGrid != null)
         {
           SecGrid.Rc = WallStructure.Geometry.Rc; //assign the wall's reduction coefficient to the reinforcing
           WallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
           WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-          _tmpReinforcing = SecGrid;
+          _layerTemplate = SecGrid;
         }
         else if (PrimGrid != null)
         {
           PrimGrid.Rc = WallStructure.Geometry.Rc; //assign the wall's reduction coefficient to the reinforcing
           WallStructure.Reinforcing.Add(new Reinforcing(PrimGrid));
           WallStructure.Reinforcing[WallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-          _tmpReinforcing = PrimGrid;
+          _layerTemplate = PrimGrid;
         }
         if (WallStructure.Reinforcing.Count == 0)
         {
@@ -157,7 +157,7 @@ namespace CydaZo
           {
 
             Idx += 1;
-            WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+            WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
             WallStructure.Reinforcing[Idx].Lngth = WallStructure.ResultData.FreinLength;
             WallStructure.Reinforcing[Idx].Origin = new PointF((float)((WallStructure.Geometry.Ht - LayerDepth) * Math.Tan(WallStructure.Geometry.Alpha - Math.PI / 2)), (float)(WallStructure.Geometry.Ht - LayerDepth));
             WallStructure.Reinforcing[Idx].IsOnBlockLayer = true;
@@ -171,7 +171,7 @@ namespace CydaZo
             {
               //basket exception as layerDepth is rounded up due to top spacing for spacing 
               Idx += 1;
-              WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+              WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
               WallStructure.Reinforcing[Idx].Lngth = WallStructure.ResultData.FreinLength;
               WallStructure.Reinforcing[Idx].Origin = new PointF(0, 0);
               WallStructure.Reinforcing[Idx].Rc = WallStructure.Geometry.Rc;

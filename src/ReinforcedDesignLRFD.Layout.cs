@@ -275,10 +275,10 @@ namespace CydaZo
                         nextGrid.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
                         nextGrid.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
                         this.WallStructure.Reinforcing[this.Idx] = nextGrid;
-                        this._tmpReinforcing = nextGrid;
+                        this._layerTemplate = nextGrid;
                         //retain this reinforcing as the one used in the primary layout
-                        _tmpReinforcing.Intermediate = false;
-                        _tmpReinforcing.IsOnBlockLayer = true;
+                        _layerTemplate.Intermediate = false;
+                        _layerTemplate.IsOnBlockLayer = true;
                     }
                     else
                     {
@@ -509,7 +509,7 @@ namespace CydaZo
             if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc)
             {
                 this.WallStructure.Reinforcing = new List<Reinforcing>();
-                _tmpReinforcing = this.SetReinforcingGeogrids(this.WallStructure);
+                _layerTemplate = this.SetReinforcingGeogrids(this.WallStructure);
                 //if no secondary or third grid proceed with a single grid design
                 if (this.WallStructure.Reinforcing.Count == 0)
                 {
@@ -577,9 +577,9 @@ namespace CydaZo
                 while (((this.WallStructure.Geometry.Ht - this.LayerDepth) > 0.1) && !this.Abort)
                 {
                     this.Idx++;
-                    // Each new layer copies _tmpReinforcing, which may have been upgraded by the
+                    // Each new layer copies _layerTemplate, which may have been upgraded by the
                     // last test, so later layers start from the strongest grid used so far.
-                    this.WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+                    this.WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
                     this.WallStructure.Reinforcing[Idx].Lngth = this.WallStructure.ResultData.FreinLength;
                     this.WallStructure.Reinforcing[Idx].Origin = new PointF((float)((this.WallStructure.Geometry.Ht - this.LayerDepth) * Math.Tan(this.WallStructure.Geometry.Alpha - Math.PI / 2.0)), (float)(this.WallStructure.Geometry.Ht - this.LayerDepth));
                     this.WallStructure.Reinforcing[Idx].Intermediate = false;
@@ -597,7 +597,7 @@ namespace CydaZo
                             if ((Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS") || GlobalVar.BlocksAvailable[0].Vendor.CompanyName == "Redi-Rock PC") && Math.Abs(this.WallStructure.Geometry.Ht - this.LayerDepth) < 0.1)
                             {                              
                                 this.Idx++;
-                                this.WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+                                this.WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
                                 this.WallStructure.Reinforcing[Idx].Lngth = this.WallStructure.ResultData.FreinLength;
                                 this.WallStructure.Reinforcing[Idx].Origin = new PointF(0.0f, 0.0f);
                                 this.WallStructure.Reinforcing[Idx].Rc = this.WallStructure.Geometry.Rc;
