@@ -12,7 +12,6 @@ namespace CydaZo
          base.CalcWeights();
 
          Double D1, D2;
-         Double Slope = Math.Tan(WallStructure.Geometry.SlopeAngle);
          // Reinforced soil
          if (WallStructure.Geometry.Water)
          {
@@ -404,8 +403,6 @@ namespace CydaZo
          double pS2 = WallStructure.ExternalEP.FPqLL2;
          double pSUniform = WallStructure.ExternalEP.FPaSUniform;
          double pSD = WallStructure.ExternalEP.FPqDL;
-         double pC = WallStructure.ExternalEP.FPaC;
-         double cosA = Math.Cos(WallStructure.ExternalEP.ResultAngle);
          double sinA = Math.Sin(WallStructure.ExternalEP.ResultAngle);
 
          // The vertical parts P * sin(ResultAngle) are only written when the external soil has no
@@ -446,17 +443,15 @@ namespace CydaZo
          double pS2 = WallStructure.ExternalEP.FPqLL2;
          double pSUniform = WallStructure.ExternalEP.FPaSUniform;
          double pSD = WallStructure.ExternalEP.FPqDL;
-         double pC = WallStructure.ExternalEP.FPaC;
          double cosA = Math.Cos(WallStructure.ExternalEP.ResultAngle);
-         double cosA2 = Math.Cos(WallStructure.ExternalEP.ResultAngle);
 
          // The slot indices match the ones written in CalcVerticals, so the vertical and
          // horizontal parts of each force stay paired.
-         WallStructure.ResultData.Horiz[9] = p * cosA2;
-         WallStructure.ResultData.Horiz[10] = pS * cosA2;
-         WallStructure.ResultData.Horiz[25] = pS2 * cosA2;
-         WallStructure.ResultData.Horiz[11] = pSD * cosA2;
-         WallStructure.ResultData.Horiz[19] = pSUniform * cosA2;
+         WallStructure.ResultData.Horiz[9] = p * cosA;
+         WallStructure.ResultData.Horiz[10] = pS * cosA;
+         WallStructure.ResultData.Horiz[25] = pS2 * cosA;
+         WallStructure.ResultData.Horiz[11] = pSD * cosA;
+         WallStructure.ResultData.Horiz[19] = pSUniform * cosA;
       }
       #endregion
    }

@@ -35,7 +35,6 @@ namespace CydaZo
                 // From here on, DesignHt is the depth from the top of the wall to this layer.
                 // Every later pressure term depends on this.
                 WallStructure.Geometry.DesignHt = WallStructure.Geometry.Ht - reinforcing.Origin.Y;
-                double h = WallStructure.Geometry.Ht - WallStructure.GeoPts.W_ElevBack.Y;
 
                 if (CheckForWaterAboveBase(WallStructure))
                 {

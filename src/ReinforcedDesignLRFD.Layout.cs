@@ -100,8 +100,6 @@ namespace CydaZo
 
                 
                 // grayfill
-                double intRho = this.WallStructure.InternalEP.FRho;
-                double intka = this.WallStructure.InternalEP.FKa;
                 this.WallStructure.Reinforcing[this.Idx].Ka = this.WallStructure.InternalEP.FKa;
                 this.WallStructure.Reinforcing[this.Idx].Pa = this.WallStructure.InternalEP.FPa * this.WallStructure.Reinforcing[this.Idx].VertSection;
 
@@ -423,9 +421,7 @@ namespace CydaZo
         public override double GetDepth(double reinforcingHt)
         {
             #region GetDepth
-            double intDepth = 0.0;
-            intDepth = this.WallStructure.Geometry.Ht - reinforcingHt;
-            return intDepth;
+            return this.WallStructure.Geometry.Ht - reinforcingHt;
             #endregion
         }
 

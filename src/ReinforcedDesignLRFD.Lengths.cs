@@ -14,7 +14,6 @@ namespace CydaZo
         /// </summary>
         public override void CalcLengths()
         {
-            Double dx = WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X;
             Double dY = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y;
 
             // Infill and units at their centres of mass, as in the gravity design.
@@ -170,7 +169,6 @@ namespace CydaZo
             // here, whatever the base call left in it.
             base.CalcLengthsCenter();
 
-            Double dochx = WallStructure.GeoPts.GradeTop.X - WallStructure.GeoPts.BottomBack.X; //depth of control
             Double rise = WallStructure.GeoPts.GradeTop.Y - WallStructure.GeoPts.BottomBack.Y;
 
             //soil wedge
