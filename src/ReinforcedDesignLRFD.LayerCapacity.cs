@@ -349,36 +349,36 @@ namespace CydaZo
     public override double GetintermediateConfinement(WallStructure wallStructure, int idx)
     {
       //'local normal stress
-      double tmpn;
+      double normal;
 
       double rho = wallStructure.InternalEP.FRho;
 
       if (wallStructure.Reinforcing[idx].IsOnBlockLayer)
       {
-        tmpn = GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
+        normal = GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal;
       }
       else
       {
         // A layer off the block courses takes the smaller of the confinement from its local length
         // and from the length in front.
-        tmpn = Math.Min(GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal, GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront);
+        normal = Math.Min(GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal, GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront);
       }
 
       if (wallStructure.Geometry.Water) // Then ' alter normal stress for water
       {
-        double tmpy = wallStructure.GeoPts.W_ElevMSEBack.Y;
-        if (wallStructure.Reinforcing[idx].Origin.Y < tmpy)
+        double waterY = wallStructure.GeoPts.W_ElevMSEBack.Y;
+        if (wallStructure.Reinforcing[idx].Origin.Y < waterY)
         {
           // Below the water level the dry unit weight is taken out, floored at zero, and the
           // buoyant weight (GammaSat - GammaWater) is added back for the submerged height.
-          tmpn = tmpn - ((tmpy - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal);
+          normal = normal - ((waterY - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocal);
 
-          if (tmpn < 0)
+          if (normal < 0)
           {
-            tmpn = 0; //'negative normal stress not allowed
+            normal = 0; //'negative normal stress not allowed
           }
 
-          tmpn = tmpn + ((tmpy - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater) * wallStructure.Reinforcing[idx].LeLocal);
+          normal = normal + ((waterY - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater) * wallStructure.Reinforcing[idx].LeLocal);
 
         }
 
@@ -401,7 +401,7 @@ namespace CydaZo
 
 
 
-      double L_ModeE = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
+      double gridEndX = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
       if (wallStructure.GeoPts.SlopeToe.X < wallStructure.GeoPts.CalcReinEndTop.X && (wallStructure.Geometry.SlopeAngle != 0))
       {
         // The sloping surcharge is a trapezoid between the slope heights at the failure plane and
@@ -409,16 +409,16 @@ namespace CydaZo
         double tmpyHeightInFront = (L_FailurePlane - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);// 'height of slope in front of critical failure plane
 
         double tmpyHeightOutFront = 0;//'height of slope in front of confinement length
-        if (L_ModeE < wallStructure.GeoPts.SlopeOff.X)
+        if (gridEndX < wallStructure.GeoPts.SlopeOff.X)
         {
-          tmpyHeightOutFront = (L_ModeE - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
+          tmpyHeightOutFront = (gridEndX - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
         }
         else
         {
           tmpyHeightOutFront = wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
         }
 
-        tmpn = tmpn + ((tmpyHeightInFront + tmpyHeightOutFront) / 2) * (L_ModeE - L_FailurePlane) * wallStructure.ExternalSoil.Gamma;
+        normal = normal + ((tmpyHeightInFront + tmpyHeightOutFront) / 2) * (gridEndX - L_FailurePlane) * wallStructure.ExternalSoil.Gamma;
       }
 
 
@@ -436,50 +436,50 @@ namespace CydaZo
         tmpmin = wallStructure.GeoPts.DLOffset.X;
       }
 
-      if (L_ModeE > wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth)
+      if (gridEndX > wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth)
       {
         tmpmax = wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth;
       }
       else
       {
-        tmpmax = L_ModeE;
+        tmpmax = gridEndX;
       }
 
       if (tmpmax - tmpmin > 0)
       {
-        tmpn = tmpn + (tmpmax - tmpmin) * wallStructure.Geometry.DeadLoad;
+        normal = normal + (tmpmax - tmpmin) * wallStructure.Geometry.DeadLoad;
       }
 
-      return tmpn;
+      return normal;
     }
 
 
     public override double GetintermediateConfinementInFront(WallStructure wallStructure, int idx)
     {
       //'local normal stress
-      double tmpn;
+      double normal;
 
       double rho = wallStructure.InternalEP.FRho;
 
 
       // This is the same as the confinement above but always uses the length in front.
-      tmpn = GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
+      normal = GetDepth((double)wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
 
       // '// debond zone is NOT on a grid layer, so be careful here
 
       if (wallStructure.Geometry.Water) // Then ' alter normal stress for water
       {
-        double tmpy = wallStructure.GeoPts.W_ElevMSEBack.Y;
-        if (wallStructure.Reinforcing[idx].Origin.Y < tmpy)
+        double waterY = wallStructure.GeoPts.W_ElevMSEBack.Y;
+        if (wallStructure.Reinforcing[idx].Origin.Y < waterY)
         {
-          tmpn = tmpn - (tmpy - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
+          normal = normal - (waterY - wallStructure.Reinforcing[idx].Origin.Y) * wallStructure.InternalSoil.Gamma * wallStructure.Reinforcing[idx].LeLocalInFront;
 
-          if (tmpn < 0)
+          if (normal < 0)
           {
-            tmpn = 0; //'negative normal stress not allowed
+            normal = 0; //'negative normal stress not allowed
           }
 
-          tmpn = tmpn + (tmpy - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater) * wallStructure.Reinforcing[idx].LeLocalInFront;
+          normal = normal + (waterY - wallStructure.Reinforcing[idx].Origin.Y) * (wallStructure.InternalSoil.GammaSat - GlobalVar.GammaWater) * wallStructure.Reinforcing[idx].LeLocalInFront;
         }
       } //'end water
 
@@ -500,23 +500,23 @@ namespace CydaZo
 
 
 
-      double L_ModeE = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
+      double gridEndX = wallStructure.Reinforcing[idx].Origin.X + wallStructure.Reinforcing[idx].Lngth;
 
       if (wallStructure.GeoPts.SlopeToe.X < wallStructure.GeoPts.CalcReinEndTop.X && (wallStructure.Geometry.SlopeAngle != 0))
       {
         double tmpyHeightInFront = (L_FailurePlane - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);// 'height of slope in front of critical failure plane
 
         double tmpyHeightOutFront = 0;//'height of slope in front of confinement length
-        if (L_ModeE < wallStructure.GeoPts.SlopeOff.X)
+        if (gridEndX < wallStructure.GeoPts.SlopeOff.X)
         {
-          tmpyHeightOutFront = (L_ModeE - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
+          tmpyHeightOutFront = (gridEndX - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
         }
         else
         {
           tmpyHeightOutFront = wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
         }
 
-        tmpn = tmpn + ((tmpyHeightInFront + tmpyHeightOutFront) / 2) * (L_ModeE - L_FailurePlane) * wallStructure.ExternalSoil.Gamma;
+        normal = normal + ((tmpyHeightInFront + tmpyHeightOutFront) / 2) * (gridEndX - L_FailurePlane) * wallStructure.ExternalSoil.Gamma;
       }
 
 
@@ -532,23 +532,23 @@ namespace CydaZo
         tmpmin = wallStructure.GeoPts.DLOffset.X;
       }
 
-      if (L_ModeE > wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth)
+      if (gridEndX > wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth)
       {
         tmpmax = wallStructure.GeoPts.DLOffset.X + wallStructure.Geometry.DeadWidth;
       }
       else
       {
-        tmpmax = L_ModeE;
+        tmpmax = gridEndX;
       }
 
       if (tmpmax - tmpmin > 0)
       {
-        tmpn = tmpn + (tmpmax - tmpmin) * wallStructure.Geometry.DeadLoad;
+        normal = normal + (tmpmax - tmpmin) * wallStructure.Geometry.DeadLoad;
       }
 
 
 
-      return tmpn;
+      return normal;
     }
 
 
