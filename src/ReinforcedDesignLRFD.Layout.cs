@@ -24,7 +24,7 @@ namespace CydaZo
                 // The tributary band must be set first, because the water term, the pressure call
                 // and the force scaling below all read VertSection and VertCenter.
                 this.SetVerticalSection();
-                double intWaterConc = 0.0;
+                double waterPressure = 0.0;
                 if (this.WallStructure.Geometry.Water)
                 {
                     if (this.WallStructure.Reinforcing[this.Idx].Origin.Y < this.WallStructure.GeoPts.W_ElevBack.Y)
@@ -33,16 +33,16 @@ namespace CydaZo
                         {
                             if (this.WallStructure.GeoPts.W_ElevFront.Y < this.WallStructure.Reinforcing[this.Idx].Origin.Y)
                             {
-                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
+                                waterPressure = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.Reinforcing[this.Idx].Origin.Y) * GlobalVar.GammaWater;
                             }
                             else
                             {
-                                intWaterConc = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
+                                waterPressure = (this.WallStructure.GeoPts.W_ElevBack.Y - this.WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
                             }
                         }
                         // The water share is scaled to a force here, using this layer's band and
                         // coverage ratio, so it is not scaled again in the block further down.
-                        this.WallStructure.Reinforcing[this.Idx].Tmax_Water = intWaterConc * this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc;
+                        this.WallStructure.Reinforcing[this.Idx].Tmax_Water = waterPressure * this.WallStructure.Reinforcing[this.Idx].VertSection / this.WallStructure.Reinforcing[this.Idx].Rc;
                     }
                     else
                     {
@@ -61,9 +61,9 @@ namespace CydaZo
                 this.CalcGridPressure(this.WallStructure.Reinforcing[this.Idx].VertCenter, false, this.WallStructure.Reinforcing[this.Idx]);
                 // Water pressure is added before the band scaling below, so it is multiplied by
                 // VertSection / Rc together with the earth pressure.
-                this.WallStructure.Reinforcing[this.Idx].Tmax += intWaterConc;
+                this.WallStructure.Reinforcing[this.Idx].Tmax += waterPressure;
 
-                this.WallStructure.Reinforcing[this.Idx].Srt_po += intWaterConc;
+                this.WallStructure.Reinforcing[this.Idx].Srt_po += waterPressure;
 
                 //Base friction
                 if (GlobalVar.Preferences.BaseFriction)
@@ -100,15 +100,13 @@ namespace CydaZo
 
                 
                 // grayfill
-                double intRho = this.WallStructure.InternalEP.FRho;
-                double intka = this.WallStructure.InternalEP.FKa;
                 this.WallStructure.Reinforcing[this.Idx].Ka = this.WallStructure.InternalEP.FKa;
                 this.WallStructure.Reinforcing[this.Idx].Pa = this.WallStructure.InternalEP.FPa * this.WallStructure.Reinforcing[this.Idx].VertSection;
 
                 double gfillwgt = 0.0;
                 double blkwgt = 0.0;
                 double gravwgt = 0.0;
-                double intHt;
+                double hingeHt;
                 double intDpth;
 
                 // Rows are read from the top down, and the loop stops at the first row whose top
@@ -116,8 +114,8 @@ namespace CydaZo
                 // connection. This relies on the row order.
                 foreach (Row row in this.WallStructure.WallRows)
                 {
-                    double txtHt = Math.Round(this.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
-                    if (txtHt > Math.Round(this.LayerDepth, 2))
+                    double rowDepth = Math.Round(this.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
+                    if (rowDepth > Math.Round(this.LayerDepth, 2))
                     {
                         break;
                     }
@@ -150,13 +148,13 @@ namespace CydaZo
                 }
 
                 // compute hinge height
-                intHt = GetHingeHeight(Routines.Routines.GetBlockHeight(), Routines.Routines.GetBlockDepth());
+                hingeHt = GetHingeHeight(Routines.Routines.GetBlockHeight(), Routines.Routines.GetBlockDepth());
                 intDpth = this.WallStructure.Geometry.DesignHt;
                 // For any method other than standard, the depth that counts toward facing weight
                 // is capped at the hinge height.
                 if (this.Section.DesignMethod != TDesignMethod.dmStandard)
                 {
-                    intDpth = Math.Min(intHt, intDpth);
+                    intDpth = Math.Min(hingeHt, intDpth);
                 }
                 if (new string(GlobalVar.BlockVendor.CompanyName.Take(7).ToArray()) == "BOULDER")
                 {
@@ -268,17 +266,17 @@ namespace CydaZo
                     // Non-primary grids step up in strength, third to secondary to primary. The
                     // new grid keeps this layer's position and length, and it becomes the template
                     // for the layers added after it.
-                    Reinforcing tmpReininforcing = this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]);
-                    if (tmpReininforcing != null)
+                    Reinforcing nextGrid = this.GetNextGrid(this.WallStructure.Reinforcing[this.Idx]);
+                    if (nextGrid != null)
                     {
-                        tmpReininforcing = new Reinforcing(tmpReininforcing);
-                        tmpReininforcing.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
-                        tmpReininforcing.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
-                        this.WallStructure.Reinforcing[this.Idx] = tmpReininforcing;
-                        this._tmpReinforcing = tmpReininforcing;
+                        nextGrid = new Reinforcing(nextGrid);
+                        nextGrid.Origin = this.WallStructure.Reinforcing[this.Idx].Origin;
+                        nextGrid.Lngth = this.WallStructure.Reinforcing[this.Idx].Lngth;
+                        this.WallStructure.Reinforcing[this.Idx] = nextGrid;
+                        this._layerTemplate = nextGrid;
                         //retain this reinforcing as the one used in the primary layout
-                        _tmpReinforcing.Intermediate = false;
-                        _tmpReinforcing.IsOnBlockLayer = true;
+                        _layerTemplate.Intermediate = false;
+                        _layerTemplate.IsOnBlockLayer = true;
                     }
                     else
                     {
@@ -423,9 +421,7 @@ namespace CydaZo
         public override double GetDepth(double reinforcingHt)
         {
             #region GetDepth
-            double intDepth = 0.0;
-            intDepth = this.WallStructure.Geometry.Ht - reinforcingHt;
-            return intDepth;
+            return this.WallStructure.Geometry.Ht - reinforcingHt;
             #endregion
         }
 
@@ -509,7 +505,7 @@ namespace CydaZo
             if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc)
             {
                 this.WallStructure.Reinforcing = new List<Reinforcing>();
-                _tmpReinforcing = this.SetReinforcingGeogrids(this.WallStructure);
+                _layerTemplate = this.SetReinforcingGeogrids(this.WallStructure);
                 //if no secondary or third grid proceed with a single grid design
                 if (this.WallStructure.Reinforcing.Count == 0)
                 {
@@ -577,9 +573,9 @@ namespace CydaZo
                 while (((this.WallStructure.Geometry.Ht - this.LayerDepth) > 0.1) && !this.Abort)
                 {
                     this.Idx++;
-                    // Each new layer copies _tmpReinforcing, which may have been upgraded by the
+                    // Each new layer copies _layerTemplate, which may have been upgraded by the
                     // last test, so later layers start from the strongest grid used so far.
-                    this.WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+                    this.WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
                     this.WallStructure.Reinforcing[Idx].Lngth = this.WallStructure.ResultData.FreinLength;
                     this.WallStructure.Reinforcing[Idx].Origin = new PointF((float)((this.WallStructure.Geometry.Ht - this.LayerDepth) * Math.Tan(this.WallStructure.Geometry.Alpha - Math.PI / 2.0)), (float)(this.WallStructure.Geometry.Ht - this.LayerDepth));
                     this.WallStructure.Reinforcing[Idx].Intermediate = false;
@@ -597,7 +593,7 @@ namespace CydaZo
                             if ((Routines.Routines.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BASKETS") || GlobalVar.BlocksAvailable[0].Vendor.CompanyName == "Redi-Rock PC") && Math.Abs(this.WallStructure.Geometry.Ht - this.LayerDepth) < 0.1)
                             {                              
                                 this.Idx++;
-                                this.WallStructure.Reinforcing.Add(new Reinforcing(_tmpReinforcing));
+                                this.WallStructure.Reinforcing.Add(new Reinforcing(_layerTemplate));
                                 this.WallStructure.Reinforcing[Idx].Lngth = this.WallStructure.ResultData.FreinLength;
                                 this.WallStructure.Reinforcing[Idx].Origin = new PointF(0.0f, 0.0f);
                                 this.WallStructure.Reinforcing[Idx].Rc = this.WallStructure.Geometry.Rc;
@@ -708,29 +704,29 @@ namespace CydaZo
         /// </summary>
         public override Reinforcing SetReinforcingGeogrids(WallStructure wallStructure)
         {
-            Reinforcing intReinforcingtoUse=null;
+            Reinforcing firstGrid=null;
             if (ThirdGrid != null)
             {
                 this.ThirdGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(ThirdGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = ThirdGrid;
+                firstGrid = ThirdGrid;
             }
             else if (SecGrid != null)
             {
                 this.SecGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = SecGrid;
+                firstGrid = SecGrid;
             }
             else if (PrimGrid != null)
             {
                 this.PrimGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(PrimGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                intReinforcingtoUse = PrimGrid;
+                firstGrid = PrimGrid;
             }
-            return intReinforcingtoUse;
+            return firstGrid;
         }
     }
 }
