@@ -326,8 +326,8 @@ namespace CydaZo.Systems
          double thisy = 0;
          double maxh;
          double ytop;
-         double thy;
-         double bhy;
+         double leftTop;
+         double rightTop;
          double tcheck = 0;
          bool sp = pscr.Spacer;
          bool base_inv = true;
@@ -483,16 +483,16 @@ namespace CydaZo.Systems
 
             if ( pscr.TopOption == VELNONORStackedTopOptionType.TopCap )
             {
-               thy = Math.Max( pscr.LeftYTop, pscr.LeftYTop2 );
-               bhy = Math.Max( pscr.RightYTop, pscr.RightYTop2 );
+               leftTop = Math.Max( pscr.LeftYTop, pscr.LeftYTop2 );
+               rightTop = Math.Max( pscr.RightYTop, pscr.RightYTop2 );
             }
             else
             {
-               thy = pscr.LeftYTop;
-               bhy = pscr.RightYTop;
+               leftTop = pscr.LeftYTop;
+               rightTop = pscr.RightYTop;
             }
 
-            maxh = Math.Max( Math.Max( thy, bhy ), pscr.CenterYTop );
+            maxh = Math.Max( Math.Max( leftTop, rightTop ), pscr.CenterYTop );
 
             double diff = pscr.PrevY - thisy;
             // Rounded block count between the previous column's bottom and this one; an odd count
@@ -1027,7 +1027,6 @@ namespace CydaZo.Systems
          // Need to build the entire wall
          if ( calc == TCalcMode.cmNewCalc )
          {
-            double baseOffset = Design.Section.WallStructure.Geometry.BaseBlockOffset;
             double wallHeight = Design.Section.WallStructure.Geometry.Ht;
             double wallBatter = Math.Tan( Design.WallStructureRef.Geometry.Batter );
             double capOffset = Design.Section.WallStructure.Geometry.CapOffset;
@@ -1042,35 +1041,35 @@ namespace CydaZo.Systems
             Array.Reverse( stack );
             // Starts at the top course's origin height and drops by each block height as rows are
             // placed.
-            double xTopOfWallPt = ( stack.Length - 1 ) * GlobalVar.FaceBlockHeight; // used for calculating block Y origins. NOT top of wall
+            double rowY = ( stack.Length - 1 ) * GlobalVar.FaceBlockHeight; // used for calculating block Y origins
 
-            int blndx = 0;
+            int blockIndex = 0;
             int k = 0;
             double minDepth = 0;
 
             for ( int j = 0; j < stack.Length; j++ )
             {
-               string g = stack[ j ];
+               string rowCode = stack[ j ];
 
-               if ( string.IsNullOrEmpty( g ) )
+               if ( string.IsNullOrEmpty( rowCode ) )
                   continue;
 
                // take last block from top to bottom
                if ( j == stack.Length - 1 )
-                  g = "B";
+                  rowCode = "B";
 
                // First deciding if this stack code label is a "C" or "T"
                // because "C" codes are only one character, they do not have any length.
-               string prefix = g.Substring( 0, 1 );
+               string prefix = rowCode.Substring( 0, 1 );
                Row newRow = null;
 
                if ( prefix == "T" && ( VELNONORStackedRoutines.TopOption == VELNONORStackedTopOptionType.Full || VELNONORStackedRoutines.TopOption == VELNONORStackedTopOptionType.Half ) )
                {
-                  newRow = FindBlock( g, minDepth ); // search for a stack code label in the blocks list
+                  newRow = FindBlock( rowCode, minDepth ); // search for a stack code label in the blocks list
                }
                else if ( prefix == "C" )
                {
-                  newRow = FindBlock( g, minDepth );
+                  newRow = FindBlock( rowCode, minDepth );
                }
                else // for all other cases
                {
@@ -1080,7 +1079,7 @@ namespace CydaZo.Systems
                   // With no block for this prefix, the row falls back to a front block.
                   if ( newRow == null )
                   {
-                     g = "F";
+                     rowCode = "F";
                      prefix = "F";
                      newRow = FindBlock( prefix, minDepth );
                   }
@@ -1092,7 +1091,7 @@ namespace CydaZo.Systems
                   if ( k == 0 && prefix == "C" ) // check for corner block first
                   {
                      // X needs to be the PortWallHeight not the actual design height
-                     newRow.BlockOrigin = new PointF( (float) ( ( xTopOfWallPt - GlobalVar.FaceBlockHeight ) * wallBatter ), (float) xTopOfWallPt );
+                     newRow.BlockOrigin = new PointF( (float) ( ( rowY - GlobalVar.FaceBlockHeight ) * wallBatter ), (float) rowY );
                      newRow.Blocks[ 0 ].BlockOrigin = newRow.BlockOrigin;
 
                      newRow.Slope = newRow.Blocks[ 0 ].Slope;
@@ -1117,7 +1116,7 @@ namespace CydaZo.Systems
                   }
                   else if ( k == 0 && ( prefix == "T" || prefix == "F" || prefix == "B" ) )
                   {
-                     newRow.Blocks[ 0 ].BlockOrigin = new PointF( (float) ( xTopOfWallPt * wallBatter ), (float) xTopOfWallPt );
+                     newRow.Blocks[ 0 ].BlockOrigin = new PointF( (float) ( rowY * wallBatter ), (float) rowY );
                      newRow.BlockOrigin = newRow.Blocks[ 0 ].BlockOrigin;
                      newRow.Height_M = newRow.Blocks[ 0 ].Height_M;
                      newRow.Length = newRow.Blocks[ 0 ].Depth_M;
@@ -1147,8 +1146,8 @@ namespace CydaZo.Systems
                      double totdepth = 0;
 
                      // Each lower row moves down by its block height before its origin is set.
-                     xTopOfWallPt -= newRow.Blocks[ 0 ].Height_M;
-                     newRow.BlockOrigin = new PointF( (float) ( xTopOfWallPt * wallBatter ), (float) xTopOfWallPt );
+                     rowY -= newRow.Blocks[ 0 ].Height_M;
+                     newRow.BlockOrigin = new PointF( (float) ( rowY * wallBatter ), (float) rowY );
                      newRow.Blocks[ 0 ].BlockOrigin = newRow.BlockOrigin;
 
                      totdepth += newRow.Blocks[ 0 ].Depth_M;
@@ -1189,17 +1188,17 @@ namespace CydaZo.Systems
 
                      if ( GlobalVar.Gravity )
                      {
-                        if ( g.Substring( 0, 1 ) == "F" )
-                           blndx = AdjustForMinLH( "F", k, newRow, y, minDepth );
-                        else if ( g.Substring( 0, 1 ) == "B" )
-                           blndx = AdjustForMinLH( "B", k, newRow, y, minDepth );
+                        if ( rowCode.Substring( 0, 1 ) == "F" )
+                           blockIndex = AdjustForMinLH( "F", k, newRow, y, minDepth );
+                        else if ( rowCode.Substring( 0, 1 ) == "B" )
+                           blockIndex = AdjustForMinLH( "B", k, newRow, y, minDepth );
                      }
 
                      int calcFrontWall = 0;
                      ( Design as GravityDesign ).CopyWallStructures( k, calcFrontWall );
 
-                     if ( GlobalVar.Gravity && ( g.Substring( 0, 1 ) == "F" || g.Substring( 0, 1 ) == "B" ) )
-                        NewCalcMethod( g.Substring( 0, 1 ), blndx, k, calcFrontWall );
+                     if ( GlobalVar.Gravity && ( rowCode.Substring( 0, 1 ) == "F" || rowCode.Substring( 0, 1 ) == "B" ) )
+                        NewCalcMethod( rowCode.Substring( 0, 1 ), blockIndex, k, calcFrontWall );
                   }
 
                   // Caps set no minimum, so lower rows are never shallower than the rows above
@@ -1228,15 +1227,15 @@ namespace CydaZo.Systems
             //*************** REINFORCED CHECK LOGIC *****************
             if ( !GlobalVar.Gravity )
             {
-               Design greavityDesign = new GravityDesign( Design.Section );
-               bool greavityOk = greavityDesign.Calculate( TCalcMode.cmNewCalc );
+               Design gravityDesign = new GravityDesign( Design.Section );
+               bool gravityOk = gravityDesign.Calculate( TCalcMode.cmNewCalc );
 
                // Forced reinforcing or a failed base-to-height check rules out the gravity design.
                if ( Design.Section.ForceReinforcing || !Routines.Routines.CheckBaseToHeight( Design.Section.WallStructure ) )
-                  greavityOk = false;
+                  gravityOk = false;
 
                // Keeps the gravity layout when it passes; otherwise the reinforced design is used.
-               if ( greavityOk )
+               if ( gravityOk )
                   return;
 
                GlobalVar.Gravity = false;
