@@ -19,7 +19,7 @@ namespace CydaZo.Systems
         /// Fractions of the face block size, set on every call to SingleColumnStackCode: half
         /// width, full height, half height and quarter height.
         /// </summary>
-        private double bwd2, bhd1, bhd2 /*left block height*/, bhd4;
+        private double halfBlockWidth, blockHeight, halfBlockHeight, quarterBlockHeight;
         #endregion
 
         #region Constructor
@@ -185,10 +185,10 @@ namespace CydaZo.Systems
             double bh = Util.ConvertUnits_ft_in(GlobalVar.FaceBlockHeight);
             double bw = Util.ConvertUnits_ft_in(GlobalVar.FaceBlockWidth);
 
-            bwd2 = bw / 2;
-            bhd1 = bh;
-            bhd2 = bh / 2;
-            bhd4 = bh / 4;
+            halfBlockWidth = bw / 2;
+            blockHeight = bh;
+            halfBlockHeight = bh / 2;
+            quarterBlockHeight = bh / 4;
 
             // Only whole face rows are counted; for example, a height of 2.5 with a block height
             // of 0.6 gives 4 F rows, a total of 2.4, and 0.1 left over.
@@ -197,7 +197,7 @@ namespace CydaZo.Systems
             for (int i = 0; i < count; ++i)
             {
                 code += code == "" ? "F" : ",F";
-                total += bhd1;
+                total += blockHeight;
             }
 
             // The C00 and C0D tags each count as present only when they are 0 or more, and which
@@ -206,7 +206,7 @@ namespace CydaZo.Systems
             {
                 // use C0D for last row if the height is greater than base block plus 1/4 height of capping block
                 // otherwise there is 1/2 of a F capping and that can't be built.
-                if (height - total > bhd4)
+                if (height - total > quarterBlockHeight)
                     code += code == "" ? "C0D" : ",C0D";
                 else
                     code += code == "" ? "C00" : ",C00";
@@ -215,11 +215,11 @@ namespace CydaZo.Systems
             {
                 // When only C00 exists and more than half a block height is left, one extra F row
                 // is added under the cap so the leftover is not lost.
-                if (height - total > bhd2)
+                if (height - total > halfBlockHeight)
                 {
                     code += code == "" ? "F" : ",F";
                     code += code == "" ? "C00" : ",C00";
-                    total += bhd1;
+                    total += blockHeight;
                 }
                 else
                     code += code == "" ? "C00" : ",C00";
@@ -273,7 +273,6 @@ namespace CydaZo.Systems
                     return;
                 }
                 
-                double baseOffset = Design.Section.WallStructure.Geometry.BaseBlockOffset;
                 double ht = Design.Section.WallStructure.Geometry.Ht;
                 double tangent = Math.Tan(Design.WallStructureRef.Geometry.Batter);
                 double offset = Design.Section.WallStructure.Geometry.CapOffset;
@@ -329,7 +328,7 @@ namespace CydaZo.Systems
                         {
                             // The cap origin sits one face block height higher, and x follows the
                             // batter through the tangent.
-                            newRow.BlockOrigin = new PointF((float)((y - GlobalVar.FaceBlockHeight) * tangent), (float)y); ; //move to top of stack
+                            newRow.BlockOrigin = new PointF((float)((y - GlobalVar.FaceBlockHeight) * tangent), (float)y); //move to top of stack
                             newRow.Blocks[0].BlockOrigin = newRow.BlockOrigin;
                             newRow.Slope = newRow.Blocks[0].Slope;
                             newRow.Intercept_M = newRow.Blocks[0].Intercept_M;
@@ -351,7 +350,7 @@ namespace CydaZo.Systems
                         }
                         else if (wsi == 0 && (prefix == "T" || prefix == "F")) // first row is F or T
                         {
-                            newRow.Blocks[0].BlockOrigin = new PointF((float)(y * tangent), (float)y); ; //move to top of stack
+                            newRow.Blocks[0].BlockOrigin = new PointF((float)(y * tangent), (float)y); //move to top of stack
                             newRow.BlockOrigin = newRow.Blocks[0].BlockOrigin;
                             newRow.Height_M = newRow.Blocks[0].Height_M;
                             newRow.Length = newRow.Blocks[0].Depth_M;
@@ -379,7 +378,7 @@ namespace CydaZo.Systems
                             double density = 0;
                             // Each row is moved up by its own block height before it is placed.
                             y -= newRow.Blocks[0].Height_M;
-                            newRow.BlockOrigin = new PointF((float)(y * tangent), (float)y); ; //move up
+                            newRow.BlockOrigin = new PointF((float)(y * tangent), (float)y); //move up
                             newRow.Blocks[0].BlockOrigin = newRow.BlockOrigin;
 
                             len += newRow.Blocks[0].Depth_M;
@@ -422,7 +421,6 @@ namespace CydaZo.Systems
                             Design.WallStructureRef.Geometry.DesignHt = Design.WallStructureRef.Geometry.Ht -
                                 Design.Section.WallStructures[wsi].WallRows[wsi].BlockOrigin.Y;
 
-                            int better = wsi;
                             int fi = 0;
                             if (GlobalVar.Gravity)
                             {
@@ -483,15 +481,15 @@ namespace CydaZo.Systems
 
                 if (!GlobalVar.Gravity)
                 {
-                    Design lsDesign = new GravityDesign(Design.Section);
-                    bool ret = lsDesign.Calculate(TCalcMode.cmNewCalc);
+                    Design gravityDesign = new GravityDesign(Design.Section);
+                    bool gravityOk = gravityDesign.Calculate(TCalcMode.cmNewCalc);
 
                     // A forced reinforcing setting or a failed base-to-height check overrides a
                     // passing gravity calculation.
                     if (Design.Section.ForceReinforcing || !Routines.Routines.CheckBaseToHeight(Design.Section.WallStructure))
-                        ret = false;
+                        gravityOk = false;
 
-                    if (ret)
+                    if (gravityOk)
                         return;
 
                     // From here on the section is designed as reinforced, and the global flag
