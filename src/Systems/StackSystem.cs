@@ -73,8 +73,7 @@ namespace CydaZo.Systems
             // An x offset shifts the block by half its width, so a 1.5 wide block sits 0.75 right
             // of LeftX.
             double dx = xoff ? scr.BlkWidth / 2 : 0.0;
-            double layoutDX = dx;
-            PointD location = new PointD((float)scr.LeftX + layoutDX, (float)thisy);
+            PointD location = new PointD((float)scr.LeftX + dx, (float)thisy);
 
             string bname = br.DrawingName;
             string lname = br.LayerName;
@@ -104,7 +103,7 @@ namespace CydaZo.Systems
                     {
                         bname = lo.DrawingName;
                         lname = lo.LayerName;
-                        labeltype = lo.LabelType; ;
+                        labeltype = lo.LabelType;
 
                         break;
                     }
@@ -115,7 +114,7 @@ namespace CydaZo.Systems
                     {
                         bname = lo.DrawingName;
                         lname = lo.LayerName;
-                        labeltype = lo.LabelType; ;
+                        labeltype = lo.LabelType;
                         break;
                     }
                 }
@@ -600,8 +599,6 @@ namespace CydaZo.Systems
 
             #region form stackcode and blockoptions
 
-            string bottom = scr.Bottom.ToString("F2");
-
             // Starts as the dash tag so the first middle course, which checks the previous tag, is
             // treated as following a dash.
             TagRecord tag = StackData.Tags[(int)TagEnum.Dash];
@@ -662,11 +659,11 @@ namespace CydaZo.Systems
 
                         if (scr.LeftEnd || scr.RightEnd)
                         {
-                            tag = StackData.Tags[(int)b4e];
+                            tag = StackData.Tags[b4e];
                         }
                         else
                         {
-                            tag = StackData.Tags[(int)b4];
+                            tag = StackData.Tags[b4];
                         }
                     }
                 }
@@ -705,8 +702,7 @@ namespace CydaZo.Systems
             // stays in BlockLayouts.
             if (scr.StackCode.EndsWith(",-"))
             {
-                int len = scr.StackCode.Length;
-                scr.StackCode = scr.StackCode.Substring(0, len - 2);
+                scr.StackCode = scr.StackCode.Substring(0, scr.StackCode.Length - 2);
             }
         }
         #endregion form stackcode and blockoptions
