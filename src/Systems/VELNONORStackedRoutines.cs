@@ -18,7 +18,7 @@ namespace CydaZo.Systems
 
 		public static void SetEnables()
 		{
-			bool webMagnumNotSelected = false;
+			bool topCapSelected = false;
 			bool blockTopSelected = false;
 			if (ButtonBox1.Controls.Count > 0)
 			{
@@ -26,7 +26,7 @@ namespace CydaZo.Systems
 				{
 					if (ctl is RadioButton rb)
 					{
-						if (rb.Text == "Top Cap") webMagnumNotSelected = rb.Checked;
+						if (rb.Text == "Top Cap") topCapSelected = rb.Checked;
 						if (rb.Text == "Top Block") blockTopSelected = rb.Checked;
 						if (rb.Checked)
 						{
@@ -48,7 +48,7 @@ namespace CydaZo.Systems
 						// radio is checked.
 						if (cb.Text.Substring(0, 1) == "F")
 						{
-							cb.Enabled = webMagnumNotSelected;
+							cb.Enabled = topCapSelected;
 						}
 					}
 				}
@@ -138,20 +138,19 @@ namespace CydaZo.Systems
 		private static CheckBox MakeCheckBox(string name, string order, int tag, int offset, string btype, string select, 
 			string follow, bool hide, bool radioish)
 		{
-			string naam = name;
 			CheckBox cb = new CheckBox();
 			using (var graphics = ButtonBox1.CreateGraphics())
 			{
 				// The text is measured at a 495-pixel width to set the height. Row spacing th is
 				// about 1.33 times that height, so wrapped names give taller rows.
-				var sz = graphics.MeasureString(naam, cb.Font, 495);
-				cb.Text = naam;
+				var sz = graphics.MeasureString(name, cb.Font, 495);
+				cb.Text = name;
 				cb.Height = (int)Math.Ceiling(sz.Height);
 			}
-			cb.Text = naam;
+			cb.Text = name;
 			cb.AutoSize = true;
 			int th = Convert.ToInt32(1.33 * cb.Height);
-			cb.Name = naam;
+			cb.Name = name;
 			cb.Size = new System.Drawing.Size(66, 17);
 			if (hide)
 			{
@@ -217,11 +216,11 @@ namespace CydaZo.Systems
 				if (wb.BlockName == "") break;
 				// Blktype must be at least three characters, or Substring throws.
 				string fld = wb.Blktype.Substring(0, 3);
-				string naam = wb.LongName.Trim();
+				string name = wb.LongName.Trim();
 				string sort = wb.SortOrder;
 				// Names wrapped in braces are hidden blocks: they skip the sort and are stacked in
 				// their own column.
-				bool special = naam.StartsWith("{") && naam.EndsWith("}");
+				bool special = name.StartsWith("{") && name.EndsWith("}");
 				string[] parts = wb.BlockKey.Split(new char[] { '_' });
 				string select = "";
 				if (parts.Length == 2)
@@ -230,14 +229,14 @@ namespace CydaZo.Systems
 					// three characters of the four-character suffix.
 					if (parts[1].Length == 4) select = parts[1].Substring(0, 3);
 				}
-				if (fld == "C00") cbCap = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld == "T00") cbTop = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld == "T0H") cbTopHS = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld[0] == 'C') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'T') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'F') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'B') MakeCheckBox(naam, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'H') MakeCheckBox(naam, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
+				if (fld == "C00") cbCap = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld == "T00") cbTop = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld == "T0H") cbTopHS = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld[0] == 'C') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'T') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'F') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'B') MakeCheckBox(name, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'H') MakeCheckBox(name, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
 			}
 			// Ordering is plain string comparison of SortOrder, so "10" sorts before "9" unless
 			// the sort keys are padded to equal width.
@@ -398,8 +397,8 @@ namespace CydaZo.Systems
 							case "FLR": Tags.FLR = AssignBlock(wb); StackData.LeftFaceCornerTag = Tags.FLR; StackData.RightFaceCornerTag = Tags.FLR; break;
 							case "FOC": Tags.FOC = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'F');
-								if (a && wb.BlockName.EndsWith("nf"))
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'F');
+								if (extender && wb.BlockName.EndsWith("nf"))
 								{
 									if (Routines.Routines.UseNoFinesBlock(wb) == false) break;
 								}
@@ -424,8 +423,8 @@ namespace CydaZo.Systems
 							case "B0H": Tags.B0H = AssignBlock(wb); break;
 							case "BHH": Tags.BHH = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'B');
-								if (a && wb.BlockName.EndsWith("nf"))
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'B');
+								if (extender && wb.BlockName.EndsWith("nf"))
 								{
 									if (Routines.Routines.UseNoFinesBlock(wb) == false) break;
 								}
@@ -440,8 +439,8 @@ namespace CydaZo.Systems
 						{
 							case "HCB": Tags.HCB = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'H');
-								if (a) AssignBlock(wb);
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'H');
+								if (extender) AssignBlock(wb);
 								break;
 						}
 					}
