@@ -175,14 +175,14 @@ namespace CydaZo.Systems
         {
             bscr.StackCode += "," + code;
 
-            string brec = code;
+            string extenderCode = code;
             // The drawing key for width extensions drops the trailing l or r, so "F04r" and "F04l"
             // look up the same extender number.
-            if (brec.Length == 4)
+            if (extenderCode.Length == 4)
             {
-                if (brec.EndsWith("l") || brec.EndsWith("r"))
+                if (extenderCode.EndsWith("l") || extenderCode.EndsWith("r"))
                 {
-                    brec = brec.Substring(0, 3);    // remove l or r from width extension names
+                    extenderCode = extenderCode.Substring(0, 3);    // remove l or r from width extension names
                 }
             }
             // A negative index still appends the code to the stack code but draws nothing and adds
@@ -191,14 +191,14 @@ namespace CydaZo.Systems
 
             PointD pt;
             double X = bscr.LeftX + xoff;
-            int extdbl;
+            int extenderNumber;
             BlockRec blkrec = GlobalVar.BlocksAvailable[index];
 
             if (blkrec != null)
             {
                 string blockName = blkrec.DrawingName;
-                if (StackedSystemRoutines.CheckForExtender(brec, 'F', out extdbl))
-                    blockName += "_" + extdbl.ToString("D2");
+                if (StackedSystemRoutines.CheckForExtender(extenderCode, 'F', out extenderNumber))
+                    blockName += "_" + extenderNumber.ToString("D2");
 
                 string layername = blkrec.LayerName;
                 string newLayerName = GetLayerName(layer, layername);
@@ -211,9 +211,9 @@ namespace CydaZo.Systems
                     BlockLabelType labelType = BlockLabelType.Normal;
                     BlockLayout bl;
                     // The layout offset is the extender count times the same half-unit increment
-                    // used when the extension was chosen. extdbl is whatever CheckForExtender set,
-                    // and it is used even when that check fails.
-                    double offset = extdbl * Util.ConvertUnits_ft_in(.5);
+                    // used when the extension was chosen. extenderNumber is whatever CheckForExtender
+                    // set, and it is used even when that check fails.
+                    double offset = extenderNumber * Util.ConvertUnits_ft_in(.5);
 
                     bl = new BlockLayout(blkrec.Blktype, blockName, layername, pt, offset, labelType, code);
                     bl.LeftHeight = thisy;
@@ -341,21 +341,21 @@ namespace CydaZo.Systems
                     double XSlope = 0.0;
                     if (t1gt == true && t2gt == false)
                     {       // ytop1 < thisy && ytop2 >= thisy
-                        bool not = false;
+                        bool found = false;
                         foreach (PointD wpt in bscr.TopPoints)
                         {
                             if (Routines.Routines.GT(thisy, Y1) && !Routines.Routines.GT(thisy, wpt.Y))
                             {
                                 X2 = wpt.X;
                                 Y2 = wpt.Y;
-                                not = true;
+                                found = true;
                                 break;
                             }
                             X1 = wpt.X;
                             Y1 = wpt.Y;
                         }
 
-                        if (!not)
+                        if (!found)
                         {
                             X2 = bscr.RightX;
                             Y2 = bscr.RightYTop;
@@ -451,21 +451,21 @@ namespace CydaZo.Systems
                     }
                     else if (b1gt == false && b2gt == true)
                     {                   // ybase1 >= thisy && ybase2 < thisy
-                        bool not = false;
+                        bool found = false;
                         foreach (PointD pt in bscr.BottomPoints)
                         {
                             if (!Routines.Routines.GT(thisy + bhd1, Y3) && Routines.Routines.GT(thisy + bhd1, pt.Y))
                             {
                                 X2 = pt.X;
                                 Y4 = pt.Y;
-                                not = true;
+                                found = true;
                                 break;
                             }
                             X1 = pt.X;
                             Y3 = pt.Y;
                         }
 
-                        if (!not)
+                        if (!found)
                         {
                             X2 = bscr.RightX;
                             Y4 = bscr.RightYBase;
@@ -794,7 +794,6 @@ namespace CydaZo.Systems
 
             if (calc == TCalcMode.cmNewCalc)
             {
-                double leftBaseOffset = this.Design.Section.WallStructure.Geometry.BaseBlockOffset;
                 double ht = this.Design.Section.WallStructure.Geometry.Ht;
                 double bat = Math.Tan(this.Design.WallStructureRef.Geometry.Batter);
                 stackCode = SingleColumnStackCode(Util.ConvertUnits_ft_in(ht));
@@ -999,11 +998,11 @@ namespace CydaZo.Systems
                 // Otherwise, reinforcing is recalculated.
                 if (!GlobalVar.Gravity)                                     // try to build a gravity design that matches geometry
                 {
-                    Design tstDesign = new GravityDesign(this.Design.Section);
-                    bool ok = tstDesign.Calculate(TCalcMode.cmNewCalc);
+                    Design gravityDesign = new GravityDesign(this.Design.Section);
+                    bool gravityOk = gravityDesign.Calculate(TCalcMode.cmNewCalc);
                     if (this.Design.Section.ForceReinforcing || !CydaZo.Routines.Routines.CheckBaseToHeight(this.Design.Section.WallStructure))
-                        ok = false;
-                    if (ok)
+                        gravityOk = false;
+                    if (gravityOk)
                         return;
 
                     GlobalVar.Gravity = false;                                  // Not needed
