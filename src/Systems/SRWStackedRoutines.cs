@@ -361,17 +361,17 @@ namespace CydaZo.Systems
 
                     if (wb.Blktype.StartsWith("C00"))
                     {
-                        StackData.Tags[1].BlockIndex = Tags.C00 = AssignBlock(wb);
-                        StackData.Tags[3].BlockIndex = Tags.C00;
-                        StackData.Tags[7].BlockIndex = Tags.C00;
-                        StackData.Tags[7].BlockIndexU = Tags.C00;
-                        StackData.Tags[8].BlockIndex = Tags.C00;
-                        StackData.Tags[9].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.C00].BlockIndex = Tags.C00 = AssignBlock(wb);
+                        StackData.Tags[(int)TagEnum.CU].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.BlockCaps].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.BlockCaps].BlockIndexU = Tags.C00;
+                        StackData.Tags[(int)TagEnum.CDL].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.CDR].BlockIndex = Tags.C00;
                     }
                     else if (wb.Blktype.StartsWith("C0D"))
                     {
                         Tags.C0D = AssignBlock(wb);
-                        StackData.Tags[6].BlockIndex = Tags.C0D;
+                        StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D;
                     }
                     else if (wb.Blktype.StartsWith("C-D"))
                     {
@@ -379,17 +379,17 @@ namespace CydaZo.Systems
                         // lookups by type see C0D.
                         wb.Blktype = "C0D";
                         Tags.C0D = AssignBlock(wb);
-                        StackData.Tags[6].BlockIndex = Tags.C0D;
+                        StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D;
                     }
                     else if (wb.Blktype.StartsWith("CH0"))
                     {
                         Tags.CH0 = AssignBlock(wb);
 
-                        StackData.Tags[2].BlockIndex = Tags.CH0;
-                        StackData.Tags[5].BlockIndex = Tags.CH0;
-                        StackData.Tags[4].BlockIndex = Tags.CH0;
-                        StackData.Tags[8].BlockIndexU = Tags.CH0;
-                        StackData.Tags[9].BlockIndexU = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.BlockCapsEnd].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CHr].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CHl].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CDL].BlockIndexU = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CDR].BlockIndexU = Tags.CH0;
                     }
                     else if (wb.Blktype.StartsWith("CH-"))
                     {
@@ -433,8 +433,8 @@ namespace CydaZo.Systems
                         {
                             Tags.FH0 = AssignBlock(wb);
 
-                            StackData.Tags[13].BlockIndex = Tags.FH0;
-                            StackData.Tags[21].BlockIndex = Tags.FH0;
+                            StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+                            StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
                         }
                         else
                             Tags.FH01 = AssignBlock(wb);
@@ -446,8 +446,8 @@ namespace CydaZo.Systems
                         // earlier in the scan.
                         Tags.FH0 = AssignBlock(wb);
 
-                        StackData.Tags[13].BlockIndex = Tags.FH0;
-                        StackData.Tags[21].BlockIndex = Tags.FH0;
+                        StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+                        StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
                     }
                     else if (wb.Blktype.StartsWith("FLC"))
                     {
@@ -480,8 +480,8 @@ namespace CydaZo.Systems
                 // F00 is set only after the scan, so it holds the face block finally chosen as
                 // FirstFace.
                 Tags.F00 = face_block_index;
-                StackData.Tags[12].BlockIndex = Tags.F00;
-                StackData.Tags[20].BlockIndex = Tags.F00;
+                StackData.Tags[(int)TagEnum.B4].BlockIndex = Tags.F00;
+                StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.F00;
             }
         }
     }

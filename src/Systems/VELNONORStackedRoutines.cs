@@ -325,16 +325,16 @@ namespace CydaZo.Systems
 						if (StackSystem.TopOption == StackedTopOptionType.NoneCap) StackSystem.TopOption = StackedTopOptionType.HalfOpenCap;
 						switch (fld)
 						{
-							case "C00": Tags.C00 = AssignBlock(wb); StackData.Tags[1].BlockIndex = Tags.C00; StackData.Tags[3].BlockIndex = Tags.C00;
-								StackData.Tags[7].BlockIndex = Tags.C00; StackData.Tags[7].BlockIndexU = Tags.C00;
-								StackData.Tags[8].BlockIndex = Tags.C00; StackData.Tags[9].BlockIndex = Tags.C00; break;
-							case "CH0": Tags.CH0 = AssignBlock(wb); StackData.Tags[2].BlockIndex = Tags.CH0; StackData.Tags[5].BlockIndex = Tags.CH0;
-								StackData.Tags[4].BlockIndex = Tags.CH0; StackData.Tags[8].BlockIndexU = Tags.CH0; StackData.Tags[9].BlockIndexU = Tags.CH0; break;
-							case "C0D": Tags.C0D = AssignBlock(wb); StackData.Tags[6].BlockIndex = Tags.C0D; break;
+							case "C00": Tags.C00 = AssignBlock(wb); StackData.Tags[(int)TagEnum.C00].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.CU].BlockIndex = Tags.C00;
+								StackData.Tags[(int)TagEnum.BlockCaps].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.BlockCaps].BlockIndexU = Tags.C00;
+								StackData.Tags[(int)TagEnum.CDL].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.CDR].BlockIndex = Tags.C00; break;
+							case "CH0": Tags.CH0 = AssignBlock(wb); StackData.Tags[(int)TagEnum.BlockCapsEnd].BlockIndex = Tags.CH0; StackData.Tags[(int)TagEnum.CHr].BlockIndex = Tags.CH0;
+								StackData.Tags[(int)TagEnum.CHl].BlockIndex = Tags.CH0; StackData.Tags[(int)TagEnum.CDL].BlockIndexU = Tags.CH0; StackData.Tags[(int)TagEnum.CDR].BlockIndexU = Tags.CH0; break;
+							case "C0D": Tags.C0D = AssignBlock(wb); StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D; break;
 							case "CLC":
-							case "COL": Tags.CLC = AssignBlock(wb); StackData.Tags[10].BlockIndex = Tags.CLC; break;
+							case "COL": Tags.CLC = AssignBlock(wb); StackData.Tags[(int)TagEnum.CLC].BlockIndex = Tags.CLC; break;
 							case "CRC":
-							case "COR": Tags.CRC = AssignBlock(wb); StackData.Tags[11].BlockIndex = Tags.CRC; break;
+							case "COR": Tags.CRC = AssignBlock(wb); StackData.Tags[(int)TagEnum.CRC].BlockIndex = Tags.CRC; break;
 							case "CLR": Tags.CLR = AssignBlock(wb); break;
 						}
 					}
@@ -351,12 +351,12 @@ namespace CydaZo.Systems
 						switch (fld)
 						{
 							case "T00": Tags.T00 = AssignBlock(wb);
-								StackData.Tags[14].BlockIndex = Tags.T00; StackData.Tags[16].BlockIndex = Tags.T00; break;
+								StackData.Tags[(int)TagEnum.HEndT0].BlockIndex = Tags.T00; StackData.Tags[(int)TagEnum.T2].BlockIndex = Tags.T00; break;
 							case "TH0":
 							case "Tw0": Tags.TH0 = AssignBlock(wb);
-								StackData.Tags[15].BlockIndex = Tags.TH0; StackData.Tags[17].BlockIndex = Tags.TH0; break;
-							case "T0H": Tags.T0H = AssignBlock(wb); StackData.Tags[18].BlockIndex = Tags.T0H; break;
-							case "THH": Tags.THH = AssignBlock(wb); StackData.Tags[19].BlockIndex = Tags.THH; break;
+								StackData.Tags[(int)TagEnum.TH0].BlockIndex = Tags.TH0; StackData.Tags[(int)TagEnum.HEndT0End].BlockIndex = Tags.TH0; break;
+							case "T0H": Tags.T0H = AssignBlock(wb); StackData.Tags[(int)TagEnum.TH8].BlockIndex = Tags.T0H; break;
+							case "THH": Tags.THH = AssignBlock(wb); StackData.Tags[(int)TagEnum.TH7].BlockIndex = Tags.THH; break;
 							case "TLH": Tags.TLH = AssignBlock(wb); break;
 							case "TRH": Tags.TRH = AssignBlock(wb); break;
 							case "TLC":
@@ -374,19 +374,19 @@ namespace CydaZo.Systems
 						switch (fld)
 						{
 							case "F00": Tags.F00 = AssignBlock(wb);
-								StackData.Tags[12].BlockIndex = Tags.F00;
-								// A face block fills slot 20 only while it is still -1, so a B00
+								StackData.Tags[(int)TagEnum.B4].BlockIndex = Tags.F00;
+								// A face block fills the B4T5 slot only while it is still -1, so a B00
 								// assigned later overwrites it, while one assigned earlier is
 								// kept. The result depends on the order of the controls in the
 								// group.
-								if (StackData.Tags[20].BlockIndex == -1)
-									StackData.Tags[20].BlockIndex = Tags.F00;
+								if (StackData.Tags[(int)TagEnum.B4T5].BlockIndex == -1)
+									StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.F00;
 								break;
 							case "FH0":
 							case "Fw0": Tags.FH0 = AssignBlock(wb);
-								StackData.Tags[13].BlockIndex = Tags.FH0;
-								if (StackData.Tags[21].BlockIndex == -1)
-									StackData.Tags[21].BlockIndex = Tags.FH0;
+								StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+								if (StackData.Tags[(int)TagEnum.B4T5e].BlockIndex == -1)
+									StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
 								break;
 							case "F0H": Tags.F0H = AssignBlock(wb); break;
 							case "FHH": Tags.FHH = AssignBlock(wb); break;
@@ -412,13 +412,13 @@ namespace CydaZo.Systems
 						{
 							case "B00":
 								Tags.B00 = AssignBlock(wb);
-								// B00 always takes slot 20, replacing any face block placed there
+								// B00 always takes the B4T5 slot, replacing any face block placed there
 								// as a fallback.
-								StackData.Tags[20].BlockIndex = Tags.B00;
+								StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.B00;
 								break;
 							case "BH0":
 								Tags.BH0 = AssignBlock(wb);
-								StackData.Tags[21].BlockIndex = Tags.BH0;
+								StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.BH0;
 								break;
 							case "B0H": Tags.B0H = AssignBlock(wb); break;
 							case "BHH": Tags.BHH = AssignBlock(wb); break;
