@@ -18,10 +18,10 @@ namespace CydaZo.Systems
         public static List<CheckBoxOrder> CheckBoxOrders = new List<CheckBoxOrder>();
         static int hidespacing;
 
-        private static CheckBox MakeCheckBox(WallBlocks blok, int tag, bool hide)
+        private static CheckBox MakeCheckBox(WallBlocks block, int tag, bool hide)
         {
-            string name = blok.LongName;
-            string btype = blok.Blktype.Substring(0, 3);
+            string name = block.LongName;
+            string btype = block.Blktype.Substring(0, 3);
             CheckBox result = new CheckBox();
 
             using (Graphics g = ButtonBox1.CreateGraphics())
@@ -41,7 +41,7 @@ namespace CydaZo.Systems
             else
             {
                 result.Location = new Point(skip / 2, skip);
-                CheckBoxOrders.Add(new CheckBoxOrder(result, btype, blok.SortOrder));
+                CheckBoxOrders.Add(new CheckBoxOrder(result, btype, block.SortOrder));
             }
 
             result.UseVisualStyleBackColor = true;
@@ -49,13 +49,13 @@ namespace CydaZo.Systems
             result.Tag = tag;
             StackedSystemRoutines.CheckBoxControls.Add(new CheckBoxControl(btype, name, false, result, null));
 
-            if (string.IsNullOrEmpty(blok.BlkTypeFollow))
+            if (string.IsNullOrEmpty(block.BlkTypeFollow))
                 result.Click += StackedSystemRoutines.BlockCheck_Click;
             else
             {
                 // Follower boxes are ticked and cleared with the boxes they follow.
                 result.Enabled = false;
-                foreach (string s in blok.BlkTypeFollow.Split('|'))
+                foreach (string s in block.BlkTypeFollow.Split('|'))
                     StackedSystemRoutines.CheckBoxControls.Add(new CheckBoxControl(s, name, false, null, result));
             }
 
@@ -82,9 +82,9 @@ namespace CydaZo.Systems
 
             for (int index = 0; index < blocks.Count; index++)
             {
-                WallBlocks blok = blocks[index];
-                string name = blok.LongName;
-                MakeCheckBox(blok, index, blok.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")));
+                WallBlocks block = blocks[index];
+                string name = block.LongName;
+                MakeCheckBox(block, index, block.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")));
             }
 
             CheckBoxOrders.Sort((p1, p2) => p1.SortOrder.CompareTo(p2.SortOrder));

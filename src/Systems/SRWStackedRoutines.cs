@@ -231,25 +231,25 @@ namespace CydaZo.Systems
             CheckBoxOrders.Clear();
             StackedSystemRoutines.CheckBoxControls.Clear();
 
-            foreach (WallBlocks blok in blocks)
+            foreach (WallBlocks block in blocks)
             {
                 // Blktype must have at least three characters, or Substring throws.
-                string btype = blok.Blktype.Substring(0, 3);
-                string name = blok.LongName;
+                string btype = block.Blktype.Substring(0, 3);
+                string name = block.LongName;
                 CheckBox cb = null;
 
                 // A block with a blank BlockName, or whose long name is wrapped in braces, gets a
                 // hidden box with no sort order. Hidden boxes are never added to CheckBoxOrders,
                 // so the later reordering skips them.
-                if (blok.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")))
-                    cb = MakeCheckBox(blok.LongName, "", index, 0, btype, btype, blok.BlkTypeFollow, true);
+                if (block.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")))
+                    cb = MakeCheckBox(block.LongName, "", index, 0, btype, btype, block.BlkTypeFollow, true);
                 else
-                    cb = MakeCheckBox(blok.LongName, blok.SortOrder, index, 0, btype, btype, blok.BlkTypeFollow, false);
+                    cb = MakeCheckBox(block.LongName, block.SortOrder, index, 0, btype, btype, block.BlkTypeFollow, false);
 
-                if (blok.Blktype == "C00")
+                if (block.Blktype == "C00")
                     cbC00 = cb;
 
-                if (blok.Blktype == "F00")
+                if (block.Blktype == "F00")
                     cbF00 = cb;
 
                 index += 1;
@@ -330,21 +330,21 @@ namespace CydaZo.Systems
             StackData.LeftFaceCornerTag = -1;
             StackData.RightFaceCornerTag = -1;
 
-            int i = -1;
-            int j = GlobalVar.AllBlocksAvailable.Count;
+            int tag = -1;
+            int max = GlobalVar.AllBlocksAvailable.Count;
 
             // Only checked radio buttons and ticked boxes that carry a Tag contribute. Their Tag
             // indexes AllBlocksAvailable.
             for (int control = 0; control < group.Controls.Count; control += 1)
             {
-                i = -1;
+                tag = -1;
 
                 if (group.Controls[control] is RadioButton)
                 {
                     RadioButton rb = group.Controls[control] as RadioButton;
 
                     if (rb.Checked && rb.Tag != null)
-                        i = (int)rb.Tag;
+                        tag = (int)rb.Tag;
                 }
 
                 if (group.Controls[control] is CheckBox)
@@ -352,12 +352,12 @@ namespace CydaZo.Systems
                     CheckBox cb = group.Controls[control] as CheckBox;
 
                     if (cb.Checked && cb.Tag != null)
-                        i = (int)cb.Tag;
+                        tag = (int)cb.Tag;
                 }
 
-                if (i >= 0 && i < j)
+                if (tag >= 0 && tag < max)
                 {
-                    WallBlocks wb = GlobalVar.AllBlocksAvailable[i];
+                    WallBlocks wb = GlobalVar.AllBlocksAvailable[tag];
 
                     if (wb.Blktype.StartsWith("C00"))
                     {

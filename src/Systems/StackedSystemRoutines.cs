@@ -86,17 +86,17 @@ namespace CydaZo.Systems
                     continue;
 
                 // just need one check
-                foreach (Control cd0 in StackedSystemRoutines.CheckBoxes.Controls)
+                foreach (Control control in StackedSystemRoutines.CheckBoxes.Controls)
                 {
-                    if (!(cd0 is CheckBox))
+                    if (!(control is CheckBox))
                         continue;
 
-                    CheckBox cdx = cd0 as CheckBox;
+                    CheckBox box = control as CheckBox;
 
-                    if (check == cdx)
+                    if (check == box)
                         continue;       // ignore this one, we knows it is 
 
-                    int index = (int)cdx.Tag;
+                    int index = (int)box.Tag;
 
                     if (index < 0 || index >= GlobalVar.AllBlocksAvailable.Count)
                         continue;
@@ -110,14 +110,14 @@ namespace CydaZo.Systems
                     if (cbc0.KeyType.Length > 3)
                     {
                         if (cbc0.KeyType == key)
-                            if (cdx.Checked)
+                            if (box.Checked)
                                 checkOn = true;
 
                     }
                     else
                     {
                         if (cbc0.KeyType == blktype)
-                            if (cdx.Checked)
+                            if (box.Checked)
                                 checkOn = true;
                     }
                 }
