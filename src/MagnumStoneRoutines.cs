@@ -162,51 +162,49 @@ namespace CydaZo
             string caption = block == null ? name : block.LongName;
 
             // the button, since it involves radio buttons, must be done the 'long hard way'
-            RadioButton butt = new RadioButton();                                       // create a radio button
+            RadioButton radio = new RadioButton();                                      // create a radio button
 
             Graphics g = ButtonBox.CreateGraphics();                                    // create a graphics object for measurements
-            SizeF _labelSize = new SizeF();
-            _labelSize = g.MeasureString(caption, butt.Font, 495);                      // measure the size of the string
-            butt.Text = caption;                                                        // set the text of the button to the block name
-            butt.Height = (int)Math.Ceiling(_labelSize.Height);                         // set the height of the button to the computed size
+            SizeF labelSize = g.MeasureString(caption, radio.Font, 495);                // measure the size of the string
+            radio.Text = caption;                                                       // set the text of the button to the block name
+            radio.Height = (int)Math.Ceiling(labelSize.Height);                         // set the height of the button to the computed size
             g.Dispose();                                                                // dispose of the graphics object
 
-            butt.Text = caption;                                                        // set the block name to display
-            butt.AutoSize = true;                                                       // automatically size this widget
-            int h = Convert.ToInt32(1.3 * butt.Height);                                 // set the size for the height 1.3 times the y dimension of the text
-            butt.Location = new Point(h / 2, h + index * h);                            // place the button in its row
-            butt.Name = caption;                                                   // set the name of the radio button
-            butt.Size = new Size(66, 17);                                               // set the size of the blocks
-            butt.TabIndex = index;                                                      // the pass in the index for tab location order as the index
-            butt.UseVisualStyleBackColor = true;                                        //
-            butt.Checked = false;                                                       // the top button will be checked in the PopulateBlockList method
-            butt.Click += new System.EventHandler(BlockButton_Click);                   // attach a click handler that is wired to the BlockButton_Click method
-            ButtonBox.Controls.Add(butt);                                               // add the button to the panel
+            radio.Text = caption;                                                       // set the block name to display
+            radio.AutoSize = true;                                                      // automatically size this widget
+            int h = Convert.ToInt32(1.3 * radio.Height);                                // set the size for the height 1.3 times the y dimension of the text
+            radio.Location = new Point(h / 2, h + index * h);                           // place the button in its row
+            radio.Name = caption;                                                  // set the name of the radio button
+            radio.Size = new Size(66, 17);                                              // set the size of the blocks
+            radio.TabIndex = index;                                                     // the pass in the index for tab location order as the index
+            radio.UseVisualStyleBackColor = true;                                       //
+            radio.Checked = false;                                                      // the top button will be checked in the PopulateBlockList method
+            radio.Click += new System.EventHandler(BlockButton_Click);                  // attach a click handler that is wired to the BlockButton_Click method
+            ButtonBox.Controls.Add(radio);                                              // add the button to the panel
         }
 
         private static void MakeCheckBox(WallBlocks block, int index, int offset)
         {
-            CheckBox butt = new CheckBox();                                            // create a check box
+            CheckBox box = new CheckBox();                                             // create a check box
 
             Graphics g = ButtonBox.CreateGraphics();                                    // Graphics g;
-            SizeF _labelSize = new SizeF();
-            _labelSize = g.MeasureString(block.LongName, butt.Font, 495);              // LabelSize;
-            butt.Text = block.LongName;
+            SizeF labelSize = g.MeasureString(block.LongName, box.Font, 495);
+            box.Text = block.LongName;
 
-            butt.Height = (int)Math.Ceiling(_labelSize.Height);
+            box.Height = (int)Math.Ceiling(labelSize.Height);
             g.Dispose();
 
-            butt.Text = block.LongName;                                               // set the block name to display
-            butt.AutoSize = true;
-            int h = Convert.ToInt32(1.3 * butt.Height);                                 // set the size for the height 1.3 times the y dimension of the text
-            butt.Location = new Point(offset + h / 2, h + index * h);                   // shift the 2nd and 3rd columns to the left by offset passed in
-            butt.Name = block.LongName;                                                // set the name of the checkbox
-            butt.Size = new Size(66, 17);                                               // set the size
-            butt.TabIndex = index;                                                      // the index served as the tab order location
-            butt.UseVisualStyleBackColor = true;
-            butt.Checked = false;                                                       // set to default unchecked
+            box.Text = block.LongName;                                                  // set the block name to display
+            box.AutoSize = true;
+            int h = Convert.ToInt32(1.3 * box.Height);                                  // set the size for the height 1.3 times the y dimension of the text
+            box.Location = new Point(offset + h / 2, h + index * h);                    // shift the 2nd and 3rd columns to the left by offset passed in
+            box.Name = block.LongName;                                                 // set the name of the checkbox
+            box.Size = new Size(66, 17);                                                // set the size
+            box.TabIndex = index;                                                       // the index served as the tab order location
+            box.UseVisualStyleBackColor = true;
+            box.Checked = false;                                                        // set to default unchecked
 
-            ButtonBox.Controls.Add(butt);                                               // add the control to the panel
+            ButtonBox.Controls.Add(box);                                                // add the control to the panel
         }
 
         // this is the main method that is used to setup the widget that is on the form under the Block Checkboxes page

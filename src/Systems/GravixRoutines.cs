@@ -147,48 +147,44 @@ namespace CydaZo.Systems
         private static void MakeRadioButton(WallBlocks block, string name, int index)
         {
             string caption = (block == null) ? name : block.LongName;
-            RadioButton butt = new RadioButton();
-            Graphics g;
-            g = ButtonBox.CreateGraphics();
-            SizeF _labelSize = new SizeF();
-            _labelSize = g.MeasureString(caption, butt.Font, 495);
-            butt.Text = caption;
-            butt.Height = (int)Math.Ceiling(_labelSize.Height);
+            RadioButton radio = new RadioButton();
+            Graphics g = ButtonBox.CreateGraphics();
+            SizeF labelSize = g.MeasureString(caption, radio.Font, 495);
+            radio.Text = caption;
+            radio.Height = (int)Math.Ceiling(labelSize.Height);
             g.Dispose();
-            butt.Text = caption;
-            butt.AutoSize = true;
-            int h = Convert.ToInt32(1.3 * butt.Height);
-            butt.Location = new Point(h / 2, h + index * h);
-            butt.Name = caption;
-            butt.Size = new Size(66, 17);
-            butt.TabIndex = index;
-            butt.UseVisualStyleBackColor = true;
+            radio.Text = caption;
+            radio.AutoSize = true;
+            int h = Convert.ToInt32(1.3 * radio.Height);
+            radio.Location = new Point(h / 2, h + index * h);
+            radio.Name = caption;
+            radio.Size = new Size(66, 17);
+            radio.TabIndex = index;
+            radio.UseVisualStyleBackColor = true;
 
-            butt.Checked = false;
-            butt.Click += new System.EventHandler(BlockButton_Click);
-            ButtonBox.Controls.Add(butt);
+            radio.Checked = false;
+            radio.Click += new System.EventHandler(BlockButton_Click);
+            ButtonBox.Controls.Add(radio);
         }
 
         private static void MakeCheckBox(WallBlocks block, int index, int offset)
         {
-            CheckBox butt = new CheckBox();
-            Graphics g;
-            g = ButtonBox.CreateGraphics();
-            SizeF _labelSize = new SizeF();
-            _labelSize = g.MeasureString(block.LongName, butt.Font, 495);
-            butt.Text = block.LongName;
-            butt.Height = (int)Math.Ceiling(_labelSize.Height);
+            CheckBox box = new CheckBox();
+            Graphics g = ButtonBox.CreateGraphics();
+            SizeF labelSize = g.MeasureString(block.LongName, box.Font, 495);
+            box.Text = block.LongName;
+            box.Height = (int)Math.Ceiling(labelSize.Height);
             g.Dispose();
-            butt.Text = block.LongName;
-            butt.AutoSize = true;
-            int h = Convert.ToInt32(1.3 * butt.Height);
-            butt.Location = new Point(offset + h / 2, h + index * h);
-            butt.Name = block.LongName;
-            butt.Size = new Size(66, 17);
-            butt.TabIndex = index;
-            butt.UseVisualStyleBackColor = true;
-            butt.Checked = false;
-            ButtonBox.Controls.Add(butt);
+            box.Text = block.LongName;
+            box.AutoSize = true;
+            int h = Convert.ToInt32(1.3 * box.Height);
+            box.Location = new Point(offset + h / 2, h + index * h);
+            box.Name = block.LongName;
+            box.Size = new Size(66, 17);
+            box.TabIndex = index;
+            box.UseVisualStyleBackColor = true;
+            box.Checked = false;
+            ButtonBox.Controls.Add(box);
         }
 
         public static void PopulateBlockList(GroupBox grpbox, List<WallBlocks> blocks)
