@@ -44,12 +44,11 @@ namespace CydaZo.Systems
         Row FindBlock(string code, double depth)
         {
             Row blocker = null;
-            int i;
 
-            i = code.Length;
+            int length = code.Length;
             foreach (BlockRec rec in GlobalVar.BlocksAvailable)
             {
-                if (code == rec.Blktype.Substring(0, i) && rec.Depth_M >= depth)
+                if (code == rec.Blktype.Substring(0, length) && rec.Depth_M >= depth)
                 {
                     blocker = new Row(rec);
                     blocker.Blocks = new System.Collections.Generic.List<BlockRec>();
