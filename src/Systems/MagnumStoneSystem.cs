@@ -67,7 +67,7 @@ namespace CydaZo.Systems
                     double cy = Util.ft2_mt2(4.069f) * height * Util.ft_mt(0.5);
                     double mass = cVol * block.Density_M;
                     // The centre of gravity is the sum of the two moment terms divided by the mass
-                    // from line 56.
+                    // above.
                     double cg = (cx + cy) / mass;
 
                     block.Height_M = height;
