@@ -231,25 +231,25 @@ namespace CydaZo.Systems
             CheckBoxOrders.Clear();
             StackedSystemRoutines.CheckBoxControls.Clear();
 
-            foreach (WallBlocks blok in blocks)
+            foreach (WallBlocks block in blocks)
             {
                 // Blktype must have at least three characters, or Substring throws.
-                string btype = blok.Blktype.Substring(0, 3);
-                string name = blok.LongName;
+                string btype = block.Blktype.Substring(0, 3);
+                string name = block.LongName;
                 CheckBox cb = null;
 
                 // A block with a blank BlockName, or whose long name is wrapped in braces, gets a
                 // hidden box with no sort order. Hidden boxes are never added to CheckBoxOrders,
                 // so the later reordering skips them.
-                if (blok.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")))
-                    cb = MakeCheckBox(blok.LongName, "", index, 0, btype, btype, blok.BlkTypeFollow, true);
+                if (block.BlockName == "" || (name.StartsWith("{") && name.EndsWith("}")))
+                    cb = MakeCheckBox(block.LongName, "", index, 0, btype, btype, block.BlkTypeFollow, true);
                 else
-                    cb = MakeCheckBox(blok.LongName, blok.SortOrder, index, 0, btype, btype, blok.BlkTypeFollow, false);
+                    cb = MakeCheckBox(block.LongName, block.SortOrder, index, 0, btype, btype, block.BlkTypeFollow, false);
 
-                if (blok.Blktype == "C00")
+                if (block.Blktype == "C00")
                     cbC00 = cb;
 
-                if (blok.Blktype == "F00")
+                if (block.Blktype == "F00")
                     cbF00 = cb;
 
                 index += 1;
@@ -330,21 +330,21 @@ namespace CydaZo.Systems
             StackData.LeftFaceCornerTag = -1;
             StackData.RightFaceCornerTag = -1;
 
-            int i = -1;
-            int j = GlobalVar.AllBlocksAvailable.Count;
+            int tag = -1;
+            int max = GlobalVar.AllBlocksAvailable.Count;
 
             // Only checked radio buttons and ticked boxes that carry a Tag contribute. Their Tag
             // indexes AllBlocksAvailable.
             for (int control = 0; control < group.Controls.Count; control += 1)
             {
-                i = -1;
+                tag = -1;
 
                 if (group.Controls[control] is RadioButton)
                 {
                     RadioButton rb = group.Controls[control] as RadioButton;
 
                     if (rb.Checked && rb.Tag != null)
-                        i = (int)rb.Tag;
+                        tag = (int)rb.Tag;
                 }
 
                 if (group.Controls[control] is CheckBox)
@@ -352,26 +352,26 @@ namespace CydaZo.Systems
                     CheckBox cb = group.Controls[control] as CheckBox;
 
                     if (cb.Checked && cb.Tag != null)
-                        i = (int)cb.Tag;
+                        tag = (int)cb.Tag;
                 }
 
-                if (i >= 0 && i < j)
+                if (tag >= 0 && tag < max)
                 {
-                    WallBlocks wb = GlobalVar.AllBlocksAvailable[i];
+                    WallBlocks wb = GlobalVar.AllBlocksAvailable[tag];
 
                     if (wb.Blktype.StartsWith("C00"))
                     {
-                        StackData.Tags[1].BlockIndex = Tags.C00 = AssignBlock(wb);
-                        StackData.Tags[3].BlockIndex = Tags.C00;
-                        StackData.Tags[7].BlockIndex = Tags.C00;
-                        StackData.Tags[7].BlockIndexU = Tags.C00;
-                        StackData.Tags[8].BlockIndex = Tags.C00;
-                        StackData.Tags[9].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.C00].BlockIndex = Tags.C00 = AssignBlock(wb);
+                        StackData.Tags[(int)TagEnum.CU].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.BlockCaps].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.BlockCaps].BlockIndexU = Tags.C00;
+                        StackData.Tags[(int)TagEnum.CDL].BlockIndex = Tags.C00;
+                        StackData.Tags[(int)TagEnum.CDR].BlockIndex = Tags.C00;
                     }
                     else if (wb.Blktype.StartsWith("C0D"))
                     {
                         Tags.C0D = AssignBlock(wb);
-                        StackData.Tags[6].BlockIndex = Tags.C0D;
+                        StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D;
                     }
                     else if (wb.Blktype.StartsWith("C-D"))
                     {
@@ -379,17 +379,17 @@ namespace CydaZo.Systems
                         // lookups by type see C0D.
                         wb.Blktype = "C0D";
                         Tags.C0D = AssignBlock(wb);
-                        StackData.Tags[6].BlockIndex = Tags.C0D;
+                        StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D;
                     }
                     else if (wb.Blktype.StartsWith("CH0"))
                     {
                         Tags.CH0 = AssignBlock(wb);
 
-                        StackData.Tags[2].BlockIndex = Tags.CH0;
-                        StackData.Tags[5].BlockIndex = Tags.CH0;
-                        StackData.Tags[4].BlockIndex = Tags.CH0;
-                        StackData.Tags[8].BlockIndexU = Tags.CH0;
-                        StackData.Tags[9].BlockIndexU = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.BlockCapsEnd].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CHr].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CHl].BlockIndex = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CDL].BlockIndexU = Tags.CH0;
+                        StackData.Tags[(int)TagEnum.CDR].BlockIndexU = Tags.CH0;
                     }
                     else if (wb.Blktype.StartsWith("CH-"))
                     {
@@ -433,8 +433,8 @@ namespace CydaZo.Systems
                         {
                             Tags.FH0 = AssignBlock(wb);
 
-                            StackData.Tags[13].BlockIndex = Tags.FH0;
-                            StackData.Tags[21].BlockIndex = Tags.FH0;
+                            StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+                            StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
                         }
                         else
                             Tags.FH01 = AssignBlock(wb);
@@ -446,8 +446,8 @@ namespace CydaZo.Systems
                         // earlier in the scan.
                         Tags.FH0 = AssignBlock(wb);
 
-                        StackData.Tags[13].BlockIndex = Tags.FH0;
-                        StackData.Tags[21].BlockIndex = Tags.FH0;
+                        StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+                        StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
                     }
                     else if (wb.Blktype.StartsWith("FLC"))
                     {
@@ -480,8 +480,8 @@ namespace CydaZo.Systems
                 // F00 is set only after the scan, so it holds the face block finally chosen as
                 // FirstFace.
                 Tags.F00 = face_block_index;
-                StackData.Tags[12].BlockIndex = Tags.F00;
-                StackData.Tags[20].BlockIndex = Tags.F00;
+                StackData.Tags[(int)TagEnum.B4].BlockIndex = Tags.F00;
+                StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.F00;
             }
         }
     }

@@ -18,7 +18,7 @@ namespace CydaZo.Systems
 
 		public static void SetEnables()
 		{
-			bool webMagnumNotSelected = false;
+			bool topCapSelected = false;
 			bool blockTopSelected = false;
 			if (ButtonBox1.Controls.Count > 0)
 			{
@@ -26,7 +26,7 @@ namespace CydaZo.Systems
 				{
 					if (ctl is RadioButton rb)
 					{
-						if (rb.Text == "Top Cap") webMagnumNotSelected = rb.Checked;
+						if (rb.Text == "Top Cap") topCapSelected = rb.Checked;
 						if (rb.Text == "Top Block") blockTopSelected = rb.Checked;
 						if (rb.Checked)
 						{
@@ -48,7 +48,7 @@ namespace CydaZo.Systems
 						// radio is checked.
 						if (cb.Text.Substring(0, 1) == "F")
 						{
-							cb.Enabled = webMagnumNotSelected;
+							cb.Enabled = topCapSelected;
 						}
 					}
 				}
@@ -138,20 +138,19 @@ namespace CydaZo.Systems
 		private static CheckBox MakeCheckBox(string name, string order, int tag, int offset, string btype, string select, 
 			string follow, bool hide, bool radioish)
 		{
-			string naam = name;
 			CheckBox cb = new CheckBox();
 			using (var graphics = ButtonBox1.CreateGraphics())
 			{
 				// The text is measured at a 495-pixel width to set the height. Row spacing th is
 				// about 1.33 times that height, so wrapped names give taller rows.
-				var sz = graphics.MeasureString(naam, cb.Font, 495);
-				cb.Text = naam;
+				var sz = graphics.MeasureString(name, cb.Font, 495);
+				cb.Text = name;
 				cb.Height = (int)Math.Ceiling(sz.Height);
 			}
-			cb.Text = naam;
+			cb.Text = name;
 			cb.AutoSize = true;
 			int th = Convert.ToInt32(1.33 * cb.Height);
-			cb.Name = naam;
+			cb.Name = name;
 			cb.Size = new System.Drawing.Size(66, 17);
 			if (hide)
 			{
@@ -217,11 +216,11 @@ namespace CydaZo.Systems
 				if (wb.BlockName == "") break;
 				// Blktype must be at least three characters, or Substring throws.
 				string fld = wb.Blktype.Substring(0, 3);
-				string naam = wb.LongName.Trim();
+				string name = wb.LongName.Trim();
 				string sort = wb.SortOrder;
 				// Names wrapped in braces are hidden blocks: they skip the sort and are stacked in
 				// their own column.
-				bool special = naam.StartsWith("{") && naam.EndsWith("}");
+				bool special = name.StartsWith("{") && name.EndsWith("}");
 				string[] parts = wb.BlockKey.Split(new char[] { '_' });
 				string select = "";
 				if (parts.Length == 2)
@@ -230,14 +229,14 @@ namespace CydaZo.Systems
 					// three characters of the four-character suffix.
 					if (parts[1].Length == 4) select = parts[1].Substring(0, 3);
 				}
-				if (fld == "C00") cbCap = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld == "T00") cbTop = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld == "T0H") cbTopHS = MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
-				else if (fld[0] == 'C') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'T') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'F') MakeCheckBox(naam, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'B') MakeCheckBox(naam, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
-				else if (fld[0] == 'H') MakeCheckBox(naam, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
+				if (fld == "C00") cbCap = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld == "T00") cbTop = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld == "T0H") cbTopHS = MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, true);
+				else if (fld[0] == 'C') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'T') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'F') MakeCheckBox(name, sort, x, 0, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'B') MakeCheckBox(name, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
+				else if (fld[0] == 'H') MakeCheckBox(name, sort, x, 80, fld, select, wb.BlkTypeFollow, special, false);
 			}
 			// Ordering is plain string comparison of SortOrder, so "10" sorts before "9" unless
 			// the sort keys are padded to equal width.
@@ -326,16 +325,16 @@ namespace CydaZo.Systems
 						if (StackSystem.TopOption == StackedTopOptionType.NoneCap) StackSystem.TopOption = StackedTopOptionType.HalfOpenCap;
 						switch (fld)
 						{
-							case "C00": Tags.C00 = AssignBlock(wb); StackData.Tags[1].BlockIndex = Tags.C00; StackData.Tags[3].BlockIndex = Tags.C00;
-								StackData.Tags[7].BlockIndex = Tags.C00; StackData.Tags[7].BlockIndexU = Tags.C00;
-								StackData.Tags[8].BlockIndex = Tags.C00; StackData.Tags[9].BlockIndex = Tags.C00; break;
-							case "CH0": Tags.CH0 = AssignBlock(wb); StackData.Tags[2].BlockIndex = Tags.CH0; StackData.Tags[5].BlockIndex = Tags.CH0;
-								StackData.Tags[4].BlockIndex = Tags.CH0; StackData.Tags[8].BlockIndexU = Tags.CH0; StackData.Tags[9].BlockIndexU = Tags.CH0; break;
-							case "C0D": Tags.C0D = AssignBlock(wb); StackData.Tags[6].BlockIndex = Tags.C0D; break;
+							case "C00": Tags.C00 = AssignBlock(wb); StackData.Tags[(int)TagEnum.C00].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.CU].BlockIndex = Tags.C00;
+								StackData.Tags[(int)TagEnum.BlockCaps].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.BlockCaps].BlockIndexU = Tags.C00;
+								StackData.Tags[(int)TagEnum.CDL].BlockIndex = Tags.C00; StackData.Tags[(int)TagEnum.CDR].BlockIndex = Tags.C00; break;
+							case "CH0": Tags.CH0 = AssignBlock(wb); StackData.Tags[(int)TagEnum.BlockCapsEnd].BlockIndex = Tags.CH0; StackData.Tags[(int)TagEnum.CHr].BlockIndex = Tags.CH0;
+								StackData.Tags[(int)TagEnum.CHl].BlockIndex = Tags.CH0; StackData.Tags[(int)TagEnum.CDL].BlockIndexU = Tags.CH0; StackData.Tags[(int)TagEnum.CDR].BlockIndexU = Tags.CH0; break;
+							case "C0D": Tags.C0D = AssignBlock(wb); StackData.Tags[(int)TagEnum.CDC].BlockIndex = Tags.C0D; break;
 							case "CLC":
-							case "COL": Tags.CLC = AssignBlock(wb); StackData.Tags[10].BlockIndex = Tags.CLC; break;
+							case "COL": Tags.CLC = AssignBlock(wb); StackData.Tags[(int)TagEnum.CLC].BlockIndex = Tags.CLC; break;
 							case "CRC":
-							case "COR": Tags.CRC = AssignBlock(wb); StackData.Tags[11].BlockIndex = Tags.CRC; break;
+							case "COR": Tags.CRC = AssignBlock(wb); StackData.Tags[(int)TagEnum.CRC].BlockIndex = Tags.CRC; break;
 							case "CLR": Tags.CLR = AssignBlock(wb); break;
 						}
 					}
@@ -352,12 +351,12 @@ namespace CydaZo.Systems
 						switch (fld)
 						{
 							case "T00": Tags.T00 = AssignBlock(wb);
-								StackData.Tags[14].BlockIndex = Tags.T00; StackData.Tags[16].BlockIndex = Tags.T00; break;
+								StackData.Tags[(int)TagEnum.HEndT0].BlockIndex = Tags.T00; StackData.Tags[(int)TagEnum.T2].BlockIndex = Tags.T00; break;
 							case "TH0":
 							case "Tw0": Tags.TH0 = AssignBlock(wb);
-								StackData.Tags[15].BlockIndex = Tags.TH0; StackData.Tags[17].BlockIndex = Tags.TH0; break;
-							case "T0H": Tags.T0H = AssignBlock(wb); StackData.Tags[18].BlockIndex = Tags.T0H; break;
-							case "THH": Tags.THH = AssignBlock(wb); StackData.Tags[19].BlockIndex = Tags.THH; break;
+								StackData.Tags[(int)TagEnum.TH0].BlockIndex = Tags.TH0; StackData.Tags[(int)TagEnum.HEndT0End].BlockIndex = Tags.TH0; break;
+							case "T0H": Tags.T0H = AssignBlock(wb); StackData.Tags[(int)TagEnum.TH8].BlockIndex = Tags.T0H; break;
+							case "THH": Tags.THH = AssignBlock(wb); StackData.Tags[(int)TagEnum.TH7].BlockIndex = Tags.THH; break;
 							case "TLH": Tags.TLH = AssignBlock(wb); break;
 							case "TRH": Tags.TRH = AssignBlock(wb); break;
 							case "TLC":
@@ -375,19 +374,19 @@ namespace CydaZo.Systems
 						switch (fld)
 						{
 							case "F00": Tags.F00 = AssignBlock(wb);
-								StackData.Tags[12].BlockIndex = Tags.F00;
-								// A face block fills slot 20 only while it is still -1, so a B00
+								StackData.Tags[(int)TagEnum.B4].BlockIndex = Tags.F00;
+								// A face block fills the B4T5 slot only while it is still -1, so a B00
 								// assigned later overwrites it, while one assigned earlier is
 								// kept. The result depends on the order of the controls in the
 								// group.
-								if (StackData.Tags[20].BlockIndex == -1)
-									StackData.Tags[20].BlockIndex = Tags.F00;
+								if (StackData.Tags[(int)TagEnum.B4T5].BlockIndex == -1)
+									StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.F00;
 								break;
 							case "FH0":
 							case "Fw0": Tags.FH0 = AssignBlock(wb);
-								StackData.Tags[13].BlockIndex = Tags.FH0;
-								if (StackData.Tags[21].BlockIndex == -1)
-									StackData.Tags[21].BlockIndex = Tags.FH0;
+								StackData.Tags[(int)TagEnum.B4e].BlockIndex = Tags.FH0;
+								if (StackData.Tags[(int)TagEnum.B4T5e].BlockIndex == -1)
+									StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.FH0;
 								break;
 							case "F0H": Tags.F0H = AssignBlock(wb); break;
 							case "FHH": Tags.FHH = AssignBlock(wb); break;
@@ -398,8 +397,8 @@ namespace CydaZo.Systems
 							case "FLR": Tags.FLR = AssignBlock(wb); StackData.LeftFaceCornerTag = Tags.FLR; StackData.RightFaceCornerTag = Tags.FLR; break;
 							case "FOC": Tags.FOC = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'F');
-								if (a && wb.BlockName.EndsWith("nf"))
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'F');
+								if (extender && wb.BlockName.EndsWith("nf"))
 								{
 									if (Routines.Routines.UseNoFinesBlock(wb) == false) break;
 								}
@@ -413,19 +412,19 @@ namespace CydaZo.Systems
 						{
 							case "B00":
 								Tags.B00 = AssignBlock(wb);
-								// B00 always takes slot 20, replacing any face block placed there
+								// B00 always takes the B4T5 slot, replacing any face block placed there
 								// as a fallback.
-								StackData.Tags[20].BlockIndex = Tags.B00;
+								StackData.Tags[(int)TagEnum.B4T5].BlockIndex = Tags.B00;
 								break;
 							case "BH0":
 								Tags.BH0 = AssignBlock(wb);
-								StackData.Tags[21].BlockIndex = Tags.BH0;
+								StackData.Tags[(int)TagEnum.B4T5e].BlockIndex = Tags.BH0;
 								break;
 							case "B0H": Tags.B0H = AssignBlock(wb); break;
 							case "BHH": Tags.BHH = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'B');
-								if (a && wb.BlockName.EndsWith("nf"))
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'B');
+								if (extender && wb.BlockName.EndsWith("nf"))
 								{
 									if (Routines.Routines.UseNoFinesBlock(wb) == false) break;
 								}
@@ -440,8 +439,8 @@ namespace CydaZo.Systems
 						{
 							case "HCB": Tags.HCB = AssignBlock(wb); break;
 							default:
-								bool a = StackedSystemRoutines.CheckForExtender(fld, 'H');
-								if (a) AssignBlock(wb);
+								bool extender = StackedSystemRoutines.CheckForExtender(fld, 'H');
+								if (extender) AssignBlock(wb);
 								break;
 						}
 					}
