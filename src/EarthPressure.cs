@@ -1746,11 +1746,11 @@ namespace CydaZo
         {
             Section = section;
             WallStructure = wallStructure;
-            double hMin;
-            double hMax = 0;
-            double alpha, inc, alphaminus, psisave;
-            double psiEhorz = 0;
-            int num, maxNum, i;
+            double backAngle;
+            double backHeight = 0;
+            double alpha, inc, alphaminus, startDegrees;
+            double maxTotal = 0;
+            int count, lastIndex, i;
             Pressure[] vals;
             TrialWedge tw = default;
 
@@ -1891,16 +1891,16 @@ namespace CydaZo
             FPqDL2 = 0;
             if (GlobalVar.Gravity == false)
             {
-                hMin = wallStructure.Geometry.Alpha;
+                backAngle = wallStructure.Geometry.Alpha;
             }
             else
             {
                 // For gravity walls the start is measured from the face: 90 degrees plus the face
                 // angle, in radians.
-                hMin = 90.0 * Util.Pi() / 180.0 + FFaceAngle;
+                backAngle = 90.0 * Util.Pi() / 180.0 + FFaceAngle;
                 // A start that does not exceed FDelta is refused with an exception instead of
                 // being swept.
-                if (checkConditions(hMin, FDelta))
+                if (checkConditions(backAngle, FDelta))
                 {
                     throw new Exception("Wall face angle cannot exceed the delta angle" + Environment.NewLine +
                                         "Increase than angle or Reduce the friction angle of the soil.");
@@ -1908,25 +1908,25 @@ namespace CydaZo
             }
 
             inc = Util.Radians(1.0);
-            // With a vertical gravity face (FFaceAngle 0), hMin is 90 degrees, so the first trial
+            // With a vertical gravity face (FFaceAngle 0), backAngle is 90 degrees, so the first trial
             // angle is 180 - 90 - 1 = 89 degrees.
-            alpha = Util.Pi() - hMin - inc;
+            alpha = Util.Pi() - backAngle - inc;
             if (GlobalVar.Gravity)
             {
                 if (section.VertInterface)
-                    hMax = GetBackHeight(wallStructure);
+                    backHeight = GetBackHeight(wallStructure);
                 else
-                    hMax = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
             }
             else
             {
-                hMax = CydaZo.Routines.Routines.GetBackHeight(wallStructure, Section.VertInterface);
+                backHeight = CydaZo.Routines.Routines.GetBackHeight(wallStructure, Section.VertInterface);
             }
 
 
             // Stores the height used by the TrialWedge constructions and FindSlopeIntercept during
             // the sweep.
-            wallStructure.Geometry.DesignHtExt = hMax;
+            wallStructure.Geometry.DesignHtExt = backHeight;
             alphaminus = alpha;
             if (Section.VertInterface)
                 alphaminus = Util.Radians(89);
@@ -1935,15 +1935,15 @@ namespace CydaZo
             {
                 alphaminus = Util.Radians(89);
             }
-            num = 0;
+            count = 0;
             // One slot is filled per accepted one-degree step, so the span from the start angle
             // down to FPhi must stay under 200 degrees.
             vals = new Pressure[200];
             tw = null;
             // Rounds the start to a whole degree, so every trial angle is an integer number of
             // degrees. For example, 88.6 becomes 89, then 88, 87, and so on.
-            psisave = Math.Round(Util.Degrees(alpha));
-            alpha = Util.Radians(psisave);
+            startDegrees = Math.Round(Util.Degrees(alpha));
+            alpha = Util.Radians(startDegrees);
 
             // Sweeps trial failure angles downward one degree at a time while they stay steeper
             // than FPhi. Each TrialWedge is built from this object, and the fields read right
@@ -1957,17 +1957,17 @@ namespace CydaZo
                 if (FZoneInternal)
                 {
                     tw = new TrialWedge(this, Section, new PointF((float)CydaZo.Routines.Routines.GetBlockDepth(), (float)wallStructure.Geometry.Ht),
-                        alpha, num, false, false);
+                        alpha, count, false, false);
                 }
                 else
                 {
                     if (GlobalVar.Gravity)
                     {
-                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.BottomBack, alpha, num, true, true);
+                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.BottomBack, alpha, count, true, true);
                     }
                     else
                     {
-                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.CalcReinEndBottom, alpha, num, true, false);
+                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.CalcReinEndBottom, alpha, count, true, false);
                     }
                 }
 
@@ -1978,56 +1978,56 @@ namespace CydaZo
                 else 
                 {
                     Wedge.Add(tw);
-                    vals[num].lngth = 0;
-                    vals[num].upper = alpha;
-                    vals[num].ka = FKa;
-                    vals[num].pa = FPa;
+                    vals[count].lngth = 0;
+                    vals[count].upper = alpha;
+                    vals[count].ka = FKa;
+                    vals[count].pa = FPa;
 
-                    vals[num].pae = FPae;
-                    vals[num].pas = FPqLL;
-                    vals[num].pas2 = FPqLL2;
-                    vals[num].pasUniform = FPaSUniform;
-                    vals[num].pasd = FPqDL;
-                    vals[num].pasd2 = FPqDL2;
-                    vals[num].pac = FPaC;
-                    vals[num].Weight = Weight;
+                    vals[count].pae = FPae;
+                    vals[count].pas = FPqLL;
+                    vals[count].pas2 = FPqLL2;
+                    vals[count].pasUniform = FPaSUniform;
+                    vals[count].pasd = FPqDL;
+                    vals[count].pasd2 = FPqDL2;
+                    vals[count].pac = FPaC;
+                    vals[count].Weight = Weight;
                     if (FPaC < 0)
                     {
-                        vals[num].pac = 0;
+                        vals[count].pac = 0;
                     }
 
                     // The selection total leaves out FPaC, so cohesion never changes which angle
                     // wins; it is subtracted only when FPaT is rebuilt after the sweep. A negative
                     // total counts as 0.
-                    vals[num].total = FPa + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
-                    if (vals[num].total < 0)
-                        vals[num].total = 0;
+                    vals[count].total = FPa + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
+                    if (vals[count].total < 0)
+                        vals[count].total = 0;
 
                     if (wallStructure.Seismic.SeismicOn)
                     {
-                        vals[num].kae = FKae;
+                        vals[count].kae = FKae;
                         // The seismic total swaps FPa for FPae and keeps the same surcharge terms.
-                        vals[num].totalSeismic = FPae + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
-                        if (vals[num].totalSeismic < 0)
-                            vals[num].totalSeismic = 0;
+                        vals[count].totalSeismic = FPae + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
+                        if (vals[count].totalSeismic < 0)
+                            vals[count].totalSeismic = 0;
                     }
 
                     if (alpha > 0.001)
                     {
-                        vals[num].angle = alpha;
+                        vals[count].angle = alpha;
                     }
                     else
                     {
-                        vals[num].angle = 0;
+                        vals[count].angle = 0;
                     }
 
                     alpha -= inc;
-                    num++;
+                    count++;
                 }
             }
 
-            maxNum = num - 1;
-            psiEhorz = 0;
+            lastIndex = count - 1;
+            maxTotal = 0;
             // FRho first holds the angle the sweep stopped at, the first one at or below FPhi. It
             // is replaced only if an entry is selected.
             FRho = alpha;
@@ -2036,11 +2036,11 @@ namespace CydaZo
             // Keeps the wedge with the largest static total. Because the test is >=, a tie goes to
             // the later, flatter angle. The choice uses the static total even when seismic is on;
             // FKae, FPae and FPaTSeismic are then taken from that same wedge.
-            while (i <= maxNum)
+            while (i <= lastIndex)
             {
-                if ((vals[i].total >= psiEhorz))
+                if ((vals[i].total >= maxTotal))
                 {
-                    psiEhorz = vals[i].total;
+                    maxTotal = vals[i].total;
                     FPa = vals[i].pa;
                     Weight = vals[i].Weight;
 

@@ -666,8 +666,8 @@ namespace CydaZo
          Pressure[] px = new Pressure[200];
          TrialWedge wdg = null;
 
-         double temp = Math.Round(Util.Degrees(theta), 0);
-         theta = Util.Radians(temp);
+         double startDegrees = Math.Round(Util.Degrees(theta), 0);
+         theta = Util.Radians(startDegrees);
 
          while (theta > FPhi)
             {
@@ -745,21 +745,21 @@ namespace CydaZo
                }
             }
 
-         int n_test = i - 1;
-         double fpa;
+         int lastIndex = i - 1;
+         double maxTotal;
 
-         fpa = 0.0;
+         maxTotal = 0.0;
          FRho = theta;
 
          i = 0;
 
          // Uses >=, so on equal totals the later, flatter plane wins. If nothing is selected, FRho
          // stays at the angle where the sweep stopped.
-         while (i <= n_test)
+         while (i <= lastIndex)
             {
-            if (px[i].total >= fpa)
+            if (px[i].total >= maxTotal)
                {
-               fpa = px[i].total;
+               maxTotal = px[i].total;
                FPa = px[i].pa;
 
                 DepthExternal = FLocalHeight;

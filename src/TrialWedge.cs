@@ -21,7 +21,7 @@ namespace CydaZo
         /// at ep.FFaceAngle from vertical, leaning into the fill when positive. Thrust from the
         /// force polygon: P = W sin(angle - phi) / cos(angle - phi - delta + face angle).
         /// </summary>
-        public TrialWedge(EarthPressure ep, Section section, PointF heel, double angle, int num, bool external, bool gravity)
+        public TrialWedge(EarthPressure ep, Section section, PointF heel, double angle, int index, bool external, bool gravity)
         {
             WallStructure ws = ep.WallStructure;
             Geometry geom = ws.Geometry;
