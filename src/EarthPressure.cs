@@ -573,7 +573,7 @@ namespace CydaZo
             WallStructure ws = this.Section.WallStructure;
 
             double psi, phi, delta, kae;
-            double theta, dep2, facangle, slopeangle, eq, kh;
+            double theta, inertiaAngle, facangle, slopeangle, eq, kh;
 
             kae = 0;
             phi = ws.ExternalEP.FPhi;
@@ -585,10 +585,10 @@ namespace CydaZo
             slopeangle = FSlopeAngle;
             // ws.ExternalSoil.SlopedWall has not been calculated yet.
             kh = ws.Seismic.fKh_d;
-            dep2 = Math.Atan(kh / (1.0 - ws.Seismic.fKvext));
-            theta = Util.Square(1.0 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - dep2 - slopeangle) / (Math.Cos(delta + slopeangle + dep2) * Math.Cos(slopeangle - FFaceAngle))));
-            psi = Util.Square(Math.Cos(phi - dep2 - FFaceAngle));
-            eq = Math.Cos(dep2) * Util.Square(Math.Cos(FFaceAngle)) * Math.Cos(delta + FFaceAngle + dep2);
+            inertiaAngle = Math.Atan(kh / (1.0 - ws.Seismic.fKvext));
+            theta = Util.Square(1.0 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + slopeangle + inertiaAngle) * Math.Cos(slopeangle - FFaceAngle))));
+            psi = Util.Square(Math.Cos(phi - inertiaAngle - FFaceAngle));
+            eq = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(FFaceAngle)) * Math.Cos(delta + FFaceAngle + inertiaAngle);
 
             try
             {
@@ -1233,8 +1233,8 @@ namespace CydaZo
         public virtual double CalcKae(double kh)
         {
             double psi, theta, eq;
-            double phi, delta, facangle, slopeangle, kv, vert;
-            kv = 0.0;
+            double phi, delta, facangle, slopeangle, inertiaAngle, kv;
+            inertiaAngle = 0.0;
             psi = 0.0;
             theta = 0.0;
             eq = 0.0;
@@ -1242,19 +1242,19 @@ namespace CydaZo
             delta = FDelta;
             facangle = FFaceAngle;
             slopeangle = FSlopeAngle;
-            vert = WallStructure.Seismic.fKvext;
+            kv = WallStructure.Seismic.fKvext;
             if (FZoneInternal)
-                vert = WallStructure.Seismic.fKvint;
+                kv = WallStructure.Seismic.fKvint;
 
-            kv = Math.Atan(kh / (1 - vert));
+            inertiaAngle = Math.Atan(kh / (1 - kv));
             facangle = -facangle;
-            psi = Util.Square(Math.Cos(phi - kv - facangle));
-            eq = Math.Cos(kv) * Util.Square(Math.Cos(facangle)) * Math.Cos(delta + facangle + kv);
+            psi = Util.Square(Math.Cos(phi - inertiaAngle - facangle));
+            eq = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(facangle)) * Math.Cos(delta + facangle + inertiaAngle);
 
             // When phi minus the inertia angle minus the slope makes the root argument negative,
             // theta is 0 and FKae becomes 0 instead of NaN.
-            if (Math.Sin(phi + delta) * Math.Sin(phi - kv - slopeangle) / (Math.Cos(delta + facangle + kv) * Math.Cos(slopeangle - facangle)) >= 0)
-                theta = Util.Square(1 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - kv - slopeangle) / (Math.Cos(delta + facangle + kv) * Math.Cos(slopeangle - facangle))));
+            if (Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + facangle + inertiaAngle) * Math.Cos(slopeangle - facangle)) >= 0)
+                theta = Util.Square(1 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + facangle + inertiaAngle) * Math.Cos(slopeangle - facangle))));
             else
                 theta = 0;
 
@@ -2933,7 +2933,7 @@ namespace CydaZo
         /// </summary>
         public virtual bool DoTrialWedge(bool fZoneInternal)
         {
-            double deltax;
+            double inertiaAngle;
             bool found;
             int blockdist;
             bool retval;
@@ -3055,8 +3055,8 @@ namespace CydaZo
                                 // Seismic: if phi - slope - atan(kh/(1 - kv)) is negative, the
                                 // closed-form root has no real value. Example: phi 34, slope 26.6,
                                 // kh 0.2, kv 0 give 34 - 26.6 - 11.3 < 0.
-                                deltax = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
-                                if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0 && !GlobalVar.TrialWedge)
+                                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
+                                if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - inertiaAngle < 0 && !GlobalVar.TrialWedge)
                                 {
                                     GlobalVar.TrialWedge = true;
                                 }
@@ -3129,8 +3129,8 @@ namespace CydaZo
 
                         if (WallStructure.Seismic.SeismicOn)
                         {
-                            deltax = Math.Atan(WallStructure.Seismic.fKhext / (1 - WallStructure.Seismic.fKvext));
-                            if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0)
+                            inertiaAngle = Math.Atan(WallStructure.Seismic.fKhext / (1 - WallStructure.Seismic.fKvext));
+                            if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - inertiaAngle < 0)
                             {
                                 GlobalVar.TrialWedge = true;
                             }
@@ -3808,15 +3808,15 @@ namespace CydaZo
         /// </summary>
         public virtual double KaeCalc(double kh, double baselen, bool ext)
         {
-            double kv = 0;
+            double inertiaAngle = 0;
 
             if (FZoneInternal)
             {
-                kv = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
+                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
             }
             else
             {
-                kv = Math.Atan(WallStructure.Seismic.fKhext / (1.0 - WallStructure.Seismic.fKvext));
+                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhext / (1.0 - WallStructure.Seismic.fKvext));
             }
             double slopeAngle = WallStructure.Geometry.SlopeAngle;
             if (FZoneInternal)
@@ -3835,15 +3835,15 @@ namespace CydaZo
             }
             if (!nearSlope)
             {
-                double theta = Util.Square(Math.Cos(FPhi - kv + FFaceAngle));
-                double fAngle = Math.Cos(kv) * Util.Square(Math.Cos(FFaceAngle)) *
-                                Math.Cos(FDelta - FFaceAngle + kv);
-                double d1 = Math.Cos(FDelta - FFaceAngle + kv) * Math.Cos(slopeAngle + FFaceAngle);
+                double theta = Util.Square(Math.Cos(FPhi - inertiaAngle + FFaceAngle));
+                double fAngle = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(FFaceAngle)) *
+                                Math.Cos(FDelta - FFaceAngle + inertiaAngle);
+                double d1 = Math.Cos(FDelta - FFaceAngle + inertiaAngle) * Math.Cos(slopeAngle + FFaceAngle);
                 double d2;
                 // If phi minus the inertia angle minus the slope is not positive, the root term is
                 // dropped (d2 = 0). The denominator then becomes (1 + 0)^2 instead of NaN.
-                d2 = FPhi - kv - slopeAngle > 0
-                    ? Math.Sin(FPhi + FDelta) * Math.Sin(FPhi - kv - slopeAngle)
+                d2 = FPhi - inertiaAngle - slopeAngle > 0
+                    ? Math.Sin(FPhi + FDelta) * Math.Sin(FPhi - inertiaAngle - slopeAngle)
                     : 0;
 
                 double c = theta / (fAngle * Util.Square(1.0 + Math.Sqrt(d2 / d1)));
