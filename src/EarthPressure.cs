@@ -614,10 +614,10 @@ namespace CydaZo
         /// </summary>
         public virtual double CalcSoilArea()
         {
-            double alpha, zeta, gamma, psi, psi_int, area, psi_reverse, depth = 0, depth_ext = 0;
+            double alpha, zeta, gamma, psi, soilArea, planeLength, triangleHeight, depth = 0, depth_ext = 0;
 
             psi = 0.0;
-            psi_int = 0.0;
+            soilArea = 0.0;
             depth = 0.0;
 
             EarthPressure ext = CydaZo.Routines.Routines.GetEarthPressureExternal(WallStructure);
@@ -662,13 +662,13 @@ namespace CydaZo
                 // Slant length of the wall back: depth / cos(face). For example, depth 10 with a
                 // 10 degree face gives 10.15.
                 depth_ext = depth / Math.Cos(FFaceAngle);
-                area = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi_int = 0.5 * area * psi_reverse;
+                planeLength = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                soilArea = 0.5 * planeLength * triangleHeight;
 
-                if (psi_int < 0)
+                if (soilArea < 0)
                 {
-                    psi_int = 0;
+                    soilArea = 0;
                 }
             }
             else
@@ -677,9 +677,9 @@ namespace CydaZo
                 gamma = alpha - WallStructure.Geometry.SlopeAngle;
                 psi = Math.PI / 2.0 + FFaceAngle + WallStructure.Geometry.SlopeAngle;
                 depth_ext = depth / Math.Cos(FFaceAngle);
-                area = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi = 0.5 * area * psi_reverse;
+                planeLength = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                psi = 0.5 * planeLength * triangleHeight;
 
                 if (psi < 0)
                 {
@@ -687,18 +687,18 @@ namespace CydaZo
                 }
 
                 zeta = alpha - rho;
-                area = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(rho);
+                planeLength = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(rho);
                 depth_ext = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(alpha);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi_int = 0.5 * area * psi_reverse + psi;
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                soilArea = 0.5 * planeLength * triangleHeight + psi;
 
-                if (psi_int < 0)
+                if (soilArea < 0)
                 {
-                    psi_int = 0;
+                    soilArea = 0;
                 }
             }
 
-            return psi_int;
+            return soilArea;
         }
 
         /// <summary>
