@@ -3641,20 +3641,18 @@ namespace CydaZo
                 return 0;
             }
 
-            double mss;
-            double prod = 0;
-            double slope_lat;
-            double zi;
-            double res;
+            double wallMass = 0;
+            double faceAngle;
+            double mass;
 
             if (GlobalVar.Gravity)
             {
                 foreach (Row row in WallStructure.WallRows)
                 {
-                    prod += row.Density_M * row.Height_M * row.Length;
+                    wallMass += row.Density_M * row.Height_M * row.Length;
                 }
 
-                slope_lat = WallStructure.ExternalEP.FFaceAngle;
+                faceAngle = WallStructure.ExternalEP.FFaceAngle;
                 foreach (SoilBlock block in WallStructure.SoilBlocks)
                 {
                     if (!(WallStructure.SoilBlocks.Count > 0))
@@ -3669,19 +3667,19 @@ namespace CydaZo
                         // sin(|face| + tilt); a top width of 0 or less makes it a triangle.
                         // Example: BottomWidth 4, Height 6, angle 10 degrees give a top of 4 -
                         // 1.04 = 2.96 and an area of 0.5 x 6.96 x 6 = 20.9.
-                        if (block.BottomWidth - block.Height * Math.Sin(Math.Abs(slope_lat) + WallStructure.Geometry.Tilt) <= 0)
+                        if (block.BottomWidth - block.Height * Math.Sin(Math.Abs(faceAngle) + WallStructure.Geometry.Tilt) <= 0)
                         {
                             tip = 0;
                             @base = block.BottomWidth;
                             area = 0.5 * @base * block.Height;
-                            prod += area * block.Density;
+                            wallMass += area * block.Density;
                         }
                         else
                         {
-                            tip = block.BottomWidth - block.Height * Math.Sin(Math.Abs(slope_lat) + WallStructure.Geometry.Tilt);
+                            tip = block.BottomWidth - block.Height * Math.Sin(Math.Abs(faceAngle) + WallStructure.Geometry.Tilt);
                             @base = block.BottomWidth;
                             area = 0.5 * (tip + @base) * block.Height;
-                            prod += area * block.Density;
+                            wallMass += area * block.Density;
                         }
                     }
                 }
@@ -3689,16 +3687,15 @@ namespace CydaZo
             else
             {
                 // Reinforced walls take the first two vertical results instead of summing rows.
-                prod = WallStructure.ResultData.Vert[0] + WallStructure.ResultData.Vert[1];
+                wallMass = WallStructure.ResultData.Vert[0] + WallStructure.ResultData.Vert[1];
             }
 
-            zi = 0;
+            mass = 0;
             switch (idx)
             {
                 case 1:
                     {
-                        mss = prod;
-                        zi = mss;
+                        mass = wallMass;
                         break;
                     }
 
@@ -3709,7 +3706,7 @@ namespace CydaZo
                             {
                                 // Example with batter 0: H 10 and gamma 120 give 0.5 x 10 x 10 x
                                 // 120 = 6000. Gravity walls get 0.
-                                zi = (0.5 * WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter) * WallStructure.GetMechanicalHt() +
+                                mass = (0.5 * WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter) * WallStructure.GetMechanicalHt() +
                                       (0.5 * WallStructure.GetMechanicalHt() - WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter)) * WallStructure.GetMechanicalHt()) *
                                      WallStructure.InternalSoil.Gamma;
 
@@ -3723,22 +3720,20 @@ namespace CydaZo
                         // Level ground has no slope mass.
                         if (WallStructure.Geometry.SlopeAngle == 0)
                         {
-                            zi = 0;
-                            return zi;
+                            mass = 0;
+                            return mass;
                         }
 
                         if (WallStructure.Geometry.SlopeLength > WallStructure.GetMechanicalHt() / 2)
                         {
-                            res = 0.5 * WallStructure.InternalSoil.Gamma * Util.Square(WallStructure.GetMechanicalHt() / 2 - WallStructure.WallRows[1].Length) *
+                            mass = 0.5 * WallStructure.InternalSoil.Gamma * Util.Square(WallStructure.GetMechanicalHt() / 2 - WallStructure.WallRows[1].Length) *
                                             Math.Tan(WallStructure.Geometry.SlopeAngle);
-                            zi = res;
                         }
                         else
                         {
-                            res = 0.5 * WallStructure.ExternalSoil.Gamma * Util.Square(WallStructure.Geometry.SlopeLength) *
+                            mass = 0.5 * WallStructure.ExternalSoil.Gamma * Util.Square(WallStructure.Geometry.SlopeLength) *
                                             Math.Tan(WallStructure.Geometry.SlopeAngle) + WallStructure.Geometry.SlopeLength * Math.Tan(WallStructure.Geometry.SlopeAngle) *
                                             (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.SlopeLength) * WallStructure.ExternalSoil.Gamma;
-                            zi = res;
                         }
 
                         break;
@@ -3748,22 +3743,22 @@ namespace CydaZo
                     {
                         if (WallStructure.Geometry.DeadOffset > WallStructure.GetMechanicalHt() / 2 || WallStructure.Geometry.DeadLoad == 0)
                         {
-                            zi = 0;
+                            mass = 0;
                         }
                         else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadWidth > WallStructure.GetMechanicalHt() / 2)
                         {
-                            zi = WallStructure.Geometry.DeadLoad * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.DeadOffset);
+                            mass = WallStructure.Geometry.DeadLoad * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.DeadOffset);
                         }
                         // should be correct.. but this value not used in seismic mass anywheyway..
                         else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadWidth < WallStructure.GetMechanicalHt() / 2)
                         {
                             if (WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset) < 0)
                             {
-                                zi = 0;
+                                mass = 0;
                             }
                             else
                             {
-                                zi = WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset);
+                                mass = WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset);
                             }
                         }
 
@@ -3774,11 +3769,11 @@ namespace CydaZo
                     {
                         if (WallStructure.Geometry.Dead2Offset > WallStructure.GetMechanicalHt() / 2 || WallStructure.Geometry.DeadLoad2 == 0)
                         {
-                            zi = 0;
+                            mass = 0;
                         }
                         else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Width > WallStructure.GetMechanicalHt() / 2)
                         {
-                            zi = WallStructure.Geometry.DeadLoad2 * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.Dead2Offset);
+                            mass = WallStructure.Geometry.DeadLoad2 * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.Dead2Offset);
                         }
                         // should be correct.. but this value not used in seismic mass anywheyway..
                         else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Width < WallStructure.GetMechanicalHt() / 2)
@@ -3786,18 +3781,18 @@ namespace CydaZo
 
                             if (WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset) < 0)
                             {
-                                zi = 0;
+                                mass = 0;
                             }
                             else
                             {
-                                zi = WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset);
+                                mass = WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset);
                             }
                         }
 
                         break;
                     }
             }
-            return zi;
+            return mass;
 
         }
 
