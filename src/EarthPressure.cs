@@ -2455,14 +2455,14 @@ namespace CydaZo
 
             if (GlobalVar.Preferences.PassiveResistance)
             {
-                double pedt1, pedt2;
+                double depth1, depth2;
                 // Without PassiveAtLevelingPad only the pad thickness counts (0 to LpThickness).
                 // With it, the range runs from the embedment (or the smaller user depth) down to
                 // embedment + pad thickness.
                 if (!GlobalVar.Preferences.PassiveAtLevelingPad)
                 {
-                    pedt1 = 0;
-                    pedt2 = wallStructure.Geometry.LpThickness;
+                    depth1 = 0;
+                    depth2 = wallStructure.Geometry.LpThickness;
                 }
                 else
                 {
@@ -2471,28 +2471,28 @@ namespace CydaZo
                     {
                         if (GlobalVar.Preferences.DepthForPassive < wallStructure.Geometry.Embed)
                         {
-                            pedt1 = GlobalVar.Preferences.DepthForPassive;
-                            pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                            depth1 = GlobalVar.Preferences.DepthForPassive;
+                            depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                         }
                         else
                         {
-                            pedt1 = wallStructure.Geometry.Embed;
-                            pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                            depth1 = wallStructure.Geometry.Embed;
+                            depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                         }
                     }
                     else
                     {
-                        pedt1 = wallStructure.Geometry.Embed;
-                        pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                        depth1 = wallStructure.Geometry.Embed;
+                        depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                     }
 
                 }
 
                 FKp = Util.Square(Math.Tan(Util.Pi() / 4.0 + wallStructure.FoundationSoil.Phi / 2.0));
-                FPdepth1 = pedt1;
+                FPdepth1 = depth1;
                 FPp1 = Get_DensityOfFoundation(wallStructure, FPdepth1) * FPdepth1 * FKp;
                 double slopedTilt = wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length * Math.Tan(wallStructure.Geometry.Tilt);
-                FPdepth2 = pedt2+slopedTilt;
+                FPdepth2 = depth2+slopedTilt;
                 FPp2 = Get_DensityOfFoundation(wallStructure, FPdepth1) * FPdepth2 * FKp;
                 FPpDepth = FPdepth2 - FPdepth1;
                 FPp = (FPp1 + FPp2) / 2.0 * FPpDepth;
@@ -2524,9 +2524,9 @@ namespace CydaZo
                 return wallStructure.FoundationSoil.Gamma;
             }
 
-            double test = wallStructure.Geometry.ElevFront;
+            double elevFront = wallStructure.Geometry.ElevFront;
 
-            if (test >= 0)
+            if (elevFront >= 0)
             {
                 return wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater;
             }
@@ -2538,8 +2538,8 @@ namespace CydaZo
                 }
                 else
                 {
-                    double dryCase = (depth - test) * wallStructure.FoundationSoil.Gamma;
-                    double submergedCase = test * (wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater);
+                    double dryCase = (depth - elevFront) * wallStructure.FoundationSoil.Gamma;
+                    double submergedCase = elevFront * (wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater);
                     if (depth <= 0)
                         return 0;
                     return (dryCase + submergedCase) / depth;
@@ -2935,10 +2935,10 @@ namespace CydaZo
         {
             double inertiaAngle;
             bool found;
-            int blockdist;
+            int rowIndex;
             bool retval;
             int i = 0;
-            string tempstr;
+            string heightText;
             // Per article 8.8.3.2.1 of ASCE GI  - Always use equivalent slope:
             if (fZoneInternal)
             {
@@ -2982,13 +2982,13 @@ namespace CydaZo
                                 {
                                     foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                     {
-                                        tempstr = (WallStructure.Geometry.Ht -
+                                        heightText = (WallStructure.Geometry.Ht -
                                                                                WallStructure
                                                                                    .Reinforcing[
                                                                                        i
                                                                                    ].Origin.Y).ToString("F2");
 
-                                        if (tempstr == ts)
+                                        if (heightText == ts)
                                         {
                                             found = true;
                                         }
@@ -3227,7 +3227,7 @@ namespace CydaZo
                     else
                     {
                         found = false;
-                        blockdist = 0;
+                        rowIndex = 0;
                         if (fZoneInternal && !GlobalVar.Gravity)
                         {
                             if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht, WallStructure.Geometry.DesignHt))
@@ -3255,12 +3255,12 @@ namespace CydaZo
                                         if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
-                                            blockdist = i;
+                                            rowIndex = i;
                                             foreach (string ts in GlobalVar.trialWedge.TWRow)
                                             {
-                                                tempstr = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
+                                                heightText = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
 
-                                                if (tempstr == ts)
+                                                if (heightText == ts)
                                                 {
                                                     found = true;
                                                     break;
@@ -3277,7 +3277,7 @@ namespace CydaZo
                                         if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
-                                            blockdist = i;
+                                            rowIndex = i;
                                         }
                                     }
 
@@ -3286,13 +3286,13 @@ namespace CydaZo
                                 if (!found)
                                 {
                                     GlobalVar.trialWedge.trialWedge.Add(true);
-                                    tempstr = (WallStructure.Geometry.Ht -
+                                    heightText = (WallStructure.Geometry.Ht -
                                                                            WallStructure
                                                                                .Reinforcing[
-                                                                                   blockdist
+                                                                                   rowIndex
                                                                                ].Origin.Y).ToString("F2");
 
-                                    GlobalVar.trialWedge.TWRow.Add(tempstr);
+                                    GlobalVar.trialWedge.TWRow.Add(heightText);
                                 }
                             }
                         }
@@ -3327,13 +3327,13 @@ namespace CydaZo
                                             continue;
                                         }
 
-                                        blockdist = i;
+                                        rowIndex = i;
                                         foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                         {
-                                            tempstr =
+                                            heightText =
                                                 (WallStructure.Geometry.Ht -
                                                               WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
-                                            if (tempstr == ts)
+                                            if (heightText == ts)
                                             {
                                                 found = true;
                                             }
@@ -3349,7 +3349,7 @@ namespace CydaZo
                                             (WallStructure.Geometry.Ht -
                                                           WallStructure
                                                               .Reinforcing[
-                                                                  blockdist
+                                                                  rowIndex
                                                               ].Origin.Y).ToString("F2"));
                                     }
                                 }
@@ -3364,13 +3364,13 @@ namespace CydaZo
                                             continue;
                                         }
 
-                                        blockdist = i;
+                                        rowIndex = i;
                                         foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                         {
-                                            tempstr =
+                                            heightText =
                                                 (WallStructure.Geometry.Ht -
                                                  WallStructure.WallRows[i].BlockOrigin.Y).ToString("F2");
-                                            if (tempstr == ts)
+                                            if (heightText == ts)
                                             {
                                                 found = true;
                                             }
