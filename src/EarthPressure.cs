@@ -463,7 +463,6 @@ namespace CydaZo
         /// </summary>
         public virtual void SetPaInternal(double pa)
         {
-            EarthPressure @int = CydaZo.Routines.Routines.GetEarthPressureInternal(WallStructure);
             // use full depth Ka in lieu of local depth Ka for LH condition, but only when local height if full depth
             // otherwise the program attempts to use full depth Ka for every local height causing the failure plane
             // for every Local H to push higher up into retained soil.
@@ -794,7 +793,6 @@ namespace CydaZo
                     FKa = CalcKa();
                     GlobalVar.global_rho = wallStructure.InternalEP.FRho;
                     GlobalVar.global_lf_p = FindSlopeIntercept(wallStructure, wallStructure.InternalEP.FRho, true).X;
-                    double internalKa = wallStructure.InternalEP.FKa;
                     FKaTrialWedge = false;
                 }
                 else
@@ -859,7 +857,6 @@ namespace CydaZo
                 // ru is then published to this and the external shared object.
                 if (CydaZo.Routines.Routines.CheckForWaterAboveBase(wallStructure))
                 {
-                    double dz = wallStructure.Geometry.DesignHtExt - wallStructure.GeoPts.W_ElevMSEBack.Y;
                     FPa = 0.5 * FGamma * Math.Pow(wallStructure.Geometry.DesignHtExt, 2) * FKa;
                     GetWaterValues(wallStructure, FKa, FPa);
                     FPaC = FCoh * Math.Sqrt(FKa) * FLocalHeight;
@@ -1385,7 +1382,6 @@ namespace CydaZo
                 DepthExternal = wallStructure.Geometry.DesignHtExt;
                 if (CydaZo.Routines.Routines.CheckForWaterAboveBase(wallStructure))
                 {
-                    double dz = wallStructure.Geometry.DesignHtExt - wallStructure.GeoPts.W_ElevMSEBack.Y;
                     GetWaterValues(wallStructure, FKa, FPa);
                     FPaC = FCoh * Math.Sqrt(FKa) * FLocalHeight;
                     if (wallStructure.Geometry.Water && wallStructure.GeoPts.W_ElevMSEBack.Y >= 0)
@@ -1748,7 +1744,7 @@ namespace CydaZo
             WallStructure = wallStructure;
             double backAngle;
             double backHeight = 0;
-            double alpha, inc, alphaminus, startDegrees;
+            double alpha, inc, startDegrees;
             double maxTotal = 0;
             int count, lastIndex, i;
             Pressure[] vals;
@@ -1927,14 +1923,6 @@ namespace CydaZo
             // Stores the height used by the TrialWedge constructions and FindSlopeIntercept during
             // the sweep.
             wallStructure.Geometry.DesignHtExt = backHeight;
-            alphaminus = alpha;
-            if (Section.VertInterface)
-                alphaminus = Util.Radians(89);
-
-            if (alphaminus > Math.PI / 2.0)
-            {
-                alphaminus = Util.Radians(89);
-            }
             count = 0;
             // One slot is filled per accepted one-degree step, so the span from the start angle
             // down to FPhi must stay under 200 degrees.
@@ -2293,10 +2281,9 @@ namespace CydaZo
         /// GradeTop.X to fp_p it covers; the external zone gets 0. Example: GradeTop.X 2, fp_p 8,
         /// offset1 4, strip past fp_p gives (8 - 4)/(8 - 2) = 0.667 of load x Ka x FLocalHeight.
         /// </summary>
-        public double GetLiveLoads(WallStructure wallStructure, int idx, double offset1, double offsetWidth, double load, double fpX, double ka)
+        public double GetLiveLoads(WallStructure wallStructure, int idx, double offset1, double offsetWidth, double load, double fp_p, double ka)
         {
             double lload = 0;
-            double fp_p = fpX;
             if (FZoneInternal)
             {
                 if (fp_p <= offset1)

@@ -349,22 +349,6 @@ namespace CydaZo
             }
          }
 
-         #region Points
-
-         //      x-Coordinates for live and dead loads
-
-         double StructLL_X = wallStructure.GeoPts.LLOffset.X;
-         double StructDL_X = wallStructure.GeoPts.DLOffset.X;
-         double StructLL2_X = wallStructure.GeoPts.LL2Offset.X;
-         double StructDL2_X = wallStructure.GeoPts.DL2Offset.X;
-
-         double StructLLWidth_X = wallStructure.GeoPts.LLWidth.X;
-         double StructLL2Width_X = wallStructure.GeoPts.LL2Width.X;
-         double StructDLWidth_X = wallStructure.GeoPts.DLWidth.X;
-         double StructDL2Width_X = wallStructure.GeoPts.DL2Width.X;
-
-         #endregion
-
          if (FZoneInternal)
          {
             if (Routines.Routines.GTE(wallStructure.Geometry.DesignHt, wallStructure.Geometry.Ht))  // wall is at design height
@@ -377,7 +361,6 @@ namespace CydaZo
                GlobalVar.global_lf_p = FindSlopeIntercept(wallStructure, wallStructure.InternalEP.FRho, true).X;
 
                GlobalVar.global_local_Ka = wallStructure.InternalEP.FKa;
-               double ka = wallStructure.InternalEP.FKa;
 
             }
             else
@@ -651,16 +634,6 @@ namespace CydaZo
             }
 
          wallStructure.Geometry.DesignHtExt = backHeight;
-
-         double failAngle = Math.Atan((backHeight + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.GradeTop.Y)
-            / (backHeight * Math.Tan(FFaceAngle) + wallStructure.Geometry.SlopeLength));
-
-         if (section.VertInterface)
-            failAngle = Util.Radians(89);
-         if (failAngle > Util.PIDiv2)
-            {
-            failAngle = Util.Radians(89.0);
-            }
 
          int i = 0;
          Pressure[] px = new Pressure[200];
