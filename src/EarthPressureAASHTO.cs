@@ -196,7 +196,7 @@ namespace CydaZo
          else
             {
             ep.FRho = ep.CalcFailurePlane(WallStructure, WallStructure.Geometry, false);
-            // Angle from the heel to the crest of the slope. Line 225 compares it with FRho: a
+            // Angle from the heel to the crest of the slope. FCase below compares it with FRho: a
             // plane steeper than this exits beyond the slope crest (Broken), otherwise on the
             // slope (Sloping).
             double b = Util.PIDiv2 + -Math.Atan((FLocalHeight * Math.Tan(FFaceAngle) + WallStructure.Geometry.SlopeLength) / (FLocalHeight + y));
@@ -212,7 +212,7 @@ namespace CydaZo
                   else
                      {
                      CalcPa(WallStructure);
-                     // Replaces the plane set at line 177 with the one from the true flag.
+                     // Replaces the plane set above with the one from the true flag.
                      ep.FRho = ep.CalcFailurePlane(WallStructure, WallStructure.Geometry, true);
                      }
 
@@ -617,7 +617,7 @@ namespace CydaZo
             }
 
          double dTheta = Util.Radians(1.0);
-         // Vertical back: start at 89°. Rounded to a whole degree at line 609. With phi 30°, the
+         // Vertical back: start at 89°. Rounded to a whole degree below. With phi 30°, the
          // sweep covers 89°…31°, which is 59 wedges against the 200 slots in px.
          double theta = Math.PI - alpha - Util.Radians(1.0);  // Failure angle is measured towards the fill
 
