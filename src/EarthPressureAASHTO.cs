@@ -149,7 +149,7 @@ namespace CydaZo
          if (ep.WallStructure == null)
             ep.WallStructure = WallStructure;
 
-         double y = WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y;
+         double slopeRise = WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y;
          if (FZoneInternal)
             {
             if (WallStructure.Seismic.SeismicOn)
@@ -199,7 +199,7 @@ namespace CydaZo
             // Angle from the heel to the crest of the slope. FCase below compares it with FRho: a
             // plane steeper than this exits beyond the slope crest (Broken), otherwise on the
             // slope (Sloping).
-            double b = Util.PIDiv2 + -Math.Atan((FLocalHeight * Math.Tan(FFaceAngle) + WallStructure.Geometry.SlopeLength) / (FLocalHeight + y));
+            double crestAngle = Util.PIDiv2 + -Math.Atan((FLocalHeight * Math.Tan(FFaceAngle) + WallStructure.Geometry.SlopeLength) / (FLocalHeight + slopeRise));
 
             if (!GlobalVar.Gravity)
                {
@@ -248,7 +248,7 @@ namespace CydaZo
 
             if (!Routines.Routines.EQ(FSlopeAngle, 0.0))
                {
-               FCase = b > FRho ? "Broken" : "Sloping";
+               FCase = crestAngle > FRho ? "Broken" : "Sloping";
                }
             else
                {
