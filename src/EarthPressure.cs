@@ -2537,13 +2537,13 @@ namespace CydaZo
         /// <summary>
         /// Closed-form angle from horizontal of the critical failure plane, allowing for backslope,
         /// wall friction FDelta and face angle. Example: FPhi 30 degrees, FDelta 0, vertical face,
-        /// level ground gives tan_rho1 = 0.577, facangle term = 1.732, f2 = 1.333, f3 = 1,
+        /// level ground gives tan_rho1 = 0.577, cotPhi = 1.732, f2 = 1.333, f3 = 1,
         /// atan(-0.577 + 1.155) = 30 degrees, so FRho = 60 degrees.
         /// </summary>
         public virtual double CalcFailurePlane(WallStructure wallStructure, Geometry geom, bool zinternal)
         {
             double slp_angle;
-            double delta;
+            double tanDelta;
             double tan_rho1;
             double f1, f2, f3;
             if (zinternal)
@@ -2563,19 +2563,19 @@ namespace CydaZo
                 tan_rho1 = 0;
             }
 
-            delta = Math.Tan(FDelta - FFaceAngle);
-            double facangle = 1 / Math.Tan(FPhi + FFaceAngle);
-            // what if facangle is -? - set to tan(Fdelta - 0) and set facangle to Fphi + 0;
+            tanDelta = Math.Tan(FDelta - FFaceAngle);
+            double cotPhi = 1 / Math.Tan(FPhi + FFaceAngle);
+            // what if the face angle is -? - set to tan(Fdelta - 0) and set cotPhi to Fphi + 0;
             if (-FFaceAngle >= FPhi)
             {
-                delta = Math.Tan(FDelta - 0);
-                facangle = 1 / Math.Tan(FPhi + 0);
+                tanDelta = Math.Tan(FDelta - 0);
+                cotPhi = 1 / Math.Tan(FPhi + 0);
             }
             // Whatever object the caller stores the result on, FRho on this object is also
             // overwritten.
             f1 = -tan_rho1;
-            f2 = tan_rho1* (tan_rho1 + facangle) * (1 + delta * facangle);
-            f3 = (1 + delta * (tan_rho1 + facangle));
+            f2 = tan_rho1* (tan_rho1 + cotPhi) * (1 + tanDelta * cotPhi);
+            f3 = (1 + tanDelta * (tan_rho1 + cotPhi));
             FRho = Math.Atan((f1 + Math.Sqrt(f2)) / f3) + FPhi;
             // With seismic on, the same angle is mirrored into FRho_S for reporting.
             if (wallStructure.Seismic.SeismicOn)
@@ -2670,7 +2670,7 @@ namespace CydaZo
         {
             double slope_lat;
             double tan_rho = Math.Tan(rho);
-            double blockDep;
+            double toeDistance;
             double height = structure.Geometry.Ht;
             if (zoneInternal)
             {
@@ -2683,7 +2683,7 @@ namespace CydaZo
                 slope_lat = Math.Tan(structure.Geometry.SlopeAngle);
             }
 
-            double dep1 = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
+            double slopeRise = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
 
             double refPoint;
             if (zoneInternal)
@@ -2715,10 +2715,10 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
                 {
                     //intercept with slope off
-                    x1 = (dep1 + height) / tan_rho;
+                    x1 = (slopeRise + height) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeOff.Y;
                 }
@@ -2757,9 +2757,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + height) / tan_rho;
+                    x1 = (slopeRise + height) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = (float)(structure.GeoPts.SlopeOff.Y - (fpX - structure.GeoPts.SlopeOff.X) * slope_lat);
 
@@ -2773,8 +2773,8 @@ namespace CydaZo
                     }
                     else
                     {
-                        blockDep = (structure.GeoPts.SlopeToe.X) - (refPoint);
-                        fpX = (float)((height - blockDep * slope_lat) / (tan_rho - slope_lat) + (refPoint));
+                        toeDistance = (structure.GeoPts.SlopeToe.X) - (refPoint);
+                        fpX = (float)((height - toeDistance * slope_lat) / (tan_rho - slope_lat) + (refPoint));
                     }
                     if (fpX <= (structure.GeoPts.SlopeToe.X))
                     {
@@ -2804,9 +2804,8 @@ namespace CydaZo
         {
             PointF gravSlpIntercept = new PointF(0, 0);
             double tan_rho = Math.Tan(rho);
-            double blockDep = (structure.GeoPts.SlopeToe.X) - (structure.GeoPts.BottomBack.X);
             double slope_lat = Math.Tan(structure.Geometry.SlopeAngle);
-            double dep1 = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
+            double slopeRise = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
             double refPoint = 0;
             if (FZoneInternal)
             {
@@ -2835,9 +2834,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + structure.Geometry.DesignHt) / tan_rho;
+                    x1 = (slopeRise + structure.Geometry.DesignHt) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeOff.Y;
                 }
@@ -2874,9 +2873,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + structure.Geometry.DesignHt) / tan_rho;
+                    x1 = (slopeRise + structure.Geometry.DesignHt) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = (float)(structure.GeoPts.SlopeOff.Y - (fpX - structure.GeoPts.SlopeOff.X) * slope_lat);
 
