@@ -2323,24 +2323,24 @@ namespace CydaZo
         /// </summary>
         public virtual double GetBackHeight(WallStructure wallStructure)
         {
-            double val;
+            double backHeight;
             if (!FZoneInternal)
             {
                 //Auto test additions
                 if (GlobalVar.CheckTopOfWall)
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 else if (Section.VertInterface)
                 {
                     if (wallStructure.Geometry.SlopeAngle == 0 || wallStructure.GeoPts.SlopeToe.X > wallStructure.GeoPts.BottomBack.X)
-                        val = wallStructure.Geometry.DesignHt;
+                        backHeight = wallStructure.Geometry.DesignHt;
                     else if (wallStructure.GeoPts.SlopeOff.X <= wallStructure.GeoPts.BottomBack.X)
-                        val = wallStructure.Geometry.DesignHt + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
+                        backHeight = wallStructure.Geometry.DesignHt + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
                     else
                     {
                         //Take the toe intersect and assume it starts at zero back-intercept
                         double extra = (wallStructure.GeoPts.BottomBack.X + wallStructure.Geometry.DesignHt*Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X)
                            * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                        val = wallStructure.Geometry.DesignHt + extra;
+                        backHeight = wallStructure.Geometry.DesignHt + extra;
                     }
                 }
                 else if (wallStructure.Reinforcing.Count > 0)
@@ -2350,19 +2350,19 @@ namespace CydaZo
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
                     else  // AASHTO
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X + wallStructure.Geometry.DesignHtExt * Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                    val = wallStructure.Geometry.DesignHt + extra;
+                    backHeight = wallStructure.Geometry.DesignHt + extra;
                 }
                 else
                 {
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 }
             }
             else
             {
                 if (wallStructure.Geometry.SlopeAngle == 0 || wallStructure.GeoPts.SlopeToe.X > wallStructure.GeoPts.CalcReinEndBottom.X)
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 else if (wallStructure.GeoPts.SlopeOff.X <= wallStructure.GeoPts.CalcReinEndBottom.X)
-                    val = wallStructure.Geometry.DesignHt + (wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y);
+                    backHeight = wallStructure.Geometry.DesignHt + (wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y);
                 else
                 {
                     double extra;
@@ -2370,10 +2370,10 @@ namespace CydaZo
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
                     else  // AASHTO
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X + wallStructure.Geometry.DesignHt * Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                    val = wallStructure.Geometry.DesignHt + extra;
+                    backHeight = wallStructure.Geometry.DesignHt + extra;
                 }
             }
-            return val;
+            return backHeight;
         }
 
         /// <summary>
