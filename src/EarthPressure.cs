@@ -463,7 +463,6 @@ namespace CydaZo
         /// </summary>
         public virtual void SetPaInternal(double pa)
         {
-            EarthPressure @int = CydaZo.Routines.Routines.GetEarthPressureInternal(WallStructure);
             // use full depth Ka in lieu of local depth Ka for LH condition, but only when local height if full depth
             // otherwise the program attempts to use full depth Ka for every local height causing the failure plane
             // for every Local H to push higher up into retained soil.
@@ -573,7 +572,7 @@ namespace CydaZo
             WallStructure ws = this.Section.WallStructure;
 
             double psi, phi, delta, kae;
-            double theta, dep2, facangle, slopeangle, eq, kh;
+            double theta, inertiaAngle, facangle, slopeangle, eq, kh;
 
             kae = 0;
             phi = ws.ExternalEP.FPhi;
@@ -585,10 +584,10 @@ namespace CydaZo
             slopeangle = FSlopeAngle;
             // ws.ExternalSoil.SlopedWall has not been calculated yet.
             kh = ws.Seismic.fKh_d;
-            dep2 = Math.Atan(kh / (1.0 - ws.Seismic.fKvext));
-            theta = Util.Square(1.0 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - dep2 - slopeangle) / (Math.Cos(delta + slopeangle + dep2) * Math.Cos(slopeangle - FFaceAngle))));
-            psi = Util.Square(Math.Cos(phi - dep2 - FFaceAngle));
-            eq = Math.Cos(dep2) * Util.Square(Math.Cos(FFaceAngle)) * Math.Cos(delta + FFaceAngle + dep2);
+            inertiaAngle = Math.Atan(kh / (1.0 - ws.Seismic.fKvext));
+            theta = Util.Square(1.0 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + slopeangle + inertiaAngle) * Math.Cos(slopeangle - FFaceAngle))));
+            psi = Util.Square(Math.Cos(phi - inertiaAngle - FFaceAngle));
+            eq = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(FFaceAngle)) * Math.Cos(delta + FFaceAngle + inertiaAngle);
 
             try
             {
@@ -614,10 +613,10 @@ namespace CydaZo
         /// </summary>
         public virtual double CalcSoilArea()
         {
-            double alpha, zeta, gamma, psi, psi_int, area, psi_reverse, depth = 0, depth_ext = 0;
+            double alpha, zeta, gamma, psi, soilArea, planeLength, triangleHeight, depth = 0, depth_ext = 0;
 
             psi = 0.0;
-            psi_int = 0.0;
+            soilArea = 0.0;
             depth = 0.0;
 
             EarthPressure ext = CydaZo.Routines.Routines.GetEarthPressureExternal(WallStructure);
@@ -662,13 +661,13 @@ namespace CydaZo
                 // Slant length of the wall back: depth / cos(face). For example, depth 10 with a
                 // 10 degree face gives 10.15.
                 depth_ext = depth / Math.Cos(FFaceAngle);
-                area = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi_int = 0.5 * area * psi_reverse;
+                planeLength = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                soilArea = 0.5 * planeLength * triangleHeight;
 
-                if (psi_int < 0)
+                if (soilArea < 0)
                 {
-                    psi_int = 0;
+                    soilArea = 0;
                 }
             }
             else
@@ -677,9 +676,9 @@ namespace CydaZo
                 gamma = alpha - WallStructure.Geometry.SlopeAngle;
                 psi = Math.PI / 2.0 + FFaceAngle + WallStructure.Geometry.SlopeAngle;
                 depth_ext = depth / Math.Cos(FFaceAngle);
-                area = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi = 0.5 * area * psi_reverse;
+                planeLength = depth_ext * Math.Sin(psi) / Math.Sin(gamma);
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                psi = 0.5 * planeLength * triangleHeight;
 
                 if (psi < 0)
                 {
@@ -687,18 +686,18 @@ namespace CydaZo
                 }
 
                 zeta = alpha - rho;
-                area = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(rho);
+                planeLength = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(rho);
                 depth_ext = (depth + (WallStructure.GeoPts.SlopeOff.X - depth * Math.Tan(FFaceAngle)) * Math.Tan(WallStructure.Geometry.SlopeAngle)) / Math.Sin(alpha);
-                psi_reverse = depth_ext * Math.Sin(zeta);
-                psi_int = 0.5 * area * psi_reverse + psi;
+                triangleHeight = depth_ext * Math.Sin(zeta);
+                soilArea = 0.5 * planeLength * triangleHeight + psi;
 
-                if (psi_int < 0)
+                if (soilArea < 0)
                 {
-                    psi_int = 0;
+                    soilArea = 0;
                 }
             }
 
-            return psi_int;
+            return soilArea;
         }
 
         /// <summary>
@@ -794,7 +793,6 @@ namespace CydaZo
                     FKa = CalcKa();
                     GlobalVar.global_rho = wallStructure.InternalEP.FRho;
                     GlobalVar.global_lf_p = FindSlopeIntercept(wallStructure, wallStructure.InternalEP.FRho, true).X;
-                    double internalKa = wallStructure.InternalEP.FKa;
                     FKaTrialWedge = false;
                 }
                 else
@@ -859,7 +857,6 @@ namespace CydaZo
                 // ru is then published to this and the external shared object.
                 if (CydaZo.Routines.Routines.CheckForWaterAboveBase(wallStructure))
                 {
-                    double dz = wallStructure.Geometry.DesignHtExt - wallStructure.GeoPts.W_ElevMSEBack.Y;
                     FPa = 0.5 * FGamma * Math.Pow(wallStructure.Geometry.DesignHtExt, 2) * FKa;
                     GetWaterValues(wallStructure, FKa, FPa);
                     FPaC = FCoh * Math.Sqrt(FKa) * FLocalHeight;
@@ -1233,8 +1230,8 @@ namespace CydaZo
         public virtual double CalcKae(double kh)
         {
             double psi, theta, eq;
-            double phi, delta, facangle, slopeangle, kv, vert;
-            kv = 0.0;
+            double phi, delta, facangle, slopeangle, inertiaAngle, kv;
+            inertiaAngle = 0.0;
             psi = 0.0;
             theta = 0.0;
             eq = 0.0;
@@ -1242,19 +1239,19 @@ namespace CydaZo
             delta = FDelta;
             facangle = FFaceAngle;
             slopeangle = FSlopeAngle;
-            vert = WallStructure.Seismic.fKvext;
+            kv = WallStructure.Seismic.fKvext;
             if (FZoneInternal)
-                vert = WallStructure.Seismic.fKvint;
+                kv = WallStructure.Seismic.fKvint;
 
-            kv = Math.Atan(kh / (1 - vert));
+            inertiaAngle = Math.Atan(kh / (1 - kv));
             facangle = -facangle;
-            psi = Util.Square(Math.Cos(phi - kv - facangle));
-            eq = Math.Cos(kv) * Util.Square(Math.Cos(facangle)) * Math.Cos(delta + facangle + kv);
+            psi = Util.Square(Math.Cos(phi - inertiaAngle - facangle));
+            eq = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(facangle)) * Math.Cos(delta + facangle + inertiaAngle);
 
             // When phi minus the inertia angle minus the slope makes the root argument negative,
             // theta is 0 and FKae becomes 0 instead of NaN.
-            if (Math.Sin(phi + delta) * Math.Sin(phi - kv - slopeangle) / (Math.Cos(delta + facangle + kv) * Math.Cos(slopeangle - facangle)) >= 0)
-                theta = Util.Square(1 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - kv - slopeangle) / (Math.Cos(delta + facangle + kv) * Math.Cos(slopeangle - facangle))));
+            if (Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + facangle + inertiaAngle) * Math.Cos(slopeangle - facangle)) >= 0)
+                theta = Util.Square(1 + Math.Sqrt(Math.Sin(phi + delta) * Math.Sin(phi - inertiaAngle - slopeangle) / (Math.Cos(delta + facangle + inertiaAngle) * Math.Cos(slopeangle - facangle))));
             else
                 theta = 0;
 
@@ -1385,7 +1382,6 @@ namespace CydaZo
                 DepthExternal = wallStructure.Geometry.DesignHtExt;
                 if (CydaZo.Routines.Routines.CheckForWaterAboveBase(wallStructure))
                 {
-                    double dz = wallStructure.Geometry.DesignHtExt - wallStructure.GeoPts.W_ElevMSEBack.Y;
                     GetWaterValues(wallStructure, FKa, FPa);
                     FPaC = FCoh * Math.Sqrt(FKa) * FLocalHeight;
                     if (wallStructure.Geometry.Water && wallStructure.GeoPts.W_ElevMSEBack.Y >= 0)
@@ -1746,11 +1742,11 @@ namespace CydaZo
         {
             Section = section;
             WallStructure = wallStructure;
-            double hMin;
-            double hMax = 0;
-            double alpha, inc, alphaminus, psisave;
-            double psiEhorz = 0;
-            int num, maxNum, i;
+            double backAngle;
+            double backHeight = 0;
+            double alpha, inc, startDegrees;
+            double maxTotal = 0;
+            int count, lastIndex, i;
             Pressure[] vals;
             TrialWedge tw = default;
 
@@ -1891,16 +1887,16 @@ namespace CydaZo
             FPqDL2 = 0;
             if (GlobalVar.Gravity == false)
             {
-                hMin = wallStructure.Geometry.Alpha;
+                backAngle = wallStructure.Geometry.Alpha;
             }
             else
             {
                 // For gravity walls the start is measured from the face: 90 degrees plus the face
                 // angle, in radians.
-                hMin = 90.0 * Util.Pi() / 180.0 + FFaceAngle;
+                backAngle = 90.0 * Util.Pi() / 180.0 + FFaceAngle;
                 // A start that does not exceed FDelta is refused with an exception instead of
                 // being swept.
-                if (checkConditions(hMin, FDelta))
+                if (checkConditions(backAngle, FDelta))
                 {
                     throw new Exception("Wall face angle cannot exceed the delta angle" + Environment.NewLine +
                                         "Increase than angle or Reduce the friction angle of the soil.");
@@ -1908,42 +1904,34 @@ namespace CydaZo
             }
 
             inc = Util.Radians(1.0);
-            // With a vertical gravity face (FFaceAngle 0), hMin is 90 degrees, so the first trial
+            // With a vertical gravity face (FFaceAngle 0), backAngle is 90 degrees, so the first trial
             // angle is 180 - 90 - 1 = 89 degrees.
-            alpha = Util.Pi() - hMin - inc;
+            alpha = Util.Pi() - backAngle - inc;
             if (GlobalVar.Gravity)
             {
                 if (section.VertInterface)
-                    hMax = GetBackHeight(wallStructure);
+                    backHeight = GetBackHeight(wallStructure);
                 else
-                    hMax = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
             }
             else
             {
-                hMax = CydaZo.Routines.Routines.GetBackHeight(wallStructure, Section.VertInterface);
+                backHeight = CydaZo.Routines.Routines.GetBackHeight(wallStructure, Section.VertInterface);
             }
 
 
             // Stores the height used by the TrialWedge constructions and FindSlopeIntercept during
             // the sweep.
-            wallStructure.Geometry.DesignHtExt = hMax;
-            alphaminus = alpha;
-            if (Section.VertInterface)
-                alphaminus = Util.Radians(89);
-
-            if (alphaminus > Math.PI / 2.0)
-            {
-                alphaminus = Util.Radians(89);
-            }
-            num = 0;
+            wallStructure.Geometry.DesignHtExt = backHeight;
+            count = 0;
             // One slot is filled per accepted one-degree step, so the span from the start angle
             // down to FPhi must stay under 200 degrees.
             vals = new Pressure[200];
             tw = null;
             // Rounds the start to a whole degree, so every trial angle is an integer number of
             // degrees. For example, 88.6 becomes 89, then 88, 87, and so on.
-            psisave = Math.Round(Util.Degrees(alpha));
-            alpha = Util.Radians(psisave);
+            startDegrees = Math.Round(Util.Degrees(alpha));
+            alpha = Util.Radians(startDegrees);
 
             // Sweeps trial failure angles downward one degree at a time while they stay steeper
             // than FPhi. Each TrialWedge is built from this object, and the fields read right
@@ -1957,17 +1945,17 @@ namespace CydaZo
                 if (FZoneInternal)
                 {
                     tw = new TrialWedge(this, Section, new PointF((float)CydaZo.Routines.Routines.GetBlockDepth(), (float)wallStructure.Geometry.Ht),
-                        alpha, num, false, false);
+                        alpha, count, false, false);
                 }
                 else
                 {
                     if (GlobalVar.Gravity)
                     {
-                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.BottomBack, alpha, num, true, true);
+                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.BottomBack, alpha, count, true, true);
                     }
                     else
                     {
-                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.CalcReinEndBottom, alpha, num, true, false);
+                        tw = new TrialWedge(this, Section, wallStructure.GeoPts.CalcReinEndBottom, alpha, count, true, false);
                     }
                 }
 
@@ -1978,56 +1966,56 @@ namespace CydaZo
                 else 
                 {
                     Wedge.Add(tw);
-                    vals[num].lngth = 0;
-                    vals[num].upper = alpha;
-                    vals[num].ka = FKa;
-                    vals[num].pa = FPa;
+                    vals[count].lngth = 0;
+                    vals[count].upper = alpha;
+                    vals[count].ka = FKa;
+                    vals[count].pa = FPa;
 
-                    vals[num].pae = FPae;
-                    vals[num].pas = FPqLL;
-                    vals[num].pas2 = FPqLL2;
-                    vals[num].pasUniform = FPaSUniform;
-                    vals[num].pasd = FPqDL;
-                    vals[num].pasd2 = FPqDL2;
-                    vals[num].pac = FPaC;
-                    vals[num].Weight = Weight;
+                    vals[count].pae = FPae;
+                    vals[count].pas = FPqLL;
+                    vals[count].pas2 = FPqLL2;
+                    vals[count].pasUniform = FPaSUniform;
+                    vals[count].pasd = FPqDL;
+                    vals[count].pasd2 = FPqDL2;
+                    vals[count].pac = FPaC;
+                    vals[count].Weight = Weight;
                     if (FPaC < 0)
                     {
-                        vals[num].pac = 0;
+                        vals[count].pac = 0;
                     }
 
                     // The selection total leaves out FPaC, so cohesion never changes which angle
                     // wins; it is subtracted only when FPaT is rebuilt after the sweep. A negative
                     // total counts as 0.
-                    vals[num].total = FPa + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
-                    if (vals[num].total < 0)
-                        vals[num].total = 0;
+                    vals[count].total = FPa + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
+                    if (vals[count].total < 0)
+                        vals[count].total = 0;
 
                     if (wallStructure.Seismic.SeismicOn)
                     {
-                        vals[num].kae = FKae;
+                        vals[count].kae = FKae;
                         // The seismic total swaps FPa for FPae and keeps the same surcharge terms.
-                        vals[num].totalSeismic = FPae + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
-                        if (vals[num].totalSeismic < 0)
-                            vals[num].totalSeismic = 0;
+                        vals[count].totalSeismic = FPae + FPqLL + FPqLL2 + FPaSUniform + FPqDL + FPqDL2;
+                        if (vals[count].totalSeismic < 0)
+                            vals[count].totalSeismic = 0;
                     }
 
                     if (alpha > 0.001)
                     {
-                        vals[num].angle = alpha;
+                        vals[count].angle = alpha;
                     }
                     else
                     {
-                        vals[num].angle = 0;
+                        vals[count].angle = 0;
                     }
 
                     alpha -= inc;
-                    num++;
+                    count++;
                 }
             }
 
-            maxNum = num - 1;
-            psiEhorz = 0;
+            lastIndex = count - 1;
+            maxTotal = 0;
             // FRho first holds the angle the sweep stopped at, the first one at or below FPhi. It
             // is replaced only if an entry is selected.
             FRho = alpha;
@@ -2036,11 +2024,11 @@ namespace CydaZo
             // Keeps the wedge with the largest static total. Because the test is >=, a tie goes to
             // the later, flatter angle. The choice uses the static total even when seismic is on;
             // FKae, FPae and FPaTSeismic are then taken from that same wedge.
-            while (i <= maxNum)
+            while (i <= lastIndex)
             {
-                if ((vals[i].total >= psiEhorz))
+                if ((vals[i].total >= maxTotal))
                 {
-                    psiEhorz = vals[i].total;
+                    maxTotal = vals[i].total;
                     FPa = vals[i].pa;
                     Weight = vals[i].Weight;
 
@@ -2293,10 +2281,9 @@ namespace CydaZo
         /// GradeTop.X to fp_p it covers; the external zone gets 0. Example: GradeTop.X 2, fp_p 8,
         /// offset1 4, strip past fp_p gives (8 - 4)/(8 - 2) = 0.667 of load x Ka x FLocalHeight.
         /// </summary>
-        public double GetLiveLoads(WallStructure wallStructure, int idx, double offset1, double offsetWidth, double load, double fpX, double ka)
+        public double GetLiveLoads(WallStructure wallStructure, int idx, double offset1, double offsetWidth, double load, double fp_p, double ka)
         {
             double lload = 0;
-            double fp_p = fpX;
             if (FZoneInternal)
             {
                 if (fp_p <= offset1)
@@ -2336,24 +2323,24 @@ namespace CydaZo
         /// </summary>
         public virtual double GetBackHeight(WallStructure wallStructure)
         {
-            double val;
+            double backHeight;
             if (!FZoneInternal)
             {
                 //Auto test additions
                 if (GlobalVar.CheckTopOfWall)
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 else if (Section.VertInterface)
                 {
                     if (wallStructure.Geometry.SlopeAngle == 0 || wallStructure.GeoPts.SlopeToe.X > wallStructure.GeoPts.BottomBack.X)
-                        val = wallStructure.Geometry.DesignHt;
+                        backHeight = wallStructure.Geometry.DesignHt;
                     else if (wallStructure.GeoPts.SlopeOff.X <= wallStructure.GeoPts.BottomBack.X)
-                        val = wallStructure.Geometry.DesignHt + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
+                        backHeight = wallStructure.Geometry.DesignHt + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y;
                     else
                     {
                         //Take the toe intersect and assume it starts at zero back-intercept
                         double extra = (wallStructure.GeoPts.BottomBack.X + wallStructure.Geometry.DesignHt*Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X)
                            * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                        val = wallStructure.Geometry.DesignHt + extra;
+                        backHeight = wallStructure.Geometry.DesignHt + extra;
                     }
                 }
                 else if (wallStructure.Reinforcing.Count > 0)
@@ -2363,19 +2350,19 @@ namespace CydaZo
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
                     else  // AASHTO
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X + wallStructure.Geometry.DesignHtExt * Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                    val = wallStructure.Geometry.DesignHt + extra;
+                    backHeight = wallStructure.Geometry.DesignHt + extra;
                 }
                 else
                 {
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 }
             }
             else
             {
                 if (wallStructure.Geometry.SlopeAngle == 0 || wallStructure.GeoPts.SlopeToe.X > wallStructure.GeoPts.CalcReinEndBottom.X)
-                    val = wallStructure.Geometry.DesignHt;
+                    backHeight = wallStructure.Geometry.DesignHt;
                 else if (wallStructure.GeoPts.SlopeOff.X <= wallStructure.GeoPts.CalcReinEndBottom.X)
-                    val = wallStructure.Geometry.DesignHt + (wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y);
+                    backHeight = wallStructure.Geometry.DesignHt + (wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.SlopeToe.Y);
                 else
                 {
                     double extra;
@@ -2383,10 +2370,10 @@ namespace CydaZo
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
                     else  // AASHTO
                         extra = (wallStructure.GeoPts.CalcReinEndBottom.X + wallStructure.Geometry.DesignHt * Math.Tan(wallStructure.Geometry.Batter) - wallStructure.GeoPts.SlopeToe.X) * Math.Tan(wallStructure.Geometry.SlopeAngle);
-                    val = wallStructure.Geometry.DesignHt + extra;
+                    backHeight = wallStructure.Geometry.DesignHt + extra;
                 }
             }
-            return val;
+            return backHeight;
         }
 
         /// <summary>
@@ -2455,14 +2442,14 @@ namespace CydaZo
 
             if (GlobalVar.Preferences.PassiveResistance)
             {
-                double pedt1, pedt2;
+                double depth1, depth2;
                 // Without PassiveAtLevelingPad only the pad thickness counts (0 to LpThickness).
                 // With it, the range runs from the embedment (or the smaller user depth) down to
                 // embedment + pad thickness.
                 if (!GlobalVar.Preferences.PassiveAtLevelingPad)
                 {
-                    pedt1 = 0;
-                    pedt2 = wallStructure.Geometry.LpThickness;
+                    depth1 = 0;
+                    depth2 = wallStructure.Geometry.LpThickness;
                 }
                 else
                 {
@@ -2471,28 +2458,28 @@ namespace CydaZo
                     {
                         if (GlobalVar.Preferences.DepthForPassive < wallStructure.Geometry.Embed)
                         {
-                            pedt1 = GlobalVar.Preferences.DepthForPassive;
-                            pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                            depth1 = GlobalVar.Preferences.DepthForPassive;
+                            depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                         }
                         else
                         {
-                            pedt1 = wallStructure.Geometry.Embed;
-                            pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                            depth1 = wallStructure.Geometry.Embed;
+                            depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                         }
                     }
                     else
                     {
-                        pedt1 = wallStructure.Geometry.Embed;
-                        pedt2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
+                        depth1 = wallStructure.Geometry.Embed;
+                        depth2 = wallStructure.Geometry.Embed + wallStructure.Geometry.LpThickness;
                     }
 
                 }
 
                 FKp = Util.Square(Math.Tan(Util.Pi() / 4.0 + wallStructure.FoundationSoil.Phi / 2.0));
-                FPdepth1 = pedt1;
+                FPdepth1 = depth1;
                 FPp1 = Get_DensityOfFoundation(wallStructure, FPdepth1) * FPdepth1 * FKp;
                 double slopedTilt = wallStructure.WallRows[wallStructure.WallRows.Count - 1].Length * Math.Tan(wallStructure.Geometry.Tilt);
-                FPdepth2 = pedt2+slopedTilt;
+                FPdepth2 = depth2+slopedTilt;
                 FPp2 = Get_DensityOfFoundation(wallStructure, FPdepth1) * FPdepth2 * FKp;
                 FPpDepth = FPdepth2 - FPdepth1;
                 FPp = (FPp1 + FPp2) / 2.0 * FPpDepth;
@@ -2524,9 +2511,9 @@ namespace CydaZo
                 return wallStructure.FoundationSoil.Gamma;
             }
 
-            double test = wallStructure.Geometry.ElevFront;
+            double elevFront = wallStructure.Geometry.ElevFront;
 
-            if (test >= 0)
+            if (elevFront >= 0)
             {
                 return wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater;
             }
@@ -2538,8 +2525,8 @@ namespace CydaZo
                 }
                 else
                 {
-                    double dryCase = (depth - test) * wallStructure.FoundationSoil.Gamma;
-                    double submergedCase = test * (wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater);
+                    double dryCase = (depth - elevFront) * wallStructure.FoundationSoil.Gamma;
+                    double submergedCase = elevFront * (wallStructure.FoundationSoil.GammaSat - GlobalVar.GammaWater);
                     if (depth <= 0)
                         return 0;
                     return (dryCase + submergedCase) / depth;
@@ -2550,13 +2537,13 @@ namespace CydaZo
         /// <summary>
         /// Closed-form angle from horizontal of the critical failure plane, allowing for backslope,
         /// wall friction FDelta and face angle. Example: FPhi 30 degrees, FDelta 0, vertical face,
-        /// level ground gives tan_rho1 = 0.577, facangle term = 1.732, f2 = 1.333, f3 = 1,
+        /// level ground gives tan_rho1 = 0.577, cotPhi = 1.732, f2 = 1.333, f3 = 1,
         /// atan(-0.577 + 1.155) = 30 degrees, so FRho = 60 degrees.
         /// </summary>
         public virtual double CalcFailurePlane(WallStructure wallStructure, Geometry geom, bool zinternal)
         {
             double slp_angle;
-            double delta;
+            double tanDelta;
             double tan_rho1;
             double f1, f2, f3;
             if (zinternal)
@@ -2576,19 +2563,19 @@ namespace CydaZo
                 tan_rho1 = 0;
             }
 
-            delta = Math.Tan(FDelta - FFaceAngle);
-            double facangle = 1 / Math.Tan(FPhi + FFaceAngle);
-            // what if facangle is -? - set to tan(Fdelta - 0) and set facangle to Fphi + 0;
+            tanDelta = Math.Tan(FDelta - FFaceAngle);
+            double cotPhi = 1 / Math.Tan(FPhi + FFaceAngle);
+            // what if the face angle is -? - set to tan(Fdelta - 0) and set cotPhi to Fphi + 0;
             if (-FFaceAngle >= FPhi)
             {
-                delta = Math.Tan(FDelta - 0);
-                facangle = 1 / Math.Tan(FPhi + 0);
+                tanDelta = Math.Tan(FDelta - 0);
+                cotPhi = 1 / Math.Tan(FPhi + 0);
             }
             // Whatever object the caller stores the result on, FRho on this object is also
             // overwritten.
             f1 = -tan_rho1;
-            f2 = tan_rho1* (tan_rho1 + facangle) * (1 + delta * facangle);
-            f3 = (1 + delta * (tan_rho1 + facangle));
+            f2 = tan_rho1* (tan_rho1 + cotPhi) * (1 + tanDelta * cotPhi);
+            f3 = (1 + tanDelta * (tan_rho1 + cotPhi));
             FRho = Math.Atan((f1 + Math.Sqrt(f2)) / f3) + FPhi;
             // With seismic on, the same angle is mirrored into FRho_S for reporting.
             if (wallStructure.Seismic.SeismicOn)
@@ -2683,7 +2670,7 @@ namespace CydaZo
         {
             double slope_lat;
             double tan_rho = Math.Tan(rho);
-            double blockDep;
+            double toeDistance;
             double height = structure.Geometry.Ht;
             if (zoneInternal)
             {
@@ -2696,7 +2683,7 @@ namespace CydaZo
                 slope_lat = Math.Tan(structure.Geometry.SlopeAngle);
             }
 
-            double dep1 = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
+            double slopeRise = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
 
             double refPoint;
             if (zoneInternal)
@@ -2728,10 +2715,10 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
                 {
                     //intercept with slope off
-                    x1 = (dep1 + height) / tan_rho;
+                    x1 = (slopeRise + height) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeOff.Y;
                 }
@@ -2770,9 +2757,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + height) / tan_rho + (refPoint)) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + height) / tan_rho;
+                    x1 = (slopeRise + height) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = (float)(structure.GeoPts.SlopeOff.Y - (fpX - structure.GeoPts.SlopeOff.X) * slope_lat);
 
@@ -2786,8 +2773,8 @@ namespace CydaZo
                     }
                     else
                     {
-                        blockDep = (structure.GeoPts.SlopeToe.X) - (refPoint);
-                        fpX = (float)((height - blockDep * slope_lat) / (tan_rho - slope_lat) + (refPoint));
+                        toeDistance = (structure.GeoPts.SlopeToe.X) - (refPoint);
+                        fpX = (float)((height - toeDistance * slope_lat) / (tan_rho - slope_lat) + (refPoint));
                     }
                     if (fpX <= (structure.GeoPts.SlopeToe.X))
                     {
@@ -2817,9 +2804,8 @@ namespace CydaZo
         {
             PointF gravSlpIntercept = new PointF(0, 0);
             double tan_rho = Math.Tan(rho);
-            double blockDep = (structure.GeoPts.SlopeToe.X) - (structure.GeoPts.BottomBack.X);
             double slope_lat = Math.Tan(structure.Geometry.SlopeAngle);
-            double dep1 = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
+            double slopeRise = structure.GeoPts.SlopeOff.Y - structure.GeoPts.SlopeToe.Y;
             double refPoint = 0;
             if (FZoneInternal)
             {
@@ -2848,9 +2834,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + structure.Geometry.DesignHt) / tan_rho;
+                    x1 = (slopeRise + structure.Geometry.DesignHt) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeOff.Y;
                 }
@@ -2887,9 +2873,9 @@ namespace CydaZo
                     fpX = (float)(x1 + refPoint);
                     fpY = structure.GeoPts.SlopeToe.Y;
                 }
-                else if (((dep1 + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
+                else if (((slopeRise + structure.Geometry.DesignHt) / tan_rho + refPoint) >= (structure.GeoPts.SlopeOff.X))
                 {
-                    x1 = (dep1 + structure.Geometry.DesignHt) / tan_rho;
+                    x1 = (slopeRise + structure.Geometry.DesignHt) / tan_rho;
                     fpX = (float)(x1 + refPoint);
                     fpY = (float)(structure.GeoPts.SlopeOff.Y - (fpX - structure.GeoPts.SlopeOff.X) * slope_lat);
 
@@ -2933,12 +2919,12 @@ namespace CydaZo
         /// </summary>
         public virtual bool DoTrialWedge(bool fZoneInternal)
         {
-            double deltax;
+            double inertiaAngle;
             bool found;
-            int blockdist;
+            int rowIndex;
             bool retval;
             int i = 0;
-            string tempstr;
+            string heightText;
             // Per article 8.8.3.2.1 of ASCE GI  - Always use equivalent slope:
             if (fZoneInternal)
             {
@@ -2982,13 +2968,13 @@ namespace CydaZo
                                 {
                                     foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                     {
-                                        tempstr = (WallStructure.Geometry.Ht -
+                                        heightText = (WallStructure.Geometry.Ht -
                                                                                WallStructure
                                                                                    .Reinforcing[
                                                                                        i
                                                                                    ].Origin.Y).ToString("F2");
 
-                                        if (tempstr == ts)
+                                        if (heightText == ts)
                                         {
                                             found = true;
                                         }
@@ -3055,8 +3041,8 @@ namespace CydaZo
                                 // Seismic: if phi - slope - atan(kh/(1 - kv)) is negative, the
                                 // closed-form root has no real value. Example: phi 34, slope 26.6,
                                 // kh 0.2, kv 0 give 34 - 26.6 - 11.3 < 0.
-                                deltax = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
-                                if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0 && !GlobalVar.TrialWedge)
+                                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
+                                if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - inertiaAngle < 0 && !GlobalVar.TrialWedge)
                                 {
                                     GlobalVar.TrialWedge = true;
                                 }
@@ -3129,8 +3115,8 @@ namespace CydaZo
 
                         if (WallStructure.Seismic.SeismicOn)
                         {
-                            deltax = Math.Atan(WallStructure.Seismic.fKhext / (1 - WallStructure.Seismic.fKvext));
-                            if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - deltax < 0)
+                            inertiaAngle = Math.Atan(WallStructure.Seismic.fKhext / (1 - WallStructure.Seismic.fKvext));
+                            if (WallStructure.ExternalSoil.Phi - WallStructure.Geometry.SlopeAngle - inertiaAngle < 0)
                             {
                                 GlobalVar.TrialWedge = true;
                             }
@@ -3227,7 +3213,7 @@ namespace CydaZo
                     else
                     {
                         found = false;
-                        blockdist = 0;
+                        rowIndex = 0;
                         if (fZoneInternal && !GlobalVar.Gravity)
                         {
                             if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht, WallStructure.Geometry.DesignHt))
@@ -3255,12 +3241,12 @@ namespace CydaZo
                                         if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
-                                            blockdist = i;
+                                            rowIndex = i;
                                             foreach (string ts in GlobalVar.trialWedge.TWRow)
                                             {
-                                                tempstr = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
+                                                heightText = (WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
 
-                                                if (tempstr == ts)
+                                                if (heightText == ts)
                                                 {
                                                     found = true;
                                                     break;
@@ -3277,7 +3263,7 @@ namespace CydaZo
                                         if (CydaZo.Routines.Routines.EQ(WallStructure.Geometry.Ht - WallStructure.Reinforcing[i].Origin.Y,
                                             WallStructure.Geometry.DesignHt))
                                         {
-                                            blockdist = i;
+                                            rowIndex = i;
                                         }
                                     }
 
@@ -3286,13 +3272,13 @@ namespace CydaZo
                                 if (!found)
                                 {
                                     GlobalVar.trialWedge.trialWedge.Add(true);
-                                    tempstr = (WallStructure.Geometry.Ht -
+                                    heightText = (WallStructure.Geometry.Ht -
                                                                            WallStructure
                                                                                .Reinforcing[
-                                                                                   blockdist
+                                                                                   rowIndex
                                                                                ].Origin.Y).ToString("F2");
 
-                                    GlobalVar.trialWedge.TWRow.Add(tempstr);
+                                    GlobalVar.trialWedge.TWRow.Add(heightText);
                                 }
                             }
                         }
@@ -3327,13 +3313,13 @@ namespace CydaZo
                                             continue;
                                         }
 
-                                        blockdist = i;
+                                        rowIndex = i;
                                         foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                         {
-                                            tempstr =
+                                            heightText =
                                                 (WallStructure.Geometry.Ht -
                                                               WallStructure.Reinforcing[i].Origin.Y).ToString("F2");
-                                            if (tempstr == ts)
+                                            if (heightText == ts)
                                             {
                                                 found = true;
                                             }
@@ -3349,7 +3335,7 @@ namespace CydaZo
                                             (WallStructure.Geometry.Ht -
                                                           WallStructure
                                                               .Reinforcing[
-                                                                  blockdist
+                                                                  rowIndex
                                                               ].Origin.Y).ToString("F2"));
                                     }
                                 }
@@ -3364,13 +3350,13 @@ namespace CydaZo
                                             continue;
                                         }
 
-                                        blockdist = i;
+                                        rowIndex = i;
                                         foreach (string ts in GlobalVar.trialWedgeExt.TWRow)
                                         {
-                                            tempstr =
+                                            heightText =
                                                 (WallStructure.Geometry.Ht -
                                                  WallStructure.WallRows[i].BlockOrigin.Y).ToString("F2");
-                                            if (tempstr == ts)
+                                            if (heightText == ts)
                                             {
                                                 found = true;
                                             }
@@ -3641,20 +3627,18 @@ namespace CydaZo
                 return 0;
             }
 
-            double mss;
-            double prod = 0;
-            double slope_lat;
-            double zi;
-            double res;
+            double wallMass = 0;
+            double faceAngle;
+            double mass;
 
             if (GlobalVar.Gravity)
             {
                 foreach (Row row in WallStructure.WallRows)
                 {
-                    prod += row.Density_M * row.Height_M * row.Length;
+                    wallMass += row.Density_M * row.Height_M * row.Length;
                 }
 
-                slope_lat = WallStructure.ExternalEP.FFaceAngle;
+                faceAngle = WallStructure.ExternalEP.FFaceAngle;
                 foreach (SoilBlock block in WallStructure.SoilBlocks)
                 {
                     if (!(WallStructure.SoilBlocks.Count > 0))
@@ -3669,19 +3653,19 @@ namespace CydaZo
                         // sin(|face| + tilt); a top width of 0 or less makes it a triangle.
                         // Example: BottomWidth 4, Height 6, angle 10 degrees give a top of 4 -
                         // 1.04 = 2.96 and an area of 0.5 x 6.96 x 6 = 20.9.
-                        if (block.BottomWidth - block.Height * Math.Sin(Math.Abs(slope_lat) + WallStructure.Geometry.Tilt) <= 0)
+                        if (block.BottomWidth - block.Height * Math.Sin(Math.Abs(faceAngle) + WallStructure.Geometry.Tilt) <= 0)
                         {
                             tip = 0;
                             @base = block.BottomWidth;
                             area = 0.5 * @base * block.Height;
-                            prod += area * block.Density;
+                            wallMass += area * block.Density;
                         }
                         else
                         {
-                            tip = block.BottomWidth - block.Height * Math.Sin(Math.Abs(slope_lat) + WallStructure.Geometry.Tilt);
+                            tip = block.BottomWidth - block.Height * Math.Sin(Math.Abs(faceAngle) + WallStructure.Geometry.Tilt);
                             @base = block.BottomWidth;
                             area = 0.5 * (tip + @base) * block.Height;
-                            prod += area * block.Density;
+                            wallMass += area * block.Density;
                         }
                     }
                 }
@@ -3689,16 +3673,15 @@ namespace CydaZo
             else
             {
                 // Reinforced walls take the first two vertical results instead of summing rows.
-                prod = WallStructure.ResultData.Vert[0] + WallStructure.ResultData.Vert[1];
+                wallMass = WallStructure.ResultData.Vert[0] + WallStructure.ResultData.Vert[1];
             }
 
-            zi = 0;
+            mass = 0;
             switch (idx)
             {
                 case 1:
                     {
-                        mss = prod;
-                        zi = mss;
+                        mass = wallMass;
                         break;
                     }
 
@@ -3709,7 +3692,7 @@ namespace CydaZo
                             {
                                 // Example with batter 0: H 10 and gamma 120 give 0.5 x 10 x 10 x
                                 // 120 = 6000. Gravity walls get 0.
-                                zi = (0.5 * WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter) * WallStructure.GetMechanicalHt() +
+                                mass = (0.5 * WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter) * WallStructure.GetMechanicalHt() +
                                       (0.5 * WallStructure.GetMechanicalHt() - WallStructure.GetMechanicalHt() * Math.Tan(WallStructure.Geometry.Batter)) * WallStructure.GetMechanicalHt()) *
                                      WallStructure.InternalSoil.Gamma;
 
@@ -3723,22 +3706,20 @@ namespace CydaZo
                         // Level ground has no slope mass.
                         if (WallStructure.Geometry.SlopeAngle == 0)
                         {
-                            zi = 0;
-                            return zi;
+                            mass = 0;
+                            return mass;
                         }
 
                         if (WallStructure.Geometry.SlopeLength > WallStructure.GetMechanicalHt() / 2)
                         {
-                            res = 0.5 * WallStructure.InternalSoil.Gamma * Util.Square(WallStructure.GetMechanicalHt() / 2 - WallStructure.WallRows[1].Length) *
+                            mass = 0.5 * WallStructure.InternalSoil.Gamma * Util.Square(WallStructure.GetMechanicalHt() / 2 - WallStructure.WallRows[1].Length) *
                                             Math.Tan(WallStructure.Geometry.SlopeAngle);
-                            zi = res;
                         }
                         else
                         {
-                            res = 0.5 * WallStructure.ExternalSoil.Gamma * Util.Square(WallStructure.Geometry.SlopeLength) *
+                            mass = 0.5 * WallStructure.ExternalSoil.Gamma * Util.Square(WallStructure.Geometry.SlopeLength) *
                                             Math.Tan(WallStructure.Geometry.SlopeAngle) + WallStructure.Geometry.SlopeLength * Math.Tan(WallStructure.Geometry.SlopeAngle) *
                                             (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.SlopeLength) * WallStructure.ExternalSoil.Gamma;
-                            zi = res;
                         }
 
                         break;
@@ -3748,22 +3729,22 @@ namespace CydaZo
                     {
                         if (WallStructure.Geometry.DeadOffset > WallStructure.GetMechanicalHt() / 2 || WallStructure.Geometry.DeadLoad == 0)
                         {
-                            zi = 0;
+                            mass = 0;
                         }
                         else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadWidth > WallStructure.GetMechanicalHt() / 2)
                         {
-                            zi = WallStructure.Geometry.DeadLoad * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.DeadOffset);
+                            mass = WallStructure.Geometry.DeadLoad * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.DeadOffset);
                         }
                         // should be correct.. but this value not used in seismic mass anywheyway..
                         else if (WallStructure.Geometry.DeadOffset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.DeadWidth < WallStructure.GetMechanicalHt() / 2)
                         {
                             if (WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset) < 0)
                             {
-                                zi = 0;
+                                mass = 0;
                             }
                             else
                             {
-                                zi = WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset);
+                                mass = WallStructure.Geometry.DeadLoad * (WallStructure.Geometry.DeadWidth - WallStructure.Geometry.DeadOffset);
                             }
                         }
 
@@ -3774,11 +3755,11 @@ namespace CydaZo
                     {
                         if (WallStructure.Geometry.Dead2Offset > WallStructure.GetMechanicalHt() / 2 || WallStructure.Geometry.DeadLoad2 == 0)
                         {
-                            zi = 0;
+                            mass = 0;
                         }
                         else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Width > WallStructure.GetMechanicalHt() / 2)
                         {
-                            zi = WallStructure.Geometry.DeadLoad2 * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.Dead2Offset);
+                            mass = WallStructure.Geometry.DeadLoad2 * (WallStructure.GetMechanicalHt() / 2 - WallStructure.Geometry.Dead2Offset);
                         }
                         // should be correct.. but this value not used in seismic mass anywheyway..
                         else if (WallStructure.Geometry.Dead2Offset < WallStructure.GetMechanicalHt() / 2 && WallStructure.Geometry.Dead2Width < WallStructure.GetMechanicalHt() / 2)
@@ -3786,18 +3767,18 @@ namespace CydaZo
 
                             if (WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset) < 0)
                             {
-                                zi = 0;
+                                mass = 0;
                             }
                             else
                             {
-                                zi = WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset);
+                                mass = WallStructure.Geometry.DeadLoad2 * (WallStructure.Geometry.Dead2Width - WallStructure.Geometry.Dead2Offset);
                             }
                         }
 
                         break;
                     }
             }
-            return zi;
+            return mass;
 
         }
 
@@ -3808,15 +3789,15 @@ namespace CydaZo
         /// </summary>
         public virtual double KaeCalc(double kh, double baselen, bool ext)
         {
-            double kv = 0;
+            double inertiaAngle = 0;
 
             if (FZoneInternal)
             {
-                kv = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
+                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhint / (1.0 - WallStructure.Seismic.fKvint));
             }
             else
             {
-                kv = Math.Atan(WallStructure.Seismic.fKhext / (1.0 - WallStructure.Seismic.fKvext));
+                inertiaAngle = Math.Atan(WallStructure.Seismic.fKhext / (1.0 - WallStructure.Seismic.fKvext));
             }
             double slopeAngle = WallStructure.Geometry.SlopeAngle;
             if (FZoneInternal)
@@ -3835,15 +3816,15 @@ namespace CydaZo
             }
             if (!nearSlope)
             {
-                double theta = Util.Square(Math.Cos(FPhi - kv + FFaceAngle));
-                double fAngle = Math.Cos(kv) * Util.Square(Math.Cos(FFaceAngle)) *
-                                Math.Cos(FDelta - FFaceAngle + kv);
-                double d1 = Math.Cos(FDelta - FFaceAngle + kv) * Math.Cos(slopeAngle + FFaceAngle);
+                double theta = Util.Square(Math.Cos(FPhi - inertiaAngle + FFaceAngle));
+                double fAngle = Math.Cos(inertiaAngle) * Util.Square(Math.Cos(FFaceAngle)) *
+                                Math.Cos(FDelta - FFaceAngle + inertiaAngle);
+                double d1 = Math.Cos(FDelta - FFaceAngle + inertiaAngle) * Math.Cos(slopeAngle + FFaceAngle);
                 double d2;
                 // If phi minus the inertia angle minus the slope is not positive, the root term is
                 // dropped (d2 = 0). The denominator then becomes (1 + 0)^2 instead of NaN.
-                d2 = FPhi - kv - slopeAngle > 0
-                    ? Math.Sin(FPhi + FDelta) * Math.Sin(FPhi - kv - slopeAngle)
+                d2 = FPhi - inertiaAngle - slopeAngle > 0
+                    ? Math.Sin(FPhi + FDelta) * Math.Sin(FPhi - inertiaAngle - slopeAngle)
                     : 0;
 
                 double c = theta / (fAngle * Util.Square(1.0 + Math.Sqrt(d2 / d1)));

@@ -149,7 +149,7 @@ namespace CydaZo
          if (ep.WallStructure == null)
             ep.WallStructure = WallStructure;
 
-         double y = WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y;
+         double slopeRise = WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y;
          if (FZoneInternal)
             {
             if (WallStructure.Seismic.SeismicOn)
@@ -196,10 +196,10 @@ namespace CydaZo
          else
             {
             ep.FRho = ep.CalcFailurePlane(WallStructure, WallStructure.Geometry, false);
-            // Angle from the heel to the crest of the slope. Line 225 compares it with FRho: a
+            // Angle from the heel to the crest of the slope. FCase below compares it with FRho: a
             // plane steeper than this exits beyond the slope crest (Broken), otherwise on the
             // slope (Sloping).
-            double b = Util.PIDiv2 + -Math.Atan((FLocalHeight * Math.Tan(FFaceAngle) + WallStructure.Geometry.SlopeLength) / (FLocalHeight + y));
+            double crestAngle = Util.PIDiv2 + -Math.Atan((FLocalHeight * Math.Tan(FFaceAngle) + WallStructure.Geometry.SlopeLength) / (FLocalHeight + slopeRise));
 
             if (!GlobalVar.Gravity)
                {
@@ -212,7 +212,7 @@ namespace CydaZo
                   else
                      {
                      CalcPa(WallStructure);
-                     // Replaces the plane set at line 177 with the one from the true flag.
+                     // Replaces the plane set above with the one from the true flag.
                      ep.FRho = ep.CalcFailurePlane(WallStructure, WallStructure.Geometry, true);
                      }
 
@@ -248,7 +248,7 @@ namespace CydaZo
 
             if (!Routines.Routines.EQ(FSlopeAngle, 0.0))
                {
-               FCase = b > FRho ? "Broken" : "Sloping";
+               FCase = crestAngle > FRho ? "Broken" : "Sloping";
                }
             else
                {
@@ -349,22 +349,6 @@ namespace CydaZo
             }
          }
 
-         #region Points
-
-         //      x-Coordinates for live and dead loads
-
-         double StructLL_X = wallStructure.GeoPts.LLOffset.X;
-         double StructDL_X = wallStructure.GeoPts.DLOffset.X;
-         double StructLL2_X = wallStructure.GeoPts.LL2Offset.X;
-         double StructDL2_X = wallStructure.GeoPts.DL2Offset.X;
-
-         double StructLLWidth_X = wallStructure.GeoPts.LLWidth.X;
-         double StructLL2Width_X = wallStructure.GeoPts.LL2Width.X;
-         double StructDLWidth_X = wallStructure.GeoPts.DLWidth.X;
-         double StructDL2Width_X = wallStructure.GeoPts.DL2Width.X;
-
-         #endregion
-
          if (FZoneInternal)
          {
             if (Routines.Routines.GTE(wallStructure.Geometry.DesignHt, wallStructure.Geometry.Ht))  // wall is at design height
@@ -377,7 +361,6 @@ namespace CydaZo
                GlobalVar.global_lf_p = FindSlopeIntercept(wallStructure, wallStructure.InternalEP.FRho, true).X;
 
                GlobalVar.global_local_Ka = wallStructure.InternalEP.FKa;
-               double ka = wallStructure.InternalEP.FKa;
 
             }
             else
@@ -634,7 +617,7 @@ namespace CydaZo
             }
 
          double dTheta = Util.Radians(1.0);
-         // Vertical back: start at 89°. Rounded to a whole degree at line 609. With phi 30°, the
+         // Vertical back: start at 89°. Rounded to a whole degree below. With phi 30°, the
          // sweep covers 89°…31°, which is 59 wedges against the 200 slots in px.
          double theta = Math.PI - alpha - Util.Radians(1.0);  // Failure angle is measured towards the fill
 
@@ -652,22 +635,12 @@ namespace CydaZo
 
          wallStructure.Geometry.DesignHtExt = backHeight;
 
-         double failAngle = Math.Atan((backHeight + wallStructure.GeoPts.SlopeOff.Y - wallStructure.GeoPts.GradeTop.Y)
-            / (backHeight * Math.Tan(FFaceAngle) + wallStructure.Geometry.SlopeLength));
-
-         if (section.VertInterface)
-            failAngle = Util.Radians(89);
-         if (failAngle > Util.PIDiv2)
-            {
-            failAngle = Util.Radians(89.0);
-            }
-
          int i = 0;
          Pressure[] px = new Pressure[200];
          TrialWedge wdg = null;
 
-         double temp = Math.Round(Util.Degrees(theta), 0);
-         theta = Util.Radians(temp);
+         double startDegrees = Math.Round(Util.Degrees(theta), 0);
+         theta = Util.Radians(startDegrees);
 
          while (theta > FPhi)
             {
@@ -745,21 +718,21 @@ namespace CydaZo
                }
             }
 
-         int n_test = i - 1;
-         double fpa;
+         int lastIndex = i - 1;
+         double maxTotal;
 
-         fpa = 0.0;
+         maxTotal = 0.0;
          FRho = theta;
 
          i = 0;
 
          // Uses >=, so on equal totals the later, flatter plane wins. If nothing is selected, FRho
          // stays at the angle where the sweep stopped.
-         while (i <= n_test)
+         while (i <= lastIndex)
             {
-            if (px[i].total >= fpa)
+            if (px[i].total >= maxTotal)
                {
-               fpa = px[i].total;
+               maxTotal = px[i].total;
                FPa = px[i].pa;
 
                 DepthExternal = FLocalHeight;
