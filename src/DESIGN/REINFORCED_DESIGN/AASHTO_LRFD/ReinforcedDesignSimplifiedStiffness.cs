@@ -24,11 +24,11 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
 
         public override bool TestLayer()
         {
-            double num;
+            double waterPressure;
             while (!Abort)
             {
                 SetVerticalSection();
-                num = 0.0;
+                waterPressure = 0.0;
                 if (ReinforcedDesignLRFD.CheckForWaterAboveBase(WallStructure))
                 {
                     // Water tension applies only to layers below the water level at the back. Its
@@ -40,17 +40,17 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                         {
                             if ((float)WallStructure.GeoPts.W_ElevFront.Y < WallStructure.Reinforcing[Idx].Origin.Y)
                             {
-                                num = (WallStructure.GeoPts.W_ElevBack.Y - WallStructure.Reinforcing[Idx].Origin.Y) * GlobalVar.GammaWater;
+                                waterPressure = (WallStructure.GeoPts.W_ElevBack.Y - WallStructure.Reinforcing[Idx].Origin.Y) * GlobalVar.GammaWater;
                             }
                             else
                             {
-                                num = (WallStructure.GeoPts.W_ElevBack.Y - WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
+                                waterPressure = (WallStructure.GeoPts.W_ElevBack.Y - WallStructure.GeoPts.W_ElevFront.Y) * GlobalVar.GammaWater;
                             }
                         }
                         // Water pressure is turned into a per-layer tension. It is multiplied by
                         // the tributary height VertSection and divided by coverage Rc. Example: 10
                         // kPa × 0.6 m / 1.0 = 6 kN/m.
-                        WallStructure.Reinforcing[Idx].Tmax_Water = num * WallStructure.Reinforcing[Idx].VertSection / WallStructure.Reinforcing[Idx].Rc;
+                        WallStructure.Reinforcing[Idx].Tmax_Water = waterPressure * WallStructure.Reinforcing[Idx].VertSection / WallStructure.Reinforcing[Idx].Rc;
                     }
                     else
                     {
@@ -58,10 +58,10 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     }
                 }
                 // CalcGridPressure rebuilds Tmax and the seismic sums from scratch. The water term
-                // num must therefore be added after this call, not before.
+                // waterPressure must therefore be added after this call, not before.
                 CalcGridPressure(WallStructure.Reinforcing[Idx].VertCenter, WallStructure.Seismic.SeismicOn, WallStructure.Reinforcing[Idx]);
-                WallStructure.Reinforcing[Idx].Tmax += num;
-                WallStructure.Reinforcing[Idx].Srt_po += num;
+                WallStructure.Reinforcing[Idx].Tmax += waterPressure;
+                WallStructure.Reinforcing[Idx].Srt_po += waterPressure;
                 // Base friction only reduces layers at the base, those with Origin.Y below 0.1.
                 // Each reduced tension is clamped at zero so the friction never turns it negative.
                 if (GlobalVar.Preferences.BaseFriction && WallStructure.Reinforcing[Idx].Origin.Y < 0.10000000149011612)
@@ -113,9 +113,9 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 double fKa_S = WallStructure.InternalEP.FKa;
                 WallStructure.Reinforcing[Idx].Ka = WallStructure.InternalEP.FKa;
                 WallStructure.Reinforcing[Idx].Pa = WallStructure.InternalEP.FPa * WallStructure.Reinforcing[Idx].VertSection;
-                double num2 = 0.0;
-                double num3 = 0.0;
-                double num4 = 0.0;
+                double weight = 0.0;
+                double blockWeight = 0.0;
+                double gravelWeight = 0.0;
                 foreach (Row wallBlock in WallStructure.WallBlocks)
                 {
                     // Blocks run from the top down. Summing stops at the first course whose top
@@ -133,25 +133,25 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     {
                         if (wallBlock.DesignedByUnitMass)
                         {
-                            num3 += wallBlock.Concrete_Vol * Routines.Routines.GetBlockBouyantWeight(WallStructure, wallBlock);
-                            num4 += wallBlock.Granular_V * Routines.Routines.GetGravelBouyantWeight(WallStructure, wallBlock);
+                            blockWeight += wallBlock.Concrete_Vol * Routines.Routines.GetBlockBouyantWeight(WallStructure, wallBlock);
+                            gravelWeight += wallBlock.Granular_V * Routines.Routines.GetGravelBouyantWeight(WallStructure, wallBlock);
                         }
                         else
                         {
-                            num3 += (double)wallBlock.Height_M * (double)wallBlock.Length * Routines.Routines.GetBlockBouyantWeight(WallStructure, wallBlock);
+                            blockWeight += (double)wallBlock.Height_M * (double)wallBlock.Length * Routines.Routines.GetBlockBouyantWeight(WallStructure, wallBlock);
                         }
                     }
                     else if (wallBlock.DesignedByUnitMass)
                     {
-                        num3 += wallBlock.Concrete_Vol * (double)wallBlock.Concrete_Density;
-                        num4 += wallBlock.Granular_V * (double)wallBlock.Granular_M;
+                        blockWeight += wallBlock.Concrete_Vol * (double)wallBlock.Concrete_Density;
+                        gravelWeight += wallBlock.Granular_V * (double)wallBlock.Granular_M;
                     }
                     else
                     {
-                        num3 += (double)wallBlock.Height_M * (double)wallBlock.Length * (double)wallBlock.Density_M;
+                        blockWeight += (double)wallBlock.Height_M * (double)wallBlock.Length * (double)wallBlock.Density_M;
                     }
                 }
-                num2 = num3 + num4;
+                weight = blockWeight + gravelWeight;
                 if (WallStructure.Reinforcing[Idx].ConnRec == null)
                 {
                     MessageBox.Show("Grid record not found, terminating layout", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -166,8 +166,8 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 }
                 // The connection strength comes from the weight of the facing above the layer,
                 // then gets the strength factor RfTen[0].
-                WallStructure.Reinforcing[Idx].Conn = GetConnection(num2);
-                WallStructure.Reinforcing[Idx].Normal = num2;
+                WallStructure.Reinforcing[Idx].Conn = GetConnection(weight);
+                WallStructure.Reinforcing[Idx].Normal = weight;
                 WallStructure.Reinforcing[Idx].Conn *= WallStructure.Factors.RfTen[0];
                 // Long-term design strength divided by all reduction factors. Example: Tult 50
                 // over 1.6 × 1.1 × 1.05 = 1.848 gives about 27.06.
@@ -320,119 +320,119 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
 
         public override double CalcGridPressure(double height, bool seismic)
         {
-            double num5 = default(double);
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
-            double num6 = 0.0;
-            double num7 = 0.0;
+            double hScale = default(double);
+            double kaLoad = 0.0;
+            double kaLoad2 = 0.0;
+            double kaLowLoad = 0.0;
+            double kaSlope = 0.0;
+            double uniformLoad = 0.0;
+            double kaUniform = 0.0;
             // Reactions are computed with the original height, before GetDepth turns it into a
             // depth.
             CalcReactions(height, WallStructure.ResultData.FreinLength);
             height = GetDepth(height);
             double deadLoad = WallStructure.Geometry.DeadLoad;
-            num4 = 0.0;
+            kaSlope = 0.0;
             double liveLoad = WallStructure.Geometry.LiveLoad;
             double liveLoad2 = WallStructure.Geometry.LiveLoad2;
-            num6 = WallStructure.Geometry.UniformLoad;
-            // val is the horizontal distance from the face to the failure plane at this depth. It
+            uniformLoad = WallStructure.Geometry.UniformLoad;
+            // wedgeWidth is the horizontal distance from the face to the failure plane at this depth. It
             // adds tan(π/2 − ρ)·depth, the block depth and the batter offset of the section.
             // Example: ρ 60°, depth 2, block 0.3 give 2·0.577 + 0.3 ≈ 1.45.
-            double val = Math.Tan(1.5707963267948966 - WallStructure.InternalEP.FRho) * height + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
+            double wedgeWidth = Math.Tan(1.5707963267948966 - WallStructure.InternalEP.FRho) * height + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
             // This is the active earth pressure at depth: depth × γ × Ka.
-            double num8 = height * (double)WallStructure.InternalSoil.Gamma * WallStructure.InternalEP.FKa;
+            double soilPressure = height * (double)WallStructure.InternalSoil.Gamma * WallStructure.InternalEP.FKa;
             if (WallStructure.Geometry.SlopeAngle == 0.0)
             {
-                // A strip load counts only for the part that falls inside the wedge width val. Its
-                // intensity is spread over val and multiplied by Ka. Example: 10 kPa, strip from
-                // 0.5 to 1.0 and val 2 give 10·(1.0−0.5)/2·Ka = 2.5·Ka.
-                num5 = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                // A strip load counts only for the part that falls inside wedgeWidth. Its
+                // intensity is spread over wedgeWidth and multiplied by Ka. Example: 10 kPa, strip from
+                // 0.5 to 1.0 and wedgeWidth 2 give 10·(1.0−0.5)/2·Ka = 2.5·Ka.
+                hScale = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.LLOffset.X < val)
+                if (WallStructure.GeoPts.LLOffset.X < wedgeWidth)
                 {
-                    num = ((!(WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > val)) ? (liveLoad * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - num5) / val * WallStructure.InternalEP.FKa) : (liveLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaLoad = ((!(WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > wedgeWidth)) ? (liveLoad * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (liveLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.LL2Offset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.LL2Offset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.LL2Offset.X < val)
+                if (WallStructure.GeoPts.LL2Offset.X < wedgeWidth)
                 {
-                    num2 = ((!(WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width > val)) ? (liveLoad2 * (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width - num5) / val * WallStructure.InternalEP.FKa) : (liveLoad2 * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaLoad2 = ((!(WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width > wedgeWidth)) ? (liveLoad2 * (WallStructure.GeoPts.LL2Offset.X + WallStructure.Geometry.LiveLoad2Width - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (liveLoad2 * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.DLOffset.X < val)
+                if (WallStructure.GeoPts.DLOffset.X < wedgeWidth)
                 {
-                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaLowLoad = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > wedgeWidth)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (deadLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.UniformOffset.X < val)
+                if (WallStructure.GeoPts.UniformOffset.X < wedgeWidth)
                 {
-                    num7 = ((!(WallStructure.GeoPts.UniformWidth.X > val)) ? (num6 * (val - num5) / val * WallStructure.InternalEP.FKa) : (num6 * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaUniform = ((!(WallStructure.GeoPts.UniformWidth.X > wedgeWidth)) ? (uniformLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (uniformLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
             }
             else
             {
-                num5 = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.LLOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.LLOffset.X < val)
+                if (WallStructure.GeoPts.LLOffset.X < wedgeWidth)
                 {
-                    num = ((!(WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > val)) ? (liveLoad * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - num5) / val * WallStructure.InternalEP.FKa) : (liveLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaLoad = ((!(WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth > wedgeWidth)) ? (liveLoad * (WallStructure.GeoPts.LLOffset.X + WallStructure.Geometry.LiveWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (liveLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.DLOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.DLOffset.X < val)
+                if (WallStructure.GeoPts.DLOffset.X < wedgeWidth)
                 {
-                    num3 = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > val)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - num5) / val * WallStructure.InternalEP.FKa) : (deadLoad * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaLowLoad = ((!(WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth > wedgeWidth)) ? (deadLoad * (WallStructure.GeoPts.DLOffset.X + WallStructure.Geometry.DeadWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (deadLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
-                num5 = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
-                if (num5 <= 0.0)
+                hScale = WallStructure.GeoPts.UniformOffset.X - WallStructure.GeoPts.GradeTop.X;
+                if (hScale <= 0.0)
                 {
-                    num5 = 0.0;
+                    hScale = 0.0;
                 }
-                if (WallStructure.GeoPts.UniformOffset.X < val)
+                if (WallStructure.GeoPts.UniformOffset.X < wedgeWidth)
                 {
-                    num7 = ((!(WallStructure.GeoPts.UniformWidth.X > val)) ? (num6 * (val - num5) / val * WallStructure.InternalEP.FKa) : (num6 * (val - num5) / val * WallStructure.InternalEP.FKa));
+                    kaUniform = ((!(WallStructure.GeoPts.UniformWidth.X > wedgeWidth)) ? (uniformLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa) : (uniformLoad * (wedgeWidth - hScale) / wedgeWidth * WallStructure.InternalEP.FKa));
                 }
                 // The slope surcharge is taken over 0.7·Ht, plus the bottom block length when
                 // O7HDepth is set. The wedge of soil above grade within that width is averaged
                 // over the width and times γ·Ka.
-                double val2 = (GlobalVar.Preferences.O7HDepth ? (0.7 * WallStructure.Geometry.Ht + WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1].Length) : (0.7 * WallStructure.Geometry.Ht));
-                num4 = ((!((double)WallStructure.Geometry.SlopeLength + WallStructure.GeoPts.SlopeToe.X < val2)) ? (0.5 * ((val2 - (double)WallStructure.GeoPts.SlopeToe.X) * Math.Tan(WallStructure.Geometry.SlopeAngle)) * (double)WallStructure.ExternalSoil.Gamma * WallStructure.InternalEP.FKa) : ((0.5 * WallStructure.Geometry.SlopeLength * Math.Tan(WallStructure.Geometry.SlopeAngle) * WallStructure.Geometry.SlopeLength + (WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y) * (val2 - Util.ft_mt(1.0) - WallStructure.Geometry.SlopeLength)) / (val2 - (double)WallStructure.GeoPts.SlopeToe.X) * (double)WallStructure.ExternalSoil.Gamma * WallStructure.InternalEP.FKa));
+                double slopeWidth = (GlobalVar.Preferences.O7HDepth ? (0.7 * WallStructure.Geometry.Ht + WallStructure.WallBlocks[WallStructure.WallBlocks.Count - 1].Length) : (0.7 * WallStructure.Geometry.Ht));
+                kaSlope = ((!((double)WallStructure.Geometry.SlopeLength + WallStructure.GeoPts.SlopeToe.X < slopeWidth)) ? (0.5 * ((slopeWidth - (double)WallStructure.GeoPts.SlopeToe.X) * Math.Tan(WallStructure.Geometry.SlopeAngle)) * (double)WallStructure.ExternalSoil.Gamma * WallStructure.InternalEP.FKa) : ((0.5 * WallStructure.Geometry.SlopeLength * Math.Tan(WallStructure.Geometry.SlopeAngle) * WallStructure.Geometry.SlopeLength + (WallStructure.GeoPts.SlopeOff.Y - WallStructure.GeoPts.GradeTop.Y) * (slopeWidth - Util.ft_mt(1.0) - WallStructure.Geometry.SlopeLength)) / (slopeWidth - (double)WallStructure.GeoPts.SlopeToe.X) * (double)WallStructure.ExternalSoil.Gamma * WallStructure.InternalEP.FKa));
             }
-            double num9 = 0.0;
+            double pressure = 0.0;
             double result;
             // Each pressure gets its own load factor. Index 0 is the static case and index 2 the
             // seismic case. With NhiDesign set, live loads use the vertical-earth factor instead
             // of the live-load factor.
             if (!seismic)
             {
-                num9 = ((!GlobalVar.Preferences.NhiDesign) ? (num8 * WallStructure.Factors.GdEv[0] + num * WallStructure.Factors.GdLl[0] + num2 * WallStructure.Factors.GdLl[0] + num3 * WallStructure.Factors.GdEs[0] + num4 * WallStructure.Factors.GdEv[0] + num7 * WallStructure.Factors.GdEv[0]) : (num8 * WallStructure.Factors.GdEv[0] + num * WallStructure.Factors.GdEv[0] + num2 * WallStructure.Factors.GdEv[0] + num3 * WallStructure.Factors.GdEs[0] + num4 * WallStructure.Factors.GdEv[0] + num7 * WallStructure.Factors.GdEv[0]));
-                result = num9;
+                pressure = ((!GlobalVar.Preferences.NhiDesign) ? (soilPressure * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdLl[0] + kaLoad2 * WallStructure.Factors.GdLl[0] + kaLowLoad * WallStructure.Factors.GdEs[0] + kaSlope * WallStructure.Factors.GdEv[0] + kaUniform * WallStructure.Factors.GdEv[0]) : (soilPressure * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdEv[0] + kaLoad2 * WallStructure.Factors.GdEv[0] + kaLowLoad * WallStructure.Factors.GdEs[0] + kaSlope * WallStructure.Factors.GdEv[0] + kaUniform * WallStructure.Factors.GdEv[0]));
+                result = pressure;
             }
             else
             {
-                num9 = ((!GlobalVar.Preferences.NhiDesign) ? (num8 * WallStructure.Factors.GdEv[2] + num * WallStructure.Factors.GdLl[2] + num2 * WallStructure.Factors.GdLl[2] + num3 * WallStructure.Factors.GdEs[2] + num4 * WallStructure.Factors.GdEv[2] + num7 * WallStructure.Factors.GdEv[2]) : (num8 * WallStructure.Factors.GdEv[2] + num * WallStructure.Factors.GdEv[2] + num2 * WallStructure.Factors.GdEv[2] + num3 * WallStructure.Factors.GdEs[2] + num4 * WallStructure.Factors.GdEv[2] + num7 * WallStructure.Factors.GdEv[2]));
-                result = num9;
+                pressure = ((!GlobalVar.Preferences.NhiDesign) ? (soilPressure * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdLl[2] + kaLoad2 * WallStructure.Factors.GdLl[2] + kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] + kaUniform * WallStructure.Factors.GdEv[2]) : (soilPressure * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdEv[2] + kaLoad2 * WallStructure.Factors.GdEv[2] + kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] + kaUniform * WallStructure.Factors.GdEv[2]));
+                result = pressure;
             }
             return result;
         }
@@ -496,19 +496,19 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         {
             base.CalcSeismicTension();
             // The internal inertia force is Khint times the active wedge weight.
-            double num = WallStructure.Seismic.fKhint * Routines.Routines.ActiveWedge(WallStructure);
+            double inertia = WallStructure.Seismic.fKhint * Routines.Routines.ActiveWedge(WallStructure);
             for (int i = 0; i < WallStructure.Reinforcing.Count; i++)
             {
                 Section.WallStructure.Reinforcing[i].SConn = (double)Section.WallStructure.Reinforcing[i].Conn * Section.WallStructure.Factors.RfTen[1];
                 // The dynamic force is split evenly over all layers, then factored. Example: 30
                 // total over 5 layers × 1.0 gives 6 per layer.
-                WallStructure.Reinforcing[i].Tmd = (num + WallStructure.InternalEP.FPif + WallStructure.InternalEP.FPidl) / (double)WallStructure.Reinforcing.Count * WallStructure.Factors.GdEv[2];
+                WallStructure.Reinforcing[i].Tmd = (inertia + WallStructure.InternalEP.FPif + WallStructure.InternalEP.FPidl) / (double)WallStructure.Reinforcing.Count * WallStructure.Factors.GdEv[2];
                 Section.WallStructure.Reinforcing[i].Srt_tn = Section.WallStructure.Reinforcing[i].Tmd * Section.WallStructure.Reinforcing[i].RF_d * Section.WallStructure.Reinforcing[i].RF_id;
                 Section.WallStructure.Reinforcing[i].Srt_po = Section.WallStructure.Reinforcing[i].Tmd * Section.WallStructure.Reinforcing[i].RF_d * Section.WallStructure.Reinforcing[i].RF_id;
-                double num2 = Section.WallStructure.Reinforcing[i].SConn * Section.WallStructure.Reinforcing[i].RF_d / Section.WallStructure.Reinforcing[i].Tult_M * Section.WallStructure.Factors.RfTen[1];
-                double num3 = num2 * Section.WallStructure.Reinforcing[i].ConnRec.ConnCreep;
-                double num4 = num3 * Section.WallStructure.Reinforcing[i].ConnRec.TLot;
-                Section.WallStructure.Reinforcing[i].Srt_cn = Section.WallStructure.Reinforcing[i].Tmd * Section.WallStructure.Reinforcing[i].VertSection * Section.WallStructure.Reinforcing[i].RF_d / (Section.WallStructure.Reinforcing[i].Rc * num4 * WallStructure.Factors.RfTen[2]);
+                double connRatio = Section.WallStructure.Reinforcing[i].SConn * Section.WallStructure.Reinforcing[i].RF_d / Section.WallStructure.Reinforcing[i].Tult_M * Section.WallStructure.Factors.RfTen[1];
+                double creepConnRatio = connRatio * Section.WallStructure.Reinforcing[i].ConnRec.ConnCreep;
+                double lotConnRatio = creepConnRatio * Section.WallStructure.Reinforcing[i].ConnRec.TLot;
+                Section.WallStructure.Reinforcing[i].Srt_cn = Section.WallStructure.Reinforcing[i].Tmd * Section.WallStructure.Reinforcing[i].VertSection * Section.WallStructure.Reinforcing[i].RF_d / (Section.WallStructure.Reinforcing[i].Rc * lotConnRatio * WallStructure.Factors.RfTen[2]);
                 if (Section.FrictionalConnection)
                 {
                     // A frictional connection divides its tension by 0.8, which raises the demand
@@ -572,79 +572,79 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     }
                 }
             }
-            double num = Routines.Routines.GetBlockDepth();
-            double num2 = Routines.Routines.GetBlockHeight();
+            double blockDepth = Routines.Routines.GetBlockDepth();
+            double blockHeight = Routines.Routines.GetBlockHeight();
             // Maximum spacing is always a whole number of courses. Without an override it is twice
             // the block depth, capped at the ft_mt(8/3) limit. Example: depth 0.3 and course 0.2
             // give 3 courses, or 0.6.
             if (WallStructureStiffness.Geometry.OverrideSpacing)
             {
-                WMaxSpacing = Math.Round(WallStructureStiffness.Geometry.MaxGridSpacing / num2, 0) * num2;
+                WMaxSpacing = Math.Round(WallStructureStiffness.Geometry.MaxGridSpacing / blockHeight, 0) * blockHeight;
             }
             else
             {
-                if (2.0 * num > Util.ft_mt(8.0 / 3.0))
+                if (2.0 * blockDepth > Util.ft_mt(8.0 / 3.0))
                 {
-                    int num3 = (int)Math.Round(Util.ft_mt(8.0 / 3.0) / num2, 0);
-                    WMaxSpacing = ((float)num3 * num2);
+                    int courses = (int)Math.Round(Util.ft_mt(8.0 / 3.0) / blockHeight, 0);
+                    WMaxSpacing = ((float)courses * blockHeight);
                     if (WMaxSpacing > Util.ft_mt(8.0 / 3.0))
                     {
-                        WMaxSpacing = ((float)(num3 - 1) * num2);
+                        WMaxSpacing = ((float)(courses - 1) * blockHeight);
                     }
                 }
                 else
                 {
-                    int num3 = (int)Math.Round(2.0 * num / num2, 0);
-                    WMaxSpacing = ((float)num3 * num2);
+                    int courses = (int)Math.Round(2.0 * blockDepth / blockHeight, 0);
+                    WMaxSpacing = ((float)courses * blockHeight);
                 }
                 // The user maximum also caps the spacing, rounded down to whole courses and never
                 // less than one course.
                 if ((double)WMaxSpacing > WallStructureStiffness.Geometry.MaxGridSpacing)
                 {
-                    int num4 = (int)Math.Round(WallStructureStiffness.Geometry.MaxGridSpacing / num2, 0);
-                    WMaxSpacing = ((float)num4 * num2);
-                    if (Math.Round(WMaxSpacing, 2) > WallStructureStiffness.Geometry.MaxGridSpacing && num4 > 1)
+                    int courses = (int)Math.Round(WallStructureStiffness.Geometry.MaxGridSpacing / blockHeight, 0);
+                    WMaxSpacing = ((float)courses * blockHeight);
+                    if (Math.Round(WMaxSpacing, 2) > WallStructureStiffness.Geometry.MaxGridSpacing && courses > 1)
                     {
-                        WMaxSpacing = ((float)(num4 - 1) * num2);
+                        WMaxSpacing = ((float)(courses - 1) * blockHeight);
                     }
-                    if (WMaxSpacing < num2)
+                    if (WMaxSpacing < blockHeight)
                     {
-                        WMaxSpacing = num2;
+                        WMaxSpacing = blockHeight;
                     }
                 }
                 // For this one vendor, spacing is fixed at four courses when MaxGridSpacing allows
                 // it.
-                if (GlobalVar.BlockVendor.CompanyName == "Envirolok" && 4.0 * num2 < WallStructureStiffness.Geometry.MaxGridSpacing)
+                if (GlobalVar.BlockVendor.CompanyName == "Envirolok" && 4.0 * blockHeight < WallStructureStiffness.Geometry.MaxGridSpacing)
                 {
-                    WMaxSpacing = 4f * num2;
+                    WMaxSpacing = 4f * blockHeight;
                 }
             }
             CalcInitialize(SectionStiffness, WallStructureStiffness);
             // The last catalog grid of each type becomes the template, with the wall's coverage
             // Rc.
-            foreach (Reinforcing gridsAvailable in GlobalVar.GridsAvailable)
+            foreach (Reinforcing grid in GlobalVar.GridsAvailable)
             {
-                switch (gridsAvailable.Reintype)
+                switch (grid.Reintype)
                 {
                     case TReinTypes.rfprimary:
-                        PrimGrid = new Reinforcing(gridsAvailable);
+                        PrimGrid = new Reinforcing(grid);
                         PrimGrid.Rc = WallStructureStiffness.Geometry.Rc;
-                        Section.PrimaryGrid = gridsAvailable.Name;
+                        Section.PrimaryGrid = grid.Name;
                         break;
                     case TReinTypes.rfsecondary:
-                        SecGrid = new Reinforcing(gridsAvailable);
+                        SecGrid = new Reinforcing(grid);
                         SecGrid.Rc = WallStructureStiffness.Geometry.Rc;
-                        Section.SecondaryGrid = gridsAvailable.Name;
+                        Section.SecondaryGrid = grid.Name;
                         break;
                     case TReinTypes.rfthird:
-                        ThirdGrid = new Reinforcing(gridsAvailable);
+                        ThirdGrid = new Reinforcing(grid);
                         ThirdGrid.Rc = WallStructureStiffness.Geometry.Rc;
-                        Section.ThirdGrid = gridsAvailable.Name;
+                        Section.ThirdGrid = grid.Name;
                         break;
                 }
-                if (gridsAvailable.Intermediate)
+                if (grid.Intermediate)
                 {
-                    IntermGrid = new Reinforcing(gridsAvailable);
+                    IntermGrid = new Reinforcing(grid);
                     IntermGrid.Rc = WallStructureStiffness.Geometry.Rc;
                 }
             }
@@ -704,11 +704,11 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 WallStructureStiffness.Seismic.SeismicOn = seismicOn;
                 SetSlidingLength();
                 // No layer may end up shorter than the governing length.
-                foreach (Reinforcing item in WallStructureStiffness.Reinforcing)
+                foreach (Reinforcing layer in WallStructureStiffness.Reinforcing)
                 {
-                    if (item.Lngth < WallStructureStiffness.ResultData.FreinLength)
+                    if (layer.Lngth < WallStructureStiffness.ResultData.FreinLength)
                     {
-                        item.Lngth = WallStructureStiffness.ResultData.FreinLength;
+                        layer.Lngth = WallStructureStiffness.ResultData.FreinLength;
                     }
                 }
             }
@@ -723,11 +723,11 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 if (WallStructureStiffness.Reinforcing.Count > 0 && WallStructureStiffness.Reinforcing[0].Lngth == 0.0)
                 {
                     MessageBox.Show("Reinforcing lengths zero, defaulting to minLength");
-                    double num5 = 0.0;
-                    foreach (Reinforcing item2 in WallStructureStiffness.Reinforcing)
+                    double minLength = 0.0;
+                    foreach (Reinforcing layer in WallStructureStiffness.Reinforcing)
                     {
-                        num5 = ((!GlobalVar.Preferences.O7HDepth) ? (WallStructureStiffness.Geometry.MinLh * WallStructureStiffness.Geometry.Ht) : Math.Round(WallStructureStiffness.Geometry.MinLh * WallStructureStiffness.Geometry.Ht + WallStructureStiffness.WallBlocks[WallStructureStiffness.WallBlocks.Count - 1].Length, 1));
-                        item2.Lngth = num5;
+                        minLength = ((!GlobalVar.Preferences.O7HDepth) ? (WallStructureStiffness.Geometry.MinLh * WallStructureStiffness.Geometry.Ht) : Math.Round(WallStructureStiffness.Geometry.MinLh * WallStructureStiffness.Geometry.Ht + WallStructureStiffness.WallBlocks[WallStructureStiffness.WallBlocks.Count - 1].Length, 1));
+                        layer.Lngth = minLength;
                     }
                 }
                 if (WallStructureStiffness.Reinforcing.Count == 0)
@@ -768,11 +768,11 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 CalcOverturning();
                 if (WallStructureStiffness.Seismic.SeismicOn)
                 {
-                    bool seismicOn2 = WallStructureStiffness.Seismic.SeismicOn;
+                    bool seismicOn = WallStructureStiffness.Seismic.SeismicOn;
                     WallStructureStiffness.Seismic.SeismicOn = false;
                     CalcReactions(0.0, WallStructureStiffness.ResultData.FreinLength);
                     CalcPullout(WallStructureStiffness);
-                    WallStructureStiffness.Seismic.SeismicOn = seismicOn2;
+                    WallStructureStiffness.Seismic.SeismicOn = seismicOn;
                 }
                 CalcPullout(WallStructureStiffness);
                 CalcEccentricity();
@@ -783,10 +783,10 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
             // The final reactions are always static. Seismic is suspended and then restored.
             if (WallStructureStiffness.Seismic.SeismicOn)
             {
-                bool seismicOn3 = WallStructureStiffness.Seismic.SeismicOn;
+                bool seismicOn = WallStructureStiffness.Seismic.SeismicOn;
                 WallStructureStiffness.Seismic.SeismicOn = false;
                 CalcReactions(0.0, WallStructureStiffness.ResultData.FreinLength);
-                WallStructureStiffness.Seismic.SeismicOn = seismicOn3;
+                WallStructureStiffness.Seismic.SeismicOn = seismicOn;
             }
             else
             {
@@ -817,12 +817,12 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         {
             foreach (Reinforcing reinforcing in reinforcings)
             {
-                double num = (double)WallStructureStiffness.Geometry.Ht - (double)reinforcing.Origin.Y;
-                if (num < SectionStiffness.zb)
+                double depth = (double)WallStructureStiffness.Geometry.Ht - (double)reinforcing.Origin.Y;
+                if (depth < SectionStiffness.zb)
                 {
                     // Above depth zb, the distribution grows linearly from Dtmax0 to 1. At and
                     // below zb it is 1. Example: Dtmax0 0.5, zb 4 and depth 2 give 0.75.
-                    reinforcing.Dtmax = SectionStiffness.Dtmax0 + num / SectionStiffness.zb * (1.0 - SectionStiffness.Dtmax0);
+                    reinforcing.Dtmax = SectionStiffness.Dtmax0 + depth / SectionStiffness.zb * (1.0 - SectionStiffness.Dtmax0);
                 }
                 else
                 {
@@ -840,20 +840,20 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
 
         private double GetReinforcingSv(int i)
         {
-            double num = 0.0;
+            double spacing = 0.0;
             // Tributary height: the top layer runs from Ht to midway to the next layer. Middle
             // layers span half the gap between their neighbours, and the bottom layer takes half
             // the height of the layer above; a lone layer takes Ht. Example: Ht 5 and layers at
             // 4, 2, 0.5 give 2, 1.75 and 1.
-            num = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y / 2.0)) : (((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y - (double)WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
-            return num;
+            spacing = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y / 2.0)) : (((double)WallStructureStiffness.Reinforcing[i - 1].Origin.Y - (double)WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
+            return spacing;
         }
 
         private void GetTmax(List<Reinforcing> reinforcings)
         {
             for (int i = 0; i < reinforcings.Count; i++)
             {
-                double num = (double)WallStructureStiffness.Geometry.Ht - (double)reinforcings[i].Origin.Y;
+                double depth = (double)WallStructureStiffness.Geometry.Ht - (double)reinforcings[i].Origin.Y;
                 // Tmax = Sv·(γ·Ht·Dtmax + surcharge term)·Kavh times all the Φ factors. It uses
                 // infill γ and the PHIlocal value for that layer.
                 reinforcings[i].Tmax = (double)reinforcings[i].Sv * ((double)WallStructureStiffness.InFillSoil.Gamma * (double)WallStructureStiffness.Geometry.Ht * reinforcings[i].Dtmax + SectionStiffness.Href / (double)WallStructureStiffness.Geometry.Ht * (double)WallStructureStiffness.SurchargeSoil.Gamma * 2.0) * SectionStiffness.Kavh * SectionStiffness.PHIfb * SectionStiffness.PHIg * SectionStiffness.PHIfs * SectionStiffness.PHIlocal[i] * SectionStiffness.PHIc;
@@ -871,14 +871,14 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         private List<double> GetSLocal()
         {
             List<double> list = new List<double>();
-            double num = default(double);
+            double stiffness = default(double);
             for (int i = 0; i < WallStructureStiffness.Reinforcing.Count; i++)
             {
-                double num2 = 0.0;
-                num2 = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y + WallStructureStiffness.Reinforcing[i].Origin.Y) / 2.0)) : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y - WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
+                double spacing = 0.0;
+                spacing = ((i != 0 || WallStructureStiffness.Reinforcing.Count <= 1) ? ((i >= WallStructureStiffness.Reinforcing.Count - 1) ? ((i == 0) ? (double)WallStructureStiffness.Geometry.Ht : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y + WallStructureStiffness.Reinforcing[i].Origin.Y) / 2.0)) : ((double)(WallStructureStiffness.Reinforcing[i - 1].Origin.Y - WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0)) : ((double)WallStructureStiffness.Geometry.Ht - (double)(WallStructureStiffness.Reinforcing[i].Origin.Y + WallStructureStiffness.Reinforcing[i + 1].Origin.Y) / 2.0));
                 // Local stiffness is the 2% strain stiffness of the layer over its spacing.
-                num = WallStructureStiffness.Reinforcing[i].TStrain_2prcnt / num2;
-                list.Add(num);
+                stiffness = WallStructureStiffness.Reinforcing[i].TStrain_2prcnt / spacing;
+                list.Add(stiffness);
             }
             return list;
         }
@@ -886,18 +886,18 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         private List<double> GetPHILocal()
         {
             List<double> list = new List<double>();
-            double num = 0.0;
-            foreach (double item2 in SectionStiffness.Slocal)
+            double sum = 0.0;
+            foreach (double slocal in SectionStiffness.Slocal)
             {
-                num += item2;
+                sum += slocal;
             }
-            double num2;
+            double mean;
             // Each layer's factor is (Slocal/mean Slocal)^a. Example: 2 and 4 around a mean of 3
             // give ratios 0.667 and 1.333.
-            num2 = num / (double)SectionStiffness.Slocal.Count;
+            mean = sum / (double)SectionStiffness.Slocal.Count;
             for (int i = 0; i < SectionStiffness.Slocal.Count; i++)
             {
-                list.Add(Math.Pow(SectionStiffness.Slocal[i] / num2, SectionStiffness.a));
+                list.Add(Math.Pow(SectionStiffness.Slocal[i] / mean, SectionStiffness.a));
             }
             return list;
         }
@@ -918,42 +918,42 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
 
         private double GetSglobal()
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            foreach (Reinforcing item in WallStructureStiffness.Reinforcing)
+            double stiffness = 0.0;
+            double sum = 0.0;
+            foreach (Reinforcing layer in WallStructureStiffness.Reinforcing)
             {
-                num2 += item.TStrain_2prcnt;
+                sum += layer.TStrain_2prcnt;
             }
             // Global stiffness is the summed 2% strain stiffness over the wall height, divided by
             // 1000.
-            num = num2 / (double)WallStructureStiffness.Geometry.Ht / 1000.0;
-            return num;
+            stiffness = sum / (double)WallStructureStiffness.Geometry.Ht / 1000.0;
+            return stiffness;
         }
 
         private double GetFacingStiffnessParameter()
         {
             double result = 0.0;
-            double num = 0.0;
+            double modulusSum = 0.0;
             foreach (Row wallBlock in WallStructureStiffness.WallBlocks)
             {
-                num += wallBlock.blocks[0].Modulus;
+                modulusSum += wallBlock.blocks[0].Modulus;
             }
-            double value = num / (double)WallStructureStiffness.WallBlocks.Count;
+            double meanModulus = modulusSum / (double)WallStructureStiffness.WallBlocks.Count;
             // The block depth is taken from WallBlocks[1], so at least two rows are needed. The
             // modulus is averaged over all rows.
-            return 1.5 * Math.Pow(WallStructureStiffness.Geometry.Ht, 3.0) * SectionStiffness.Pa / (value * Math.Pow(WallStructureStiffness.WallBlocks[1].Depth_M, 3.0) * (SectionStiffness.Href / (double)WallStructureStiffness.Geometry.Ht));
+            return 1.5 * Math.Pow(WallStructureStiffness.Geometry.Ht, 3.0) * SectionStiffness.Pa / (meanModulus * Math.Pow(WallStructureStiffness.WallBlocks[1].Depth_M, 3.0) * (SectionStiffness.Href / (double)WallStructureStiffness.Geometry.Ht));
         }
 
         public override void Layout(TCalcMode calc)
         {
             if (calc == TCalcMode.cmNewCalc)
             {
-                double num = 0.0;
+                double blockHeight = 0.0;
                 // This is the course height. With more than one block type, index 0 is used only
                 // when its type code starts with "C"; otherwise index 1 is used.
-                num = ((GlobalVar.BlocksAvailable.Count != 1) ? ((!(GlobalVar.BlocksAvailable[0].Blktype.Substring(0, 1) != "C")) ? ((double)GlobalVar.BlocksAvailable[1].Height_M) : ((double)GlobalVar.BlocksAvailable[0].Height_M)) : ((double)GlobalVar.BlocksAvailable[0].Height_M));
-                bool flag = false;
-                int num2;
+                blockHeight = ((GlobalVar.BlocksAvailable.Count != 1) ? ((!(GlobalVar.BlocksAvailable[0].Blktype.Substring(0, 1) != "C")) ? ((double)GlobalVar.BlocksAvailable[1].Height_M) : ((double)GlobalVar.BlocksAvailable[0].Height_M)) : ((double)GlobalVar.BlocksAvailable[0].Height_M));
+                bool mayCapTop = false;
+                int rowCount;
                 if (GlobalVar.BlockVendor.CompanyName == "Ultrablock" || GlobalVar.BlockVendor.CompanyName == "TerraBlock")
                 {
                     if (GlobalVar.CapBlocks.Count > 0)
@@ -961,59 +961,59 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                         // Convert.ToInt32 rounds half to even. Example: Ht 3.0, cap 0.1 and course
                         // 0.2 give 2.9/0.2 = 14.5, which becomes 14 courses. That leaves 3.0 −
                         // (2.8 + 0.1) = 0.1, which is then compared with CapOffset.
-                        num2 = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.CapBlocks[0].Height_M) / num);
+                        rowCount = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.CapBlocks[0].Height_M) / blockHeight);
                         // For these two vendors, a leftover above CapOffset clears the top-row
                         // flag. A leftover within CapOffset sets it, so the top row may use a cap
                         // block.
-                        if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (num * (double)num2 + (double)GlobalVar.CapBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
+                        if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (blockHeight * (double)rowCount + (double)GlobalVar.CapBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
                         {
-                            flag = false;
+                            mayCapTop = false;
                         }
                         else
                         {
-                            flag = true;
+                            mayCapTop = true;
                         }
                     }
                     else
                     {
-                        num2 = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.FaceBlocks[0].Height_M) / num);
+                        rowCount = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.FaceBlocks[0].Height_M) / blockHeight);
                         // With no cap block, a leftover above CapOffset adds one more face course
                         // and marks the top row as special.
-                        if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (num * (double)num2 + (double)GlobalVar.FaceBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
+                        if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (blockHeight * (double)rowCount + (double)GlobalVar.FaceBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
                         {
-                            num2++;
-                            flag = true;
+                            rowCount++;
+                            mayCapTop = true;
                         }
                     }
                 }
                 else if (GlobalVar.CapBlocks.Count > 0)
                 {
-                    num2 = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.CapBlocks[0].Height_M) / num);
-                    if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (num * (double)num2 + (double)GlobalVar.CapBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
+                    rowCount = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (double)GlobalVar.CapBlocks[0].Height_M) / blockHeight);
+                    if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (blockHeight * (double)rowCount + (double)GlobalVar.CapBlocks[0].Height_M) > (double)WallStructureStiffness.Geometry.CapOffset)
                     {
-                        num2++;
+                        rowCount++;
                     }
                 }
                 else
                 {
-                    num2 = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - num) / num);
-                    if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (num * (double)num2 + num) > (double)WallStructureStiffness.Geometry.CapOffset)
+                    rowCount = Convert.ToInt32(((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - blockHeight) / blockHeight);
+                    if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (blockHeight * (double)rowCount + blockHeight) > (double)WallStructureStiffness.Geometry.CapOffset)
                     {
-                        num2++;
+                        rowCount++;
                     }
                 }
-                double num3 = (float)(num2 * num);
+                double rowY = (float)(rowCount * blockHeight);
                 Row row = new Row();
                 row.Blocks = new List<BlockRec>();
                 if (GlobalVar.BlockVendor.CompanyName == "Ultrablock" || GlobalVar.BlockVendor.CompanyName == "TerraBlock")
                 {
-                    if (flag)
+                    if (mayCapTop)
                     {
                         if (GlobalVar.CapBlocks.Count > 0)
                         {
                             // A cap block is placed only when the leftover height is less than
                             // half a face-block height. Otherwise a full face block tops the wall.
-                            if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (num * (double)num2 + (double)GlobalVar.CapBlocks[0].Height_M) < (double)GlobalVar.FaceBlocks[0].Height_M / 2.0)
+                            if ((double)SectionStiffness.WallStructureStiffness.Geometry.Ht - (blockHeight * (double)rowCount + (double)GlobalVar.CapBlocks[0].Height_M) < (double)GlobalVar.FaceBlocks[0].Height_M / 2.0)
                             {
                                 row.Blocks.Add(new WallBlocks(GlobalVar.CapBlocks[0]));
                             }
@@ -1045,18 +1045,18 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 if (GlobalVar.CapBlocks.Count > 0)
                 {
                     // Each block is offset horizontally by Y·tan(Alpha − π/2), so the face follows
-                    // the wall angle. The top block sits at the full stacked height num3.
-                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(num3 * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)num3);
+                    // the wall angle. The top block sits at the full stacked height rowY.
+                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
                 }
                 else
                 {
-                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(num3 * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)num3);
+                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
                 }
                 SectionStiffness.WallStructureStiffness.WallBlocks[0].Blocks[0].Vendor = row.Blocks[0].Vendor;
                 SectionStiffness.WallStructureStiffness.WallBlocks[0].CopyBlock(row.Blocks[0]);
-                num3 -= (float)num;
-                int num4 = 1;
-                while (num4 <= num2)
+                rowY -= (float)blockHeight;
+                int rowIndex = 1;
+                while (rowIndex <= rowCount)
                 {
                     row = new Row();
                     row.Blocks = new List<BlockRec>();
@@ -1064,20 +1064,20 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     row.Blocks.Add(wallBlocks);
                     // Values below 0.001 are snapped to zero so the bottom course sits at exactly
                     // Y = 0 despite float rounding.
-                    if (num3 < 0.001)
+                    if (rowY < 0.001)
                     {
-                        num3 = 0.0;
+                        rowY = 0.0;
                     }
-                    row.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(num3 * Math.Tan((double)WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)num3);
+                    row.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
                     WallStructureStiffness.WallBlocks.Add(row);
-                    WallStructureStiffness.WallBlocks[num4].Blocks[0].Vendor = row.Blocks[0].Vendor;
-                    WallStructureStiffness.WallBlocks[num4].CopyBlock(row.Blocks[0]);
-                    num3 -= (float)num;
+                    WallStructureStiffness.WallBlocks[rowIndex].Blocks[0].Vendor = row.Blocks[0].Vendor;
+                    WallStructureStiffness.WallBlocks[rowIndex].CopyBlock(row.Blocks[0]);
+                    rowY -= (float)blockHeight;
                     SectionStiffness.WallStructureStiffness.AddWallSection(SectionStiffness.WallStructures, SectionStiffness.WallStructuresStiffness, WallStructureStiffness);
                     // After each course, the working wall structure moves to the section just
                     // added. Later geometry and design therefore use the last section.
                     WallStructureStiffness = SectionStiffness.WallStructuresStiffness[SectionStiffness.WallStructuresStiffness.Count - 1];
-                    num4++;
+                    rowIndex++;
                 }
                 // DesignHt is measured from the top down to the origin of the lowest course.
                 WallStructureStiffness.Geometry.DesignHt = WallStructureStiffness.Geometry.Ht - WallStructureStiffness.WallBlocks[WallStructureStiffness.WallBlocks.Count - 1].Origin.Y;
@@ -1177,10 +1177,10 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 // Connection capacity over layer tension, kept as the lowest ratio over all
                 // layers. Only the AASHTO_2002 method also multiplies by IFoS.ConnPeak. Example:
                 // Conn 20 and Tmax 8 give 2.5.
-                double num4 = (!(SectionStiffness.DesignMethod == TDesignMethod.AASHTO_2002)) ? (WallStructureStiffness.Reinforcing[i].Conn / WallStructureStiffness.Reinforcing[i].Tmax) : (WallStructureStiffness.Reinforcing[i].Conn * WallStructureStiffness.IFoS.ConnPeak / WallStructureStiffness.Reinforcing[i].Tmax);
-                if (num4 < SectionStiffness.WallStructureStiffness.OFoS.ConnPeak)
+                double connRatio = (!(SectionStiffness.DesignMethod == TDesignMethod.AASHTO_2002)) ? (WallStructureStiffness.Reinforcing[i].Conn / WallStructureStiffness.Reinforcing[i].Tmax) : (WallStructureStiffness.Reinforcing[i].Conn * WallStructureStiffness.IFoS.ConnPeak / WallStructureStiffness.Reinforcing[i].Tmax);
+                if (connRatio < SectionStiffness.WallStructureStiffness.OFoS.ConnPeak)
                 {
-                    SectionStiffness.WallStructureStiffness.OFoS.ConnPeak = num4;
+                    SectionStiffness.WallStructureStiffness.OFoS.ConnPeak = connRatio;
                 }
             }
         }
