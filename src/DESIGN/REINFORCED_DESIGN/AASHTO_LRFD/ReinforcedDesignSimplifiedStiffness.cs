@@ -312,7 +312,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 }
                 else
                 {
-                    WallStructureStiffness.GeoPts.FPLinesInt = WallStructureStiffness.InternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, 0.78539816339744828 + WallStructureStiffness.InternalSoil.Phi / 2.0, internalGeo: true);
+                    WallStructureStiffness.GeoPts.FPLinesInt = WallStructureStiffness.InternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, Math.PI / 4 + WallStructureStiffness.InternalSoil.Phi / 2.0, internalGeo: true);
                     WallStructureStiffness.GeoPts.FPLinesExt = WallStructureStiffness.ExternalSStiffnessEp.FindSlopeIntercept(WallStructureStiffness, WallStructureStiffness.ExternalSStiffnessEp.FRho);
                 }
             }
@@ -339,7 +339,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
             // wedgeWidth is the horizontal distance from the face to the failure plane at this depth. It
             // adds tan(π/2 − ρ)·depth, the block depth and the batter offset of the section.
             // Example: ρ 60°, depth 2, block 0.3 give 2·0.577 + 0.3 ≈ 1.45.
-            double wedgeWidth = Math.Tan(1.5707963267948966 - WallStructure.InternalEP.FRho) * height + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
+            double wedgeWidth = Math.Tan(Math.PI / 2 - WallStructure.InternalEP.FRho) * height + Routines.Routines.GetBlockDepth() + (WallStructure.Geometry.Ht - WallStructure.Geometry.DesignHt) * Math.Tan(WallStructure.Geometry.Batter);
             // This is the active earth pressure at depth: depth × γ × Ka.
             double soilPressure = height * (double)WallStructure.InternalSoil.Gamma * WallStructure.InternalEP.FKa;
             if (WallStructure.Geometry.SlopeAngle == 0.0)
@@ -864,7 +864,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
         {
             double result;
             // The exponent is lamda × Coh ÷ (Gamma × Ht). Zero cohesion gives 1.
-            result = Math.Pow(2.718281828459045, SectionStiffness.lamda * ((double)WallStructureStiffness.InternalSoil.Coh / ((double)WallStructureStiffness.InternalSoil.Gamma * (double)WallStructureStiffness.Geometry.Ht)));
+            result = Math.Pow(Math.E, SectionStiffness.lamda * ((double)WallStructureStiffness.InternalSoil.Coh / ((double)WallStructureStiffness.InternalSoil.Gamma * (double)WallStructureStiffness.Geometry.Ht)));
             return result;
         }
 
@@ -1046,11 +1046,11 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                 {
                     // Each block is offset horizontally by Y·tan(Alpha − π/2), so the face follows
                     // the wall angle. The top block sits at the full stacked height rowY.
-                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
+                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - Math.PI / 2)), (float)rowY);
                 }
                 else
                 {
-                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
+                    WallStructureStiffness.WallBlocks[0].Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)SectionStiffness.WallStructureStiffness.Geometry.Alpha - Math.PI / 2)), (float)rowY);
                 }
                 SectionStiffness.WallStructureStiffness.WallBlocks[0].Blocks[0].Vendor = row.Blocks[0].Vendor;
                 SectionStiffness.WallStructureStiffness.WallBlocks[0].CopyBlock(row.Blocks[0]);
@@ -1068,7 +1068,7 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     {
                         rowY = 0.0;
                     }
-                    row.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)WallStructureStiffness.Geometry.Alpha - 1.5707963267948966)), (float)rowY);
+                    row.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan((double)WallStructureStiffness.Geometry.Alpha - Math.PI / 2)), (float)rowY);
                     WallStructureStiffness.WallBlocks.Add(row);
                     WallStructureStiffness.WallBlocks[rowIndex].Blocks[0].Vendor = row.Blocks[0].Vendor;
                     WallStructureStiffness.WallBlocks[rowIndex].CopyBlock(row.Blocks[0]);
