@@ -876,7 +876,7 @@ namespace CydaZo
         public override double CalcGridPressure(double height, bool seismic)
         {
             double hScale;
-            double kainUniform = 0;
+            double pressure = 0;
             double kaLowLoad = 0;
             double kaLoad = 0;
             double kaLoad2 = 0;
@@ -1058,7 +1058,7 @@ namespace CydaZo
                 }
             }
 
-            kainUniform = 0;
+            pressure = 0;
 
             // Static factors are index 0 and seismic ones index 2. NhiDesign factors live loads
             // as EV.
@@ -1066,40 +1066,40 @@ namespace CydaZo
             {
                 if (GlobalVar.Preferences.NhiDesign)
                 {
-                    kainUniform = prh * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdEv[0] +
+                    pressure = prh * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdEv[0] +
                      kaLoad2 * WallStructure.Factors.GdEv[0] +
                      kaLowLoad * WallStructure.Factors.GdEs[0] + kaSlope * WallStructure.Factors.GdEv[0] +
                      kaUniform * WallStructure.Factors.GdEv[0];
                 }
                 else
                 {
-                    kainUniform = prh * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdLl[0] +
+                    pressure = prh * WallStructure.Factors.GdEv[0] + kaLoad * WallStructure.Factors.GdLl[0] +
                          kaLoad2 * WallStructure.Factors.GdLl[0] +
                          kaLowLoad * WallStructure.Factors.GdEs[0] + kaSlope * WallStructure.Factors.GdEv[0] +
                          kaUniform * WallStructure.Factors.GdEv[0];
                 }
 
-                return kainUniform;
+                return pressure;
             }
             else
             {
                 if (GlobalVar.Preferences.NhiDesign)
                 {
-                    kainUniform = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdEv[2] +
+                    pressure = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdEv[2] +
                        kaLoad2 * WallStructure.Factors.GdEv[2] +
                        kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] +
                        kaUniform * WallStructure.Factors.GdEv[2];
                 }
                 else
                 {
-                    kainUniform = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdLl[2] +
+                    pressure = prh * WallStructure.Factors.GdEv[2] + kaLoad * WallStructure.Factors.GdLl[2] +
                         kaLoad2 * WallStructure.Factors.GdLl[2] +
                         kaLowLoad * WallStructure.Factors.GdEs[2] + kaSlope * WallStructure.Factors.GdEv[2] +
                         kaUniform * WallStructure.Factors.GdEv[2];
 
                 }
 
-                return kainUniform;
+                return pressure;
             }
         }
 
@@ -1186,7 +1186,7 @@ namespace CydaZo
         /// </summary>
         public override double GetConfinement(int idx)
         {
-            double RadRho = Math.Tan((WallStructure.InternalEP.FRho));
+            double tanRho = Math.Tan((WallStructure.InternalEP.FRho));
             double a2 = Math.PI / 2 - WallStructure.InternalEP.FRho;
             double reinOrgnY = WallStructure.Reinforcing[idx].Origin.Y;
             double reinOrgnLLO = (WallStructure.GeoPts.LLOffset.X +
@@ -1202,7 +1202,7 @@ namespace CydaZo
                 * WallStructure.InternalSoil.Gamma * WallStructure.Reinforcing[idx].Le * WallStructure.Factors.GdEv[1];
 
             double epOffsetY = reinOrgnY;
-            double widthSub = epOffsetY / RadRho + WallStructure.GeoPts.BottomBack.X;
+            double widthSub = epOffsetY / tanRho + WallStructure.GeoPts.BottomBack.X;
             double reinLenAngleBatter = WallStructure.Reinforcing[idx].Lngth + epOffsetY * Math.Tan(
                 WallStructure.Geometry.Alpha - Math.PI / 2);
 
@@ -1420,7 +1420,7 @@ namespace CydaZo
                 }
                 for (int i = 0; i < wallStructure.Reinforcing.Count; i++)
                 {
-                    var vount1 = new double();
+                    var confinement = new double();
                     // In a new calculation with batter under 20°, embedment comes from
                     // SetGridPastFp, which can also lengthen the layer to meet the minimum
                     // embedment.
@@ -1469,16 +1469,16 @@ namespace CydaZo
                             }
                         }
                     }
-                    vount1 = this.GetConfinement(i);
+                    confinement = this.GetConfinement(i);
                     if (wallStructure.Reinforcing[i].Intermediate)
-                        vount1 = GetintermediateConfinement(wallStructure, i);
+                        confinement = GetintermediateConfinement(wallStructure, i);
                     // Alpha 0 would zero the pullout. It is reported and replaced by 0.8.
                     if (wallStructure.Reinforcing[i].Alpha == 0)
                     {
                         System.Windows.Forms.MessageBox.Show("Alpha = 0");
                         wallStructure.Reinforcing[i].Alpha = 0.8;
                     }
-                    wallStructure.Reinforcing[i].Pullout = 2 * vount1 * rhoa * wallStructure.Reinforcing[i].Alpha * wallStructure.Factors.RfPo[0];
+                    wallStructure.Reinforcing[i].Pullout = 2 * confinement * rhoa * wallStructure.Reinforcing[i].Alpha * wallStructure.Factors.RfPo[0];
                     if (wallStructure.Reinforcing[i].Pullout > wallStructure.Reinforcing[i].TAllow)
                     {
                         wallStructure.Reinforcing[i].Pullout = wallStructure.Reinforcing[i].TAllow;
@@ -1506,9 +1506,9 @@ namespace CydaZo
                                     wallStructure.Reinforcing[i].Lngth =
                                         wallStructure.Reinforcing[i].Lngth + wallStructure.Geometry.Increment;
                                     wallStructure.Reinforcing[i].Le = GetPastFp(i);
-                                    vount1 = GetConfinement(i);
+                                    confinement = GetConfinement(i);
                                     wallStructure.Reinforcing[i].SPullout =
-                                        2 * vount1 * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 *
+                                        2 * confinement * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 *
                                         wallStructure.Factors.RfPo[1];
                                     if (wallStructure.Reinforcing[i].SPullout >
                                          wallStructure.Reinforcing[i].STAllow)
@@ -1538,7 +1538,7 @@ namespace CydaZo
                                 maxLen = wallStructure.Reinforcing[i].Lngth;
                             }
                             wallStructure.Reinforcing[i].Le = GetPastFp(i);
-                            vount1 = GetConfinement(i);
+                            confinement = GetConfinement(i);
                             if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc &&
                                 GlobalVar.Preferences.MakeGridsEqualLength)
                             {
@@ -1552,7 +1552,7 @@ namespace CydaZo
                                 }
                             }
                             wallStructure.Reinforcing[i].Pullout =
-                                2 * vount1 * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 * wallStructure.Factors.RfPo[0];
+                                2 * confinement * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 * wallStructure.Factors.RfPo[0];
                             if (wallStructure.Reinforcing[i].Pullout >
                                 wallStructure.Reinforcing[i].TAllow)
                             {
@@ -1565,7 +1565,7 @@ namespace CydaZo
                         if (wallStructure.Seismic.SeismicOn)
                         {
                             wallStructure.Reinforcing[i].SPullout =
-                                2 * vount1 * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 * wallStructure.Factors.RfPo[1];
+                                2 * confinement * rhoa * wallStructure.Reinforcing[i].Alpha * 0.8 * wallStructure.Factors.RfPo[1];
                             if (wallStructure.Reinforcing[i].SPullout >
                                 wallStructure.Reinforcing[i].STAllow)
                             {
@@ -1574,7 +1574,7 @@ namespace CydaZo
                         }
                     }
                     // NormalPullout keeps the confinement value of the final iteration.
-                    wallStructure.Reinforcing[i].NormalPullout = vount1;
+                    wallStructure.Reinforcing[i].NormalPullout = confinement;
                     if (this.WallStructure.Reinforcing[i].Intermediate & !(this.WallStructure.Reinforcing[i].IsOnBlockLayer))
                         this.CalcFrontPullout(wallStructure,i);
                     //check for negative results
@@ -1600,7 +1600,7 @@ namespace CydaZo
         public override double GetNormal(int idx)
         {
             double tLength;
-            double facetol;
+            double layerHt;
             // The seismic branch applies to the three listed LRFD and CSA methods and uses Pae
             // with seismic factors.
             if (this.WallStructure.Seismic.SeismicOn == true && (this.Section.DesignMethod == TDesignMethod.AASHTO_LRFD ||
@@ -1626,8 +1626,8 @@ namespace CydaZo
                     WallStructure.Factors.GdEv[2];
 
                 getNormal += (pah + pals + palsd + pavs);
-                facetol = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
-                tLength = WallStructure.Reinforcing[idx].Lngth + facetol * Math.Tan(WallStructure.Geometry.Batter);
+                layerHt = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
+                tLength = WallStructure.Reinforcing[idx].Lngth + layerHt * Math.Tan(WallStructure.Geometry.Batter);
                 if (WallStructure.Geometry.DeadLoad > 0)
                 {
                     // Dead load counts only from its offset to the lesser of its width and
@@ -1668,8 +1668,8 @@ namespace CydaZo
                 {
                     getNormal += (WallStructure.ResultData.Weight[1] * WallStructure.Factors.GdDc[1]);
                 }
-                facetol = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
-                tLength = WallStructure.Reinforcing[idx].Lngth + facetol * Math.Tan(WallStructure.Geometry.Batter);
+                layerHt = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
+                tLength = WallStructure.Reinforcing[idx].Lngth + layerHt * Math.Tan(WallStructure.Geometry.Batter);
                 if (WallStructure.Geometry.DeadLoad > 0)
                 {
                     if (WallStructure.GeoPts.DLOffset.X < tLength)
@@ -1696,7 +1696,7 @@ namespace CydaZo
         /// </summary>
         public override bool CalcSlidingRein()
         {
-            double ihold;
+            double minRatio;
             if (WallStructure.Reinforcing.Count > 0)
             {
                 for (int i = WallStructure.Reinforcing.Count - 1; i >= 0; i += -1)
@@ -1720,7 +1720,7 @@ namespace CydaZo
                     double hfrp;
 
 
-                    double getPaeWYm, pals, palsd, pavs, pavc;
+                    double pah, pals, palsd, pavs, pavc;
                     double sum = 0;
                     CalcReactions(WallStructure.Reinforcing[i].Origin.Y, WallStructure.Reinforcing[i].Lngth);
 
@@ -1790,14 +1790,14 @@ namespace CydaZo
                     {
                         hfrp += GetShear(i);
                     }
-                    getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
+                    pah = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
                     pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                     pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
                     // Driving force is the sum of the horizontal components (cos ResultAngle).
                     // Cohesion pavc subtracts. The loop runs only when the sum is positive.
-                    sum = getPaeWYm + pals + palsd - pavc + pavs;
+                    sum = pah + pals + palsd - pavc + pavs;
                     if (this.WallStructure.CalcMode == TCalcMode.cmNewCalc && sum > 0)
                     {
                         while (hfrp / sum < 1)
@@ -1817,25 +1817,25 @@ namespace CydaZo
                             {
                                 hfrp += GetShear(i);
                             }
-                            getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
+                            pah = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
                             pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                             palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                             pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                             pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
-                            sum = getPaeWYm + pals + palsd - pavc + pavs;
+                            sum = pah + pals + palsd - pavc + pavs;
                         }
                     }
                     // The final values are recomputed after lengthening and stored per layer for
                     // reporting.
                     hfrp = this.WallStructure.Reinforcing[i].Rc * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi) * this.WallStructure.Reinforcing[i].Cd;
                     hfrp = hfrp + (1 - this.WallStructure.Reinforcing[i].Rc) * normalSliding * Math.Tan(this.WallStructure.InternalSoil.Phi);
-                    getPaeWYm = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
+                    pah = this.WallStructure.ExternalEP.FPa * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEh[0];
                     pals = this.WallStructure.ExternalEP.FPqLL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     palsd = this.WallStructure.ExternalEP.FPqDL * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEs[0];
                     pavc = this.WallStructure.ExternalEP.FPaC * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdLl[0];
                     pavs = this.WallStructure.ExternalEP.FPaSUniform * Math.Cos(this.WallStructure.ExternalEP.ResultAngle) * this.WallStructure.Factors.GdEv[0];
-                    sum = getPaeWYm + pals + palsd - pavc + pavs;
-                    this.WallStructure.Reinforcing[i].PaExt = getPaeWYm;
+                    sum = pah + pals + palsd - pavc + pavs;
+                    this.WallStructure.Reinforcing[i].PaExt = pah;
                     this.WallStructure.Reinforcing[i].PqExt = pals;
                     this.WallStructure.Reinforcing[i].PqdExt = palsd;
                     this.WallStructure.Reinforcing[i].PacExt = pavc;
@@ -1860,15 +1860,15 @@ namespace CydaZo
                 }
             }
             // A starting value of 1000 means an empty list passes.
-            ihold = 1000;
+            minRatio = 1000;
             foreach (Reinforcing rein in this.WallStructure.Reinforcing)
             {
-                if (rein.OFoS.SlidingRein < ihold)
+                if (rein.OFoS.SlidingRein < minRatio)
                 {
-                    ihold = rein.OFoS.SlidingRein;
+                    minRatio = rein.OFoS.SlidingRein;
                 }
             }
-            return ihold >= 1;
+            return minRatio >= 1;
         }
         #endregion
         #region "Grid Methods"
@@ -1907,9 +1907,9 @@ namespace CydaZo
             if (calc == TCalcMode.cmNewCalc)
             {
                 //get height of block
-                int j;
+                int rowCount;
                 double blockHeight = 0;
-                bool blockbase = false;
+                bool mayCapTop = false;
                 // Block height comes from the only block type. Otherwise it comes from the first
                 // type, unless its type code starts with "C", in which case the second type is
                 // used.
@@ -1933,52 +1933,52 @@ namespace CydaZo
                     {
                         // Convert.ToInt32 rounds to the nearest integer with ties to even; it does
                         // not truncate. For example, (3.0 − 0.1) / 0.2 = 14.5 gives 14.
-                        j = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.CapBlocks[0].Height_M) / blockHeight));
-                        if ((this.WallStructure.Geometry.Ht - ((blockHeight * j) + GlobalVar.CapBlocks[0].Height_M)) >
+                        rowCount = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.CapBlocks[0].Height_M) / blockHeight));
+                        if ((this.WallStructure.Geometry.Ht - ((blockHeight * rowCount) + GlobalVar.CapBlocks[0].Height_M)) >
                         this.WallStructure.Geometry.CapOffset)
                         {
-                            blockbase = false;
+                            mayCapTop = false;
                         }
                         else
                         {
-                            blockbase = true;
+                            mayCapTop = true;
                         }
                     }
                     else
                     {
-                        j = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.FaceBlocks[0].Height_M) / blockHeight));
-                        if ((this.WallStructure.Geometry.Ht - ((blockHeight * j) + GlobalVar.FaceBlocks[0].Height_M))
+                        rowCount = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.FaceBlocks[0].Height_M) / blockHeight));
+                        if ((this.WallStructure.Geometry.Ht - ((blockHeight * rowCount) + GlobalVar.FaceBlocks[0].Height_M))
                             > this.WallStructure.Geometry.CapOffset)
                         {
-                            j = j + 1;
-                            blockbase = true;
+                            rowCount = rowCount + 1;
+                            mayCapTop = true;
                         }
                     }
                 }
                 else if (GlobalVar.CapBlocks.Count > 0)
                 {
-                    j = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.CapBlocks[0].Height_M) / blockHeight));
-                    // If the leftover height beyond j rows plus the cap exceeds CapOffset, another
+                    rowCount = Convert.ToInt32(((this.WallStructure.Geometry.Ht - GlobalVar.CapBlocks[0].Height_M) / blockHeight));
+                    // If the leftover height beyond rowCount rows plus the cap exceeds CapOffset, another
                     // row is added.
-                    if ((this.WallStructure.Geometry.Ht - ((blockHeight * j) + GlobalVar.CapBlocks[0].Height_M)) >
+                    if ((this.WallStructure.Geometry.Ht - ((blockHeight * rowCount) + GlobalVar.CapBlocks[0].Height_M)) >
                          this.WallStructure.Geometry.CapOffset)
                     {
-                        j = j + 1;
+                        rowCount = rowCount + 1;
                     }
                 }
                 else
                 {
-                    j = Convert.ToInt32(((this.WallStructure.Geometry.Ht
+                    rowCount = Convert.ToInt32(((this.WallStructure.Geometry.Ht
                          - blockHeight) / blockHeight));
-                    if ((this.WallStructure.Geometry.Ht - ((blockHeight * j) + blockHeight)) >
+                    if ((this.WallStructure.Geometry.Ht - ((blockHeight * rowCount) + blockHeight)) >
                          this.WallStructure.Geometry.CapOffset)
                     {
-                        j = j + 1;
+                        rowCount = rowCount + 1;
                     }
                 }
 
                 //Calc first block location
-                double jhold = (float)(j * blockHeight);
+                double rowY = (float)(rowCount * blockHeight);
 
                 //Add first row and truncated block,
                 //adjust next location
@@ -1987,13 +1987,13 @@ namespace CydaZo
 
                 if (GlobalVar.BlockVendor.CompanyName == "Ultrablock" || GlobalVar.BlockVendor.CompanyName == "TerraBlock")
                 {
-                    if (blockbase)
+                    if (mayCapTop)
                     {
                         if (GlobalVar.CapBlocks.Count > 0)
                         {
                             // The top row is a cap block only when the leftover is under half a
                             // face block.
-                            if ((this.WallStructure.Geometry.Ht - ((j * blockHeight) + GlobalVar.CapBlocks[0]
+                            if ((this.WallStructure.Geometry.Ht - ((rowCount * blockHeight) + GlobalVar.CapBlocks[0]
                                     .Height_M)) < GlobalVar.FaceBlocks[0].Height_M / 2)
                             {
                                 rowStart.Blocks.Add(new CydaZo
@@ -2038,35 +2038,35 @@ namespace CydaZo
                 {
                     // x follows the batter: tan(Alpha − π/2) times the elevation.
                     this.WallStructure.WallRows[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
-                        (float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)jhold);
+                        (float)(rowY * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)rowY);
                 }
                 else
                 {
                     this.WallStructure.WallRows[0].Blocks[0].BlockOrigin = new System.Drawing.PointF(
-                       (float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)jhold);
+                       (float)(rowY * Math.Tan(this.WallStructure.Geometry.Alpha - (Math.PI / 2))), (float)rowY);
                 }
                 this.WallStructure.WallRows[0].Blocks[0].Vendor = rowStart.Blocks[0].Vendor;
                 this.WallStructure.WallRows[0].CopyBlock(rowStart.Blocks[0]);
-                jhold = jhold - (float)blockHeight;
+                rowY = rowY - (float)blockHeight;
                 //add rows as calculated
-                for (int i = 1; i <= j; i++)
+                for (int i = 1; i <= rowCount; i++)
                 {
-                    Row rowPoster = new Row();
-                    rowPoster.Blocks = new System.Collections.Generic.List<CydaZo.BlockRec>();
+                    Row nextRow = new Row();
+                    nextRow.Blocks = new System.Collections.Generic.List<CydaZo.BlockRec>();
                     WallBlocks wb = new WallBlocks(GlobalVar.FaceBlocks[0]);
-                    rowPoster.Blocks.Add(wb);
+                    nextRow.Blocks.Add(wb);
                     // Float subtraction can leave a tiny non-zero elevation; it is snapped to 0.
-                    if (jhold < .001)
+                    if (rowY < .001)
                     {
-                        jhold = 0;
+                        rowY = 0;
                     }
-                    rowPoster.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(jhold * Math.Tan(this.WallStructure.Geometry.Alpha -
-                        (Math.PI / 2))), (float)jhold);
-                    this.WallStructure.WallRows.Add(rowPoster);
+                    nextRow.Blocks[0].BlockOrigin = new System.Drawing.PointF((float)(rowY * Math.Tan(this.WallStructure.Geometry.Alpha -
+                        (Math.PI / 2))), (float)rowY);
+                    this.WallStructure.WallRows.Add(nextRow);
                     this.Section.WallStructures.Add(this.WallStructure);
-                    this.WallStructure.WallRows[i].Blocks[0].Vendor = rowPoster.Blocks[0].Vendor;
-                    this.WallStructure.WallRows[i].CopyBlock(rowPoster.Blocks[0]);
-                    jhold = jhold - (float)blockHeight;
+                    this.WallStructure.WallRows[i].Blocks[0].Vendor = nextRow.Blocks[0].Vendor;
+                    this.WallStructure.WallRows[i].CopyBlock(nextRow.Blocks[0]);
+                    rowY = rowY - (float)blockHeight;
                     this.Section.WallStructures.Add(this.WallStructure);
                 }
                 // DesignHt is measured from the origin of the bottom row.
@@ -2205,20 +2205,20 @@ namespace CydaZo
                         (WallStructure.ResultData.Vert[1]));
                 }
 
-                double ohold;
+                double connRatio;
                 // AASHTO_2002 scales connection capacity by the peak connection factor. The other
                 // methods use Conn / Tmax directly.
                 if (this.Section.DesignMethod == TDesignMethod.AASHTO_2002)
                 {
-                    ohold = this.WallStructure.Reinforcing[i].Conn * this.WallStructure.IFoS.ConnPeak / this.WallStructure.Reinforcing[i].Tmax;
+                    connRatio = this.WallStructure.Reinforcing[i].Conn * this.WallStructure.IFoS.ConnPeak / this.WallStructure.Reinforcing[i].Tmax;
                 }
                 else
                 {
-                    ohold = this.WallStructure.Reinforcing[i].Conn / this.WallStructure.Reinforcing[i].Tmax;
+                    connRatio = this.WallStructure.Reinforcing[i].Conn / this.WallStructure.Reinforcing[i].Tmax;
                 }
-                if (ohold < this.WallStructure.OFoS.ConnPeak)
+                if (connRatio < this.WallStructure.OFoS.ConnPeak)
                 {
-                    this.WallStructure.OFoS.ConnPeak = ohold;
+                    this.WallStructure.OFoS.ConnPeak = connRatio;
                 }
             }
         }
