@@ -27,7 +27,7 @@ namespace CydaZo
 
         #region private
 
-        private Reinforcing tmpReinforcing;
+        private Reinforcing currentGrid;
 
         #endregion private
 
@@ -181,46 +181,46 @@ namespace CydaZo
                     Section.WallStructure.Reinforcing[Idx].Pa = 0;
 
                 var weight = 0.0;
-                double bw = 0.0, gw = 0.0;
+                double blockWeight = 0.0, gravelWeight = 0.0;
                 double H, H1;
 
                 // Sums the facing weight of rows whose depth lies within the layer's depth. The
                 // loop stops at the first row outside it, so it relies on WallRows being ordered
                 // so that no later row qualifies once one fails.
-                foreach (Row tmpRow in Section.WallStructure.WallRows)
+                foreach (Row row in Section.WallStructure.WallRows)
                 {
                     double bot;
                     // For this vendor, a row sitting exactly one block height below the top has
                     // its depth extended by one more block height.
-                    if (R.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, 2, "PC") && Math.Round(Section.WallStructure.Geometry.Ht - tmpRow.Blocks[0].BlockOrigin.Y, 2) == tmpRow.Blocks[0].Height_M)
-                        bot = Math.Round(Section.WallStructure.Geometry.Ht - tmpRow.Blocks[0].BlockOrigin.Y, 2) + tmpRow.Blocks[0].Height_M;
+                    if (R.CheckName(GlobalVar.BlocksAvailable[0].Vendor.CompanyName, 2, "PC") && Math.Round(Section.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2) == row.Blocks[0].Height_M)
+                        bot = Math.Round(Section.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2) + row.Blocks[0].Height_M;
                     else
-                        bot = Math.Round(Section.WallStructure.Geometry.Ht - tmpRow.Blocks[0].BlockOrigin.Y, 2);
+                        bot = Math.Round(Section.WallStructure.Geometry.Ht - row.Blocks[0].BlockOrigin.Y, 2);
                     double top = Math.Round(Section.WallStructure.Geometry.Ht - Section.WallStructure.Reinforcing[Idx].Origin.Y, 2);
                     if (R.LTE(bot, top))
                     {
                         //this block is under the reinforcing
                         if (Section.WallStructure.Geometry.Water)
                         {
-                            if (tmpRow.DesignedByUnitMass)
+                            if (row.DesignedByUnitMass)
                             {
                                 // With water present, buoyant unit weights replace dry densities.
-                                bw += tmpRow.Concrete_Vol * R.GetBlockBouyantWeight(Section.WallStructure, tmpRow);
-                                gw += tmpRow.Granular_V * R.GetGravelBouyantWeight(Section.WallStructure, tmpRow);
+                                blockWeight += row.Concrete_Vol * R.GetBlockBouyantWeight(Section.WallStructure, row);
+                                gravelWeight += row.Granular_V * R.GetGravelBouyantWeight(Section.WallStructure, row);
                             }
                             else
                             {
-                                bw += tmpRow.Height_M * tmpRow.Length * R.GetBlockBouyantWeight(Section.WallStructure, tmpRow);
+                                blockWeight += row.Height_M * row.Length * R.GetBlockBouyantWeight(Section.WallStructure, row);
                             }
                         }
-                        else if (tmpRow.DesignedByUnitMass)
+                        else if (row.DesignedByUnitMass)
                         {
-                            bw += tmpRow.Concrete_Vol * tmpRow.Concrete_Density;
-                            gw += tmpRow.Granular_V * tmpRow.Granular_M;
+                            blockWeight += row.Concrete_Vol * row.Concrete_Density;
+                            gravelWeight += row.Granular_V * row.Granular_M;
                         }
                         else
                         {
-                            bw += tmpRow.Height_M * tmpRow.Length * tmpRow.Density_M;
+                            blockWeight += row.Height_M * row.Length * row.Density_M;
                         }
                     }
                     else
@@ -249,7 +249,7 @@ namespace CydaZo
                 }
                 else
                 {
-                    weight = bw + gw;
+                    weight = blockWeight + gravelWeight;
                 }
 
                 // A basket layer without a connection record is accepted here without any strength
@@ -359,16 +359,16 @@ namespace CydaZo
 					{
 						// Other layer types move one step stronger. The replacement keeps the old
 						// origin and length, and is marked as a non-intermediate block-layer grid.
-						Reinforcing tmpR = GetNextGrid(Section.WallStructure.Reinforcing[Idx]);
-						if (tmpR != null)
+						Reinforcing nextGrid = GetNextGrid(Section.WallStructure.Reinforcing[Idx]);
+						if (nextGrid != null)
 						{
-							tmpR = new Reinforcing(tmpR);
-							tmpR.Origin = Section.WallStructure.Reinforcing[Idx].Origin;
-							tmpR.Lngth = Section.WallStructure.Reinforcing[Idx].Lngth;
-							Section.WallStructure.Reinforcing[Idx] = tmpR;
-							tmpReinforcing = tmpR;
-							tmpReinforcing.Intermediate = false;
-							tmpReinforcing.IsOnBlockLayer = true;
+							nextGrid = new Reinforcing(nextGrid);
+							nextGrid.Origin = Section.WallStructure.Reinforcing[Idx].Origin;
+							nextGrid.Lngth = Section.WallStructure.Reinforcing[Idx].Lngth;
+							Section.WallStructure.Reinforcing[Idx] = nextGrid;
+							currentGrid = nextGrid;
+							currentGrid.Intermediate = false;
+							currentGrid.IsOnBlockLayer = true;
 						}
 						else if (Section.WallStructure.Reinforcing[Idx].Reintype == TReinTypes.rfprimary)
 						{
@@ -419,13 +419,13 @@ namespace CydaZo
 		{
 			double reinforcingTop;
 			double reinforcingBottom = 0;
-			bool Base = false;
+			bool hasBaseLayer = false;
 			double refTop = 0;
 			double refBot = 0;
 			// The wall counts as having a base layer when the lowest layer is under 0.1 ft.
 			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].Origin.Y < Util.ft_mt(0.1))
 			{
-				Base = true;
+				hasBaseLayer = true;
 			}
 
 			if (Idx == 0)
@@ -451,7 +451,7 @@ namespace CydaZo
 			}
 
 			//bottom layer is special case
-			if (Base)
+			if (hasBaseLayer)
 			{
 				if (Idx == checked(Section.WallStructure.Reinforcing.Count - 2))
 				{
@@ -509,25 +509,25 @@ namespace CydaZo
 		/// </summary>
 		public virtual void SetVerticalSectionIntermediate()
 		{
-			double acc, reinforcingBottom;
+			double reinforcingTop, reinforcingBottom;
 
-			bool Base = false;
+			bool hasBaseLayer = false;
 			double refTop = 0.0;
 			double refBot = 0.0;
 
 			if (Section.WallStructure.Reinforcing[checked(Section.WallStructure.Reinforcing.Count - 1)].Origin.Y < Util.ft_mt(0.1))
 			{
-				Base = true;
+				hasBaseLayer = true;
 			}
 
 			if (Idx == 0)
 			{
-				acc = Section.WallStructure.GeoPts.GradeTop.Y;
+				reinforcingTop = Section.WallStructure.GeoPts.GradeTop.Y;
 			}
 			else
 			{
 				refTop = Section.WallStructure.Reinforcing[checked(Idx - 1)].Origin.Y;
-				acc = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refTop) / 2;
+				reinforcingTop = (Section.WallStructure.Reinforcing[Idx].Origin.Y + refTop) / 2;
 			}
 
 			if (Idx < checked(Section.WallStructure.Reinforcing.Count - 1))
@@ -547,7 +547,7 @@ namespace CydaZo
 			}
 
 			//bottom layer is special case
-			if (Base)
+			if (hasBaseLayer)
 			{
 				if (Idx == checked(Section.WallStructure.Reinforcing.Count - 2))
 				{
@@ -572,26 +572,26 @@ namespace CydaZo
 			{
 				if (GlobalVar.BaseFriction)
 				{
-					Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - acc;
+					Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - reinforcingTop;
 					Section.WallStructure.Reinforcing[Idx].VertBottomInterm = LayerDepth;
 					reinforcingBottom = Section.WallStructure.Reinforcing[Idx].Origin.Y / 2f;
-					Section.WallStructure.Reinforcing[Idx].VertSectionInterm = acc - reinforcingBottom;
-					Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (acc + reinforcingBottom) / 2;
+					Section.WallStructure.Reinforcing[Idx].VertSectionInterm = reinforcingTop - reinforcingBottom;
+					Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (reinforcingTop + reinforcingBottom) / 2;
 				}
 				else
 				{
-					Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - acc;
+					Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - reinforcingTop;
 					Section.WallStructure.Reinforcing[Idx].VertBottomInterm = Section.WallStructure.Geometry.Ht - reinforcingBottom;
-					Section.WallStructure.Reinforcing[Idx].VertSectionInterm = acc - reinforcingBottom;
-					Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (acc + reinforcingBottom) / 2;
+					Section.WallStructure.Reinforcing[Idx].VertSectionInterm = reinforcingTop - reinforcingBottom;
+					Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (reinforcingTop + reinforcingBottom) / 2;
 				}
 			}
 			else
 			{
-				Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - acc;
+				Section.WallStructure.Reinforcing[Idx].VertTopInterm = Section.WallStructure.Geometry.Ht - reinforcingTop;
 				Section.WallStructure.Reinforcing[Idx].VertBottomInterm = Section.WallStructure.Geometry.Ht - reinforcingBottom;
-				Section.WallStructure.Reinforcing[Idx].VertSectionInterm = acc - reinforcingBottom;
-				Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (acc + reinforcingBottom) / 2;
+				Section.WallStructure.Reinforcing[Idx].VertSectionInterm = reinforcingTop - reinforcingBottom;
+				Section.WallStructure.Reinforcing[Idx].VertCenterInterm = (reinforcingTop + reinforcingBottom) / 2;
 			}
 		}
 

@@ -60,7 +60,7 @@ namespace CydaZo
                 // A fresh list is needed because SetReinforcingGeogrids appends to it, and the
                 // count check below relies on that append.
                 this.Section.WallStructure.Reinforcing = new List<Reinforcing>();
-				tmpReinforcing = SetReinforcingGeogrids(WallStructureRef);
+				currentGrid = SetReinforcingGeogrids(WallStructureRef);
 				if (this.Section.WallStructure.Reinforcing.Count == 0)
 				    throw new Exception("No reinforcing has been added to the list");
 
