@@ -1195,7 +1195,7 @@ namespace CydaZo
                      (reinOrgnY * Math.Tan(WallStructure.InternalEP.FFaceAngle)));
             double EPOffsetXPos = (reinOrgnY * Math.Tan(a2) + Routines.Routines.GetBlockDepth() - reinOrgnY *
                     Math.Tan(WallStructure.InternalEP.FFaceAngle));
-            var reinOrgX = WallStructure.Reinforcing[idx].Lngth;
+            var layerLength = WallStructure.Reinforcing[idx].Lngth;
             double ssSlope = ((WallStructure.GeoPts.SlopeOff.X - WallStructure.GeoPts.SlopeToe.X)
                     * Math.Tan(WallStructure.Geometry.SlopeAngle));
             double vs = GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y))
@@ -1216,7 +1216,7 @@ namespace CydaZo
                 // First case: the load offset lies past the origin, or the layer lies under the
                 // slope. Slope height is averaged between the failure plane (wl1) and the layer
                 // end (wl2), a trapezoid per unit length.
-                if (reinOrgnLLO > reinOrgX || (WallStructure.Reinforcing[idx].Lngth +
+                if (reinOrgnLLO > layerLength || (WallStructure.Reinforcing[idx].Lngth +
                      reinOrgnY * Math.Tan(WallStructure.InternalEP.FFaceAngle))
                     <= WallStructure.Geometry.SlopeLength)
                 {
@@ -1233,7 +1233,7 @@ namespace CydaZo
                         wl1 = GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y));
                     }
 
-                    wl2 = (reinOrgX - GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y))
+                    wl2 = (layerLength - GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y))
                         * Math.Tan(WallStructure.InternalEP.FFaceAngle) - WallStructure.GeoPts.SlopeToe.X)
                             * Math.Tan(WallStructure.Geometry.SlopeAngle);
 
@@ -1272,12 +1272,12 @@ namespace CydaZo
 
                     if (WallStructure.Seismic.SeismicOn)
                     {
-                        vs += ((((wl1 + wl2) / 2) * (tSlope - EPOffsetXPos)) + ((reinOrgX - tSlope) * wl2)) *
+                        vs += ((((wl1 + wl2) / 2) * (tSlope - EPOffsetXPos)) + ((layerLength - tSlope) * wl2)) *
                             (WallStructure.InternalSoil.Gamma) * (WallStructure.Factors.GdEv[3]);
                     }
                     else
                     {
-                        vs += ((((wl1 + wl2) / 2) * (tSlope - EPOffsetXPos)) + ((reinOrgX - tSlope) * wl2)) *
+                        vs += ((((wl1 + wl2) / 2) * (tSlope - EPOffsetXPos)) + ((layerLength - tSlope) * wl2)) *
                             (WallStructure.InternalSoil.Gamma) * (WallStructure.Factors.GdEv[1]);
                     }
                 }
@@ -1607,14 +1607,14 @@ namespace CydaZo
                 Section.DesignMethod == TDesignMethod.AASHTO_LRFD_2012 || this.Section.DesignMethod == TDesignMethod.CAN_CSA_S6))
 
             {
-                double getNormal = (WallStructure.ResultData.Weight[2]
+                double normal = (WallStructure.ResultData.Weight[2]
                     + WallStructure.ResultData.Weight[3] + WallStructure.ResultData.Weight[4] +
                     WallStructure.ResultData.Weight[5] + WallStructure.ResultData.Weight[6]) *
                     WallStructure.Factors.GdEv[3];
 
                 if (GlobalVar.Preferences.ExcludeFaceShear)
                 {
-                    getNormal += WallStructure.ResultData.Weight[1] * WallStructure.Factors.GdDc[1];
+                    normal += WallStructure.ResultData.Weight[1] * WallStructure.Factors.GdDc[1];
                 }
                 double pah = WallStructure.ExternalEP.FPae * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdEh[2];
@@ -1625,7 +1625,7 @@ namespace CydaZo
                 double pavs = WallStructure.ExternalEP.FPaSUniform * Math.Sin(WallStructure.ExternalEP.ResultAngle) *
                     WallStructure.Factors.GdEv[2];
 
-                getNormal += (pah + pals + palsd + pavs);
+                normal += (pah + pals + palsd + pavs);
                 layerHt = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
                 tLength = WallStructure.Reinforcing[idx].Lngth + layerHt * Math.Tan(WallStructure.Geometry.Batter);
                 if (WallStructure.Geometry.DeadLoad > 0)
@@ -1636,24 +1636,24 @@ namespace CydaZo
                     {
                         if (WallStructure.GeoPts.DLWidth.X < tLength)
                         {
-                            getNormal += (WallStructure.GeoPts.DLWidth.X - WallStructure.GeoPts.DLOffset.X) *
+                            normal += (WallStructure.GeoPts.DLWidth.X - WallStructure.GeoPts.DLOffset.X) *
                                 WallStructure.Geometry.DeadLoad
                                 * WallStructure.Factors.GdEs[3];
                         }
                         else
                         {
-                            getNormal += ((tLength - WallStructure.GeoPts.DLOffset.X) *
+                            normal += ((tLength - WallStructure.GeoPts.DLOffset.X) *
                                 WallStructure.Geometry.DeadLoad)
                                 * WallStructure.Factors.GdEs[3];
                         }
                     }
                 }
 
-                return getNormal;
+                return normal;
             }
             else
             {
-                double getNormal = (WallStructure.ResultData.Weight[2]
+                double normal = (WallStructure.ResultData.Weight[2]
                     + WallStructure.ResultData.Weight[3] + WallStructure.ResultData.Weight[4] +
                     WallStructure.ResultData.Weight[5] + WallStructure.ResultData.Weight[6]) *
                     WallStructure.Factors.GdEv[1];
@@ -1663,10 +1663,10 @@ namespace CydaZo
                 double palsd = WallStructure.ExternalEP.FPqDL * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEs[0];
                 double pavs = WallStructure.ExternalEP.FPaSUniform * Math.Sin(WallStructure.ExternalEP.ResultAngle) * WallStructure.Factors.GdEv[0];
 
-                getNormal += (pah + pals + palsd + pavs);
+                normal += (pah + pals + palsd + pavs);
                 if (GlobalVar.Preferences.ExcludeFaceShear)
                 {
-                    getNormal += (WallStructure.ResultData.Weight[1] * WallStructure.Factors.GdDc[1]);
+                    normal += (WallStructure.ResultData.Weight[1] * WallStructure.Factors.GdDc[1]);
                 }
                 layerHt = (WallStructure.Geometry.Ht - this.GetDepth((double)(WallStructure.Reinforcing[idx].Origin.Y)));
                 tLength = WallStructure.Reinforcing[idx].Lngth + layerHt * Math.Tan(WallStructure.Geometry.Batter);
@@ -1676,18 +1676,18 @@ namespace CydaZo
                     {
                         if (WallStructure.GeoPts.DLWidth.X < tLength)
                         {
-                            getNormal += ((WallStructure.GeoPts.DLWidth.X - WallStructure.GeoPts.DLOffset.X) *
+                            normal += ((WallStructure.GeoPts.DLWidth.X - WallStructure.GeoPts.DLOffset.X) *
                                 WallStructure.Geometry.DeadLoad)
                                 * WallStructure.Factors.GdEs[1];
                         }
                         else
                         {
-                            getNormal += ((tLength - WallStructure.GeoPts.DLOffset.X)
+                            normal += ((tLength - WallStructure.GeoPts.DLOffset.X)
                                 * WallStructure.Geometry.DeadLoad) * WallStructure.Factors.GdEs[1];
                         }
                     }
                 }
-                return getNormal;
+                return normal;
             }
         }
         /// <summary>
