@@ -182,7 +182,7 @@ namespace CydaZo
 
                 var weight = 0.0;
                 double blockWeight = 0.0, gravelWeight = 0.0;
-                double H, H1;
+                double hingeHt, designHt;
 
                 // Sums the facing weight of rows whose depth lies within the layer's depth. The
                 // loop stops at the first row outside it, so it relies on WallRows being ordered
@@ -229,23 +229,23 @@ namespace CydaZo
                     }
                 }
 
-                // The hinge height H is computed here but is not used further in this method.
-                H = GetHingeHeight(R.GetBlockHeight(), R.GetBlockDepth());
-                H1 = Section.WallStructure.Geometry.DesignHt;
+                // The hinge height is computed here but is not used further in this method.
+                hingeHt = GetHingeHeight(R.GetBlockHeight(), R.GetBlockDepth());
+                designHt = Section.WallStructure.Geometry.DesignHt;
 
                 //Boulders weight is unique
                 if (R.CheckName(GlobalVar.BlockVendor.CompanyName.ToUpper(), 0, 7, "BOULDER"))
                 {
                     // Worked value: design height times 120 pcf over a 2 ft width, converted to
                     // metric.
-                    weight = H1 * Util.pcf_kNm3(120.0) * Util.ft_mt(2.0);
+                    weight = designHt * Util.pcf_kNm3(120.0) * Util.ft_mt(2.0);
                 }
                 //Baskets weight is unique but also not on an area basis
                 else if (R.ReturnValueBaskets() || R.ReturnValueGeoWeb())
                 {
                     // Baskets and GeoWeb use infill soil weight over the full design height and
                     // block depth, not the summed row weights.
-                    weight = H1 * Section.WallStructure.InternalSoil.Gamma * R.GetBlockDepth();
+                    weight = designHt * Section.WallStructure.InternalSoil.Gamma * R.GetBlockDepth();
                 }
                 else
                 {
