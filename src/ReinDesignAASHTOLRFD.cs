@@ -1210,8 +1210,6 @@ namespace CydaZo
             if (WallStructure.Geometry.SlopeAngle != 0 && (WallStructure.GeoPts.SlopeToe.X <
                      (WallStructure.Reinforcing[idx].Origin.X + WallStructure.Reinforcing[idx].Lngth)))
             {
-                double sSlope = Math.Tan(WallStructure.Geometry.SlopeAngle);
-
                 double wl1, wl2;
                 // First case: the load offset lies past the origin, or the layer lies under the
                 // slope. Slope height is averaged between the failure plane (wl1) and the layer

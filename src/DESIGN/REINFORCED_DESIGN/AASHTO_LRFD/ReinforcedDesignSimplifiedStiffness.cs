@@ -109,8 +109,6 @@ namespace CydaZo.DESIGN.REINFORCED_DESIGN.AASHTO_LRFD
                     WallStructure.Reinforcing[Idx].Srs_po *= WallStructure.Reinforcing[Idx].RF_d * WallStructure.Reinforcing[Idx].RF_id * WallStructure.Reinforcing[Idx].RFcr / WallStructure.Factors.RfPo[1];
                     WallStructure.Reinforcing[Idx].Srs_po *= WallStructure.Reinforcing[Idx].VertSection / WallStructure.Reinforcing[Idx].Rc;
                 }
-                double fRho_S = WallStructure.InternalEP.FRho;
-                double fKa_S = WallStructure.InternalEP.FKa;
                 WallStructure.Reinforcing[Idx].Ka = WallStructure.InternalEP.FKa;
                 WallStructure.Reinforcing[Idx].Pa = WallStructure.InternalEP.FPa * WallStructure.Reinforcing[Idx].VertSection;
                 double weight = 0.0;
