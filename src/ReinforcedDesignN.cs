@@ -264,13 +264,13 @@ namespace CydaZo
         /// </summary>
         public virtual Reinforcing SetReinforcingGeogrids(WallStructure wallStructure)
         {
-            Reinforcing returnvalue = null;
+            Reinforcing grid = null;
             if (FifthGrid != null)
             {
                 FifthGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(FifthGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                returnvalue = FifthGrid;
+                grid = FifthGrid;
             }
             else
                 if (ForthGrid != null)
@@ -278,7 +278,7 @@ namespace CydaZo
                 ForthGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(ForthGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                returnvalue = ForthGrid;
+                grid = ForthGrid;
             }
             else
                 if (ThirdGrid != null)
@@ -286,7 +286,7 @@ namespace CydaZo
                 ThirdGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(ThirdGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                returnvalue = ThirdGrid;
+                grid = ThirdGrid;
             }
             else
                 if (SecGrid != null)
@@ -294,7 +294,7 @@ namespace CydaZo
                 SecGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(SecGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                returnvalue = SecGrid;
+                grid = SecGrid;
             }
             else
                 if (PrimGrid != null)
@@ -302,9 +302,9 @@ namespace CydaZo
                 PrimGrid.Rc = wallStructure.Geometry.Rc;
                 wallStructure.Reinforcing.Add(new Reinforcing(PrimGrid));
                 wallStructure.Reinforcing[wallStructure.Reinforcing.Count - 1].IsOnBlockLayer = true;
-                returnvalue = PrimGrid;
+                grid = PrimGrid;
             }
-            return returnvalue;
+            return grid;
         }
 
         public virtual void CalcExtGridPressure(double height, double length)
